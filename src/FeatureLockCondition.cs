@@ -1,0 +1,55 @@
+using UnityEngine;
+
+public class FeatureLockCondition : ButtonActiveCondtion
+{
+    public GameFeature feature;
+
+    public UISprite imgLock;
+
+    protected override bool Condition()
+    {
+        // Until the tutorial is completed the button is unusable and shows no lock icon, whatever
+        // the unlock state.
+        if (!Singleton<PlayerData>.Instance.Tutorial.Completed)
+        {
+            ((Component)this.imgLock).gameObject.SetActive(false);
+            return false;
+        }
+        bool flag = Singleton<PlayerData>.Instance.Features.IsUnlocked(this.feature);
+        ((Component)this.imgLock).gameObject.SetActive(!flag);
+        return flag;
+    }
+
+    protected override string GetTipMessage()
+    {
+        bool flag = Singleton<PlayerData>.Instance.Features.IsUnlocked(this.feature);
+        bool tutorialInProgress = SingletonMonobehavior<global::Tutorial>.Instance.TutorialInProgress;
+        // No hint during the tutorial or once unlocked; null means no tip.
+        if (tutorialInProgress || flag)
+        {
+            return null;
+        }
+        if (this.feature == GameFeature.ARENA)
+        {
+            // ARENA uses the betting threshold; e.g. 10 required minus 7 arena wins gives 3.
+            int num = Singleton<GameDatabase>.Instance.Configuration.bettingUnlockVictories - Singleton<PlayerData>.Instance.Stats.GetTotalArenaWins();
+            string formattedText = TextManager.GetFormattedText("TXT_feature_locked", new object[]
+            {
+                num
+            });
+            return formattedText;
+        }
+        if (this.feature == GameFeature.MARKET)
+        {
+            int num2 = Singleton<GameDatabase>.Instance.Configuration.marketUnlockVictories - Singleton<PlayerData>.Instance.Stats.GetTotalArenaWins();
+            string formattedText2 = TextManager.GetFormattedText("TXT_feature_locked", new object[]
+            {
+                num2
+            });
+            return formattedText2;
+        }
+        // Other features log an error and get an empty hint.
+        DbgUtil.Error("Invalid feature unlocked", new object[0]);
+        return string.Empty;
+    }
+}

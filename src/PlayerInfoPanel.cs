@@ -1,0 +1,8 @@
+using UnityEngine;
+using DIVVY;
+
+/// <summary>
+/// Empty component with no members.
+/// </summary>
+public class PlayerInfoPanel : MonoBehaviour {
+}
