@@ -2,14 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-public interface IDynamicList
-{
-    UIDraggablePanel dragPanel {get;set;}
-    ListAdapter adapter {get;set;}
-    List<Transform> childs{get;}
-    int numElements();
-}
-
 /// <summary>
 /// Recycling list: a fixed pool of grid children is reused as the view scrolls, and the adapter
 /// fills each one with the data for its list index.

@@ -1,0 +1,57 @@
+// Stands in for the Fuse ads SDK (FuseSDK, a MonoBehaviour on the prefab the game instantiates, and
+// FuseMisc): no session starts offline and no ad is available; a preload answers "none available" on
+// the next frame. A test may set FuseSDK.adAvailable.
+using System;
+using System.Collections.Generic;
+using FuseMisc;
+using UnityEngine;
+
+namespace FuseMisc
+{
+	public static class Constants
+	{
+		public const string RewardedAdOptionKey_ShowPreRoll = "FuseRewardedAdOptionKey_ShowPreRoll";
+		public const string RewardedAdOptionKey_ShowPostRoll = "FuseRewardedAdOptionKey_ShowPostRoll";
+	}
+
+	public enum FuseError { error_NONE, error_NOT_CONNECTED, error_REQUEST_FAILED }
+	public enum IAPState { PURCHASED, CANCELED, REFUNDED }
+
+	public class Product
+	{
+		public string ProductId;
+		public string PriceLocale;
+		public float Price;
+	}
+
+	public class RewardedInfo { }
+}
+
+public class FuseSDK : MonoBehaviour
+{
+	public bool registerForPushNotifications;
+
+	/// <summary>Set by a test: what IsAdAvailableForZoneID and a preload answer.</summary>
+	public static bool adAvailable;
+
+	public static event Action SessionStartReceived, AdWillClose, AdFailedToDisplay;
+	public static event Action<FuseError> SessionLoginError;
+	public static event Action<bool, FuseError> AdAvailabilityResponse;
+	public static event Action<int, int> AdDidShow;
+	public static event Action<RewardedInfo> RewardedAdCompletedWithObject;
+
+	public static bool IsAdAvailableForZoneID(string zoneId) { return adAvailable; }
+
+	public static void PreloadAdForZoneID(string zoneId)
+	{
+		PluginRunner.Later(() => { if (AdAvailabilityResponse != null) AdAvailabilityResponse(adAvailable, FuseError.error_NONE); });
+	}
+
+	public static void ShowAdForZoneID(string zoneId, Dictionary<string, string> options) { }
+	public static void SetRewardedVideoUserID(string userId) { }
+	public static void RegisterLevel(int level) { }
+	public static void RegisterCurrency(int type, int balance) { }
+	public static void RegisterIOSInAppPurchaseList(Product[] products) { }
+	public static void RegisterIOSInAppPurchase(string productId, string transactionId, byte[] transactionReceiptBuffer, IAPState transactionState) { }
+	public static void RegisterAndroidInAppPurchase(IAPState purchaseState, string purchaseToken, string productId, string orderId, long purchaseTime, string developerPayload, double price, string currency) { }
+}

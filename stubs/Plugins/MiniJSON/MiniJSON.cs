@@ -1,0 +1,2 @@
+// Stands in for MiniJSON: the files only import it (a namespace exists in an assembly only through a type).
+namespace MiniJSON { class Imported { } }
