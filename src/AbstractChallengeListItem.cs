@@ -120,7 +120,7 @@ public class AbstractChallengeListItem: MonoBehaviour{
 		btnPlay.GetComponentInChildren<UILabel>().enabled				= true;
 		
 		var boxer													= CharacterManager.CurrentCharacter();
-		DateTime t													= boxer.GetChallengeUnlockTime(_descriptor.id);
+		DateTime t													= System.Linq.Enumerable.First(Singleton<ChallengeManager>.Instance.GetChallengesArray(boxer), c => c.Description.id == _descriptor.id).UnlockDate;
 		
 		// When the countdown ends the item switches itself to unlocked, with no list refresh
 		// needed.

@@ -732,7 +732,7 @@ public class BoxerController : MonoBehaviour
         hitboxCollisionTimer = 0.0f;
 
         //updates the animation
-        if (ev.dodged)
+        if (ev.defense.dodge.dodged)
         {
             ChooseDodge(ev.attack.type);
             StartDefending();
@@ -1454,7 +1454,7 @@ public class BoxerController : MonoBehaviour
             // the hit lands only once per exchange. A punch marked dodged never does damage.
             if (prevAnimTime >= boxerPunching.CurrentPunch.ikEndIN)
             {
-                if (!currentPunch.dodged)
+                if (!currentPunch.defense.dodge.dodged)
                 {
                     //check if the target has already received the damage
                     BoxerController boxer = boxerOpponent.GetComponent<BoxerController>();
@@ -1677,10 +1677,10 @@ public class BoxerController : MonoBehaviour
         {
             hitReactionControl = 1.0f;
         }
-        else if (currentPunch.damage > 0)
+        else if (currentPunch.defense.damage > 0)
         {
             //calculate the hit flinch animation factor according to the damage
-            float hitDistance = currentPunch.damage / 20.0f;
+            float hitDistance = currentPunch.defense.damage / 20.0f;
             hitReactionControl = Mathf.Lerp(minHitReactionWeight, 1.0f, hitDistance);
         }
         else

@@ -92,8 +92,8 @@ public class BoxerHumanInput : MonoBehaviour {
                     // to BoxerPunching, or that lookup fails.
                     ev.attack.type = k.Value;
                     ev.startAttackTime = 0.2f;
-                    ev.dodged = dodge;
-                    ev.damage = 30;
+                    ev.defense.dodge.dodged = dodge;
+                    ev.defense.damage = 30;
 
                     // Attack is set on this fighter before defense on the opponent; both receive
                     // the same event object.

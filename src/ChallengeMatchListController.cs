@@ -90,7 +90,7 @@ public class ChallengeMatchListController : MonoBehaviour
 		else if (Singleton<PlayerData>.Instance.Stats[PlayerStats.Field.totalMatchArena] < 2 && _challenge.in_progress == false) //Is tutorial fight match?
         {   //Tutorial match, start tutorial text
 			SingletonMonobehavior<Tutorial>.Instance.SecondTutorial.Start();
-            SingletonMonobehavior<Tutorial>.Instance.SecondTutorial.SetStep(FightTutorSteps.Fight_Step4_ClickNextChallenge);
+            SingletonMonobehavior<Tutorial>.Instance.SecondTutorial.SetStep((int)FightTutorSteps.Fight_Step4_PlayMatch);
 			//Fight match is also running in Tutorial mode
 			EnableCloseButton(false);
         }

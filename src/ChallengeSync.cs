@@ -6,7 +6,7 @@ public class ChallengeSync: ChallengeCommand {
 	/// <summary>
 	/// This command always issues a GET on the running-challenges endpoint and takes no arguments.
 	/// </summary>
-	public ChallengeSync (): base(HttpCommand.Verb.Get, "/challenges/running")
+	public ChallengeSync (): base(HttpVerb.Get, "/challenges/running")
 	{
 		
 	}

@@ -5,6 +5,17 @@ using System.Text;
 class ChallengeUtils
 {
 	/// <summary>
+	/// The HTTP status that leads a WWW error text ("404 Not Found"), or -1 when it names none.
+	/// </summary>
+	public static int GetResultCode(string error)
+	{
+		int digits = 0;
+		while (error != null && digits < error.Length && char.IsDigit(error[digits]))
+			++digits;
+		return digits > 0 ? int.Parse(error.Substring(0, digits)) : -1;
+	}
+
+	/// <summary>
 	/// Writes nested JSON as "key:" lines, recursing into dictionaries and lists. Null input writes
 	/// nothing.
 	/// </summary>

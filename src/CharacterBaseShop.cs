@@ -52,7 +52,7 @@ public class CharacterBaseShop: MonoBehaviour, EventPublisher.Listener {
 
 		CharacterBaseMarketplace marketplace = CharacterManager.Instance.BaseMarketplace;
 		foreach(string cat in CharacterAttributes.categories) {
-			List<CharacterBase> characters = marketplace.GetCharactersByCategory(cat);
+			List<CharacterBase> characters = marketplace.GetCharactersByCategory(cat, false);
 			foreach(CharacterBase item in characters) {
 				nTotal++;
 				if( item.expired || item.hired ) nExpired ++;

@@ -324,7 +324,7 @@ public class CharacterManager : Singleton<CharacterManager>
 
     private void CheckSaleStatusOnServer(CharacterOnSale activity)
     { 
-        AsyncCommand cmd = new ChallengeCommand(HttpVerb.Get, "/marketplace/sales/status");
+        ChallengeCommand cmd = new ChallengeCommand(HttpVerb.Get, "/marketplace/sales/status");
         cmd.SetArg("sale_id", activity.saleId);
         cmd.background = true;// private command (no UI blocking)
         // The handler is attached after Send; this relies on completion being reported later, not

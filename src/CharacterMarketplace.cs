@@ -41,8 +41,8 @@ public class CharacterMarketplace : MonoBehaviour {
 	
 	}
 
-	private static CharacterMarketplaceData Factory(object data){
-		CharacterMarketplaceData obj = new CharacterMarketplaceData();
+	private static WorldMarketData Factory(object data){
+		WorldMarketData obj = new WorldMarketData();
 		obj.ParseFromJSON (data);
 		return obj;
 	}
@@ -104,7 +104,7 @@ public class CharacterMarketplace : MonoBehaviour {
 
 	private void OnMarketInfo(GameObject obj) {
 		_lastSelection = obj;
-		CharacterMarketplaceData data = obj.GetComponentInChildren<CharacterMarketplaceItem>().item;
+		WorldMarketData data = obj.GetComponentInChildren<CharacterMarketplaceItem>().item;
 		UIManager.Context.SetObject("CharacterViewData", data.character);
 		UIManager.ShowView(detailsView, UIManager.OpenMode.SubPanel);
 		Analytics.SendDesignEvent (Analytics.EventArea.GP, "MARKET_WORLD", "Boxer_Info", "View");
@@ -114,7 +114,7 @@ public class CharacterMarketplace : MonoBehaviour {
 	private void OnMarketBuy(GameObject obj){
 		_lastSelection = obj;
 		if (GetComponent<BoxerSlotCheck>().CheckEnoughtSlots()) {
-			CharacterMarketplaceData data = _lastSelection.GetComponentInChildren<CharacterMarketplaceItem>().item;
+			WorldMarketData data = _lastSelection.GetComponentInChildren<CharacterMarketplaceItem>().item;
 			GameActivities.BeginPurchase(data.price, MakePurchase);
 		}
 	}
@@ -123,7 +123,7 @@ public class CharacterMarketplace : MonoBehaviour {
 	/// Sends the price confirmed in the purchase dialog (LastPrice), not the listing's price.
 	/// </summary>
 	private void MakePurchase() {
-		CharacterMarketplaceData data = _lastSelection.GetComponentInChildren<CharacterMarketplaceItem>().item;
+		WorldMarketData data = _lastSelection.GetComponentInChildren<CharacterMarketplaceItem>().item;
 		BuyUserMadeCharacter cmd = new BuyUserMadeCharacter(data);
 		cmd.SetArg("cost.coins", GameActivities.LastPrice.coins);
 		cmd.SetArg("cost.gems", GameActivities.LastPrice.gems);
@@ -135,7 +135,7 @@ public class CharacterMarketplace : MonoBehaviour {
 	private void HandleBuyCommandNotifyFailure(AsyncCommand command) {
 		// Reads the item from _lastSelection itself, while the buy paths read it from a child
 		// component.
-		CharacterMarketplaceData item = _lastSelection.GetComponent<CharacterMarketplaceItem>().item;
+		WorldMarketData item = _lastSelection.GetComponent<CharacterMarketplaceItem>().item;
 		switch (command.Status) {
 		// Codes 2003 and 2004 remove the listing locally and tell the player; any other code shows
 		// the generic server error.
@@ -156,10 +156,10 @@ public class CharacterMarketplace : MonoBehaviour {
 	}
 
 	private void HandleBuyCommandNotifySuccess(AsyncCommand command) {
-		CharacterMarketplaceData item = _lastSelection.GetComponent<CharacterMarketplaceItem>().item;
+		WorldMarketData item = _lastSelection.GetComponent<CharacterMarketplaceItem>().item;
 		Character newCharacter = JsonUtils.ParseCharacter(command.Result, false, true);
 		// Currency is deducted only after the server confirms the purchase.
-		GameActivities.ApplyPriceCost(GameActivities.LastPrice, "Market", "WORLD_" + item.category);
+		GameActivities.ApplyPriceCost("Market", "WORLD_" + item.category);
 		AddNewCharacter(item, newCharacter);
 		
 		// Session 19: Boxer buy
@@ -169,7 +169,7 @@ public class CharacterMarketplace : MonoBehaviour {
 		Analytics.Source("energy", newCharacter.energy.value, "Market", newCharacter.Weight);
 	}
 
-	private void AddNewCharacter(CharacterMarketplaceData item, Character newCharacter) {
+	private void AddNewCharacter(WorldMarketData item, Character newCharacter) {
 		CharacterManager.Instance.Characters.AddCharacter(newCharacter);
 		Singleton<PlayerData>.Instance.Stats.UpdateWorldMarketBuy(newCharacter.Weight);
 		

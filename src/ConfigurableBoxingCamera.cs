@@ -5,7 +5,7 @@ using DG.Tweening;
 /// Places the camera beside the line between the two fighters and smooths it toward the configured
 /// framing, snapping there after a reset.
 /// </summary>
-public class ConfigurableBoxingCamera : MonoBehaviour {
+public class ConfigurableBoxingCamera : TVCamera {
 
     public HIDCameraConfig config;
     public Transform mainTarget, sparring;
@@ -13,7 +13,6 @@ public class ConfigurableBoxingCamera : MonoBehaviour {
 	public float cameraTransVel;
     public float cameraRotationVel;
 	private bool resetPosition;
-	private Camera targetCamera;
 
     public float extraDist = 3.0f;
 
@@ -23,18 +22,18 @@ public class ConfigurableBoxingCamera : MonoBehaviour {
 		targetCamera = GetComponentInChildren<Camera>();
 	}
 
-	public void ResetPosition()
+	public override void ResetPosition()
 	{
 		resetPosition = true;
 	}
 
-	public void ActivateCamera()
+	public override void ActivateCamera()
 	{
 		enabled = true;
 		targetCamera.enabled = true;
 	}
 
-	public void DisableCamera()
+	public override void DisableCamera()
 	{
 		enabled = false;
 		targetCamera.enabled = false;

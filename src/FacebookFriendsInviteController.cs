@@ -175,7 +175,7 @@ public class FacebookFriendsInviteController: MonoBehaviour {
 
 	private void FBRequestCallback(FBResult result) {
 		if(result.Error == null) {
-			var md = BC_Json.Deserialize(result.Text) as Dictionary<string, object>;
+			var md = BC_Json.op.Deserialize(result.Text) as Dictionary<string, object>;
 			// A cancelled dialog stops the run without marking anyone as invited; earlier batches
 			// stay marked.
 			if(!md.ContainsKey("cancelled")) {

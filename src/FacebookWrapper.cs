@@ -14,6 +14,7 @@ public class FriendCache
 {
     private bool friendsRetrieved;
     public List<FbUserInfo> fbFriendsWithGame;
+    public List<FbUserInfo> fbFriendsWithoutGame;
     public Dictionary<string, FbUserInfo> friendsLookup;
 
     public FriendCache()
@@ -26,6 +27,12 @@ public class FriendCache
     {
         friendsLookup.Clear();
         fbFriendsWithGame = null;
+        fbFriendsWithoutGame = null;
+    }
+
+    public bool HasFriendsToInvite
+    {
+        get { return fbFriendsWithoutGame != null && fbFriendsWithoutGame.Count > 0; }
     }
 
     public bool HasFriends
@@ -337,6 +344,20 @@ public class FacebookWrapper : Singleton<FacebookWrapper>
         API("/me/friends?fields=name", HttpMethod.GET, (IGraphResult result) => 
         {	
             friendCache.ParseFriendsResult(result);
+            if (callback != null)
+                callback();
+        });
+    }
+
+    /// <summary>
+    /// Friends who don't play yet, at most limit; the callback runs once the cache holds the answer.
+    /// </summary>
+    public void getInvitableFriends(int limit, Action callback)
+    {
+        API("/me/invitable_friends?limit=" + limit, HttpMethod.GET, (IGraphResult result) =>
+        {
+            if (!result.Cancelled && result.Error == null)
+                friendCache.fbFriendsWithoutGame = FBUtils.ParseFriendsResult(result);
             if (callback != null)
                 callback();
         });

@@ -29,7 +29,7 @@ public class FeatureLockCondition : ButtonActiveCondtion
         {
             return null;
         }
-        if (this.feature == GameFeature.ARENA)
+        if (this.feature == GameFeature.BETTING)
         {
             // ARENA uses the betting threshold; e.g. 10 required minus 7 arena wins gives 3.
             int num = Singleton<GameDatabase>.Instance.Configuration.bettingUnlockVictories - Singleton<PlayerData>.Instance.Stats.GetTotalArenaWins();

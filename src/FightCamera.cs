@@ -4,7 +4,7 @@ using UnityEngine;
 /// Keeps both fighters in frame, viewing across the line between them, or along it when lateral is
 /// false.
 /// </summary>
-public class FightCamera : MonoBehaviour {
+public class FightCamera : TVCamera {
 	
 	public Transform mainTarget;
 	public Transform sparring;
@@ -40,7 +40,6 @@ public class FightCamera : MonoBehaviour {
 	// Look at on the pair center
 
 	
-	public Camera targetCamera;
 	private Vector3 lookAt = Vector3.zero;
 	
 	bool resetPosition;
@@ -56,16 +55,16 @@ public class FightCamera : MonoBehaviour {
 	}
 	
 	
-	public void ResetPosition() {
+	public override void ResetPosition() {
 		resetPosition = true;
 		resetHeight = true;
 	}
 	
-	public void ActivateCamera() {
+	public override void ActivateCamera() {
 		targetCamera.enabled = true;
 	}
 	
-	public void DisableCamera() {
+	public override void DisableCamera() {
 		targetCamera.enabled = false;
 	}
 	

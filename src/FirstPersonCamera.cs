@@ -3,7 +3,6 @@ using UnityEngine;
 public class FirstPersonCamera : FollowPosition {
     public Transform headTarget;
     public Transform lookAt;
-    public Camera targetCamera;
     public bool smoothSlerp = true;
     public float slerpSpeed = 1.0f;
 
@@ -14,7 +13,7 @@ public class FirstPersonCamera : FollowPosition {
             targetCamera = GetComponentInChildren<Camera>();
         }
 	}
-    void ActivateCamera()
+    public override void ActivateCamera()
     {
         // The head object stays hidden while this view is active, and DisableCamera shows it
         // again.
@@ -23,13 +22,13 @@ public class FirstPersonCamera : FollowPosition {
         targetCamera.enabled = true;
     }
 
-    void DisableCamera()
+    public override void DisableCamera()
     {
         headTarget.gameObject.SetActive(true);
         targetCamera.enabled = false;
     }
 
-    void ResetPosition()
+    public override void ResetPosition()
     {
         transform.rotation = Quaternion.LookRotation(target.forward, Vector3.up);
     }

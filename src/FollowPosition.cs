@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class FollowPosition : MonoBehaviour {
+public class FollowPosition : TVCamera {
 
 	public Transform target;
 	public bool snap = false;

@@ -8,7 +8,7 @@ public class FriendsArenaSelect : MonoBehaviour
 	void Start()
 	{
 		// The login state is cached so that Update rebuilds the buttons only when it changes.
-		signedWithFB = SingletonMonobehavior<FacebookWrapper>.Instance.isLoggedIn;
+		signedWithFB = FacebookWrapper.isLoggedIn;
 		UpdateButtons();
 	}
 
@@ -29,9 +29,9 @@ public class FriendsArenaSelect : MonoBehaviour
 	{
 		// Login is polled every frame, so the select button appears once a Facebook login finishes
 		// while this screen is open.
-		if (signedWithFB != SingletonMonobehavior<FacebookWrapper>.Instance.isLoggedIn)
+		if (signedWithFB != FacebookWrapper.isLoggedIn)
 		{
-			signedWithFB = SingletonMonobehavior<FacebookWrapper>.Instance.isLoggedIn;
+			signedWithFB = FacebookWrapper.isLoggedIn;
 			UpdateButtons();
 		}
  	}

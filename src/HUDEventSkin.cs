@@ -52,7 +52,7 @@ public class HUDEventSkin : ScriptableObject, ISerializationCallbackReceiver
 			ev = importer.GetString(0);
 			text = importer.GetString(1);
 			fontSize = importer.GetInt( 2 );
-			color = (Color32)CustomCodeUtils.Hex2ToColor( importer.GetString( 3 ));
+			color = (Color32)CustomCodeUtils.Hex2ToColor( importer.GetString( 3 ), 0);
 			startPos = importer.GetFloat( 4 );
 			endPos = importer.GetFloat( 5 );
 			xPos = importer.GetFloat( 6 );

@@ -5,8 +5,8 @@ using UnityEngine;
 /// </summary>
 public class HUDStrategyEnergy : MonoBehaviour 
 {
-	public DamageBar energy;
-	public DamageBar damage;
+	public UISpriteSlice energy;
+	public UISpriteSlice damage;
 	public UILabel readyText;
 
 	public float damageAnimDuration = 1.0f;

@@ -126,7 +126,8 @@ public static class HttpUtility
         raw.Append(request.GetRequestHeader("X-Date"));
         raw.Append(request.GetRequestHeader("X-Platform"));
 
-        using (HMAC hmacsha256 = HMAC.Create())
+        // HMAC.Create() gave HMAC-SHA1 on the engine's runtime and is gone from .NET.
+        using (HMAC hmacsha256 = new HMACSHA1())
         {
             hmacsha256.Key = ClientConfig.Instance.Pbk;
             byte[] hashmessage = hmacsha256.ComputeHash(Encoding.ASCII.GetBytes(raw.ToString()));

@@ -56,12 +56,12 @@ public class LogActionListener
         builder.AppendFormat("== BEGIN TURN {0} ==", turn);
         builder.AppendLine();
         builder.AppendFormat("Player 0 hp:{0} eff.att {1} eff.def {2}", fighter1.hp.current, 
-                                                       fighter1.attEnergy.current, 
-                                                       fighter1.defEnergy.current);
+                                                       fighter1.GetEnergy(fighter1.attack), 
+                                                       fighter1.GetEnergy(fighter1.defense));
         builder.AppendLine();
         builder.AppendFormat("Player 1 hp:{0} eff.att {1} eff.def {2}", fighter2.hp.current,
-                                                       fighter2.attEnergy.current,
-                                                       fighter2.defEnergy.current);
+                                                       fighter2.GetEnergy(fighter2.attack),
+                                                       fighter2.GetEnergy(fighter2.defense));
         builder.AppendLine();
         hasNewLogs = true;
     }
@@ -108,23 +108,23 @@ public class LogActionListener
     public void OnApplyEnergyCosts(PunchEvent ev, int attCost, int defCost)
     {
         builder.AppendFormat("[ApplyEnergyCost] offense baseCost:{0} super:{1} critic:{2} energyCostMul:{3}", 
-                             ev.attack.baseCost, ev.superAttack.energyCostMult, ev.knockout.energyCostMult, ev.attack.energyCostMult);
+                             ev.attack.baseCost, ev.attack.superAttack.energyCostMult, ev.attack.critical.energyCostMult, ev.attack.energyCostMult);
         builder.AppendLine();
-        if (ev.dodged)
+        if (ev.defense.dodge.dodged)
         {
             builder.AppendFormat("[ApplyEnergyCost] defense baseCost:{0} dodge:{1} super:{2}", 
-                                 ev.defense.baseCost, ev.dodge.energyCost, ev.defense.energyCostMult);
+                                 ev.defense.baseCost, ev.defense.dodge.energyCost, ev.defense.energyCostMult);
         }
         else
         {
             builder.AppendFormat("[ApplyEnergyCost] defense baseCost:{0} super:{1} energyCostMul:{2}",
-                                 ev.defense.baseCost, ev.superDefense.energyCostMult, ev.defense.energyCostMult);
+                                 ev.defense.baseCost, ev.defense.superDefense.energyCostMult, ev.defense.energyCostMult);
         }
         builder.AppendLine();
-        builder.AppendFormat("[ApplyEnergyCost] player:{0} att energy:{1} def energy {2}", ev.attackFighter.index, ev.attackFighter.attEnergy.current, ev.attackFighter.defEnergy.current);
+        builder.AppendFormat("[ApplyEnergyCost] player:{0} att energy:{1} def energy {2}", ev.attackFighter.index, ev.attackFighter.GetEnergy(ev.attackFighter.attack), ev.attackFighter.GetEnergy(ev.attackFighter.defense));
         builder.AppendLine();
 
-        builder.AppendFormat("[ApplyEnergyCost] player:{0} att energy:{1} def energy {2}", ev.defenseFighter.index, ev.defenseFighter.attEnergy.current, ev.defenseFighter.defEnergy.current);
+        builder.AppendFormat("[ApplyEnergyCost] player:{0} att energy:{1} def energy {2}", ev.defenseFighter.index, ev.defenseFighter.GetEnergy(ev.defenseFighter.attack), ev.defenseFighter.GetEnergy(ev.defenseFighter.defense));
         builder.AppendLine();
         hasNewLogs = true;
     }
@@ -132,13 +132,13 @@ public class LogActionListener
     public void OnDodge(PunchEvent ev)
     {
         builder.AppendFormat("[CheckDodge] dodgeRoll:{0} baseRoll:{1} dodgeBonus:{2} eff: {3}", 
-                             ev.dodge.roll, ev.dodge.baseRoll,  ev.dodge.dodgeBonus, ev.dodge.efficency);
+                             ev.defense.dodge.roll, ev.defense.dodge.baseRoll,  ev.defense.dodge.dodgeBonus, ev.defense.dodge.efficency);
         builder.AppendLine();
 
-        builder.AppendFormat("[CheckDodge] D100:{0} dodgeRoll:{1}", ev.dodge.dice, ev.dodge.roll);
+        builder.AppendFormat("[CheckDodge] D100:{0} dodgeRoll:{1}", ev.defense.dodge.dice, ev.defense.dodge.roll);
         builder.AppendLine();
 
-        if(ev.dodged)
+        if(ev.defense.dodge.dodged)
         {
             builder.AppendFormat("[CheckDodge] ATTACK DODGED!");
             builder.AppendLine();
@@ -153,13 +153,13 @@ public class LogActionListener
 
     public void OnSuperAttack(PunchEvent ev)
     {
-        builder.AppendFormat("[SuperAttack] roll:{0} baseRoll:{1} rollBonus:{2}", ev.superAttack.roll, ev.superAttack.baseRoll, ev.superAttack.rollBonus);
+        builder.AppendFormat("[SuperAttack] roll:{0} baseRoll:{1} rollBonus:{2}", ev.attack.superAttack.roll, ev.attack.superAttack.baseRoll, ev.attack.superAttack.rollBonus);
         builder.AppendLine();
-        builder.AppendFormat("[SuperAttack] D100:{0} superRoll:{1}", ev.superAttack.dice, ev.superAttack.roll);
+        builder.AppendFormat("[SuperAttack] D100:{0} superRoll:{1}", ev.attack.superAttack.dice, ev.attack.superAttack.roll);
         builder.AppendLine();
-        if (ev.superAttack.bonus > 0)
+        if (ev.attack.superAttack.bonus > 0)
         {
-            builder.AppendFormat("[SuperAttack] SUPER ATTACK! attackBonus:{0}", ev.superAttack.bonus);
+            builder.AppendFormat("[SuperAttack] SUPER ATTACK! attackBonus:{0}", ev.attack.superAttack.bonus);
             builder.AppendLine();
         }
         else
@@ -174,13 +174,13 @@ public class LogActionListener
     {
         // This reads the superAttack fields, so it prints the attack roll values under the defense
         // heading.
-        builder.AppendFormat("[SuperDefense] roll:{0} baseRoll:{1} rollBonus:{2}", ev.superAttack.roll, ev.superAttack.baseRoll, ev.superAttack.rollBonus);
+        builder.AppendFormat("[SuperDefense] roll:{0} baseRoll:{1} rollBonus:{2}", ev.attack.superAttack.roll, ev.attack.superAttack.baseRoll, ev.attack.superAttack.rollBonus);
         builder.AppendLine();
-        builder.AppendFormat("[SuperDefense] D100:{0} superRoll:{1}", ev.superAttack.dice, ev.superAttack.roll);
+        builder.AppendFormat("[SuperDefense] D100:{0} superRoll:{1}", ev.attack.superAttack.dice, ev.attack.superAttack.roll);
         builder.AppendLine();
-        if (ev.superAttack.bonus > 0)
+        if (ev.attack.superAttack.bonus > 0)
         {
-            builder.AppendFormat("[SuperDefense] SUPER DEFENSE! defenseBonus:{0}", ev.superAttack.bonus);
+            builder.AppendFormat("[SuperDefense] SUPER DEFENSE! defenseBonus:{0}", ev.attack.superAttack.bonus);
             builder.AppendLine();
         }
         else
@@ -194,17 +194,17 @@ public class LogActionListener
     public void OnDamage(PunchEvent ev)
     {
         builder.AppendFormat("[ComputeTotalAttack] base:{0} typeMul:{1} classMul:{2} superAttack:{3} efficiency:{4}",
-                             ev.attack.basePower, ev.attack.typeMul, ev.attack.classMul, ev.superAttack.bonus, ev.attack.efficency);
+                             ev.attack.basePower, ev.attack.typeMul, ev.attack.classMul, ev.attack.superAttack.bonus, ev.attack.efficency);
         builder.AppendLine();
         builder.AppendFormat("[ComputeTotalAttack] TOTAL DAMAGE: {0}", ev.attack.totalAttackBonus);
         builder.AppendLine();
         builder.AppendFormat("[ComputeTotalDefense] base:{0} typeMul:{1} classMul:{2} superDefense:{3} efficiency:{4}",
-                             ev.defense.baseGuarding, ev.defense.typeMul, ev.defense.classMul, ev.superDefense.bonus, ev.defense.efficency);
+                             ev.defense.baseGuarding, ev.defense.typeMul, ev.defense.classMul, ev.defense.superDefense.bonus, ev.defense.efficency);
         builder.AppendLine();
         // Prints 100 minus totalDefenseBonus, so a bonus of 30 logs as 70.
         builder.AppendFormat("[ComputeTotalDefense] TOTAL DEFENSE: {0}",  100 - ev.defense.totalDefenseBonus);
         builder.AppendLine();
-        builder.AppendFormat("[ComputeDamage] totalDamage:{0}", ev.damage);
+        builder.AppendFormat("[ComputeDamage] totalDamage:{0}", ev.defense.damage);
         builder.AppendLine();
         hasNewLogs = true;
     }
@@ -219,17 +219,17 @@ public class LogActionListener
     public void OnKOChance(PunchEvent ev)
     {
         builder.AppendFormat("[CriticalHit] check for ko chance. fighter {0} HP:{1} HPThreshold:{2}% HPLimit:{3}",
-                             ev.defenseFighter.index, ev.defenseFighter.hp.current, ev.knockout.hpThreshold, ev.defenseFighter.hp.max*ev.knockout.hpThreshold/100);
+                             ev.defenseFighter.index, ev.defenseFighter.hp.current, ev.attack.critical.hpThreshold, ev.defenseFighter.hp.max*ev.attack.critical.hpThreshold/100);
         builder.AppendLine();
 
         // A baseRoll of zero or less is taken to mean no critical check happened.
-        if (ev.knockout.baseRoll > 0)
+        if (ev.attack.critical.baseRoll > 0)
         {
             builder.AppendFormat("[CriticalHit] criticalRoll:{0} criticalHit:{1} criticalHitBonus:{2} superAttackMul: {3} eff: {4}",
-                                 ev.knockout.roll, ev.knockout.baseRoll, ev.knockout.criticalBonus, ev.knockout.superAttackMul, ev.knockout.efficency);
+                                 ev.attack.critical.roll, ev.attack.critical.baseRoll, ev.attack.critical.criticalBonus, ev.attack.critical.superAttackMul, ev.attack.critical.efficency);
             builder.AppendLine();
             // The dice value printed here comes from koRecovery, not knockout.
-            builder.AppendFormat("[CriticalHit] D100:{0} koRoll:{1}", ev.koRecovery.dice, ev.knockout.roll);
+            builder.AppendFormat("[CriticalHit] D100:{0} koRoll:{1}", ev.defense.koRecovery.dice, ev.attack.critical.roll);
             builder.AppendLine();
             if (ev.koHit)
             {
@@ -255,9 +255,9 @@ public class LogActionListener
         builder.AppendFormat("[KORecovery] player:{0} hp:{1} trying recovery", ev.defenseFighter.index, ev.defenseFighter.hp.current);
         builder.AppendLine();
         builder.AppendFormat("[KORecovery] roll:{0} baseRoll:{1} staminaBonus:{2} strenghtMalue:{3} KO reduction:{4} itemBonus:{5}",
-                             ev.koRecovery.roll, ev.koRecovery.baseRoll, ev.koRecovery.staminaBonus, ev.koRecovery.strengthMalus, ev.koRecovery.koReduction, ev.koRecovery.itemBonus);
+                             ev.defense.koRecovery.roll, ev.defense.koRecovery.baseRoll, ev.defense.koRecovery.staminaBonus, ev.defense.koRecovery.strengthMalus, ev.defense.koRecovery.koReduction, ev.defense.koRecovery.itemBonus);
         builder.AppendLine();
-        builder.AppendFormat("[KORecovery] D100:{0} roll:{1}", ev.koRecovery.dice, ev.koRecovery.roll);
+        builder.AppendFormat("[KORecovery] D100:{0} roll:{1}", ev.defense.koRecovery.dice, ev.defense.koRecovery.roll);
         builder.AppendLine();
         if (!ev.ko)
         {
@@ -270,7 +270,7 @@ public class LogActionListener
     public void OnKORecovery(PunchEvent ev)
     {
         builder.AppendFormat("[KORecovery] hpRestored: {0} energyRestored: {1} recoveryTime {2}", 
-                             ev.koRecovery.hpRestored, ev.koRecovery.energyRestored, ev.koRecovery.recoveryTime);
+                             ev.defense.koRecovery.hpRestored, ev.defense.koRecovery.energyRestored, ev.defense.koRecovery.recoveryTime);
         builder.AppendLine();
         hasNewLogs = true;
     }
@@ -329,7 +329,7 @@ public class LogActionListener
 
     public void OnUpdateStrategy(Fighter f)
     {
-        builder.AppendFormat("[UpdateStrategy] player:{0} strategy :{1}", f.index, f.wantedStrategy);
+        builder.AppendFormat("[UpdateStrategy] player:{0} strategy :{1}", f.index, f.attack + "/" + f.defense);
         builder.AppendLine();
         hasNewLogs = true;
     }

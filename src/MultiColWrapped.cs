@@ -45,7 +45,7 @@ public class MultiColWrapped : UIWrapContents {
 		started = true;
 	}
 
-	public void SetContents(IList data, bool forceRefresh) {
+	public void SetContents(IList data, bool forceRefresh = true) {
 		// When contents is null, this comparison evaluates contents.Count before data is checked.
 		if (contents != data || contents.Count != data.Count || forceRefresh) {
 			contents = data;

@@ -6,7 +6,7 @@ using UnityEngine;
  * 
  * Customizable offset over Boxers front and side (x axis of boxers frame -> cross(forward, up)
  */
-public class MultipleTargetCamera : MonoBehaviour {
+public class MultipleTargetCamera : TVCamera {
 
     public BoxersPositionTracker target;
     public bool playerIsReference = true;
@@ -29,7 +29,6 @@ public class MultipleTargetCamera : MonoBehaviour {
     private Vector3 centerOfAttention;
 
 
-    public Camera targetCamera;
     public Vector3 CenterOfAttention
     {
         get { return centerOfAttention; }
@@ -43,17 +42,17 @@ public class MultipleTargetCamera : MonoBehaviour {
         }
 	}
 
-    void ActivateCamera()
+    public override void ActivateCamera()
     {
         targetCamera.enabled = true;
     }
 
-    void DisableCamera()
+    public override void DisableCamera()
     {
         targetCamera.enabled = false;
     }
 
-    public void ResetPosition()
+    public override void ResetPosition()
     {
         resetPosition = true;
         ComputeFrame();

@@ -4,7 +4,7 @@ using UnityEngine;
  * Provides an over the shoulder camera for the named target,
  * smoothDamps the camera position towards the target's shoulder.
  */
-public class OverTheShoulderCamera : MonoBehaviour
+public class OverTheShoulderCamera : TVCamera
 {
     public Transform target; // The boxer to follow
     public string shoulderPath; // The path to the shoulder object ("Spine1/Spine2/Spine3/Right_shoulder")
@@ -20,7 +20,6 @@ public class OverTheShoulderCamera : MonoBehaviour
     public float smoothDampSpeed = 1.0f; // Control the speed of the camera to be always looking behind the back of the boxer
     #endregion
 
-    public Camera targetCamera;
     private Transform shoulder;
     private float zSpeed;
     private float ySpeed;
@@ -38,7 +37,7 @@ public class OverTheShoulderCamera : MonoBehaviour
         // origin.
         ResetPosition();
 	}
-    void ResetPosition()
+    public override void ResetPosition()
     {
         if (shoulder == null)
         {
@@ -52,12 +51,12 @@ public class OverTheShoulderCamera : MonoBehaviour
         ySpeed = 0.0f;
         maxCameraDist = 3.0f;
     }
-    void ActivateCamera()
+    public override void ActivateCamera()
     {
         targetCamera.enabled = true;
     }
 
-    void DisableCamera()
+    public override void DisableCamera()
     {
         targetCamera.enabled = false;
     }

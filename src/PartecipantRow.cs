@@ -1,4 +1,3 @@
-using OneHourBoxing.Game.Model;
 using UnityEngine;
 
 public class PartecipantRow : MonoBehaviour {

@@ -1,9 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using OneHourBoxing.Game.Data;
 using BC_Json;
-using OneHourBoxing.Game.Model;
 
 /// <summary>
 /// Shows a tournament participant's info and their boxers in a scrollable list with a 3D preview.

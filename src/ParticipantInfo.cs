@@ -1,7 +1,5 @@
 using UnityEngine;
-using OneHourBoxing.Game.Data;
 using BC_Json;
-using OneHourBoxing.Game.Model;
 
 public class ParticipantInfo : MonoBehaviour {
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using OneHourBoxing.Game.Data;
 
 /// <summary>
 /// Shows the early-unlock dialog for one locked challenge and acts as its delegate for pay,

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using VirtualCurrency;
+using static VirtualCurrency;
 
 /// <summary>
 /// One shop row: icon, description, level requirement, price or the free/ad label, and a stats bar.

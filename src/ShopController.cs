@@ -30,7 +30,7 @@ public class ShopController {
 		ShopProductProxy shopProduct = buy.Product;
 		// On failure the server may return updated product status, which is applied before the
 		// message is chosen.
-		Dictionary<string, object> data = command.Result as Dictionary<string, object>;
+		BC_Json.JsonObject data = command.Result as BC_Json.JsonObject;
 		if(data != null) {
 			shopProduct.UpdateItemStatusFromJSON(data);
 		}

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using VirtualCurrency;
+using static VirtualCurrency;
 
 /// <summary>
 /// Product row from the shop CSV, with server overrides and the derived price, discount, new,

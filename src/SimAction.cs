@@ -29,6 +29,12 @@ public class PunchEvent
 {
 	public AttackData attack;
 	public DefenseData defense;
+	// Exchange context that AttackData/DefenseData do not hold: the fighters, the initiative roll,
+	// when the punch starts, and the BattleLogic ko/koHit outcome.
+	public Fighter attackFighter, defenseFighter;
+	public AttackRollEvent attackRoll = new AttackRollEvent();
+	public float startAttackTime;
+	public bool ko, koHit;
 
 	public PunchEvent()
 	{

@@ -37,8 +37,8 @@ public class TestBoxingRules : MonoBehaviour {
 		Singleton<GameDatabase>.Instance.LoadSimulationData ();
 
 
-		SingletonMonobehavior<CharacterManager>.CreateInstance();
-		SingletonMonobehavior<CharacterManager>.Instance.Initialize ();
+		Singleton<CharacterManager>.CreateInstance();
+		Singleton<CharacterManager>.Instance.Initialize ();
 
 
 		var f1 = CharacterManager.CreateCharacter ();
@@ -80,8 +80,8 @@ public class TestBoxingRules : MonoBehaviour {
 	void OnGUI() {
 		// OnGUI can run while Start is still waiting, before Init has created logic.
 		if (logic != null) {
-			battle.fighter1.wantedStrategy =  (BoxingRules.Strategy)GUILayout.SelectionGrid((int)battle.fighter1.strategy, strategies, 5);
-			battle.fighter2.wantedStrategy =  (BoxingRules.Strategy)GUILayout.SelectionGrid((int)battle.fighter2.strategy, strategies, 5);
+			battle.fighter1.attack =  (BoxingRules.Strategy)GUILayout.SelectionGrid((int)battle.fighter1.attack, strategies, 5);
+			battle.fighter2.attack =  (BoxingRules.Strategy)GUILayout.SelectionGrid((int)battle.fighter2.attack, strategies, 5);
 
 			if (GUILayout.Button ("Restart")) {
 				logic.Restart ();
@@ -89,7 +89,7 @@ public class TestBoxingRules : MonoBehaviour {
 
 			// GUI.enabled stays set for every control after it. New Round is greyed out once
 			// NUM_ROUNDS is reached or the simulation has ended.
-			GUI.enabled = !(logic.round >= logic.consts.NUM_ROUNDS || logic.simEnded);
+			GUI.enabled = !(logic.round >= logic.consts.NUM_ROUNDS || logic.ko);
 			if (GUILayout.Button ("New Round")) {
 				logic.InitNewRound ();
 			}
@@ -97,15 +97,28 @@ public class TestBoxingRules : MonoBehaviour {
 
 			GUI.enabled = logic.roundStarted;
 			if (GUILayout.Button ("SimulateAction")) {
-				ev.Reset ();	
+				ev.ResetAttack ();
+				ev.ResetDefense ();	
 
 				// A false result means no action could start, so the round is closed.
-				if(!logic.StartNewAction (ev)) {
+				if(!StartNewAction (ev)) {
 					logic.EndRound();
 
 				}
 			}
 		}
+	}
+
+	/// <summary>
+	/// One exchange with a random attacker, as BattleLogic once did it; false once the round is over.
+	/// </summary>
+	bool StartNewAction(PunchEvent ev) {
+		if (logic.ko || logic.CheckRoundCompleted()) return false;
+		Fighter a = logic.GetFighter(logic.D100() <= 50 ? 0 : 1), d = logic.GetFighter(a.index ^ 1);
+		logic.StartNewAttack(ev.attack, a);
+		logic.StartNewDefense(ev.defense, d);
+		logic.DamageAndKo(d, ev.attack, ev.defense);
+		return true;
 	}
 
 	class FakeRng : IRandomGenerator {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using OneHourBoxing.Game.Model;
 
 /// <summary>
 /// Popup with the final tournament placement and reward; it waits for the final results and then

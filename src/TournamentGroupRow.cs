@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using OneHourBoxing.Game.Model;
 
 [ExecuteInEditMode]
 public class TournamentGroupRow : MonoBehaviour {

@@ -80,6 +80,19 @@ public class UserTournament
 		COMPLETED = 2
 	};
 
+	/// <summary>
+	/// Why the player is in this tier: the redeem outcomes (as TournamentManager's PROMOTED,
+	/// DROPPED and SAME) or a newly unlocked category; NONE when the server sent none.
+	/// </summary>
+	public enum Condition
+	{
+		NONE = -1,
+		PROMOTED,
+		DROPPED,
+		SAME,
+		UNLOCK_CATEGORY
+	}
+
 	public string tier;
 	public TournamentCategory category;
 	public TournamentCategory prevCategory;
@@ -92,7 +105,7 @@ public class UserTournament
 	public List<TournamentPartecipant> mParticipants;
 	public int finalGroup;
 
-	public int condition = -1;
+	public Condition condition = Condition.NONE;
 
 	private int lastPos = -1;
 	private int lastGroup = -1;

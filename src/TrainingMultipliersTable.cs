@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 
-public class TrainingMultipliersTable{
+public class CostMultipliersTable{
 
-	public TrainingMultipliersTable()
+	public CostMultipliersTable()
 	{
 		mTable = new Dictionary<string, List<Multiplier>>(5);
 	}
@@ -17,17 +17,29 @@ public class TrainingMultipliersTable{
 		return mTable[weight][level].cost;
 	}
 
+	public int GetEnergyMultiplier(string weight, int level)
+	{
+		return mTable[weight][level].energy;
+	}
+
+	public int GetBoostMultiplier(string weight, int level)
+	{
+		return mTable[weight][level].boost;
+	}
+
 	public void LoadDescriptor(string data)
 	{
 		mTable.Clear();
 		CSVImporter loader = new CSVImporter(data, true, true);
 		string[] headers = loader.Headers;
 		
-		// Headers come in pairs per weight class, gain then cost; the key is the text before the
-		// first dot, e.g. "light.gain" gives "light".
-		for(int i=0; i<headers.Length; i+=2)
+		// Headers are "<weight>.<kind>" with kind gain, cost, energy or boost; the key is the text
+		// before the first dot, e.g. "LIGHT.gain" gives "LIGHT".
+		foreach (string header in headers)
 		{
-			mTable.Add(headers[i].Split('.')[0], new List<Multiplier>(60));
+			string key = header.Split('.')[0];
+			if (!mTable.ContainsKey(key))
+				mTable.Add(key, new List<Multiplier>(60));
 		}
 
 		Multiplier mult;
@@ -38,10 +50,11 @@ public class TrainingMultipliersTable{
 		{
 			foreach (KeyValuePair<string, List<Multiplier>> lp in mTable)
 			{
-				List<int> fieldsIdx = loader.GetFields(lp.Key);
 				// Empty or unparsable cells fall back to 0.
-				mult.gain = loader.GetInt(fieldsIdx[0], 0);
-				mult.cost = loader.GetInt(fieldsIdx[1], 0);
+				mult.gain = loader.GetInt(lp.Key + ".gain", 0);
+				mult.cost = loader.GetInt(lp.Key + ".cost", 0);
+				mult.energy = loader.GetInt(lp.Key + ".energy", 0);
+				mult.boost = loader.GetInt(lp.Key + ".boost", 0);
 				lp.Value.Add(mult);
 			}
 		}
@@ -50,6 +63,8 @@ public class TrainingMultipliersTable{
 	private struct Multiplier{
 		public int gain;
 		public int cost;
+		public int energy;
+		public int boost;
 	}
 
 	private Dictionary<string, List<Multiplier>> mTable;

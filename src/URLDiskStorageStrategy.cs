@@ -201,7 +201,7 @@ public class URLDiskStorageStrategy: URLStorageProvider {
 								info.lastAccessTime = now;
 								info.rawData = new byte[dataLength];
 								info.realURL = URL;				
-								br.Read(info.rawData, 0, dataLength);
+								br.Read((byte[])info.rawData, 0, dataLength);
 								
 							} else
 							{

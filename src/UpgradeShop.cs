@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using VirtualCurrency;
+using static VirtualCurrency;
 using BC_Json;
 using ICSharpCode.SharpZipLib.Zip;
 

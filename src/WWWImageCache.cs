@@ -98,7 +98,7 @@ public class WWWImageCache: Singleton<WWWImageCache> {
 			entry.mediators.Add(onCompleted);
 			entry.isLoading = true;
 			entry.url = imageURL;
-			WWWManager.Instance.GetURL(imageURL, HttpCommand.ContentType.Binary, true, OnRequestCompleted);
+			WWWManager.Instance.GetURL(imageURL, HttpContentType.Binary, true, OnRequestCompleted);
 		}
 		
 		return false;

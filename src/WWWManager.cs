@@ -42,7 +42,7 @@ public class WWWManager : SingletonMonobehavior<WWWManager>
 	}
 
 	public void GetURL(string url,
-		HttpCommand.ContentType content,
+		HttpContentType content,
 		bool cacheable,
 		Action<string, bool, object> onCompletion)
 	{
@@ -55,13 +55,13 @@ public class WWWManager : SingletonMonobehavior<WWWManager>
 			{
 				// Add an unqueued already completed operation
 				RunninOp newOp = new RunninOp();
-				if (content == HttpCommand.ContentType.Binary)
+				if (content == HttpContentType.Binary)
 				{
 					newOp.result = info.rawData;
 				}
 				else
 				{
-					newOp.result = System.Text.Encoding.UTF8.GetString(info.rawData);
+					newOp.result = System.Text.Encoding.UTF8.GetString((byte[])info.rawData);
 				}
 				newOp.url = url;
 				newOp.error = 0;
@@ -154,8 +154,10 @@ public class WWWManager : SingletonMonobehavior<WWWManager>
 				if (op.www.error == null)
 				{
 					// Pre-parse the result to honor the desired content type
-					urlCache.CacheRequestDataForURL(op.url, op.www.bytes, op.www.responseHeaders);
-					if (op.contentType == HttpCommand.ContentType.Binary)
+					var headers = new System.Collections.Specialized.NameValueCollection();
+					foreach (KeyValuePair<string, string> h in op.www.responseHeaders) headers.Add(h.Key, h.Value);
+					urlCache.CacheRequest(op.url, op.www.bytes, op.www.bytes.Length, headers);
+					if (op.contentType == HttpContentType.Binary)
 					{
 						op.result = op.www.bytes;
 					}
@@ -197,7 +199,7 @@ public class WWWManager : SingletonMonobehavior<WWWManager>
 	/// </summary>
 	private class RunninOp
 	{
-		public HttpCommand.ContentType contentType;
+		public HttpContentType contentType;
 		public WWW www;
 		public string url;
 		public event Action<string, bool, object> listeners;

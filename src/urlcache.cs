@@ -47,7 +47,7 @@ public class URLCache
     }
 
     // top-down instance. This is more like a singleton
-    public URLCache(int maxCacheSizeInMemory, string cacheTag, URLStorageProvider storage) {
+    public URLCache(int maxCacheSizeInMemory, string cacheTag, URLStorageProvider storage = null) {
         InitCache(maxCacheSizeInMemory, cacheTag, storage);
     }
 

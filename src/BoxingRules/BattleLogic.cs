@@ -255,7 +255,7 @@ namespace BoxingRules
                 return 0;
             }
 
-            StatValue punchStrategy = attackFighter.GetEnergy(attackFighter.attack);
+            int punchStrategy = attackFighter.GetEnergy(attackFighter.attack);
 
             int miss = GetDerivateStatValue("Miss", punchStrategy);
             return miss;
@@ -273,7 +273,7 @@ namespace BoxingRules
         /// </summary>
         public float MoveBoxers(Fighter fighter, Fighter opponent)
         {
-            float rr = (float)URandom.NormalDistribution.Normalize(rng.Random(), sigma: 3);
+            float rr = (float)URandom.NormalDistribution.Normalize(rng.Random(), temperature: 3);
             if (!tutorialMode || bettingMode)
             {
                 AIParams ai_params = this.strategyAI.GetAIParams(fighter.level);
@@ -716,7 +716,7 @@ namespace BoxingRules
         }
         public float SequenceAttackTime(Fighter fighter)
         {
-            float rr = (float)URandom.NormalDistribution.Normalize(rng.Random(), sigma: 3);
+            float rr = (float)URandom.NormalDistribution.Normalize(rng.Random(), temperature: 3);
             AIParams ai_params = strategyAI.GetAIParams(fighter.level);
             float evtTime = Mathf.Lerp(ai_params.AI_SEQ_MIN_ATTACK_TIME, ai_params.AI_SEQ_MAX_ATTACK_TIME, rr);
             return evtTime;

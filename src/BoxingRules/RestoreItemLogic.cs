@@ -81,7 +81,7 @@ namespace BoxingRules
 			{
 				foreach(ItemAction act in item.actions)
 				{
-					for(int i=0; i< (int)CharacterAttributes.Stats.Count; ++i)
+					for(int i=0; i< CharacterAttributes.numStats; ++i)
 					{
 						if (act.descriptor.IsStatSet(i) )
 						{	

@@ -15,4 +15,5 @@ namespace UnityEngine.Events
 	}
 }
 
-namespace UnityEngine.SocialPlatforms { }
+// A namespace exists in another assembly only through a type: this one is imported and never used.
+namespace UnityEngine.SocialPlatforms { internal static class Namespace { } }

@@ -1,0 +1,174 @@
+// The program's start: does the host's part of the engine. It creates the boot scene's objects with
+// the game's classes (GameManager, ChallengeClient with its RemoteClock, JukeBox, AdsManager, the
+// splash), builds the menu scene when the game loads it, and runs frames at the engine's frame rate;
+// the engine log goes to the console.
+// Usage: Start [server-url] [frames]. The url may also come from GAME_SERVER_URL; with none, the
+// stand-in server runs in this process on a free port of 127.0.0.1. Without a frame count it runs
+// until stopped.
+using System;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		string url = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+		int frames = -1, n;
+		foreach (string a in args)
+			if (int.TryParse(a, out n))
+				frames = n;
+			else
+				url = a;
+		if (string.IsNullOrEmpty(url)) {
+			url = GameServer.ServerHost.Start("http://127.0.0.1:0").Urls.First();
+			Console.WriteLine("stand-in server on " + url);
+		}
+		BootScene.Build(url);
+		bool shown = false;
+		for (int i = 0; i != frames; i++) {
+			Headless.Step();
+			if (!shown && BootScene.FirstScreenShown) {
+				shown = true;
+				Console.WriteLine("first screen shown at frame " + Time.frameCount);
+			}
+			Thread.Sleep((int)(Headless.FrameTime * 1000));
+		}
+		Console.WriteLine("frames: " + Time.frameCount + ", errors: " + Debug.ErrorCount + ", exceptions: " + Headless.ExceptionCount);
+		return shown && Debug.ErrorCount == 0 ? 0 : 1;
+	}
+}
+
+/// <summary>
+/// The scenes the game loads, built in code with the game's classes: the boot scene, the menu scene
+/// (the UI root with its UIManager and the first screen's views, MainMenu, the game-event trigger
+/// and the tutorial) and the ReloadLevel scene.
+/// </summary>
+public static class BootScene
+{
+	const string MAIN_PAGE = "MainPage";
+
+	/// <summary>
+	/// Builds the boot scene; url: the game server (http://host:port or host:port).
+	/// </summary>
+	public static GameManager Build(string url)
+	{
+		Headless.SceneBuilder = BuildScene;
+		GameObject client = new GameObject("ChallengeClient");
+		client.AddComponent<ChallengeClient>();
+		client.AddComponent<RemoteClock>();
+		new GameObject("JukeBox").AddComponent<JukeBox>();
+
+		AdsManager ads = new GameObject("AdsManager").AddComponent<AdsManager>();
+		ads.fusePrefab = Child(ads.gameObject, "FuseSDK");
+		ads.fusePrefab.SetActive(false);
+		ads.fusePrefab.AddComponent<FuseSDK>();
+
+		GameObject splash = new GameObject("Splash");
+		splash.AddComponent<TweenAlpha>().enabled = false;
+
+		GameManager gm = new GameObject("GameManager").AddComponent<GameManager>();
+		gm.serverUrl = url.Contains("://") ? new Uri(url).Authority : url;
+		gm.splash = splash.AddComponent<SplashLogo>();
+		gm.TattooDB = ScriptableObject.CreateInstance<TattooDatabase>();
+		return gm;
+	}
+
+	/// <summary>
+	/// The menu's main page is up (the first screen).
+	/// </summary>
+	public static bool FirstScreenShown {
+		get { return UIManager.Instance != null && MainMenu.GetInstance() != null && UIManager.Instance.CurrentPanel == MAIN_PAGE; }
+	}
+
+	static void BuildScene(string scene)
+	{
+		if (scene == GameManager.MENU_SCENE)
+			BuildMenu();
+		else if (scene == GameManager.RELOAD_SCENE)
+			new GameObject("ReloadLevel").AddComponent<ReloadLevel>();
+		else
+			Debug.LogWarning("No scene " + scene + " in the start");
+	}
+
+	static void BuildMenu()
+	{
+		GameObject root = new GameObject("UIRoot");
+		root.tag = "UI_Root";
+		UIManager ui = root.AddComponent<UIManager>();
+		Child(root, "Camera").AddComponent<UICamera>();
+		ui.Top_UI = Child(root, "Top_UI");
+		View(ui.Top_UI, "BlackScreen").AddComponent<UIBlackScreen>();
+
+		GameObject dialog = View(root, "dialogs/Dialog");
+		UIDialog d = dialog.AddComponent<UIDialog>();
+		d.text = Child(dialog, "txt_message").AddComponent<UILabel>();
+		d.btnCancel = Child(dialog, "ibtn_cancel");
+		Child(dialog, "black_bg");
+		ui.dialog = dialog;
+		View(root, "dialogs/PlacementDialog").AddComponent<PlacementDialog>();
+		foreach (string v in new[] { "main/TutorGotoFight", "dialogs/QuickSkipDialog", "dialogs/QuickActionDialog", "dialogs/RateDialog", "SponsoredBy" })
+			View(root, v);
+		Child(root, "TopBar");
+
+		GameObject menu = new GameObject("MainMenu");
+		menu.tag = "MainMenu";
+		MainMenu main = menu.AddComponent<MainMenu>();
+		menu.AddComponent<NotEnoughEnergy>();
+		menu.AddComponent<TrainingShortcut>();
+		menu.AddComponent<ShopShortcut>();
+		menu.AddComponent<NotEnoughCredits>();
+		main.mainPage = View(root, "main/" + MAIN_PAGE);
+		main.boxers = View(root, "main/Boxers");
+		main.market = View(root, "main/Market");
+		main.missions = View(root, "main/Missions");
+		main.friends = View(root, "main/Friends");
+		main.dailyBonus = View(root, "dialogs/DailyBonus");
+		main.dailyBonus.AddComponent<DailyBonusController>().receiver = menu;
+		main.friendBonus = View(root, "dialogs/FriendBonus");
+		main.friendBonus.AddComponent<FriendBonusController>().receiver = menu;
+		main.installBonus = View(root, "dialogs/InstallBonus");
+		main.installBonus.AddComponent<FirstInstallBonusController>().receiver = menu;
+
+		ui.menuBar = Child(root, "MenuBar").AddComponent<MenuBar>();
+		foreach (var tab in new[] { ("tab_fight", main.mainPage), ("tab_boxers", main.boxers), ("tab_market", main.market), ("tab_missions", main.missions), ("tab_friends", main.friends) }) {
+			GameObject t = Child(ui.menuBar.gameObject, tab.Item1);
+			t.AddComponent<UIImageButtonEx>();
+			ActivateScreen a = t.AddComponent<ActivateScreen>();
+			a.target = tab.Item2;
+			a.screenType = UIManager.OpenMode.Panel;
+		}
+
+		new GameObject("GameEventsTrigger").AddComponent<GameEventsTrigger>();
+		Tutorial tutorial = new GameObject("Tutorial").AddComponent<Tutorial>();
+		tutorial.tutorPopup = View(root, "main/TutorPopup");
+		tutorial.tutorPanel = Child(root, "TutorPanel").transform;
+	}
+
+	/// <summary>
+	/// The object at path under parent, made with its missing parents.
+	/// </summary>
+	static GameObject Child(GameObject parent, string path)
+	{
+		foreach (string name in path.Split('/')) {
+			Transform t = parent.transform.Find(name);
+			if (t == null) {
+				t = new GameObject(name).transform;
+				t.parent = parent.transform;
+			}
+			parent = t.gameObject;
+		}
+		return parent;
+	}
+
+	/// <summary>
+	/// A view: made inactive, so its components wake when it is first shown.
+	/// </summary>
+	static GameObject View(GameObject parent, string path)
+	{
+		GameObject view = Child(parent, path);
+		view.SetActive(false);
+		return view;
+	}
+}

@@ -1,0 +1,70 @@
+// Stand-in for the game's server: account requests (register, login, Facebook link/bind, nickname).
+namespace GameServer
+{
+	static class Account
+	{
+		public static void Map(WebApplication app)
+		{
+			app.Post("/account/register/guest", r => Login(r, Store.Create(), true), false);
+			app.Post("/account/register/facebook", r =>
+			{
+				Player p = ByFacebook(r["fbUserId"]);
+				return Login(r, p ?? Store.Create(), p == null);
+			}, false);
+			// A user id this server doesn't know (its memory is gone) gets a fresh player under that id.
+			app.Post("/account/login/guest", r => Login(r, ById(r["user_id"]), false), false);
+			app.Post("/account/login/facebook", r => Login(r, ByFacebook(r["fbUserId"]) ?? Store.Create(), false), false);
+			app.Post("/account/link/facebook", r => Login(r, ById(r["user_id"]), false), false);
+			app.Post("/account/bind/facebook", r =>
+			{
+				Link(r, r.P);
+				return new J { ["new_platform"] = false, ["multi_device"] = false };
+			});
+			app.Post("/account/nickname", r =>
+			{
+				r.P.Name = r["nick"];
+				return null;
+			});
+		}
+
+		static Player ById(string id)
+		{
+			ulong n = ulong.Parse(id);
+			return Store.Players.GetValueOrDefault(n) ?? Store.Create(n);
+		}
+
+		static Player ByFacebook(string fbUserId)
+		{
+			return Store.Players.Values.FirstOrDefault(p => fbUserId != null && p.FbUserId == fbUserId);
+		}
+
+		static void Link(Req r, Player p)
+		{
+			p.FbUserId = r["fbUserId"] ?? p.FbUserId;
+			p.FriendId = p.FriendId ?? r["friend_id"];
+		}
+
+		/// <summary>Opens a session (token in the X-SESSION-TOKEN header); answers the profile and the login flags.</summary>
+		static J Login(Req r, Player p, bool newUser)
+		{
+			Link(r, p);
+			DateTime now = DateTime.UtcNow;
+			J a = p.Profile();
+			a["first_login"] = p.LastLogin.Date != now.Date;
+			a["new_user"] = newUser;
+			a["new_platform"] = false;
+			a["multi_device"] = p.Uuid != null && p.Uuid != r["uuid"];
+			a["gp"] = p.GymPower;
+			a["stats"] = p.Stats;
+			if (newUser)
+			{
+				a["starting_coins"] = p.Coins;
+				a["starting_gems"] = p.Gems;
+			}
+			p.Uuid = r["uuid"];
+			p.LastLogin = now;
+			r.Http.Response.Headers["X-SESSION-TOKEN"] = Store.OpenSession(p);
+			return a;
+		}
+	}
+}

@@ -1,0 +1,88 @@
+// Stand-in for the game's server: the request plumbing shared by the endpoint files (args, session, envelope).
+global using System;
+global using System.Collections.Generic;
+global using System.Linq;
+global using Microsoft.AspNetCore.Builder;
+global using Microsoft.AspNetCore.Http;
+global using J = System.Collections.Generic.Dictionary<string, object>;
+global using Counts = System.Collections.Generic.Dictionary<string, int>;
+using System.Globalization;
+using System.Text.Json;
+using System.Threading.Tasks;
+
+namespace GameServer
+{
+	/// <summary>
+	/// An answer with a non-zero status: 500 with an error code (90 no currency, 91 no energy, 401 no session),
+	/// or a status of the request's own (2003, 2004...).
+	/// </summary>
+	public class Fail : Exception
+	{
+		public int Status, Error;
+		public Fail(int status, int error = 0) { Status = status; Error = error; }
+	}
+
+	/// <summary>One request: its args (query, form body, then route values) and the player of its session.</summary>
+	public class Req
+	{
+		public HttpContext Http;
+		public Player P;
+		public Dictionary<string, string> Args = new Dictionary<string, string>();
+
+		public string this[string key]
+		{
+			get { string v; return Args.TryGetValue(key, out v) ? v : Http.Request.RouteValues[key] as string; }
+		}
+
+		public int Int(string key, int def = 0)
+		{
+			int v;
+			return int.TryParse(this[key], NumberStyles.Integer, CultureInfo.InvariantCulture, out v) ? v : def;
+		}
+	}
+
+	public static class Api
+	{
+		/// <summary>Times in the answers, as the client's DateTimeUtils.ParseTime reads them (UTC).</summary>
+		public static string Time(DateTime t) { return t.ToString("yyyy/M/d HH:mm:ss", CultureInfo.InvariantCulture); }
+
+		public static void Get(this WebApplication app, string path, Func<Req, object> h, bool session = true)
+		{
+			app.MapGet(path, c => Handle(c, h, session));
+		}
+
+		public static void Post(this WebApplication app, string path, Func<Req, object> h, bool session = true)
+		{
+			app.MapPost(path, c => Handle(c, h, session));
+		}
+
+		/// <summary>Runs one handler under the store lock and writes {"status":0,"result":...} or the failure.</summary>
+		static async Task Handle(HttpContext c, Func<Req, object> h, bool session)
+		{
+			Req r = new Req { Http = c };
+			foreach (var kv in c.Request.Query)
+				r.Args[kv.Key] = kv.Value;
+			if (c.Request.HasFormContentType)
+				foreach (var kv in await c.Request.ReadFormAsync())
+					r.Args[kv.Key] = kv.Value;
+			J answer = new J { ["status"] = 0 };
+			lock (Store.Sync)
+			{
+				try
+				{
+					r.P = Store.BySession(c.Request.Headers["X-Session-Token"]);
+					if (session && r.P == null)
+						throw new Fail(500, 401);
+					answer["result"] = h(r);
+				}
+				catch (Fail f)
+				{
+					answer["status"] = f.Status;
+					answer["error"] = f.Error;
+				}
+			}
+			c.Response.ContentType = "application/json";
+			await c.Response.WriteAsync(JsonSerializer.Serialize(answer));
+		}
+	}
+}

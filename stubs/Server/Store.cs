@@ -1,0 +1,102 @@
+// Stand-in for the game's server: the players kept in memory, and the game's own tables it reads.
+global using Row = System.Collections.Generic.Dictionary<string, string>;
+using System.IO;
+
+namespace GameServer
+{
+	/// <summary>What the server keeps of one player; each list/object is sent back as the client parses it.</summary>
+	public class Player
+	{
+		public ulong Id;
+		public string Nonce = Guid.NewGuid().ToString("N"), Uuid, Name, FbUserId, FriendId, Tier;
+		public DateTime LastLogin;
+		public int Coins = Store.StartCoins, Gems = Store.StartGems, GymSlots = Store.FreeSlots, Tutorial;
+		/// <summary>Unlocked GameFeature bits: all but BETTING (bit 0) and MARKET (bit 1), as the client's own default.</summary>
+		public int Locks = 0xFFFFFF & ~3;
+		public float GymPower = 1;
+		public ulong Hints, Fte;
+		public Counts Inventory = new Counts(), Scores = new Counts(), Stats = new Counts(), Trophies = new Counts(), Missions = new Counts();
+		public List<string> Offers = new List<string>();
+		/// <summary>Characters, sales, running challenges per boxer, training tasks, minigame status per boxer.</summary>
+		public List<J> Boxers = new List<J>(), Sales = new List<J>(), Challenges = new List<J>(), Trainings = new List<J>(), Minigames = new List<J>();
+		public List<J> Placements = new List<J>(), FriendRewards = new List<J>();
+		public J Betting, Bet, Tournament, Daily, Install;
+		public int FriendBonusLevel, FriendBonusAdded, AdsCoins, AdsGems;
+
+		/// <summary>The profile fields of the account answers.</summary>
+		public J Profile()
+		{
+			return new J { ["user_id"] = Id, ["nonce"] = Nonce, ["name"] = Name, ["fbUserId"] = FbUserId, ["friend_id"] = FriendId, ["segments"] = new List<string>() };
+		}
+	}
+
+	public static class Store
+	{
+		public const int StartCoins = 2000, StartGems = 20;
+		public static readonly object Sync = new object();
+		public static readonly Dictionary<ulong, Player> Players = new Dictionary<ulong, Player>();
+		static readonly Dictionary<string, Player> sessions = new Dictionary<string, Player>();
+		static ulong lastId;
+		public static string DataDir;
+		/// <summary>Gym slots a player has for free (BoxerSlots rows that cost nothing).</summary>
+		public static int FreeSlots;
+		/// <summary>Stock left of the limited items (Items limited_stock), by final item id.</summary>
+		public static Counts Stocks;
+
+		/// <summary>Reads the tables once per process; later servers in the same process share the store.</summary>
+		public static void Load(string dataDir)
+		{
+			lock (Sync)
+			{
+				if (DataDir != null)
+					return;
+				DataDir = dataDir;
+				FreeSlots = Table("BoxerSlots").Count(r => Int(r, "coins") == 0 && Int(r, "gems") == 0);
+				Stocks = Table("Items").Where(r => Int(r, "limited_stock") > 0).ToDictionary(r => r["weight_category"] + "_" + r["id"], r => Int(r, "limited_stock"));
+			}
+		}
+
+		/// <summary>Rows of Data/name.txt by column name; friendly = a label row under the header (skipped).</summary>
+		public static List<Row> Table(string name, bool friendly = true)
+		{
+			string[] lines = File.ReadAllLines(Path.Combine(DataDir, name + ".txt")).Where(l => l.Trim().Length > 0).ToArray();
+			string[] head = lines[0].Split(',');
+			return lines.Skip(friendly ? 2 : 1).Select(l =>
+			{
+				string[] f = l.Split(',');
+				Row row = new Row();
+				for (int i = 0; i < f.Length && i < head.Length; i++)
+					row.TryAdd(head[i].Trim(), f[i].Trim());
+				return row;
+			}).ToList();
+		}
+
+		public static int Int(Row row, string col)
+		{
+			int v;
+			return int.TryParse(row.GetValueOrDefault(col), out v) ? v : 0;
+		}
+
+		/// <summary>A new player (id 0 = next free id) with the starting balance and no boxers.</summary>
+		public static Player Create(ulong id = 0)
+		{
+			Player p = new Player { Id = id != 0 ? id : ++lastId };
+			lastId = Math.Max(lastId, p.Id);
+			Players[p.Id] = p;
+			return p;
+		}
+
+		public static Player BySession(string token)
+		{
+			Player p;
+			return token != null && sessions.TryGetValue(token, out p) ? p : null;
+		}
+
+		public static string OpenSession(Player p)
+		{
+			string token = Guid.NewGuid().ToString("N");
+			sessions[token] = p;
+			return token;
+		}
+	}
+}

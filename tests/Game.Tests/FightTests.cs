@@ -1,0 +1,140 @@
+using System.Collections.Generic;
+using BC_Json;
+using BoxingRules;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Whole matches from the data tables, played by the fight scene's own BoxingSimulation as it
+/// finishes a skipped or betting match: BattleLogic set up as Play sets it (CombatRules tables, a
+/// ChallengeBattle with its seeded RandomGenerator), rounds until a KO or the round limit, then
+/// ComputeMatchResults.
+/// </summary>
+[Collection("Headless")]
+public class FightTests
+{
+	static bool loaded;
+
+	public FightTests()
+	{
+		Headless.ResetAll();
+		if (!loaded)
+		{
+			// As the start does: the asset bundles first, then the tables (another test may have
+			// registered the database already).
+			SingletonMonobehavior<AssetBundleManager>.CreateInstance();
+			if (Singleton<GameDatabase>.Instance == null)
+				Singleton<GameDatabase>.CreateInstance();
+			Singleton<GameDatabase>.Instance.Init();
+			Singleton<GameDatabase>.Instance.Load();
+			loaded = true;
+		}
+		if (Singleton<CharacterManager>.Instance == null)
+			Singleton<CharacterManager>.CreateInstance();
+		Singleton<CharacterManager>.Instance.Initialize();
+	}
+
+	static Character Boxer(string name, int statXp)
+	{
+		Character c = CharacterManager.CreateCharacter();
+		c.id = name;
+		c.Name = name;
+		c.Weight = "LIGHT";
+		foreach (XpBasedAttribute stat in c.GetStats().Values)
+			stat.SetCurrentXp(statXp);
+		c.ComputeTrainingLevel();
+		return c;
+	}
+
+	static ChallengeMatchResults Play(int playerXp, int adversaryXp, int seed)
+	{
+		ChallengeBattle battle = new ChallengeBattle();
+		battle.InitTest(Boxer("player", playerXp), Boxer("adversary", adversaryXp), 0, seed, false);
+
+		// The scene's boxers are in place before the simulation wakes.
+		GameObject go = new GameObject("BoxingSimulation");
+		go.SetActive(false);
+		BoxingSimulation sim = go.AddComponent<BoxingSimulation>();
+		sim.player = new GameObject("player").AddComponent<BoxerGameController>();
+		sim.adversary = new GameObject("adversary").AddComponent<BoxerGameController>();
+		go.SetActive(true);
+
+		BattleLogic logic = sim.Logic;
+		logic.strategyAI.FromCSV(Singleton<GameDatabase>.Instance.LoadText("CombatRules/StrategyAI", ".txt"));
+		logic.consts.FromCSV(Singleton<GameDatabase>.Instance.LoadText("CombatRules/Params", ".txt"));
+		logic.Init(battle, battle.generator);
+		logic.interactiveSim = true;
+		sim.ContinueMatchSimulation();
+		return battle.results;
+	}
+
+	static string Json(ChallengeMatchResults r)
+	{
+		return op.Serialize(r.ToJSON());
+	}
+
+	[Fact]
+	public void SameSeedPlaysTheSameMatch()
+	{
+		for (int seed = 1; seed <= 3; seed++)
+			Assert.Equal(Json(Play(600, 600, seed)), Json(Play(600, 600, seed)));
+		Assert.NotEqual(Json(Play(600, 600, 1)), Json(Play(600, 600, 2)));
+	}
+
+	[Fact]
+	public void MuchStrongerBoxerWins()
+	{
+		for (int seed = 1; seed <= 5; seed++)
+		{
+			Assert.Equal(0, Play(1400, 0, seed).winner);
+			Assert.Equal(1, Play(0, 1400, seed).winner);
+		}
+	}
+
+	[Fact]
+	public void ResultsCarryWhatChallengeSetResultsSends()
+	{
+		ChallengeMatchResults r = Play(1400, 120, 11);
+		int rounds = new SimParams().NUM_ROUNDS;
+		Assert.Equal(0, r.winner);
+		Assert.InRange(r.roundResults.Count, 1, rounds);
+		Assert.True(r.ko || r.roundResults.Count == rounds);
+		Assert.Equal(r.ko, r.roundResults[r.roundResults.Count - 1].adversaryKO);
+		Assert.Equal(r.roundWinScore + r.koBonus + r.attackBonus + r.defenseBonus, r.matchScoreBase);
+		Assert.True(r.matchScoreBase > 0);
+
+		// As CompleteChallengeMatch posts it (match_results) and the server reads it back.
+		JsonObject sent = op.Deserialize(Json(r)) as JsonObject;
+		foreach (string key in new[] { "matchScore", "matchScoreBase", "numKO", "numRoundsWon", "koBonus", "attackBonus",
+			"defenseBonus", "roundWinScore", "humanIndex", "flags", "roundResults", "match_seed", "winner", "ko", "skip1", "skip2", "useSponsored" })
+			Assert.True(sent.ContainsKey(key), key);
+		ChallengeMatchResults back = new ChallengeMatchResults();
+		back.ParseFromJSON(sent);
+		Assert.Equal(r.winner, back.winner);
+		Assert.Equal(r.numRoundsWon, back.numRoundsWon);
+		Assert.Equal(r.roundResults.Count, back.roundResults.Count);
+		Assert.Equal(r.roundResults[0].playerScore, back.roundResults[0].playerScore);
+	}
+
+	[Fact]
+	public void ArmSolversReachTheTarget()
+	{
+		foreach (IKSolver solver in new IKSolver[] { new IK1JointAnalytic(), new CCDSolver() })
+		{
+			Transform[] arm = new Transform[3];
+			for (int i = 0; i < 3; i++)
+			{
+				arm[i] = new GameObject("bone" + i).transform;
+				if (i > 0)
+				{
+					arm[i].parent = arm[i - 1];
+					arm[i].localPosition = new Vector3(0f, 0f, 1f);
+				}
+			}
+			Vector3 target = new Vector3(0.6f, 0.9f, 0.8f);
+			solver.Solve(arm, target);
+			Assert.True((arm[2].position - target).magnitude < 0.02f, solver.GetType().Name);
+			Assert.Equal(1f, (arm[1].position - arm[0].position).magnitude, 3);
+		}
+	}
+}
