@@ -85,10 +85,10 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		// settable so tests can take the editor or a device path; headless defaults: not the editor, Linux
-		public static bool isEditor { get; set; }
-		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
-		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+		// headless: not the editor, neither Android nor iOS, on the local network
+		public static bool isEditor { get { return false; } }
+		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
 		// UNITY_PERSISTENT_DATA_PATH overrides the default temp folder
 		public static string persistentDataPath

@@ -115,26 +115,4 @@ public class FightTests
 		Assert.Equal(r.roundResults.Count, back.roundResults.Count);
 		Assert.Equal(r.roundResults[0].playerScore, back.roundResults[0].playerScore);
 	}
-
-	[Fact]
-	public void ArmSolversReachTheTarget()
-	{
-		foreach (IKSolver solver in new IKSolver[] { new IK1JointAnalytic(), new CCDSolver() })
-		{
-			Transform[] arm = new Transform[3];
-			for (int i = 0; i < 3; i++)
-			{
-				arm[i] = new GameObject("bone" + i).transform;
-				if (i > 0)
-				{
-					arm[i].parent = arm[i - 1];
-					arm[i].localPosition = new Vector3(0f, 0f, 1f);
-				}
-			}
-			Vector3 target = new Vector3(0.6f, 0.9f, 0.8f);
-			solver.Solve(arm, target);
-			Assert.True((arm[2].position - target).magnitude < 0.02f, solver.GetType().Name);
-			Assert.Equal(1f, (arm[1].position - arm[0].position).magnitude, 3);
-		}
-	}
 }

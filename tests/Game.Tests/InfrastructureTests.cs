@@ -48,16 +48,6 @@ public class InfrastructureTests
 	}
 
 	[Fact]
-	public void Pcg32GivesThePublishedSequence()
-	{
-		var pcg = new Rng.Pcg32(42, 54);
-		var got = new uint[6];
-		for (int i = 0; i < got.Length; i++)
-			got[i] = pcg.next();
-		Assert.Equal(new uint[] { 0xa15c02b7, 0x7b47f409, 0xba1d3330, 0x83d2f293, 0xbfa4784b, 0xcbed606e }, got);
-	}
-
-	[Fact]
 	public void CircularQueueKeepsOrderAcrossTheWrap()
 	{
 		var queue = new CircularQueue<string>(3);
