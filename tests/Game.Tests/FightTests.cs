@@ -13,22 +13,10 @@ using Xunit;
 [Collection("Headless")]
 public class FightTests
 {
-	static bool loaded;
-
 	public FightTests()
 	{
 		Headless.ResetAll();
-		if (!loaded)
-		{
-			// As the start does: the asset bundles first, then the tables (another test may have
-			// registered the database already).
-			SingletonMonobehavior<AssetBundleManager>.CreateInstance();
-			if (Singleton<GameDatabase>.Instance == null)
-				Singleton<GameDatabase>.CreateInstance();
-			Singleton<GameDatabase>.Instance.Init();
-			Singleton<GameDatabase>.Instance.Load();
-			loaded = true;
-		}
+		TestDatabase.Load();
 		if (Singleton<CharacterManager>.Instance == null)
 			Singleton<CharacterManager>.CreateInstance();
 		Singleton<CharacterManager>.Instance.Initialize();

@@ -4,29 +4,10 @@ using Xunit;
 
 public class GameDatabaseTests
 {
-	static readonly object gate = new object();
-
-	// As the game does: CreateInstance, Init, Load, reading the tables from Resources/ beside the binaries.
-	static GameDatabase Load()
-	{
-		lock (gate)
-		{
-			// The asset bundles first (there are none: the tables come from Resources).
-			if (SingletonMonobehavior<AssetBundleManager>.Instance == null)
-				SingletonMonobehavior<AssetBundleManager>.CreateInstance();
-			if (Singleton<GameDatabase>.Instance == null)
-				Singleton<GameDatabase>.CreateInstance();
-			GameDatabase db = Singleton<GameDatabase>.Instance;
-			db.Init();
-			db.Load();
-			return db;
-		}
-	}
-
 	[Fact]
 	public void LoadsEveryTable()
 	{
-		GameDatabase db = Load();
+		GameDatabase db = TestDatabase.Load();
 
 		// An item's price and stat bonus by level.
 		ShopProductProxy glove = db.ShopDB.GetProductById("LIGHT_V_GLOVE001");
@@ -83,7 +64,7 @@ public class GameDatabaseTests
 	[Fact]
 	public void CrossReferencesHold()
 	{
-		GameDatabase db = Load();
+		GameDatabase db = TestDatabase.Load();
 		List<string> itemCats = db.ShopDB.Categories.ConvertAll(c => c.id);
 		List<string> trainCats = db.TrainingActivities.TrainingCategories.ConvertAll(c => c.id);
 
