@@ -41,8 +41,8 @@ public class CharacterMarketplace : MonoBehaviour {
 	
 	}
 
-	private static WorldMarketData Factory(object data){
-		WorldMarketData obj = new WorldMarketData();
+	private static CharacterMarketplaceData Factory(object data){
+		CharacterMarketplaceData obj = new CharacterMarketplaceData();
 		obj.ParseFromJSON (data);
 		return obj;
 	}

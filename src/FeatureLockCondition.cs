@@ -31,7 +31,7 @@ public class FeatureLockCondition : ButtonActiveCondtion
         }
         if (this.feature == GameFeature.BETTING)
         {
-            // ARENA uses the betting threshold; e.g. 10 required minus 7 arena wins gives 3.
+            // e.g. 10 required minus 7 arena wins gives 3.
             int num = Singleton<GameDatabase>.Instance.Configuration.bettingUnlockVictories - Singleton<PlayerData>.Instance.Stats.GetTotalArenaWins();
             string formattedText = TextManager.GetFormattedText("TXT_feature_locked", new object[]
             {

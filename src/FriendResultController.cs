@@ -24,7 +24,7 @@ public class FriendResultController : MonoBehaviour {
 
 	void CompleteChallenge(GameObject go)
 	{
-		ChallengeCommand command 			= new ChallengeCommand(HttpVerb.Post, "/challenges/friends/complete");
+		ChallengeCommand command 			= new ChallengeCommand(HttpCommand.Verb.Post, "/challenges/friends/complete");
 		command.SetArg("character_id", 		challenge.Player.id);
 		command.SetArg("challenge_id", 		challenge.ChallengeId);
 		command.SetArg("friend_id" , 		challenge.friendId);
@@ -58,7 +58,7 @@ public class FriendResultController : MonoBehaviour {
 			OnBack();
 		}
 
-		Singleton<EventPublisher>.Instance.notifyEvent(GameEvent.CHALLENGE_COMPLETED, challenge.ChallengeId);
+		SingletonMonobehavior<EventPublisher>.Instance.notifyEvent(GameEvent.CHALLENGE_COMPLETED, challenge.ChallengeId);
 	}
 	void OnBack()
 	{
@@ -122,7 +122,7 @@ public class FriendResultController : MonoBehaviour {
 			
 			 
 			var opp									= challenge.GetMatch(i);
-			var winner								= challenge.GetMatchResults(i).winner == 0;
+			var winner								= challenge.GetMatchResults(i).winner == CombatResults.Winner.PLAYER;
 			
 			UITools.SetCharacterName2Row			(row, "player/txt_boxerName", player.Name, player.Alias);
 			UITools.SetCharacterName2Row			(row, "opp/txt_boxerName", opp.Name, opp.Alias);

@@ -7,14 +7,11 @@ public enum InAppPurchaseResult
 }
 
 /// <summary>
-/// The shop screen that asked for a purchase: told of the failure, of the server's answer to the
-/// receipt, and of the consumed purchase (only then is the currency granted).
+/// The shop screen that asked for a purchase: told of the failure.
 /// </summary>
 public interface PurchaseProductDelegate
 {
 	void OnPurchaseFailed(SkuDetails skuDetails, InAppPurchaseResult result);
-	void OnPurchaseSuccess(SkuDetails skuDetails, BC_Json.JsonObject response);
-	void OnPurchaseConsumed(SkuDetails skuDetails);
 }
 
 public static class InAppPurchaseUtils

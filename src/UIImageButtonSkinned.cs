@@ -15,11 +15,9 @@ public class UIImageButtonSkinned : UIImageButtonEx
 	}
 
 	public Skin[] skins;
-	public int currentSkin;
 
 	public void SetCurrentSkin(int index)
 	{
-		currentSkin = index;
 		if (skins != null && index < skins.Length) {
 			normalSprite = skins[index].normal;
 			pressedSprite = skins[index].pressed;

@@ -21,11 +21,11 @@ public static class UITools {
 
 	// ---- labels
 
-	public static void SetLabelText(Object t, string text, bool toLower = false) {
+	/// <summary>forceChange only spares NGUI a redraw of an unchanged text; the text is set either way.</summary>
+	public static void SetLabelText(Object t, string text, bool forceChange = false, bool toLower = false) {
 		Widget<UILabel>(t).text = toLower ? text.ToLower() : text;
 	}
 
-	/// <summary>forceChange only spares NGUI a redraw of an unchanged text; the text is set either way.</summary>
 	public static void SetLabelText(Object root, string path, string text, bool forceChange = false) {
 		SetLabelText(At(root, path), text);
 	}
@@ -186,9 +186,5 @@ public static class UITools {
 
 	public static void ChangeSpriteAtPath(Object root, string path, string spriteName, bool fixToParentHeight = false) {
 		ChangeSprite(At(root, path), spriteName);
-	}
-
-	/// <summary>Picks a frame of the object's texture strip; drawing only, nothing reads it back.</summary>
-	public static void ChangeSpriteIndex(GameObject go, int index) {
 	}
 }

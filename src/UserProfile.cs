@@ -71,9 +71,9 @@ public class UserProfile
 	/// <summary>
 	/// Reads the stored profile; without one the profile stays invalid (first run).
 	/// </summary>
-	public void LoadFromPrefs(string key = null)
+	public void LoadFromPrefs()
 	{
-		string stored = PlayerPrefs.GetString(key ?? PREFS_KEY, null);
+		string stored = PlayerPrefs.GetString(PREFS_KEY, null);
 		if (!string.IsNullOrEmpty(stored))
 			ParseFromJSON(stored.ObjectFromJson());
 	}

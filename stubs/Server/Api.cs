@@ -34,18 +34,15 @@ namespace GameServer
 			get { string v; return Args.TryGetValue(key, out v) ? v : Http.Request.RouteValues[key] as string; }
 		}
 
-		public int Int(string key, int def = 0)
+		public int Int(string key)
 		{
 			int v;
-			return int.TryParse(this[key], NumberStyles.Integer, CultureInfo.InvariantCulture, out v) ? v : def;
+			return int.TryParse(this[key], NumberStyles.Integer, CultureInfo.InvariantCulture, out v) ? v : 0;
 		}
 	}
 
 	public static class Api
 	{
-		/// <summary>Times in the answers, as the client's DateTimeUtils.ParseTime reads them (UTC).</summary>
-		public static string Time(DateTime t) { return t.ToString("yyyy/M/d HH:mm:ss", CultureInfo.InvariantCulture); }
-
 		public static void Get(this WebApplication app, string path, Func<Req, object> h, bool session = true)
 		{
 			app.MapGet(path, c => Handle(c, h, session));

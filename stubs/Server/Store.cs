@@ -56,12 +56,12 @@ namespace GameServer
 			}
 		}
 
-		/// <summary>Rows of Data/name.txt by column name; friendly = a label row under the header (skipped).</summary>
-		public static List<Row> Table(string name, bool friendly = true)
+		/// <summary>Rows of Data/name.txt by column name (the label row under the header is skipped).</summary>
+		public static List<Row> Table(string name)
 		{
 			string[] lines = File.ReadAllLines(Path.Combine(DataDir, name + ".txt")).Where(l => l.Trim().Length > 0).ToArray();
 			string[] head = lines[0].Split(',');
-			return lines.Skip(friendly ? 2 : 1).Select(l =>
+			return lines.Skip(2).Select(l =>
 			{
 				string[] f = l.Split(',');
 				Row row = new Row();

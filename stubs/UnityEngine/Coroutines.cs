@@ -1,5 +1,5 @@
 // Stands in for UnityEngine's yield instructions (YieldInstruction, WaitForSeconds, WaitForEndOfFrame,
-// Coroutine, AsyncOperation, CustomYieldInstruction); Headless steps the coroutines.
+// Coroutine, AsyncOperation); Headless steps the coroutines.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -32,16 +32,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
 		public AsyncOperation() { isDone = true; }
-	}
-
-	/// <summary>An IEnumerator (run nested) that holds the coroutine while keepWaiting is true.</summary>
-	public abstract class CustomYieldInstruction : YieldInstruction, IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public void Reset() { }
 	}
 }

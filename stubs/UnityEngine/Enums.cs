@@ -1,23 +1,24 @@
-// Stand-in for the engine enums the game names (only the values it references, plus defaults).
+// Stand-in for the engine enums the game names (only the values it references, plus the default of a
+// property that holds one).
 namespace UnityEngine
 {
 	public enum RuntimePlatform { LinuxPlayer, Android, IPhonePlayer }
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 	public enum KeyCode
 	{
-		None, A, B, C, D, F, G, H, S, V, X, Z, UpArrow, DownArrow, LeftArrow, RightArrow
+		A, B, C, D, F, G, H, S, V, X, Z, UpArrow, DownArrow, LeftArrow, RightArrow
 	}
 	public enum WrapMode { Default, Once, Loop }
-	public enum AnimationBlendMode { Blend, Additive }
+	public enum AnimationBlendMode { Blend }
 	public enum PlayMode { StopSameLayer, StopAll }
-	public enum CameraClearFlags { Skybox, SolidColor, Depth, Nothing }
+	public enum CameraClearFlags { Skybox, SolidColor }
 	public enum TextureFormat { ARGB32 }
 	public enum RenderTextureFormat { ARGB32 }
 	public enum RenderTextureReadWrite { Default }
 	public enum FilterMode { Point, Bilinear }
 	public enum TextureWrapMode { Repeat, Clamp }
-	public enum ForceMode { Force, Impulse }
-	public enum AudioDataLoadState { Unloaded, Loading, Loaded }
-	public enum TextAlignment { Left, Center, Right }
+	public enum ForceMode { Impulse }
+	public enum AudioDataLoadState { Loaded }
+	public enum TextAlignment { Left }
 	public enum CollisionFlags { None }
 }

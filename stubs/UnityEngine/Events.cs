@@ -1,17 +1,10 @@
-// Stand-in for UnityEngine.Events (UnityEvent, UnityAction) and the empty UnityEngine.SocialPlatforms.
-using System;
-
+// Stand-in for UnityEngine.Events (UnityEvent) and the empty UnityEngine.SocialPlatforms.
 namespace UnityEngine.Events
 {
-	public delegate void UnityAction();
-
-	[Serializable]
+	/// <summary>Its listeners come from the editor: headless it has none.</summary>
 	public class UnityEvent
 	{
-		UnityAction calls;
-		public void AddListener(UnityAction call) { calls += call; }
-		public void RemoveListener(UnityAction call) { calls -= call; }
-		public void Invoke() { if (calls != null) calls(); }
+		public void Invoke() { }
 	}
 }
 

@@ -15,9 +15,6 @@ namespace UnityEngine
 		public int layer { get; set; }
 		public Transform transform { get { return tr; } }
 		public GameObject gameObject { get { return this; } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
-
-		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name)
 		{

@@ -34,7 +34,6 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		public bool enabled { get; set; } = true;
 		public Material[] materials { get; set; } = new Material[0];
 		public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
 		public Material material

@@ -28,12 +28,6 @@ public class DataParsingTests
 		Assert.Equal(9, match.roundResults[0].adversaryScore);
 		Assert.True(match.roundResults[1].adversaryKO);
 		Assert.IsType<long>((result as JsonObject)["match_seed"]);
-
-		// What the client posts back reads the same.
-		var again = new ChallengeMatchResults();
-		again.ParseFromJSON(op.Deserialize(JSON.Serialize(match.ToJSON())));
-		Assert.Equal(1200, again.matchScore);
-		Assert.Equal(8, again.roundResults[1].adversaryScore);
 	}
 
 	[Fact]

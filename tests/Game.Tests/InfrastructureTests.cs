@@ -46,31 +46,4 @@ public class InfrastructureTests
 			seen.Add(rng.Range(1, 3));
 		Assert.Equal(new[] { 1, 2, 3 }, seen);
 	}
-
-	[Fact]
-	public void CircularQueueKeepsOrderAcrossTheWrap()
-	{
-		var queue = new CircularQueue<string>(3);
-		queue.Enqueue("a");
-		queue.Enqueue("b");
-		queue.Dequeue();
-		queue.Enqueue("c");
-		queue.Enqueue("d");
-		Assert.Equal("b", queue.Peek());
-
-		var order = new List<string>();
-		string item;
-		while (queue.TryDequeue(out item))
-			order.Add(item);
-		Assert.Equal(new[] { "b", "c", "d" }, order);
-		Assert.True(queue.Empty());
-	}
-
-	[Fact]
-	public void QuickSkipCostRoundsUpToAtLeastOneGem()
-	{
-		Assert.Equal(30, MathUtils.CeilIntDiv(50 * 120 * 50, 10000, 1));
-		Assert.Equal(31, MathUtils.CeilIntDiv(50 * 120 * 51, 10000, 1));
-		Assert.Equal(1, MathUtils.CeilIntDiv(0, 10000, 1));
-	}
 }

@@ -18,9 +18,8 @@ namespace DG.Tweening.Core.Easing { class Imported { } }
 namespace DG.Tweening
 {
 	public delegate void TweenCallback();
-	public enum Ease { Unset, Linear, InQuad, OutQuad }
+	public enum Ease { Linear, InQuad, OutQuad }
 	public enum LoopType { Restart, Yoyo }
-	public enum LogBehaviour { Default, Verbose, ErrorsOnly }
 
 	public interface IDOTweenInit { IDOTweenInit SetCapacity(int tweenersCapacity, int sequencesCapacity); }
 
@@ -128,7 +127,7 @@ namespace DG.Tweening
 
 		class Init_ : IDOTweenInit { public IDOTweenInit SetCapacity(int tweenersCapacity, int sequencesCapacity) { return this; } }
 
-		public static IDOTweenInit Init(bool? recycleAllByDefault = null, bool? useSafeMode = null, LogBehaviour? logBehaviour = null) { return new Init_(); }
+		public static IDOTweenInit Init(bool? recycleAllByDefault, bool? useSafeMode) { return new Init_(); }
 
 		public static Sequence Sequence() { PluginRunner.Ensure(); return new Sequence(); }
 
@@ -228,7 +227,7 @@ namespace DG.Tweening
 			t.active = false;
 		}
 
-		public static void Restart(this Tween t, bool includeDelay = true)
+		public static void Restart(this Tween t)
 		{
 			if (!t.active) return;
 			t.Rewind();

@@ -1,8 +1,8 @@
 // Stands in for the Facebook SDK: Facebook.Unity's result types, AccessToken, HttpMethod and
 // FacebookDelegate<T>, plus one global FB holding both the Facebook.Unity calls and the older
 // FB.AppRequest/FBResult call (a global FB hides Facebook.Unity.FB in the game's files).
-// Offline sign-in: Init succeeds, the user starts logged out, and Login answers as the SDK does when
-// the user cancels, unless a test has put a user in FB.TestUser. Answers come on the next frame.
+// Offline sign-in: Init succeeds, the user stays logged out, and Login answers as the SDK does when
+// the user cancels. Answers come on the next frame.
 using System;
 using System.Collections.Generic;
 using Facebook.Unity;
@@ -11,17 +11,16 @@ namespace Facebook.Unity
 {
 	public delegate void FacebookDelegate<T>(T result);
 
-	public enum HttpMethod { GET, POST, DELETE }
+	public enum HttpMethod { GET, DELETE }
 
+	/// <summary>Nobody signs in offline: CurrentAccessToken stays null.</summary>
 	public class AccessToken
 	{
-		public static AccessToken CurrentAccessToken { get; internal set; }
+		public static AccessToken CurrentAccessToken { get; }
 
-		public string TokenString { get; private set; }
-		public string UserId { get; private set; }
-		public IEnumerable<string> Permissions { get; private set; }
-
-		public AccessToken(string tokenString, string userId, IEnumerable<string> permissions) { TokenString = tokenString; UserId = userId; Permissions = permissions; }
+		public string TokenString { get; }
+		public string UserId { get; }
+		public IEnumerable<string> Permissions { get; }
 	}
 
 	public interface IResult
@@ -56,9 +55,6 @@ public class FBResult
 
 public static class FB
 {
-	/// <summary>Set by a test: the user a Login signs in (null: Login is cancelled).</summary>
-	public static AccessToken TestUser;
-
 	public static bool IsInitialized { get; private set; }
 	public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 
@@ -68,11 +64,10 @@ public static class FB
 
 	public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 	{
-		if (TestUser != null) AccessToken.CurrentAccessToken = TestUser;
-		Answer(callback, new Result { Cancelled = TestUser == null });
+		Answer(callback, new Result { Cancelled = true });
 	}
 
-	public static void LogOut() { AccessToken.CurrentAccessToken = null; }
+	public static void LogOut() { }
 
 	/// <summary>No network: every Graph call fails.</summary>
 	public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)

@@ -1,6 +1,6 @@
 // Stands in for the Fuse ads SDK (FuseSDK, a MonoBehaviour on the prefab the game instantiates, and
 // FuseMisc): no session starts offline and no ad is available; a preload answers "none available" on
-// the next frame. A test may set FuseSDK.adAvailable.
+// the next frame.
 using System;
 using System.Collections.Generic;
 using FuseMisc;
@@ -14,8 +14,8 @@ namespace FuseMisc
 		public const string RewardedAdOptionKey_ShowPostRoll = "FuseRewardedAdOptionKey_ShowPostRoll";
 	}
 
-	public enum FuseError { error_NONE, error_NOT_CONNECTED, error_REQUEST_FAILED }
-	public enum IAPState { PURCHASED, CANCELED, REFUNDED }
+	public enum FuseError { error_NONE }
+	public enum IAPState { PURCHASED }
 
 	public class Product
 	{
@@ -31,20 +31,17 @@ public class FuseSDK : MonoBehaviour
 {
 	public bool registerForPushNotifications;
 
-	/// <summary>Set by a test: what IsAdAvailableForZoneID and a preload answer.</summary>
-	public static bool adAvailable;
-
 	public static event Action SessionStartReceived, AdWillClose, AdFailedToDisplay;
 	public static event Action<FuseError> SessionLoginError;
 	public static event Action<bool, FuseError> AdAvailabilityResponse;
 	public static event Action<int, int> AdDidShow;
 	public static event Action<RewardedInfo> RewardedAdCompletedWithObject;
 
-	public static bool IsAdAvailableForZoneID(string zoneId) { return adAvailable; }
+	public static bool IsAdAvailableForZoneID(string zoneId) { return false; }
 
 	public static void PreloadAdForZoneID(string zoneId)
 	{
-		PluginRunner.Later(() => { if (AdAvailabilityResponse != null) AdAvailabilityResponse(adAvailable, FuseError.error_NONE); });
+		PluginRunner.Later(() => { if (AdAvailabilityResponse != null) AdAvailabilityResponse(false, FuseError.error_NONE); });
 	}
 
 	public static void ShowAdForZoneID(string zoneId, Dictionary<string, string> options) { }

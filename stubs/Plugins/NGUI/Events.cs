@@ -26,7 +26,7 @@ public class UIEventListener : MonoBehaviour
 
 public class UICamera : MonoBehaviour
 {
-	public enum ClickNotification { None, Always, BasedOnDelta }
+	public enum ClickNotification { None, Always }
 
 	public class MouseOrTouch
 	{

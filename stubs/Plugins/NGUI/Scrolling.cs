@@ -6,7 +6,7 @@ using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
-	public enum Arrangement { Horizontal, Vertical }
+	public enum Arrangement { Horizontal }
 
 	public Arrangement arrangement = Arrangement.Horizontal;
 	public int maxPerLine;
@@ -25,7 +25,7 @@ public class UIGrid : MonoBehaviour
 
 	protected virtual void Update() { if (repositionNow) { repositionNow = false; Reposition(); } }
 
-	/// <summary>Places the children in rows (Horizontal) or columns (Vertical) of maxPerLine cells, going right and down.</summary>
+	/// <summary>Places the children in rows of maxPerLine cells, going right and down.</summary>
 	public virtual void Reposition()
 	{
 		if (!mStarted)
@@ -41,9 +41,7 @@ public class UIGrid : MonoBehaviour
 		foreach (Transform t in list)
 		{
 			float z = t.localPosition.z;
-			t.localPosition = arrangement == Arrangement.Horizontal
-				? new Vector3(cellWidth * x, -cellHeight * y, z)
-				: new Vector3(cellWidth * y, -cellHeight * x, z);
+			t.localPosition = new Vector3(cellWidth * x, -cellHeight * y, z);
 			if (++x >= maxPerLine && maxPerLine > 0) { x = 0; ++y; }
 		}
 	}
@@ -51,7 +49,7 @@ public class UIGrid : MonoBehaviour
 
 public class UIDraggablePanel : MonoBehaviour
 {
-	public enum DragEffect { None, Momentum, MomentumAndSpring }
+	public enum DragEffect { Momentum, MomentumAndSpring }
 	public delegate void OnDragFinished();
 
 	public bool restrictWithinPanel = true;

@@ -1,4 +1,4 @@
-// Stands in for NGUI 2.x tweens: UITweener and TweenColor, TweenAlpha, TweenScale, TweenPosition.
+// Stands in for NGUI 2.x tweens: UITweener and TweenColor, TweenAlpha, TweenScale.
 // An enabled tweener plays in its Update on Time.deltaTime, applies its from→to value and, when a
 // one-shot play ends, disables itself and calls onFinished.
 using UnityEngine;
@@ -77,10 +77,4 @@ public class TweenScale : UITweener
 {
 	public Vector3 from = Vector3.one, to = Vector3.one;
 	protected override void OnUpdate(float f, bool isFinished) { transform.localScale = Vector3.Lerp(from, to, f); }
-}
-
-public class TweenPosition : UITweener
-{
-	public Vector3 from, to;
-	protected override void OnUpdate(float f, bool isFinished) { transform.localPosition = Vector3.Lerp(from, to, f); }
 }

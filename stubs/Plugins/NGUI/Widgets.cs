@@ -6,7 +6,7 @@ using UnityEngine;
 
 public class UIWidget : MonoBehaviour
 {
-	public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
+	public enum Pivot { Center, Right }
 
 	public Pivot pivot = Pivot.Center;
 	Color mColor = Color.white;
@@ -17,14 +17,7 @@ public class UIWidget : MonoBehaviour
 	public virtual Vector2 relativeSize { get { return Vector2.one; } }
 
 	/// <summary>Offset of the widget's top-left corner from its pivot, in relativeSize units (y grows upwards).</summary>
-	public Vector2 pivotOffset
-	{
-		get
-		{
-			int p = (int)pivot;
-			return new Vector2(p % 3 == 0 ? 0f : p % 3 == 1 ? -0.5f : -1f, p / 3 == 0 ? 0f : p / 3 == 1 ? 0.5f : 1f);
-		}
-	}
+	public Vector2 pivotOffset { get { return new Vector2(pivot == Pivot.Right ? -1f : -0.5f, 0.5f); } }
 
 	/// <summary>1 while the widget's centre lies inside the clip rectangle of its panel (or it has no clipped panel), else 0.</summary>
 	public int visibleFlag
@@ -81,7 +74,7 @@ public class UITexture : UIWidget
 
 public class UIFont : MonoBehaviour
 {
-	public enum SymbolStyle { None, Uncolored, Colored }
+	public enum SymbolStyle { None }
 
 	public int fontSize = 16;
 	public float pixelSize = 1f;

@@ -1,5 +1,5 @@
 // Stands in for the OpenIAB billing plug-in's data types (OnePF): the store inventory, product
-// details and purchases. Offline no store answers: an inventory holds only what a test adds.
+// details and purchases. Offline no store answers: an inventory holds nothing.
 using System.Collections.Generic;
 
 namespace OnePF
@@ -25,11 +25,8 @@ namespace OnePF
 
 	public class Inventory
 	{
-		readonly Dictionary<string, SkuDetails> skus = new Dictionary<string, SkuDetails>();
-
-		public void AddSkuDetails(SkuDetails details) { skus[details.ProductId] = details; }
-		public bool HasDetails(string sku) { return skus.ContainsKey(sku); }
-		public SkuDetails GetSkuDetails(string sku) { SkuDetails d; skus.TryGetValue(sku, out d); return d; }
-		public List<SkuDetails> GetAllAvailableSkus() { return new List<SkuDetails>(skus.Values); }
+		public bool HasDetails(string sku) { return false; }
+		public SkuDetails GetSkuDetails(string sku) { return null; }
+		public List<SkuDetails> GetAllAvailableSkus() { return new List<SkuDetails>(); }
 	}
 }

@@ -1,5 +1,5 @@
 // Stands in for the Tapjoy SDK (TapjoyUnity): offline it never connects and no placement has content,
-// so the offer wall is "not available". A test may set Tapjoy.IsConnected.
+// so the offer wall is "not available".
 using System;
 
 namespace TapjoyUnity
@@ -8,7 +8,7 @@ namespace TapjoyUnity
 	{
 		public static event Action OnConnectSuccess;
 
-		public static bool IsConnected { get; set; }
+		public static bool IsConnected { get { return false; } }
 
 		public static void Connect() { }
 		public static void SetUserID(string userId) { }
