@@ -1,12 +1,6 @@
 using System;
-using System.Collections;
-using System.Diagnostics;
 using System.IO;
-using System.Linq;
-using System.Reflection;
-using System.Threading;
 using GameServer;
-using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using Xunit;
 using Debug = UnityEngine.Debug;
@@ -19,42 +13,18 @@ using Debug = UnityEngine.Debug;
 [Collection("Headless")]
 public class BootTests : IDisposable
 {
-	readonly string dataPath = Path.Combine(Path.GetTempPath(), "boot-test-" + Guid.NewGuid().ToString("N"));
-	readonly WebApplication server;
-	readonly string url;
-
-	public BootTests()
-	{
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
-		server = ServerHost.Start("http://127.0.0.1:0");
-		url = server.Urls.First();
-	}
+	readonly string dataPath = TestGame.NewDataPath();
 
 	public void Dispose()
 	{
 		Headless.ResetAll();
-		server.StopAsync().Wait();
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
 		Directory.Delete(dataPath, true);
 	}
 
-	/// <summary>
-	/// A new process: an empty scene and no managers (ServiceLocator keeps the Singletons for the
-	/// process, and a second registration throws). Runs frames until the first screen is shown.
-	/// </summary>
 	bool Boot()
 	{
-		Headless.ResetAll();
-		Type locator = typeof(PlayerData).Assembly.GetType("ServiceLocator");
-		((IDictionary)locator.GetField("registry", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-		BootScene.Build(url);
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!BootScene.FirstScreenShown && clock.Elapsed.TotalSeconds < 30) {
-			Headless.Step();
-			Thread.Sleep(1);
-		}
-		Headless.RunFrames(30);
-		return BootScene.FirstScreenShown;
+		return TestGame.Boot(dataPath);
 	}
 
 	[Fact]
