@@ -10,9 +10,14 @@ public class BoxerConfig : ScriptableObject {
 
     public static void CreateInstance() {
         if (instance == null) {
-            // Loads the asset named "BoxerConfig" from a Resources folder; if none is found,
-            // instance stays null and the next call tries again.
+            // Loads the asset named "BoxerConfig" from a Resources folder; without the asset, its
+            // JSON form (the text resource of that name) fills a new instance.
             instance = Resources.Load<BoxerConfig>("BoxerConfig");
+            if (instance == null) {
+                instance = CreateInstance<BoxerConfig>();
+                instance.configuration.LoadFromJSON(Resources.Load<TextAsset>("BoxerConfig").text);
+                instance.OnEnable();
+            }
         }
     }
 

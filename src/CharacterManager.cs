@@ -215,6 +215,7 @@ public class CharacterManager : Singleton<CharacterManager>
 
         AsyncCommand Command = new ChallengeCommand(HttpVerb.Get, "/marketplace/base/market");
         Command.OnComplete += OnMarketData;
+        Command.Send();
         return Command;
     }
 
@@ -318,6 +319,7 @@ public class CharacterManager : Singleton<CharacterManager>
 
     private void OnMarketData( AsyncCommand cmd )
     {
+        _baseMarketplace.Clear();
         _baseMarketplace.ParseFromJSON(cmd.Result);
         _baseMarketplace.RegisterTimers();
     }

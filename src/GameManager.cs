@@ -295,9 +295,16 @@ public class GameManager : MonoBehaviour
 		StartCoroutine(LoadScene(config.gameInfo.miniParams.minigameType, () => ((IGameController)FindObjectOfType(typeof(IGameController))).Play(config)));
 	}
 
+	/// <summary>
+	/// Back to the menu, where a minigame played to its end (not skipped) shows its results screen.
+	/// </summary>
 	public void UnloadMinigame()
 	{
-		StartCoroutine(LoadScene(MENU_SCENE, null));
+		MinigameConfiguration config = MiniGameManager.Instance.MiniConfig;
+		StartCoroutine(LoadScene(MENU_SCENE, () => {
+			if (config != null && !config.skipped)
+				UIManager.ShowView(UIManager.Find("main/MinigameResults"), UIManager.OpenMode.SubPanel);
+		}));
 	}
 
 	/// <summary>

@@ -122,6 +122,8 @@ public class Ranking : MonoBehaviour {
 
 	void OnRankingFetched(AsyncCommand cmd) {
 		ulong playerId = Singleton<PlayerData>.Instance.Player.userID;
+		// Init's fetch and the first tab's may both be pending: each answer replaces the list.
+		ClearRanking();
 
 		IList<object> data = cmd.GetJsonList ();
 		RankRow playerInfo = null;

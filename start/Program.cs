@@ -88,6 +88,8 @@ public static class BootScene
 			BuildMenu();
 		else if (scene == GameManager.RELOAD_SCENE)
 			new GameObject("ReloadLevel").AddComponent<ReloadLevel>();
+		else if (scene.StartsWith("MINI"))
+			MinigameScene.Build(scene);
 		else
 			Debug.LogWarning("No scene " + scene + " in the start");
 	}
@@ -130,6 +132,11 @@ public static class BootScene
 		main.friendBonus.AddComponent<FriendBonusController>().receiver = menu;
 		main.installBonus = View(root, "dialogs/InstallBonus");
 		main.installBonus.AddComponent<FirstInstallBonusController>().receiver = menu;
+		ShopScene.Build(root, main);
+		BoxersScene.Build(root, main);
+		MarketScene.Build(root, main);
+		BettingScene.Build(root, main);
+		TrainingScene.Build(root, main);
 
 		ui.menuBar = Child(root, "MenuBar").AddComponent<MenuBar>();
 		foreach (var tab in new[] { ("tab_fight", main.mainPage), ("tab_boxers", main.boxers), ("tab_market", main.market), ("tab_missions", main.missions), ("tab_friends", main.friends) }) {
@@ -144,6 +151,8 @@ public static class BootScene
 		Tutorial tutorial = new GameObject("Tutorial").AddComponent<Tutorial>();
 		tutorial.tutorPopup = View(root, "main/TutorPopup");
 		tutorial.tutorPanel = Child(root, "TutorPanel").transform;
+		OptionsScene.Build(root, main);
+		TournamentScene.Build(root);
 	}
 
 	/// <summary>

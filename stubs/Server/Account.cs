@@ -58,6 +58,8 @@ namespace GameServer
 			a["stats"] = p.Stats;
 			if (newUser)
 			{
+				// A new gym gets a name until the player picks one (/account/nickname).
+				a["name"] = p.Name = "Gym" + p.Id;
 				a["starting_coins"] = p.Coins;
 				a["starting_gems"] = p.Gems;
 			}

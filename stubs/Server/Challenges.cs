@@ -1,11 +1,336 @@
-// Stand-in for the game's server: arena challenges.
+// Stand-in for the game's server: arena challenges. A boxer's set for its level category comes from the
+// Challenges table (one row per challenge, the tutorial's too) with the ChallengesMod_WEIGHT/_TOURNAMENT
+// rows of its weight and the player's tier applied as the client's ChallengeDescription.ApplyModifiers
+// does; the opponents are CharacterShop templates of the boxer's weight brought to the match's level.
+// Each boxer's set and running challenge are kept in the /challenges/matches/running shape; costs, match
+// stats, XP, belts and the prize are applied to the player and the boxer as the client applies them.
+using System.Globalization;
+using System.IO;
+using System.Text.Json;
+
 namespace GameServer
 {
 	static class Challenges
 	{
+		const int ACTIVE = 0x1, PROGRESS = 0x2, LOST = 0x4, WON = 0x10, NEW = 0x20;
+		const string TimeFormat = "yyyy/M/d HH:mm:ss", TUTORIAL = "TUTORIAL";
+		static readonly Random rng = new Random();
+
 		public static void Map(WebApplication app)
 		{
-			app.Get("/challenges/matches/running", r => r.P.Challenges);
+			// Only the boxers still in the gym: the client looks each one up.
+			app.Get("/challenges/matches/running", r => r.P.Challenges.Where(s => r.P.Boxers.Any(b => (string)b["id"] == (string)s["boxer_id"])).ToList());
+			// The boxer's set is made anew when it holds none of the asked category (a new boxer or a level up).
+			app.Get("/challenges/matches/new", r =>
+			{
+				J set = Set(r), boxer = Boxer(r);
+				string cat = r["container_id"];
+				if (!List(set).Any(c => (string)Data(c)["category"] == cat))
+				{
+					int level = int.Parse(cat.Substring(cat.LastIndexOf('_') + 1));
+					set["challenges"] = Store.Table("Challenges").Where(t => t["id"] != "TUTORIAL_CHALLENGE").Select(t => Make(r.P, boxer, t, cat, level)).ToList();
+				}
+				return new J { ["boxer_id"] = set["boxer_id"], ["challenges"] = set["challenges"] };
+			});
+			app.Post("/challenges/arena/tutorial", r =>
+			{
+				J set = Set(r), c = Make(r.P, Boxer(r), Store.Table("Challenges").First(t => t["id"] == r["challenge_id"]), TUTORIAL, 0);
+				set["challenges"] = new List<J> { c };
+				Start(set, c);
+				Status(c)["match_seed"] = (long)rng.Next();
+				return c;
+			});
+			app.Post("/challenges/arena/start", r =>
+			{
+				J set = Set(r), c = Challenge(r), boxer = Boxer(r);
+				if (c.ContainsKey("unlock_date") && Time((string)c["unlock_date"]) > DateTime.UtcNow)
+					throw new Fail(1);
+				int energy = (int)((J)Data(c)["cost"])["energy"];
+				SpendEnergy(new J(boxer), energy);
+				Pay(r);
+				SpendEnergy(boxer, energy);
+				Start(set, c);
+				return Status(c);
+			});
+			app.Post("/challenges/match/start", r =>
+			{
+				J c = Running(r);
+				c["bits"] = ACTIVE | PROGRESS;
+				return new J { ["match_seed"] = Status(c)["match_seed"] = (long)rng.Next() };
+			});
+			app.Post("/challenges/match/results", r =>
+			{
+				SetResults(Running(r), r);
+				return null;
+			});
+			// The boxer's career and the player's stats count the match as the client counts them; a lost match
+			// ends the challenge, winning the last one wins it.
+			app.Post("/challenges/match/completed", r =>
+			{
+				J c = Running(r), career = (J)Boxer(r)["career"];
+				JsonElement m = SetResults(c, r);
+				int next = r.Int("match_id") + 1, rounds = m.GetProperty("roundResults").GetArrayLength();
+				bool won = m.GetProperty("winner").GetInt32() == 0, ko = m.GetProperty("ko").GetBoolean(), last = won && next == (int)Data(c)["num_matches"];
+				foreach (string k in won ? new[] { "totalWins", "tournamentWins" } : new[] { "totalLosses" })
+					Add(career, k, 1);
+				Add(career, "totalRounds", rounds);
+				Add(career, won ? "totalWinsKO" : "totalLossesKO", ko ? 1 : 0);
+				Count(r.P, "totalMatchArena", 1);
+				Count(r.P, won ? "totalWins" : "totalLosses", 1);
+				Count(r.P, won ? "totalWinsKO" : "totalLossesKO", ko ? 1 : 0);
+				Count(r.P, "totalArenaWins", won ? 1 : 0);
+				Count(r.P, "totalRounds", rounds);
+				Status(c)["next_match"] = next;
+				c["bits"] = ACTIVE | (won ? 0 : LOST) | (last ? WON : 0);
+				return new J { ["challenge_lost"] = !won, ["challenge_won"] = last, ["next_match"] = next };
+			});
+			// XP: a tenth of the base score of the matches fought, capped at the top level's XP. A belt when the
+			// boxer's wins reach the next one's victories for its weight. The prize when won. The challenge then
+			// comes back with new opponents, locked for its recovery time.
+			app.Post("/challenges/arena/completed", r =>
+			{
+				Player p = r.P;
+				J set = Set(r), c = Running(r), boxer = Boxer(r), career = (J)boxer["career"], d = Data(c);
+				string weight = (string)boxer["weight"];
+				List<JsonElement> results = ((List<object>)c["results"]).Cast<JsonElement>().ToList();
+				int[] levels = Store.Table("BoxerLevels").Select(t => Store.Int(t, weight)).ToArray();
+				int xp = Convert.ToInt32(boxer["level.xp"]), earned = Math.Min(results.Sum(m => m.GetProperty("matchScoreBase").GetInt32()) / 10, levels[^1] - xp);
+				boxer["level.xp"] = xp + earned;
+				List<object> belts = ((IEnumerable<object>)career.GetValueOrDefault("belts") ?? new object[0]).ToList();
+				Row belt = Store.Table("ChallengeBelts").ElementAtOrDefault(belts.Count);
+				List<string> earnedBelts = new List<string>();
+				if (belt != null && Convert.ToInt32(career.GetValueOrDefault("tournamentWins")) >= Store.Int(belt, "victories." + weight))
+				{
+					earnedBelts.Add(belt["id"]);
+					belts.Add(belt["id"]);
+					career["belts"] = belts;
+					boxer["max_items_slot"] = Math.Min(4, Convert.ToInt32(boxer["max_items_slot"]) + Store.Int(belt, "inc_slot"));
+					Count(p, "totalBelts", 1);
+					Count(p, "total" + (belt["id"].EndsWith("GOLD") ? "Gold" : belt["id"].EndsWith("SILVER") ? "Silver" : "Bronze") + weight, 1);
+				}
+				if (((int)c["bits"] & WON) != 0)
+				{
+					J prize = ((List<J>)d["prizes"])[0];
+					int coins = (int)prize["coins"], gems = (int)prize["gems"];
+					p.Coins += coins;
+					p.Gems += gems;
+					Add(career, "totalCoins", coins);
+					Add(career, "totalGems", gems);
+					Count(p, "totalCoins", coins);
+					Count(p, "totalGems", gems);
+				}
+				int score = results.Sum(m => m.GetProperty("matchScore").GetInt32());
+				Count(p, "GLOBAL", score, p.Scores);
+				Count(p, weight, score, p.Scores);
+				set["current"] = "";
+				Reset(c, boxer, NEW);
+				DateTime now = DateTime.UtcNow;
+				c["unlock_start"] = Time(now);
+				c["unlock_date"] = Time(now.AddSeconds((int)d["recovery_time"]));
+				return new J
+				{
+					["scores"] = new J { ["GLOBAL"] = p.Scores["GLOBAL"], [weight] = p.Scores[weight] }, ["earn_belts"] = earnedBelts,
+					["earnedXp"] = earned, ["next_challenge"] = c, ["new_challenge_set"] = false,
+				};
+			});
+			app.Post("/challenges/arena/change_match", r =>
+			{
+				J c = Challenge(r);
+				int i = r.Int("match_id");
+				Pay(r);
+				((bool[])Status(c)["rematch"])[i] = false;
+				return new J { ["data"] = ((List<string>)c["fights"])[i] = Opponent(c, Boxer(r), i) };
+			});
+			app.Post("/challenges/arena/quick_unlock", r =>
+			{
+				J c = Challenge(r);
+				Pay(r);
+				c.Remove("unlock_date");
+				c.Remove("unlock_start");
+				return null;
+			});
+			// A rewarded video moves the lock's start and end earlier by reduce_time seconds.
+			app.Post("/challenges/arena/quick_reduce", r =>
+			{
+				J c = Challenge(r);
+				foreach (string k in new[] { "unlock_date", "unlock_start" })
+					if (c.ContainsKey(k))
+						c[k] = Time(Time((string)c[k]).AddSeconds(-r.Int("reduce_time")));
+				return null;
+			});
+		}
+
+		/// <summary>The boxer's entry of the running list, made on its first use.</summary>
+		static J Set(Req r)
+		{
+			string id = (string)Boxer(r)["id"];
+			J set = r.P.Challenges.FirstOrDefault(s => (string)s["boxer_id"] == id);
+			if (set == null)
+				r.P.Challenges.Add(set = new J { ["boxer_id"] = id, ["challenges"] = new List<J>(), ["current"] = "" });
+			return set;
+		}
+
+		static J Boxer(Req r)
+		{
+			return r.P.Boxers.FirstOrDefault(b => (string)b["id"] == r["character_id"]) ?? throw new Fail(1);
+		}
+
+		static List<J> List(J set) { return (List<J>)set["challenges"]; }
+
+		static J Data(J c) { return (J)c["data"]; }
+
+		static J Status(J c) { return (J)c["status"]; }
+
+		static J Challenge(Req r)
+		{
+			return List(Set(r)).FirstOrDefault(c => (string)Data(c)["challenge_id"] == r["challenge_id"]) ?? throw new Fail(1);
+		}
+
+		/// <summary>The boxer's running challenge, which must be the one asked.</summary>
+		static J Running(Req r)
+		{
+			if ((string)Set(r)["current"] != r["challenge_id"])
+				throw new Fail(1);
+			return Challenge(r);
+		}
+
+		static void Start(J set, J c)
+		{
+			c["bits"] = ACTIVE;
+			c["results"] = new List<object>();
+			c.Remove("unlock_date");
+			c.Remove("unlock_start");
+			J status = Status(c);
+			status["next_match"] = 0;
+			status["challenge_seed"] = (long)rng.Next();
+			set["current"] = Data(c)["challenge_id"];
+		}
+
+		/// <summary>The match_results sent, kept at match_id for a resumed challenge.</summary>
+		static JsonElement SetResults(J c, Req r)
+		{
+			List<object> results = (List<object>)c["results"];
+			JsonElement m = JsonSerializer.Deserialize<JsonElement>(r["match_results"]);
+			int i = r.Int("match_id");
+			if (i < results.Count)
+				results[i] = m;
+			else
+				results.Add(m);
+			return m;
+		}
+
+		static J Make(Player p, J boxer, Row t, string cat, int level)
+		{
+			Row[] mods = Store.Table("ChallengesMod_WEIGHT").Concat(Store.Table("ChallengesMod_TOURNAMENT")).Where(m => m["id"] == (string)boxer["weight"] || m["id"] == p.Tier).ToArray();
+			Func<string, float> factor = col => mods.Aggregate(1f, (f, m) => f * float.Parse(m[col], CultureInfo.InvariantCulture));
+			Func<string, int> plus = col => mods.Sum(m => Store.Int(m, col));
+			int coins = (int)(Store.Int(t, "prizes.coins") * (level + 1) * factor("prizes.coins1"));
+			if (coins > 100)
+				coins = (coins + 50) / 100 * 100;
+			J c = new J
+			{
+				["data"] = new J
+				{
+					["challenge_id"] = (cat == TUTORIAL ? "" : cat + "_") + t["id"], ["desc_id"] = t["id"], ["category"] = cat,
+					["num_matches"] = Store.Int(t, "num_matches"), ["limit_level"] = level, ["stars"] = Store.Int(t, "stars"),
+					["quick"] = new J { ["coins"] = 0, ["gems"] = Store.Int(t, "quick.gems") + plus("quick.gems") },
+					["quickskipads"] = Store.Int(t, "quickskipads"), ["changeMatchCost"] = Store.Int(t, "changeMatchCost") + plus("changeMatchCost"),
+					["cost"] = new J
+					{
+						["coins"] = Store.Int(t, "cost.coins"), ["gems"] = Store.Int(t, "cost.gems"),
+						["energy"] = Math.Min((int)(Store.Int(t, "cost.energy") * factor("cost.energy")), Config("CAP_COST_ENERGY_CHALLENGE")),
+					},
+					["prizes"] = new List<J> { new J { ["coins"] = coins, ["gems"] = (int)(Store.Int(t, "prizes.gems") * factor("prizes.gems1")) } },
+					["recovery_time"] = (int)(Store.Int(t, "recovery_time") * factor("recovery_time")),
+				},
+				["status"] = new J(),
+			};
+			return Reset(c, boxer, 0);
+		}
+
+		/// <summary>Not started, with an opponent for each match.</summary>
+		static J Reset(J c, J boxer, int bits)
+		{
+			int n = (int)Data(c)["num_matches"];
+			c["bits"] = bits;
+			c["results"] = new List<object>();
+			c["status"] = new J { ["next_match"] = 0, ["challenge_seed"] = 0L, ["match_seed"] = 0L, ["rematch"] = new bool[n] };
+			c["fights"] = Enumerable.Range(0, n).Select(i => Opponent(c, boxer, i)).ToList();
+			return c;
+		}
+
+		/// <summary>
+		/// A JSON-encoded Character: a template of the boxer's weight (the tutorial's in turn, else one at random)
+		/// at level limit_level + stars - 2 + match (1 to 10), its stats' XP scaled by that level over the template's.
+		/// </summary>
+		static string Opponent(J c, J boxer, int i)
+		{
+			J d = Data(c);
+			bool tutorial = (string)d["category"] == TUTORIAL;
+			string weight = (string)boxer["weight"];
+			List<Row> pool = Store.Table("CharacterShop").Where(t => t["weight"] == weight && (t["flag"] == TUTORIAL) == tutorial).ToList();
+			Row t = pool[tutorial ? i % pool.Count : rng.Next(pool.Count)];
+			int[] levels = Store.Table("BoxerLevels").Select(l => Store.Int(l, weight)).ToArray();
+			int level = Math.Clamp((int)d["limit_level"] + (int)d["stars"] - 2 + i, 1, 10), from = Math.Max(1, levels.Count(x => x <= Store.Int(t, "level")));
+			J o = Gym.Boxer(t, t["id"], "#" + (i + 1));
+			o["nation"] = Store.Table("Nations")[rng.Next(Store.Table("Nations").Count)]["id"];
+			o["level.xp"] = levels[level - 1];
+			o["stats.xp"] = ((List<int>)o["stats.xp"]).Select(x => x * level / from).ToList();
+			return JsonSerializer.Serialize(o);
+		}
+
+		/// <summary>The boxer's energy caught up with its regeneration (a point each ENERGYRATE seconds up to ENERGYMAX) less cost; error 91 if short.</summary>
+		static void SpendEnergy(J boxer, int cost)
+		{
+			int max = Config("ENERGYMAX"), rate = Config("ENERGYRATE"), e = Convert.ToInt32(boxer.GetValueOrDefault("energy"));
+			long now = (long)Math.Ceiling((DateTime.UtcNow - new DateTime(2001, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds);
+			long start = Convert.ToInt64(boxer.GetValueOrDefault("regenStart"));
+			if (start > 0)
+			{
+				long k = (now - start) / rate;
+				e = (int)Math.Min(max, e + k);
+				start = e < max ? start + k * rate : 0;
+			}
+			if (e < cost)
+				throw new Fail(500, 91);
+			boxer["energy"] = e - cost;
+			boxer["regenStart"] = e - cost >= max ? 0 : start > 0 ? start : now;
+		}
+
+		/// <summary>Charges the cost.coins/cost.gems sent; error 90 when the balance is short.</summary>
+		static void Pay(Req r)
+		{
+			int coins = r.Int("cost.coins"), gems = r.Int("cost.gems");
+			if (coins > r.P.Coins || gems > r.P.Gems)
+				throw new Fail(500, 90);
+			r.P.Coins -= coins;
+			r.P.Gems -= gems;
+		}
+
+		static void Add(J j, string key, int n)
+		{
+			j[key] = Convert.ToInt32(j.GetValueOrDefault(key)) + n;
+		}
+
+		static void Count(Player p, string key, int n, Counts counts = null)
+		{
+			counts = counts ?? p.Stats;
+			counts[key] = counts.GetValueOrDefault(key) + n;
+		}
+
+		static int Config(string key)
+		{
+			return int.Parse(File.ReadLines(Path.Combine(Store.DataDir, "GameConfiguration.txt")).First(l => l.StartsWith(key + ",")).Split(',')[1]);
+		}
+
+		static string Time(DateTime t)
+		{
+			return t.ToString(TimeFormat, CultureInfo.InvariantCulture);
+		}
+
+		static DateTime Time(string t)
+		{
+			return DateTime.ParseExact(t, TimeFormat, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
 		}
 	}
 }

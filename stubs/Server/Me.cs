@@ -31,6 +31,13 @@ namespace GameServer
 				return null;
 			});
 			app.Get("/me/placements", r => r.P.Placements);
+			// Seen: the placement is no longer shown.
+			app.Post("/me/placements/{contentId}", r =>
+			{
+				foreach (J p in r.P.Placements.Where(p => (string)p["contentId"] == r["contentId"]))
+					p["active"] = false;
+				return null;
+			});
 		}
 	}
 }

@@ -37,7 +37,10 @@ namespace GameServer
 			Betting.Map(app);
 			Rewards.Map(app);
 			Shop.Map(app);
+			Missions.Map(app);
 			Tournament.Map(app);
+			Market.Map(app);
+			Gym.Map(app);
 			app.MapFallback(c =>
 			{
 				Console.WriteLine("server: no answer for " + c.Request.Method + " " + c.Request.Path);

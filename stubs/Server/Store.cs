@@ -5,7 +5,7 @@ using System.IO;
 namespace GameServer
 {
 	/// <summary>What the server keeps of one player; each list/object is sent back as the client parses it.</summary>
-	public class Player
+	public partial class Player
 	{
 		public ulong Id;
 		public string Nonce = Guid.NewGuid().ToString("N"), Uuid, Name, FbUserId, FriendId, Tier;

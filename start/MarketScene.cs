@@ -1,0 +1,170 @@
+// The menu scene's player-to-player market, built in code with the game's classes: the world market
+// (WorldMarket: weight tabs and a list of other players' sales), the sell screen (CharacterSell: the
+// gym's boxers and sales, 3D stage), its options panel (CharacterSellOptions) and the market screen's
+// buttons that open the two screens.
+using System;
+using System.Linq;
+using UnityEngine;
+
+public static class MarketScene
+{
+	public static void Build(GameObject root, MainMenu main)
+	{
+		GameObject world = View(root, "main/MarketBuyWorld");
+		// Components start in the order they are added: the tabs and the list before the screen.
+		TabBar tabs = Child(world, "Tabs").AddComponent<TabBar>();
+		tabs.tabs = CharacterAttributes.categories.Select(c => Child(tabs.gameObject, c)).ToArray();
+		GameObject worldList = List(world, WorldRow);
+		NoBoxers(world);
+		world.AddComponent<ListView>();
+		world.AddComponent<BoxerSlotCheck>();
+		WorldMarket market = world.AddComponent<WorldMarket>();
+		market.tabs = tabs;
+		market.scrollView = worldList;
+
+		GameObject sellView = View(root, "main/MarketSell");
+		GameObject sellList = List(sellView, SellRow);
+		Child(sellView, "BoxerTexture/Texture").AddComponent<UITexture>();
+		Child(sellView, "BoxerTexture").AddComponent<UIBoxerTexture>();
+		sellView.AddComponent<ListView>();
+		CharacterSell sell = sellView.AddComponent<CharacterSell>();
+		sell.scrollView = sellList;
+		sell.no_boxers = NoBoxers(sellView);
+		sell.stage = Child(sellView, "Stage");
+		sell.stage.AddComponent<Character3DSelection>().boxuer = Child(sell.stage, "Boxer");
+		Child(sell.stage, sell.cameraName).AddComponent<Camera>();
+		Child(sell.stage, "Light").AddComponent<Light>();
+		sell.sellOptionsView = View(root, "main/MarketSellOptions");
+		CharacterSellOptions options = sell.sellOptionsView.AddComponent<CharacterSellOptions>();
+		options.boxerName = Label(sell.sellOptionsView, "txt_name").GetComponent<UILabel>();
+		options.coinsGauge = Child(sell.sellOptionsView, "gauge").AddComponent<IntegerGauge>();
+		options.coinsGauge.label = Label(options.coinsGauge.gameObject, "txt_value").GetComponent<UILabel>();
+		options.coinsGauge.btnUp = Child(options.coinsGauge.gameObject, "ibtn_up");
+		options.coinsGauge.btnDown = Child(options.coinsGauge.gameObject, "ibtn_down");
+		options.promoGroup = Child(sell.sellOptionsView, "promos");
+		// One child per promotion, in their order; the last (no promotion) is ticked.
+		int promos = GameDatabase.Instance.Promotions.Count;
+		for (int i = 0; i < promos; i++) {
+			GameObject promo = Child(options.promoGroup, "promo" + i);
+			foreach (string label in new[] { "coins", "gems", "txt_promo" })
+				Label(promo, label);
+			Child(promo, "check").AddComponent<UICheckbox>().isChecked = i == promos - 1;
+		}
+
+		foreach (var button in new[] { ("ibtn_world", world), ("ibtn_sell", sellView) }) {
+			ActivateScreen a = Child(main.market, button.Item1).AddComponent<ActivateScreen>();
+			a.target = button.Item2;
+			a.screenType = UIManager.OpenMode.Panel;
+		}
+	}
+
+	/// <summary>
+	/// A scroll view (panel, draggable panel) with a grid of four rows made by row.
+	/// </summary>
+	static GameObject List(GameObject parent, Action<GameObject> row)
+	{
+		GameObject scroll = Child(parent, "ScrollView");
+		scroll.AddComponent<UIPanel>();
+		scroll.AddComponent<UIDraggablePanel>();
+		GameObject grid = Child(scroll, "Grid");
+		grid.AddComponent<UIGrid>();
+		for (int i = 0; i < 4; i++)
+			row(Child(grid, "Item" + i));
+		return scroll;
+	}
+
+	static void WorldRow(GameObject row)
+	{
+		CharacterMarketplaceItem item = row.AddComponent<CharacterMarketplaceItem>();
+		item.btnBuy = Child(row, "ibtn_buy");
+		item.btnInfo = Child(row, "ibtn_info");
+		item.imgHead = Child(row, "img_head");
+		item.imgHead.AddComponent<UITexture>();
+		item.imgHead.AddComponent<BoxerSnapTexture>();
+		item.txtBoxerName = Label(row, "txt_name");
+		item.txtNick = Label(row, "txt_nick");
+		item.expired = Label(row, "expired");
+		item.expired.AddComponent<UISprite>();
+		item.txtTimer = Label(row, "timer/txt_expire").transform.parent.gameObject;
+		item.txtTimer.AddComponent<TextRelativeLayout>();
+		Label(item.txtTimer, "txt_time").AddComponent<Timer>().target = item.txtTimer.transform.Find("txt_time").GetComponent<UILabel>();
+		item.boxerLevel = Level(row);
+		item.price = Price(row);
+		foreach (string img in new[] { "img_promobronze", "img_promogreen", "img_promoyellow" })
+			Child(row, img);
+	}
+
+	static void SellRow(GameObject row)
+	{
+		CharacterSaleItem item = row.AddComponent<CharacterSaleItem>();
+		item.btnSell = Label(row, "ibtn_sell");
+		item.btnSell.AddComponent<UIImageButtonSkinned>();
+		item.status = Label(row, "status");
+		item.saleStatus = Child(row, "sale_status");
+		item.txtPromoLabel = Label(row, "txt_promo");
+		item.txtSaleTime = Label(row, "sale_time/txt_timer").transform.parent.gameObject;
+		item.price = Price(row);
+		foreach (string text in new[] { "txt_name", "txt_nickname", "txt_category", "txt_country" })
+			Label(row, text);
+		Child(row, "stats").AddComponent<StatsPanel>();
+		GameObject belts = Child(row, "belts");
+		belts.AddComponent<BeltsList>();
+		for (int i = 0; i < 3; i++)
+			Child(belts, "belt" + i).AddComponent<UISprite>();
+		Level(row);
+	}
+
+	static GameObject NoBoxers(GameObject parent)
+	{
+		GameObject noBoxers = Child(parent, "no_boxers");
+		TextBaloon baloon = noBoxers.AddComponent<TextBaloon>();
+		baloon.label = Label(noBoxers, "txt").GetComponent<UILabel>();
+		baloon.label.font = baloon.label.gameObject.AddComponent<UIFont>();
+		baloon.slicedBg = Child(noBoxers, "bg").AddComponent<UISlicedSprite>();
+		return noBoxers;
+	}
+
+	static GameObject Level(GameObject row)
+	{
+		GameObject level = Child(row, "level");
+		level.AddComponent<LevelBar>().value = Label(level, "value").GetComponent<UILabel>();
+		return level;
+	}
+
+	static GameObject Price(GameObject parent)
+	{
+		GameObject price = Child(parent, "price");
+		Label(price, "coins");
+		Label(price, "gems");
+		Child(price, "img_ico_coins");
+		Child(price, "img_ico_dollars");
+		return price;
+	}
+
+	static GameObject Label(GameObject parent, string path)
+	{
+		GameObject label = Child(parent, path);
+		label.AddComponent<UILabel>();
+		return label;
+	}
+
+	static GameObject View(GameObject parent, string path)
+	{
+		GameObject view = Child(parent, path);
+		view.SetActive(false);
+		return view;
+	}
+
+	static GameObject Child(GameObject parent, string path)
+	{
+		foreach (string name in path.Split('/')) {
+			Transform t = parent.transform.Find(name);
+			if (t == null) {
+				t = new GameObject(name).transform;
+				t.parent = parent.transform;
+			}
+			parent = t.gameObject;
+		}
+		return parent;
+	}
+}

@@ -1,0 +1,132 @@
+// The menu scene's tournaments and rankings, built with the game's classes: the tournament list
+// (TournamentSelection, one TournamentItem per tier), the standings (TournamentView with its pools of
+// group headers and participant rows), the tournament-over dialog that the game's event
+// trigger shows (TournamentCompleteDlg), the ranking screen (Ranking with its GLOBAL tab and the
+// player's own row) and the tutorial's arrows over the list's item and the play button.
+using UnityEngine;
+
+public static class TournamentScene
+{
+	/// <summary>After the event trigger and the tutorial are made.</summary>
+	public static void Build(GameObject root)
+	{
+		GameObject prefabs = new GameObject("TournamentPrefabs");
+		prefabs.SetActive(false);
+		GameObject item = Child(prefabs, "TournamentItem");
+		TournamentItem config = item.AddComponent<TournamentItem>();
+		config.categoryName = Label(item, "txt_name");
+		config.lockedText = Label(item, "txt_locked");
+		config.timerText = Label(item, "txt_timer").gameObject.AddComponent<TournamentTimer>();
+		config.icoLocked = Child(item, "img_locked").AddComponent<UISprite>();
+		config.icoBelt = Child(item, "img_belt").AddComponent<UISprite>();
+		config.btnSelect = Child(item, "ibtn_select");
+		config.btnSelect.AddComponent<UIImageButtonEx>();
+		Child(config.btnSelect, "text");
+		config.note = Child(item, "note");
+
+		GameObject list = View(root, "main/Tournaments");
+		TournamentSelection selection = list.AddComponent<TournamentSelection>();
+		selection.prefab = item;
+		GameObject scroll = Child(list, "scroll");
+		scroll.AddComponent<UIPanel>();
+		scroll.AddComponent<UIDraggablePanel>();
+		selection.grid = Child(scroll, "grid").AddComponent<UIGrid>();
+		selection.grid.gameObject.AddComponent<UICenterOnChild>();
+		Child(list, "pleasewait");
+
+		GameObject standings = View(root, "main/TournamentView");
+		TournamentView view = standings.AddComponent<TournamentView>();
+		view.pageTitle = Label(standings, "txt_title");
+		view.playMatch = Child(standings, "ibtn_play").AddComponent<UIImageButtonEx>();
+		Child(standings, "ANCHOR_R/ibtn_close").AddComponent<UIImageButtonEx>();
+		scroll = Child(standings, "scroll_view");
+		scroll.AddComponent<UIPanel>();
+		scroll.AddComponent<UIDraggablePanel>();
+		view.grid = Child(scroll, "grid").transform;
+		view.grid.gameObject.AddComponent<UICenterOnChild>();
+		view.posChangedPrefab = Child(prefabs, "PositionChanged");
+		Label(view.posChangedPrefab, "txt");
+		view.rowPrefab = Child(prefabs, "PartecipantRow");
+		PartecipantRow participant = view.rowPrefab.AddComponent<PartecipantRow>();
+		participant.userName = Label(view.rowPrefab, "txt_name");
+		participant.points = Label(view.rowPrefab, "txt_points");
+		participant.rank = Label(view.rowPrefab, "txt_rank");
+		participant.picture = Child(view.rowPrefab, "picture").AddComponent<FbPicture>();
+		participant.picture.image = participant.picture.gameObject.AddComponent<UITexture>();
+		participant.btnShow = Child(view.rowPrefab, "ibtn_show");
+		participant.btnShow.AddComponent<UIImageButtonEx>();
+		participant.btnShow.AddComponent<UIEventListener>();
+		view.rowPrefab.AddComponent<AlternateRow>().bg = Child(view.rowPrefab, "bg").AddComponent<UISprite>();
+		view.groupPrefab = Child(prefabs, "TournamentGroupRow");
+		TournamentGroupRow group = view.groupPrefab.AddComponent<TournamentGroupRow>();
+		group.groupId = Label(view.groupPrefab, "txt_group");
+		group.cup = Child(view.groupPrefab, "center/cup").transform;
+		Child(group.cup.gameObject, "scaled/img_cup").AddComponent<UISprite>();
+		group.coins = Label(view.groupPrefab, "center/coins").transform;
+		group.bucks = Label(view.groupPrefab, "center/bucks").transform;
+
+		GameObject dlg = View(root, "dialogs/TournamentCompleteDlg");
+		TournamentCompleteDlg result = dlg.AddComponent<TournamentCompleteDlg>();
+		result.titleText = Label(dlg, "info/txt_title");
+		result.footerText = Label(dlg, "info/txt_footer");
+		result.rewardText = Label(dlg, "info/txt_reward");
+		result.positionText = Label(dlg, "info/txt_position");
+		result.rewards = Child(dlg, "info/rewards");
+		foreach (string name in new[] { "coins", "gems" })
+			Label(result.rewards, name);
+		Child(result.rewards, "img_ico_coins");
+		Child(result.rewards, "img_ico_dollars");
+		Child(dlg, "waiting");
+		((GameEventsTrigger)Object.FindObjectOfType(typeof(GameEventsTrigger))).tournamentCompletedDlg = dlg;
+
+		GameObject ranking = View(root, "main/Ranking");
+		Ranking r = ranking.AddComponent<Ranking>();
+		r.tabs = Child(ranking, "tabs").AddComponent<TabBar>();
+		r.tabs.tabs = new[] { Child(r.tabs.gameObject, "GLOBAL") };
+		Child(r.tabs.gameObject, "gamecenter");
+		r.scrollView = Child(ranking, "scroll");
+		Child(r.scrollView, "list").AddComponent<UIArrayListWrapped>();
+		r.playerRow = Child(ranking, "me");
+		RankingRow row = r.playerRow.AddComponent<RankingRow>();
+		row.playerName = Label(r.playerRow, "txt_name");
+		row.playerRank = Label(r.playerRow, "txt_rank");
+		row.playerPoints = Label(r.playerRow, "txt_points");
+		row.picture = Child(r.playerRow, "picture").AddComponent<FbPicture>();
+		row.picture.image = row.picture.gameObject.AddComponent<UITexture>();
+		r.playerRow.AddComponent<AlternateRow>().bg = Child(r.playerRow, "bg").AddComponent<UISprite>();
+
+		foreach (string name in new[] { "ItemArrow", "SmallLeftArrow" }) {
+			GameObject arrow = Child(root, "TutorPanel/" + name);
+			if (arrow.GetComponent<TutorialArrow>() != null)
+				continue;
+			arrow.AddComponent<TutorialArrow>().enabled = false;
+			arrow.AddComponent<Animation>();
+			Child(arrow, "arrow");
+		}
+	}
+
+	static UILabel Label(GameObject parent, string path)
+	{
+		return Child(parent, path).AddComponent<UILabel>();
+	}
+
+	static GameObject View(GameObject parent, string path)
+	{
+		GameObject view = Child(parent, path);
+		view.SetActive(false);
+		return view;
+	}
+
+	static GameObject Child(GameObject parent, string path)
+	{
+		foreach (string name in path.Split('/')) {
+			Transform t = parent.transform.Find(name);
+			if (t == null) {
+				t = new GameObject(name).transform;
+				t.parent = parent.transform;
+			}
+			parent = t.gameObject;
+		}
+		return parent;
+	}
+}

@@ -1,0 +1,149 @@
+// The menu scene's trainings, built in code with the game's classes: the category list that the roster's
+// training button opens (ActivitySelectionController in BoxerSelection's trainingView, with the popup that
+// finishes a running training for gems), the list of a category's activities and minigames
+// (SubActivitySelectionController), and the minigame results screen that GameManager shows back from a
+// minigame (MinigameResults), with the stats bar its gains fly to; and the option dialog of the training
+// hint (TrainingShortcut) shown before a challenge the boxer is not trained for.
+using UnityEngine;
+
+public static class TrainingScene
+{
+	public const string RESULTS = "main/MinigameResults";
+	static readonly string[] Stats = { "agility", "attack", "defense", "stamina", "strength" };
+
+	public static void Build(GameObject root, MainMenu main)
+	{
+		GameObject hint = Child(root, "dialogs/TrainHint");
+		hint.SetActive(false);
+		UIDialog dialog = hint.AddComponent<UIDialog>();
+		dialog.text = Label(hint, "txt_message");
+		dialog.btnCancel = Child(hint, "ibtn_cancel");
+		Child(hint, "black_bg");
+		dialog.btn1 = Label(hint, "ibtn_opt1").gameObject;
+		dialog.btn2 = Label(hint, "ibtn_opt2").gameObject;
+		main.GetComponent<TrainingShortcut>().dialog = hint;
+
+		GameObject view, item;
+		BasicList list = ListView(root, "main/BoxerTraining", out view, out item);
+		ActivitySelectionController c = view.AddComponent<ActivitySelectionController>();
+		c.basicList = list;
+		c.subActivityView = SubActivities(root);
+		c.completeDialog = Child(root, "dialogs/CompleteActivity");
+		c.completeDialog.SetActive(false);
+		CompleteActivityDialog d = c.completeDialog.AddComponent<CompleteActivityDialog>();
+		d.btnAction = Label(c.completeDialog, "ibtn_ok").gameObject;
+		d.btnCancel = Child(c.completeDialog, "ibtn_cancel");
+		d.dialogText = Label(c.completeDialog, "txt_message").gameObject;
+		TrainingActivityItem row = item.AddComponent<TrainingActivityItem>();
+		Label(item, "txt_inviteDescription");
+		row.imgBig = Child(item, "img").AddComponent<UISprite>();
+		row.timer = Label(item, "timer").gameObject;
+		row.btnStart = Label(item, "ibtn_start").gameObject;
+		row.btnHelp = Child(item, "ibtn_help");
+		row.btnComplete = Child(item, "ibtn_complete");
+		row.gains = Gains(item, "gains");
+		Results(root);
+	}
+
+	/// <summary>The activity list of a category, with its rows.</summary>
+	static GameObject SubActivities(GameObject root)
+	{
+		GameObject view, item;
+		BasicList list = ListView(root, "main/TrainingActivities", out view, out item);
+		SubActivitySelectionController c = view.AddComponent<SubActivitySelectionController>();
+		c.basicList = list;
+		c.pageTitle = Label(view, "txt_pageTitle").gameObject;
+		TrainingSubActivityItem row = item.AddComponent<TrainingSubActivityItem>();
+		Child(item, "minigains/img_icon").AddComponent<UISprite>();
+		foreach (string l in new[] { "description/txt_trainingTitle", "description/txt_timeValue", "lvl/txt_boxer_level", "energy/txt_boxer_energy",
+			"price/coins", "price/gems", "ibtn_start/label", "ibtn_boost/label", "timer", "minigains/txt_pointsMax", "minigains/txt_pointsMin", "minigains/txt_valuePercent" })
+			Label(item, l);
+		Child(item, "description/img_icon_large").AddComponent<UISprite>();
+		row.btnStart = Child(item, "ibtn_start");
+		row.btnStart.AddComponent<UIImageButtonEx>();
+		row.btnBoost = Child(item, "ibtn_boost");
+		row.btnBoost.AddComponent<UIImageButtonEx>();
+		row.boxerEnergy = Child(item, "energy");
+		row.boxerLvl = Child(item, "lvl");
+		row.price = Child(item, "price");
+		row.gains = Gains(item, "gains").transform;
+		row.miniGains = Child(item, "minigains").transform;
+		row.miniSticker = Child(item, "sticker");
+		return view;
+	}
+
+	/// <summary>The results of a minigame, and the stats bar (of BonusAnimations) its gains fly to.</summary>
+	static void Results(GameObject root)
+	{
+		GameObject view = Child(root, RESULTS);
+		view.SetActive(false);
+		MinigameResults r = view.AddComponent<MinigameResults>();
+		r.collectButton = Label(view, "ibtn_collect").gameObject;
+		r.collectButton.AddComponent<BoxCollider>();
+		foreach (string l in new[] { "description/txt_trainingTitle", "description/txt_performance", "ANCHOR_RIGHT/txt_pageTitle" })
+			Label(view, l);
+		Child(view, "description/img_icon_large").AddComponent<UISprite>();
+		Gains(view, "gains");
+		BonusAnimations anims = Child(root, "BonusAnimations").GetComponent<BonusAnimations>();
+		anims.statsBar = Child(view, "stats").transform;
+		anims.statsBar.gameObject.AddComponent<StatsPanel>();
+		GameObject prefabs = Child(root, "prefabs");
+		prefabs.SetActive(false);
+		GameObject popup = Label(prefabs, "statPopup").gameObject;
+		popup.AddComponent<PopupText>();
+		foreach (string s in Stats) {
+			StatBarAnimation bar = Child(anims.statsBar.gameObject, s).AddComponent<StatBarAnimation>();
+			bar.imgIcon = Child(bar.gameObject, "img_ico_" + s).AddComponent<UISprite>();
+			bar.textValue = Label(bar.gameObject, "txt_value");
+			bar.whiteBG = Child(bar.gameObject, "white").AddComponent<UISprite>();
+			bar.particles = Child(bar.gameObject, "fx").AddComponent<ParticleSystem>();
+			bar.spawner = Child(bar.gameObject, "popups").AddComponent<PopupSpawner>();
+			bar.spawner.popupPrefab = popup;
+			bar.animTime = 0.5f;
+		}
+	}
+
+	/// <summary>A screen (inactive until shown) with a list whose items are made from a template.</summary>
+	static BasicList ListView(GameObject root, string path, out GameObject view, out GameObject template)
+	{
+		view = Child(root, path);
+		view.SetActive(false);
+		Child(view, "panel").AddComponent<UIPanel>();
+		Child(view, "panel").AddComponent<UIDraggablePanel>();
+		BasicList list = Child(view, "panel/grid").AddComponent<BasicList>();
+		GameObject prefabs = Child(view, "prefabs");
+		prefabs.SetActive(false);
+		list.prefab = template = Child(prefabs, "item");
+		return list;
+	}
+
+	/// <summary>Gain slots: an icon, the points and the boost percent for each stat.</summary>
+	static GameObject Gains(GameObject parent, string path)
+	{
+		GameObject gains = Child(parent, path);
+		foreach (string s in Stats) {
+			Child(gains, s + "/img_icon").AddComponent<UISprite>();
+			Label(gains, s + "/txt_pointsValue");
+			Label(gains, s + "/txt_valuePercent");
+		}
+		return gains;
+	}
+
+	internal static UILabel Label(GameObject parent, string path)
+	{
+		return Child(parent, path).AddComponent<UILabel>();
+	}
+
+	internal static GameObject Child(GameObject parent, string path)
+	{
+		foreach (string name in path.Split('/')) {
+			Transform t = parent.transform.Find(name);
+			if (t == null) {
+				t = new GameObject(name).transform;
+				t.parent = parent.transform;
+			}
+			parent = t.gameObject;
+		}
+		return parent;
+	}
+}

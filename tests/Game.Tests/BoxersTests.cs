@@ -1,0 +1,224 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using Xunit;
+using J = System.Collections.Generic.Dictionary<string, object>;
+
+/// <summary>
+/// The gym's boxers against the stand-in server: hiring from the catalogue market (the tutorial's
+/// first boxer, then a paid offer) through the market screen and its edit popup as the start builds
+/// them, choosing the current boxer and buying the next gym slot in the roster, and healing an
+/// injured boxer now for gems through the quick-skip dialog; and another user's gym.
+/// </summary>
+[Collection("Headless")]
+public class BoxersTests : IDisposable
+{
+	readonly string dataPath = TestGame.NewDataPath(), otherPath = TestGame.NewDataPath();
+
+	public void Dispose()
+	{
+		Headless.ResetAll();
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
+		foreach (string path in new[] { dataPath, otherPath })
+			if (Directory.Exists(path))
+				Directory.Delete(path, true);
+	}
+
+	static Player Boot(string path)
+	{
+		Assert.True(TestGame.Boot(path));
+		return Store.Players[PlayerData.Instance.Player.userID];
+	}
+
+	static LocalMarket OpenMarket()
+	{
+		MainMenu.GetInstance().GoToMarket();
+		LocalMarket market = MainMenu.GetInstance().market.GetComponent<LocalMarket>();
+		Assert.True(TestGame.RunUntil(() => market.scrollView.GetComponentsInChildren<CharacterBaseShopItem>().Any(i => i.product != null)));
+		return market;
+	}
+
+	/// <summary>Taps buy on the offer of that template (by the row's button), then confirm in the edit popup.</summary>
+	static BoxerEditPopup Hire(LocalMarket market, Func<CharacterBase, bool> offer)
+	{
+		CharacterBaseShopItem row = market.scrollView.GetComponentsInChildren<CharacterBaseShopItem>().First(i => i.product != null && offer(i.product));
+		UIEventListener.Get(row.btnBuy).onClick(row.btnBuy);
+		BoxerEditPopup popup = market.boxerEditPopup.GetComponent<BoxerEditPopup>();
+		Assert.True(popup.gameObject.activeSelf);
+		Headless.Step();
+		UIEventListener.Get(popup.btnConfirm).onClick(popup.btnConfirm);
+		return popup;
+	}
+
+	[Fact]
+	public void TheTutorialHiresTheFirstBoxerFromTheMarket()
+	{
+		Player p = Boot(dataPath);
+		int coins = p.Coins;
+		LocalMarket market = OpenMarket();
+		Assert.True(Tutorial.Instance.MainTutorial.IsPhase(TutorialPhase.Step4_ArrowMarket));
+		BoxerEditPopup popup = Hire(market, b => b.tutorial);
+		Assert.True(TestGame.RunUntil(() => CharacterManager.Instance.Characters.Count == 1));
+
+		Character boxer = CharacterManager.CurrentCharacter();
+		J stored = p.Boxers.Single();
+		Assert.Equal(stored["id"], boxer.id);
+		Assert.Equal(popup.nameInput.text, stored["name"]);
+		Assert.Equal(boxer.Name, popup.nameInput.text);
+		Assert.Equal(stored["weight"], boxer.Weight);
+		Assert.Equal(stored["level.xp"], boxer.levelXp);
+		Assert.Equal(boxer.energy.maxValue, boxer.energy.value);
+		Assert.Equal(coins, p.Coins);
+		Assert.False(popup.gameObject.activeSelf);
+		// The tutorial goes on in the roster, which shows the new boxer.
+		Assert.Equal("Boxers", UIManager.Instance.CurrentPanel);
+		Assert.True(TestGame.RunUntil(() => Tutorial.Instance.MainTutorial.IsPhase(TutorialPhase.Step7_PopupTutGym7)));
+		Assert.Same(boxer, MainMenu.GetInstance().boxers.GetComponentsInChildren<CharacterSelectionItem>()[0].data.character);
+		Assert.Equal(1, PlayerData.Instance.Stats[PlayerStats.Field.totalMarketBaseBuy]);
+		Assert.Equal(0, Headless.ExceptionCount);
+
+		// The next run syncs the same boxer from /me/characters.
+		Boot(dataPath);
+		Assert.Equal(stored["id"], CharacterManager.Instance.Characters.Get(0).id);
+		Assert.Equal(boxer.GetStat("attack").baseXp, CharacterManager.Instance.Characters.Get(0).GetStat("attack").baseXp);
+	}
+
+	[Fact]
+	public void AfterTheTutorialTheMarketSyncsItsOffersAndChargesTheHire()
+	{
+		Player p = Boot(dataPath);
+		p.Tutorial = 15;
+		Boot(dataPath);
+		int coins = p.Coins;
+		LocalMarket market = OpenMarket();
+		Assert.Equal(p.Market.Count(o => o["templateId"].ToString().StartsWith("BOX_L")), CharacterManager.Instance.BaseMarketplace.GetCharactersByCategory("LIGHT", false).Count);
+		BoxerEditPopup popup = Hire(market, b => b.price.coins > 0);
+		Assert.True(TestGame.RunUntil(() => CharacterManager.Instance.Characters.Count == 1));
+
+		CharacterBase offer = CharacterManager.Instance.BaseMarketplace.GetCharactersByCategory("LIGHT", false).Single(b => b.hired);
+		Assert.DoesNotContain(p.Market, o => (string)o["id"] == offer.id);
+		Assert.Equal(coins - offer.price.coins, p.Coins);
+		Assert.Equal(p.Coins, PlayerData.Instance.Credits.Coins);
+		Assert.Equal("BOX_L1", offer.templateId);
+		Assert.Equal(p.Boxers.Single()["id"], CharacterManager.Instance.Characters.Get(0).id);
+		Assert.Equal("Market", UIManager.Instance.CurrentPanel);
+		// The stage shows the offer in the middle of the list once its fade is over.
+		Headless.RunFrames(30);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	[Fact]
+	public void SelectingAnotherBoxerInTheRosterMakesItCurrent()
+	{
+		Player p = Boot(dataPath);
+		Hire(OpenMarket(), b => b.tutorial);
+		Assert.True(TestGame.RunUntil(() => CharacterManager.Instance.Characters.Count == 1));
+		p.Tutorial = 15;
+		Boot(dataPath);
+		Hire(OpenMarket(), b => b.price.coins > 0);
+		Assert.True(TestGame.RunUntil(() => CharacterManager.Instance.Characters.Count == 2));
+		Character second = CharacterManager.Instance.Characters.Get(1);
+		Assert.NotSame(second, CharacterManager.CurrentCharacter());
+
+		MainMenu.GetInstance().GoToBoxers();
+		CharacterSelectionItem item = null;
+		Assert.True(TestGame.RunUntil(() => (item = MainMenu.GetInstance().boxers.GetComponentsInChildren<CharacterSelectionItem>().FirstOrDefault(i => i.data != null && i.data.character == second)) != null));
+		GameObject select = item.fullSlot.Find("ibtn_equip").gameObject;
+		UIEventListener.Get(select).onClick(select);
+
+		Assert.Same(second, CharacterManager.CurrentCharacter());
+		Assert.True(item.data.current);
+		Assert.Equal(second.id, PlayerData.Instance.LocalData.GetString("CurrentBoxer"));
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	[Fact]
+	public void TheServerRefusesAHireThePlayerCanNoLongerPay()
+	{
+		Player p = Boot(dataPath);
+		p.Tutorial = 15;
+		Boot(dataPath);
+		LocalMarket market = OpenMarket();
+		// Spent elsewhere: the client still shows the old balance.
+		p.Coins = 100;
+		Hire(market, b => b.price.coins > 0);
+		Assert.True(TestGame.RunUntil(() => UIManager.Instance.dialog.activeSelf));
+
+		Assert.Equal(0, CharacterManager.Instance.Characters.Count);
+		Assert.Empty(p.Boxers);
+		Assert.Equal(100, p.Coins);
+		Assert.Equal(Store.StartCoins, PlayerData.Instance.Credits.Coins);
+		Assert.DoesNotContain(CharacterManager.Instance.BaseMarketplace.GetCharactersByCategory("LIGHT", false), b => b.hired);
+	}
+
+	[Fact]
+	public void BuyingTheNextGymSlotChargesItsPrice()
+	{
+		Player p = Boot(dataPath);
+		// The next slot is for sale once the market is unlocked.
+		p.Locks |= 1 << (int)GameFeature.MARKET;
+		Boot(dataPath);
+		int slots = p.GymSlots, coins = p.Coins;
+		MainMenu.GetInstance().GoToBoxers();
+		CharacterSelectionItem next = null;
+		Assert.True(TestGame.RunUntil(() => (next = MainMenu.GetInstance().boxers.GetComponentsInChildren<CharacterSelectionItem>().FirstOrDefault(i => i.data != null && i.data.nextToUnlock)) != null));
+		GameObject buy = next.emptySlot.Find("ibtn_action").gameObject;
+		UIEventListener.Get(buy).onClick(buy);
+		Assert.True(TestGame.RunUntil(() => PlayerData.Instance.GymSlotCount == slots + 1));
+
+		Assert.Equal(slots + 1, p.GymSlots);
+		Assert.Equal(coins - GameDatabase.Instance.BoxerSlotsConfig.slotParams[slots].coins, p.Coins);
+		Assert.Equal(p.Coins, PlayerData.Instance.Credits.Coins);
+		Assert.False(next.data.slotLocked);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	[Fact]
+	public void HealingNowForGemsEndsTheInjury()
+	{
+		Player p = Boot(dataPath);
+		Hire(OpenMarket(), b => b.tutorial);
+		Assert.True(TestGame.RunUntil(() => CharacterManager.Instance.Characters.Count == 1));
+		// A lost fight leaves a minor injury of an hour, ten minutes of it gone; the next run syncs it.
+		Func<double, string> time = m => DateTime.UtcNow.AddMinutes(m).ToString("yyyy/M/d HH:mm:ss", CultureInfo.InvariantCulture);
+		p.Boxers[0]["injury"] = new J { ["severity"] = "minor", ["start"] = time(-10), ["end"] = time(50) };
+		Boot(dataPath);
+		Character boxer = CharacterManager.Instance.Characters.Get(0);
+		Assert.True(boxer.Injured);
+		int gems = p.Gems;
+
+		QuickSkipDialog dialog = UIManager.Find("dialogs/QuickSkipDialog").GetComponent<QuickSkipDialog>();
+		MainMenu.GetInstance().boxers.AddComponent<QuickSkipHealing>().QuickHeal(boxer);
+		Headless.Step();
+		UIEventListener.Get(dialog.btnSkip).onClick(dialog.btnSkip);
+		Assert.True(TestGame.RunUntil(() => !boxer.Injured));
+
+		Assert.False(p.Boxers[0].ContainsKey("injury"));
+		Assert.True(p.Gems < gems);
+		Assert.Equal(p.Gems, PlayerData.Instance.Credits.Gems);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	[Fact]
+	public void AnotherUsersGymShowsTheirBoxers()
+	{
+		Player other = Boot(otherPath);
+		Hire(OpenMarket(), b => b.tutorial);
+		Assert.True(TestGame.RunUntil(() => CharacterManager.Instance.Characters.Count == 1));
+		Boot(dataPath);
+
+		// As the tournament standings open it for a participant.
+		UIManager.Context.SetObject("Participant", new ParticipantDetails { userId = other.Id, name = "Other" });
+		GameObject view = UIManager.Find("main/ParticipantGym");
+		UIManager.ShowView(view, UIManager.OpenMode.SubPanel);
+		CharacterSelectionDetails[] items = null;
+		Assert.True(TestGame.RunUntil(() => (items = view.GetComponentsInChildren<CharacterSelectionDetails>()).Length > 0));
+
+		Assert.Equal(other.Boxers.Single()["id"], items.Single().boxer.id);
+		Assert.Equal(other.Boxers.Single()["name"], items.Single().boxer.Name);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+}

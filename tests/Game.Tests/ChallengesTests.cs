@@ -1,0 +1,239 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using BoxingRules;
+using GameServer;
+using UnityEngine;
+using Xunit;
+using J = System.Collections.Generic.Dictionary<string, object>;
+
+/// <summary>
+/// Career challenges against the stand-in server, driven as their screens drive ChallengeManager. The
+/// fight scene's rig can't run headless (BoxingSimulation.Play initialises the boxers' customisation and
+/// animation graph and the HUD), so the fight is the scene's skip path: a BoxingSimulation holding the
+/// match's battle, set up as Play sets up its rules, is skipped to the end (SkipSim), and its own results
+/// path (CompleteChallengeMatch: ChallengeSetResults, ShowMatchResults, back to the menu) runs on frames.
+/// </summary>
+[Collection("Headless")]
+public class ChallengesTests : IDisposable
+{
+	readonly string dataPath = TestGame.NewDataPath();
+	Player player;
+
+	public void Dispose()
+	{
+		Headless.ResetAll();
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
+		Directory.Delete(dataPath, true);
+	}
+
+	/// <summary>
+	/// A player past the tutorial with one LIGHT boxer of the given stats' and level's XP and wins: the second boot
+	/// logs in and syncs it as the current boxer.
+	/// </summary>
+	Character Boot(int statXp, int levelXp = 0, int tutorial = 15, int wins = 0)
+	{
+		Assert.True(TestGame.Boot(dataPath));
+		player = Store.Players[PlayerData.Instance.Player.userID];
+		lock (Store.Sync) {
+			player.Tutorial = tutorial;
+			player.Boxers.Add(new J {
+				["id"] = "B1", ["name"] = "Rocky", ["alias"] = "R", ["weight"] = "LIGHT", ["nation"] = "USA", ["max_items_slot"] = 1,
+				["genCode"] = "00000000-00000000-3C-5A3A1E-000100-FFFFFF",
+				["energy"] = 100, ["level.xp"] = levelXp, ["training.xp"] = 7000,
+				["career"] = "totalWins totalLosses totalWinsKO totalLossesKO totalRounds totalCoins totalGems tournamentWins".Split(' ').ToDictionary(k => k, k => (object)(k == "tournamentWins" ? wins : 0)),
+				["stats.name"] = new[] { "agility", "attack", "defense", "stamina", "strength" }, ["stats.xp"] = Enumerable.Repeat(statXp, 5).ToArray(),
+			});
+		}
+		Assert.True(TestGame.Boot(dataPath));
+		return CharacterManager.CurrentCharacter();
+	}
+
+	J ServerBoxer { get { return player.Boxers[0]; } }
+
+	J ServerChallenge(Challenge ch)
+	{
+		return ((List<J>)player.Challenges[0]["challenges"]).First(c => (string)((J)c["data"])["challenge_id"] == ch.ChallengeId);
+	}
+
+	/// <summary>ChallengeListController: the list loaded, then a challenge of `matches` matches bought and started.</summary>
+	Challenge Start(Character boxer, int matches)
+	{
+		ChallengeManager.Instance.LoadMatches(boxer);
+		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetChallengesArray(boxer)?.Count > 0));
+		Challenge ch = ChallengeManager.Instance.GetChallengesArray(boxer).First(c => c.NumMatches == matches);
+		GameActivities.BeginPurchase(ch.Cost, () => ChallengeManager.Instance.StartChallenge(ch));
+		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetRunningChallenge(boxer) == ch));
+		return ch;
+	}
+
+	/// <summary>
+	/// ChallengeMatchListController.OnMatchSelected, the fight skipped to its end, then the match results'
+	/// Proceed (ChallengeManager.CompleteMatch).
+	/// </summary>
+	static void PlayMatch(Challenge ch)
+	{
+		int completed = 0;
+		ChallengeManager.Instance.OnMatchCompleted += c => completed++;
+		ChallengeManager.Instance.StartMatch(ch, false);
+		Assert.True(TestGame.RunUntil(() => ch.CurrentBattle != null));
+
+		GameObject go = new GameObject("BoxingSimulation");
+		go.SetActive(false);
+		BoxingSimulation sim = go.AddComponent<BoxingSimulation>();
+		sim.player = new GameObject("player").AddComponent<BoxerGameController>();
+		sim.adversary = new GameObject("adversary").AddComponent<BoxerGameController>();
+		go.AddComponent<AudioSource>();
+		sim.crowd = go.AddComponent<BoxingCrowdFx>();
+		go.SetActive(true);
+		ChallengeBattle battle = ch.CurrentBattle;
+		typeof(BoxingSimulation).GetField("_battle", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sim, battle);
+		BattleLogic logic = sim.Logic;
+		logic.strategyAI.FromCSV(GameDatabase.Instance.LoadText("CombatRules/StrategyAI", ".txt"));
+		logic.consts.FromCSV(GameDatabase.Instance.LoadText("CombatRules/Params", ".txt"));
+		logic.Init(battle, battle.generator);
+		logic.interactiveSim = true;
+		sim.SkipSim();
+		// The results reach the server, and the fight's scene gives way to the menu.
+		Assert.True(TestGame.RunUntil(() => sim == null && BootScene.FirstScreenShown));
+		Assert.True(ch.HasCurrentBattleResults());
+
+		ChallengeManager.Instance.CompleteMatch(ch);
+		Assert.True(TestGame.RunUntil(() => completed == 1));
+	}
+
+	/// <summary>
+	/// The fight's rules leave a strong boxer a small chance to lose, and the server picks the seeds: the
+	/// prize is checked as the challenge went.
+	/// </summary>
+	[Fact]
+	public void PickStartPlayAndCompleteAChallenge()
+	{
+		Character boxer = Boot(1400);
+		int coins = PlayerData.Instance.Credits.Coins, energy = boxer.energy.value, xp = boxer.levelXp;
+		Challenge ch = Start(boxer, 2);
+		Assert.True(ch.Cost.coins > 0);
+		Assert.Equal(coins - ch.Cost.coins, player.Coins);
+		Assert.Equal(energy - ch.EnergyCost, boxer.energy.value);
+		Assert.Equal(boxer.energy.value, ServerBoxer["energy"]);
+		int prize = ch.Reward.coins;
+
+		while (!ch.WasLastMatch())
+			PlayMatch(ch);
+		bool won = ch.is_won;
+		J career = (J)ServerBoxer["career"];
+		Assert.Equal(career["totalWins"], boxer.career.stats.totalWins);
+		Assert.Equal(career["totalLosses"], boxer.career.stats.totalLosses);
+		Assert.Equal(ch.NumResults, player.Stats["totalMatchArena"]);
+		Assert.Equal(ch.NumResults, PlayerData.Instance.Stats[PlayerStats.Field.totalMatchArena]);
+
+		// ChallengeResultsController's redeem.
+		ChallengeManager.Instance.CompleteChallenge(ch);
+		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetRunningChallenge(boxer) == null));
+		Assert.Equal(coins - ch.Cost.coins + (won ? prize : 0), PlayerData.Instance.Credits.Coins);
+		Assert.Equal(player.Coins, PlayerData.Instance.Credits.Coins);
+		Assert.True(boxer.levelXp > xp || !won);
+		Assert.Equal(ServerBoxer["level.xp"], boxer.levelXp);
+		Assert.Equal(player.Scores["GLOBAL"], PlayerData.Instance.Scores.GetGlobalScore());
+		Assert.Equal("", player.Challenges[0]["current"]);
+		// It comes back with new opponents, locked for its recovery time.
+		Assert.True(ch.IsLocked(ChallengeClient.Now));
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	/// <summary>An untrained boxer against level 10 opponents: the first lost match ends the challenge, without the prize.</summary>
+	[Fact]
+	public void LostMatchEndsTheChallengeWithoutThePrize()
+	{
+		Character boxer = Boot(0, 3200);
+		int coins = PlayerData.Instance.Credits.Coins;
+		Challenge ch = Start(boxer, 3);
+		while (!ch.WasLastMatch())
+			PlayMatch(ch);
+		Assert.True(ch.is_lost && !ch.is_won);
+		Assert.Equal(1, ((J)ServerBoxer["career"])["totalLosses"]);
+		ChallengeManager.Instance.CompleteChallenge(ch);
+		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetRunningChallenge(boxer) == null));
+		Assert.Equal(coins - ch.Cost.coins, PlayerData.Instance.Credits.Coins);
+		Assert.Equal(player.Coins, PlayerData.Instance.Credits.Coins);
+		Assert.Equal(1, boxer.career.stats.totalLosses);
+	}
+
+	/// <summary>A boxer whose wins reach the first belt's victories earns it at the end of its challenge, with its extra item slot.</summary>
+	[Fact]
+	public void WinsReachingTheBeltsVictoriesEarnIt()
+	{
+		Character boxer = Boot(1400, 0, 15, 3);
+		Challenge ch = Start(boxer, 1);
+		PlayMatch(ch);
+		ChallengeManager.Instance.CompleteChallenge(ch);
+		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetRunningChallenge(boxer) == null));
+		Assert.True(boxer.career.belts.HasBelt("BELT_BRONZE"));
+		Assert.Equal(new object[] { "BELT_BRONZE" }, ((J)ServerBoxer["career"])["belts"]);
+		Assert.Equal(2, boxer.ItemSlots);
+		Assert.Equal(boxer.ItemSlots, ServerBoxer["max_items_slot"]);
+		Assert.Equal(1, PlayerData.Instance.Stats[PlayerStats.Field.totalBelts]);
+		Assert.Equal(1, player.Stats["totalBelts"]);
+	}
+
+	/// <summary>BoxerSelection.TutorGotoFight: the tutorial challenge, free, its first match under way.</summary>
+	[Fact]
+	public void TutorialChallengeStartsItsFirstMatch()
+	{
+		Character boxer = Boot(50, 0, 0);
+		int coins = PlayerData.Instance.Credits.Coins, energy = boxer.energy.value;
+		ChallengeManager.Instance.StartTutorialChallenge();
+		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetRunningChallenge(boxer)?.CurrentBattle != null));
+		Challenge ch = ChallengeManager.Instance.GetRunningChallenge(boxer);
+		Assert.Equal("TUTORIAL_CHALLENGE", ch.ChallengeId);
+		Assert.Equal(2, ch.NumMatches);
+		Assert.Equal("TUT_L1", ch.CurrentOpponent.Name);
+		Assert.Equal("TUTORIAL_CHALLENGE", player.Challenges[0]["current"]);
+		Assert.Equal(coins, player.Coins);
+		Assert.Equal(energy, ServerBoxer["energy"]);
+	}
+
+	/// <summary>ChallengeMatchListController.QuickChangeOpponent: gems for a new opponent of the next match.</summary>
+	[Fact]
+	public void ChangeOpponentReplacesTheNextMatch()
+	{
+		Character boxer = Boot(600);
+		Challenge ch = Start(boxer, 2);
+		Character old = ch.NextOpponent;
+		int gems = player.Gems;
+		GameActivities.BeginPurchase(ch.QuickChangeCost, () => ChallengeManager.Instance.ChangeChallengeOpponent(ch));
+		Assert.True(TestGame.RunUntil(() => ch.NextOpponent != old));
+		Assert.True(ch.QuickChangeCost.gems > 0);
+		Assert.Equal(gems - ch.QuickChangeCost.gems, player.Gems);
+		Assert.Equal(player.Gems, PlayerData.Instance.Credits.Gems);
+		Assert.Contains("\"" + ch.NextOpponent.id + "\"", ((List<string>)ServerChallenge(ch)["fights"])[0]);
+	}
+
+	/// <summary>QuickSkipChallenge.OnSkip on a challenge the server locked: gems for the lock's end.</summary>
+	[Fact]
+	public void QuickUnlockOpensALockedChallenge()
+	{
+		Character boxer = Boot(600);
+		ChallengeManager.Instance.LoadMatches(boxer);
+		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetChallengesArray(boxer)?.Count > 0));
+		lock (Store.Sync) {
+			J c = ((List<J>)player.Challenges[0]["challenges"])[0];
+			c["unlock_start"] = DateTime.UtcNow.AddHours(-1).ToString("yyyy/M/d HH:mm:ss", CultureInfo.InvariantCulture);
+			c["unlock_date"] = DateTime.UtcNow.AddHours(1).ToString("yyyy/M/d HH:mm:ss", CultureInfo.InvariantCulture);
+		}
+		ChallengeManager.Instance.ResetState();
+		ChallengeManager.Instance.Syncronize().Send();
+		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetChallengesArray(boxer)?.Count > 0));
+		Challenge ch = ChallengeManager.Instance.GetChallengesArray(boxer)[0];
+		Assert.True(ch.IsLocked(ChallengeClient.Now));
+		int gems = player.Gems;
+		GameActivities.BeginPurchase(ch.QuickCost, () => ChallengeManager.Instance.QuickUnlock(ch, 50, ChallengeClient.Now));
+		Assert.True(TestGame.RunUntil(() => !ch.IsLocked(ChallengeClient.Now)));
+		Assert.Equal(gems - ch.QuickCost.gems, PlayerData.Instance.Credits.Gems);
+		Assert.Equal(player.Gems, PlayerData.Instance.Credits.Gems);
+		Assert.False(ServerChallenge(ch).ContainsKey("unlock_date"));
+	}
+}

@@ -1,0 +1,258 @@
+using System;
+using System.IO;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using Xunit;
+using Debug = UnityEngine.Debug;
+using J = System.Collections.Generic.Dictionary<string, object>;
+
+/// <summary>
+/// The world marketplace against the stand-in server, through the menu scene's market screens: a
+/// seller's boxer put on sale from the sell screen, bought by a second device on the world market, then
+/// collected or taken back by the seller; the friend's gym; the sell hint.
+/// </summary>
+[Collection("Headless")]
+public class MarketTests : IDisposable
+{
+	readonly string seller = TestGame.NewDataPath(), buyer = TestGame.NewDataPath();
+
+	public void Dispose()
+	{
+		Headless.ResetAll();
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
+		foreach (string p in new[] { seller, buyer })
+			if (Directory.Exists(p))
+				Directory.Delete(p, true);
+	}
+
+	static CharacterManager Characters { get { return CharacterManager.Instance; } }
+
+	/// <summary>
+	/// Boots a device; a player without boxers gets that many LIGHT boxers on the server (what hiring
+	/// leaves), synced as the boot does. The market is unlocked as FeatureUnlockedDialog does.
+	/// </summary>
+	static Player Boot(string path, int boxers)
+	{
+		Assert.True(TestGame.Boot(path));
+		Player p = Store.Players[PlayerData.Instance.Player.userID];
+		if (p.Boxers.Count == 0 && boxers > 0)
+		{
+			for (int i = 0; i < boxers; i++)
+				p.Boxers.Add(new J
+				{
+					["id"] = p.Id + "_b" + i, ["name"] = "Boxer" + i, ["alias"] = "Alias" + i, ["weight"] = "LIGHT", ["nation"] = "USA", ["on_sale"] = false,
+					["user"] = p.Id.ToString(), ["genCode"] = "00000000-00000000-32-303030-000000-FFFFFF", ["energy"] = 100,
+					["level.xp"] = 700, ["training.xp"] = 0, ["stats.name"] = new[] { "agility" }, ["stats.xp"] = new[] { 50 },
+					["career"] = new J { ["totalWins"] = 0, ["totalLosses"] = 0, ["totalWinsKO"] = 0, ["totalLossesKO"] = 0, ["totalRounds"] = 0, ["totalCoins"] = 0, ["totalGems"] = 0, ["tournamentWins"] = 0, ["belts"] = new string[0] },
+				});
+			Characters.SynchronizeCharacters().Send();
+			Assert.True(TestGame.RunUntil(() => Characters.Characters.Count == boxers));
+		}
+		PlayerData.Instance.Features.Synchronize(GameFeature.MARKET);
+		Assert.True(TestGame.RunUntil(() => (p.Locks & 1 << (int)GameFeature.MARKET) != 0));
+		return p;
+	}
+
+	static GameObject Child(GameObject parent, string path)
+	{
+		foreach (string name in path.Split('/'))
+		{
+			Transform t = parent.transform.Find(name);
+			if (t == null)
+			{
+				t = new GameObject(name).transform;
+				t.parent = parent.transform;
+			}
+			parent = t.gameObject;
+		}
+		return parent;
+	}
+
+	static GameObject Labels(GameObject parent, params string[] paths)
+	{
+		foreach (string p in paths)
+			Child(parent, p).AddComponent<UILabel>();
+		return parent;
+	}
+
+	/// <summary>Opens the market tab, then the screen behind that button of it.</summary>
+	static GameObject Open(string button, string view)
+	{
+		MainMenu.GetInstance().GoToMarket();
+		MainMenu.GetInstance().market.transform.Find(button).SendMessage("OnClick");
+		Headless.RunFrames(2);
+		Assert.True(UIManager.Find(view).activeSelf);
+		return UIManager.Find(view);
+	}
+
+	/// <summary>The sell screen's row of that boxer or sale (the sale list and the gym list are one).</summary>
+	static CharacterSaleItem SellRow(Func<CharacterOnSale, bool> which)
+	{
+		return Open("ibtn_sell", "main/MarketSell").GetComponentsInChildren<CharacterSaleItem>().First(i => i.item != null && which(i.item));
+	}
+
+	/// <summary>Puts the gym's second boxer (the first is the active one, not offered) on sale from the sell screen, with the promotion of that index ticked.</summary>
+	static void Sell(int promotion)
+	{
+		int count = Characters.Characters.Count;
+		Character boxer = Characters.Characters.Get(1);
+		SellRow(s => s.character == boxer).btnSell.SendMessage("OnClick");
+		GameObject options = UIManager.Find("main/MarketSellOptions");
+		Headless.RunFrames(2);
+		UICheckbox[] checks = options.GetComponentsInChildren<UICheckbox>();
+		for (int i = 0; i < checks.Length; i++)
+			checks[i].isChecked = i == promotion;
+		options.SendMessage("OnConfirm", options);
+		UIManager.Instance.dialog.SendMessage("OnBtn", new GameObject("ibtn_opt1"));
+		Assert.True(TestGame.RunUntil(() => Characters.Sales.Count == 1 && !options.activeSelf));
+		Assert.Equal(count - 1, Characters.Characters.Count);
+	}
+
+	[Fact]
+	public void SoldBoxerIsBoughtByAnotherPlayerAndCollected()
+	{
+		int errors = Debug.ErrorCount;
+		Player p = Boot(seller, 2);
+		SellPromotion promo = GameDatabase.Instance.Promotions[1];
+		int coins = p.Coins;
+		Sell(1);
+		J sale = p.Sales.Single();
+		Assert.Equal(Characters.Sales.GetAtIndex(0).saleId, sale["id"]);
+		Assert.Equal(GameDatabase.Instance.Configuration.sellMinCoins, sale["coins"]);
+		Assert.Equal(promo.id, sale["promoCode"]);
+		Assert.Equal(coins - promo.price.coins, p.Coins);
+		Assert.Equal(p.Coins, PlayerData.Instance.Credits.Coins);
+
+		// The second device finds it on the world market's first weight tab and buys it.
+		Player b = Boot(buyer, 0);
+		int buyerCoins = b.Coins;
+		CharacterMarketplaceItem row = null;
+		GameObject world = Open("ibtn_world", "main/MarketBuyWorld");
+		Assert.True(TestGame.RunUntil(() => (row = world.GetComponentsInChildren<CharacterMarketplaceItem>().FirstOrDefault(i => i.item != null)) != null));
+		Assert.Equal(sale["id"], row.item.id);
+		row.btnBuy.SendMessage("OnClick");
+		Assert.True(TestGame.RunUntil(() => Characters.Characters.Count == 1));
+		Assert.True(row.item.hired);
+		Assert.True((bool)sale["sold"]);
+		Assert.Equal(buyerCoins - (int)sale["coins"], b.Coins);
+		Assert.Equal(b.Coins, PlayerData.Instance.Credits.Coins);
+		Assert.Single(b.Boxers);
+
+		// The seller's next run finds the sale sold and collects the coins.
+		Boot(seller, 2);
+		coins = p.Coins;
+		SellRow(s => s.IsSold).btnSell.SendMessage("OnClick");
+		Assert.True(TestGame.RunUntil(() => Characters.Sales.Count == 0));
+		Assert.Empty(p.Sales);
+		Assert.Single(p.Boxers);
+		Assert.Equal(coins + (int)sale["coins"], p.Coins);
+		Assert.Equal(p.Coins, PlayerData.Instance.Credits.Coins);
+		Assert.Equal(0, Headless.ExceptionCount);
+		Assert.Equal(errors, Debug.ErrorCount);
+	}
+
+	[Fact]
+	public void ExpiredSaleIsReportedAndTakenBack()
+	{
+		int errors = Debug.ErrorCount;
+		Player p = Boot(seller, 2);
+		Sell(GameDatabase.Instance.Promotions.Count - 1);
+		p.Sales[0]["endDate"] = DateTime.UtcNow.AddMinutes(-1).ToString("yyyy/M/d HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+		CharacterOnSale sale = Characters.Sales.GetAtIndex(0);
+		sale.timer.ExpireNow(ChallengeClient.Now);
+		Assert.True(TestGame.RunUntil(() => !sale.IsActive));
+
+		SellRow(s => s == sale).btnSell.SendMessage("OnClick");
+		Assert.True(TestGame.RunUntil(() => Characters.Sales.Count == 0));
+		Assert.Equal(2, Characters.Characters.Count);
+		Assert.Empty(p.Sales);
+		Assert.DoesNotContain(p.Boxers, x => (bool)x["on_sale"]);
+		Assert.Equal(0, Headless.ExceptionCount);
+		Assert.Equal(errors, Debug.ErrorCount);
+	}
+
+	[Fact]
+	public void BuyingASaleSoldMeanwhileMarksItSold()
+	{
+		int errors = Debug.ErrorCount;
+		Player p = Boot(seller, 2);
+		Sell(GameDatabase.Instance.Promotions.Count - 1);
+		Player b = Boot(buyer, 0);
+		int coins = b.Coins;
+		GameObject world = Open("ibtn_world", "main/MarketBuyWorld");
+		CharacterMarketplaceItem row = null;
+		Assert.True(TestGame.RunUntil(() => (row = world.GetComponentsInChildren<CharacterMarketplaceItem>().FirstOrDefault(i => i.item != null)) != null));
+		// Another player buys it first.
+		p.Sales[0]["sold"] = true;
+		row.btnBuy.SendMessage("OnClick");
+		Assert.True(TestGame.RunUntil(() => row.item.sold));
+		Assert.True(UIManager.Instance.dialog.activeSelf);
+		Assert.Equal(0, Characters.Characters.Count);
+		Assert.Equal(coins, b.Coins);
+		Assert.Equal(coins, PlayerData.Instance.Credits.Coins);
+		Assert.Equal(0, Headless.ExceptionCount);
+		Assert.Equal(errors, Debug.ErrorCount);
+	}
+
+	[Fact]
+	public void FriendGymListsTheFriendsBoxersNotOnSale()
+	{
+		int errors = Debug.ErrorCount;
+		Player friend = Boot(seller, 3);
+		Sell(GameDatabase.Instance.Promotions.Count - 1);
+		friend.FbUserId = "fb_friend";
+		Boot(buyer, 0);
+
+		// The friend's gym screen as FriendListController opens it, with the friend in the context.
+		GameObject view = Child(UIManager.Instance.gameObject, "main/FriendGym");
+		view.SetActive(false);
+		FriendCharactersList gym = view.AddComponent<FriendCharactersList>();
+		gym.friendsDetails = Child(view, "friend").AddComponent<SelectedFriendInfo>();
+		gym.friendsDetails.friendName = Child(view, "friend/txt_name").AddComponent<UILabel>();
+		gym.friendsDetails.friendPicture = Child(view, "friend/picture").AddComponent<FbPicture>();
+		gym.friendsDetails.friendPicture.image = gym.friendsDetails.friendPicture.gameObject.AddComponent<UITexture>();
+		Child(view, "Scroll").AddComponent<UIPanel>();
+		gym.scrollView = Child(view, "Scroll").AddComponent<UIDraggablePanel>();
+		gym.listView = Child(view, "Scroll/Grid").AddComponent<UIGrid>();
+		gym.listView.gameObject.AddComponent<UICenterOnChild>();
+		gym.itemPrefab = Child(view, "Item");
+		gym.itemPrefab.SetActive(false);
+		Labels(gym.itemPrefab, "ibtn_stat", "info/txt_name", "info/txt_nickname", "info/txt_category", "info/txt_country", "statistics", "level/value");
+		Child(gym.itemPrefab, "info/img_country/image").AddComponent<UISprite>();
+		Child(gym.itemPrefab, "stats").AddComponent<StatsPanel>();
+		Child(gym.itemPrefab, "level").AddComponent<LevelBar>().value = Child(gym.itemPrefab, "level/value").GetComponent<UILabel>();
+		for (int i = 0; i < 3; i++)
+			Child(gym.itemPrefab, "belts/belt" + i);
+		Child(gym.itemPrefab, "belts").AddComponent<BeltsList>();
+		gym.itemPrefab.AddComponent<CharacterSelectionDetails>();
+		gym.stage = Child(view, "Stage");
+		gym.stage.AddComponent<Character3DSelection>().boxuer = Child(gym.stage, "Boxer");
+		Child(gym.stage, "CameraLarge").AddComponent<Camera>();
+		Child(gym.stage, "Light").AddComponent<Light>();
+		Child(view, "BoxerTexture/Texture").AddComponent<UITexture>();
+		Child(view, "BoxerTexture").AddComponent<UIBoxerTexture>();
+		UIManager.Context.SetObject("Friends/Selected", new FbUserInfo { fbUserId = friend.FbUserId, name = "Friend" });
+		UIManager.ShowView(view, UIManager.OpenMode.Panel);
+
+		Assert.True(TestGame.RunUntil(() => gym.listAdapter != null && gym.listAdapter.Count == 2));
+		Assert.Equal(friend.Boxers.Where(x => !(bool)x["on_sale"]).Select(x => x["id"]), gym.listAdapter.Select(c => (object)c.id));
+		Assert.Equal(0, Headless.ExceptionCount);
+		Assert.Equal(errors, Debug.ErrorCount);
+	}
+
+	[Fact]
+	public void SellHintLeadsToTheMarket()
+	{
+		int errors = Debug.ErrorCount;
+		Boot(seller, 3);
+		Assert.Equal(GameDatabase.Instance.Configuration.hintSellMinCount, Characters.Characters.Count);
+		Assert.True(Characters.Characters.Get(0).level > GameDatabase.Instance.Configuration.hintSellMinLevel);
+		MainMenu.GetInstance().GoToMainPage();
+		Assert.True(TestGame.RunUntil(() => UIManager.Instance.dialog.GetComponent<UIDialog>().text.text == TextManager.GetText("HINT_SELL_BOXER")));
+		UIManager.Instance.dialog.SendMessage("OnBtn", new GameObject("ibtn_opt1"));
+		Assert.True(TestGame.RunUntil(() => MainMenu.GetInstance().market.activeSelf));
+		Assert.Equal(0, Headless.ExceptionCount);
+		Assert.Equal(errors, Debug.ErrorCount);
+	}
+}

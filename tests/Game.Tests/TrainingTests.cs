@@ -1,0 +1,275 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using Xunit;
+using J = System.Collections.Generic.Dictionary<string, object>;
+
+/// <summary>
+/// Timed trainings and minigames through their screens (the category list, the activity list, the
+/// minigame scene and its results) against the stand-in server, with a boxer hired from the
+/// catalogue as the tutorial does.
+/// </summary>
+[Collection("Headless")]
+public class TrainingTests : IDisposable
+{
+	readonly string dataPath = TestGame.NewDataPath();
+	Player stored;
+	Character boxer;
+
+	public void Dispose()
+	{
+		Headless.ResetAll();
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
+		Directory.Delete(dataPath, true);
+	}
+
+	/// <summary>Boots, hires the tutorial's first boxer (/marketplace/base/buy) and syncs the gym as the boot does.</summary>
+	void BootWithBoxer()
+	{
+		Assert.True(TestGame.Boot(dataPath));
+		stored = Store.Players[PlayerData.Instance.Player.userID];
+		CharacterBase first = GameDatabase.Instance.BaseCharacters.GetCharactersForTutorial("LIGHT")[0];
+		ChallengeCommand buy = new ChallengeCommand(HttpVerb.Post, "/marketplace/base/buy");
+		string[] args = { "character", first.id, "name", "Joe", "alias", "Jab", "nation", Store.Table("Nations")[0]["id"], "custom", first.customization };
+		for (int i = 0; i < args.Length; i += 2)
+			buy.SetArg(args[i], args[i + 1]);
+		buy.Send();
+		Assert.True(TestGame.RunUntil(() => buy.IsCompleted));
+		AsyncCommand sync = CharacterManager.Instance.SynchronizeCharacters();
+		sync.Send();
+		Assert.True(TestGame.RunUntil(() => sync.IsCompleted));
+		CharacterManager.Instance.LoadSelection();
+		boxer = CharacterManager.CurrentCharacter();
+	}
+
+	J ServerBoxer { get { return stored.Boxers.Single(); } }
+
+	/// <summary>A task as the server keeps it, ending at end, then the trainings synced as the boot does.</summary>
+	void SyncTask(string training, DateTime end)
+	{
+		stored.Trainings.Add(new J
+		{
+			["subActivity"] = training, ["cid"] = boxer.id, ["startDate"] = Time(end.AddSeconds(-300)), ["endDate"] = Time(end),
+			["stats"] = new List<string> { "agility", "stamina" }, ["gains"] = new List<int> { 36, 36 }, ["boosts"] = new List<int> { 0, 0 },
+		});
+		AsyncCommand sync = TrainingManager.Instance.Syncronize();
+		sync.Send();
+		Assert.True(TestGame.RunUntil(() => sync.IsCompleted));
+		Headless.Step();
+	}
+
+	static string Time(DateTime t)
+	{
+		return t.ToString(DateTimeUtils.TimeFormat, System.Globalization.CultureInfo.InvariantCulture);
+	}
+
+	/// <summary>The roster's training button: the category list of the current boxer.</summary>
+	static BasicList Categories()
+	{
+		MainMenu.GetInstance().GoToBoxers();
+		Headless.Step();
+		MainMenu.GetInstance().boxers.SendMessage("OnCharacterTraining", null);
+		Headless.RunFrames(3);
+		return UIManager.Find("main/BoxerTraining").GetComponentInChildren<BasicList>();
+	}
+
+	static T Row<T>(BasicList list, Func<T, bool> match) where T : Component
+	{
+		return Enumerable.Range(0, list.Count).Select(i => list.GetItem(i).GetComponent<T>()).First(match);
+	}
+
+	/// <summary>A category's activity list, opened from the category list.</summary>
+	static TrainingSubActivityItem Activity(string category, string id)
+	{
+		Click(Row<TrainingActivityItem>(Categories(), i => i.activity.id == category).btnStart);
+		Headless.RunFrames(3);
+		return Row<TrainingSubActivityItem>(UIManager.Find("main/TrainingActivities").GetComponentInChildren<BasicList>(), i => i.subActivity.id == id);
+	}
+
+	static void Click(GameObject button)
+	{
+		button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+	}
+
+	[Fact]
+	public void StartsATimedTraining()
+	{
+		BootWithBoxer();
+		int coins = stored.Coins, energy = boxer.energy.value;
+		TrainingSubActivityItem rope = Activity("CAT_TR_GYM", "LIGHT_ROPE");
+		Click(rope.btnStart);
+		Assert.True(TestGame.RunUntil(() => boxer.HasRunningTraining()));
+
+		J task = stored.Trainings.Single();
+		Assert.Equal("LIGHT_ROPE", task["subActivity"]);
+		Assert.Equal(coins - rope.subActivity.GetCost(boxer).coins, stored.Coins);
+		Assert.Equal(stored.Coins, PlayerData.Instance.Credits.Coins);
+		Assert.Equal(energy - rope.subActivity.GetEnergyCost(boxer), boxer.energy.value);
+		Assert.Equal(boxer.energy.value, ServerBoxer["energy"]);
+		TrainingTask running = TrainingManager.Instance.GetRunningTask(boxer, TrainingManager.Instance.FindActivity("CAT_TR_GYM"));
+		Assert.Equal(new List<int>(running.gains.Values), task["gains"]);
+		Assert.Equal(Time(running.EndTime), task["endDate"]);
+		Assert.Equal("BoxerTraining", UIManager.Instance.CurrentPanel);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	[Fact]
+	public void CollectsAFinishedTraining()
+	{
+		BootWithBoxer();
+		int agility = boxer.GetStat("agility").baseXp, level = boxer.GetTrainingLevel().baseXp;
+		SyncTask("LIGHT_ROPE", DateTime.UtcNow.AddSeconds(-1));
+		TrainingActivityItem row = Row<TrainingActivityItem>(Categories(), i => i.activity.id == "CAT_TR_GYM");
+		Assert.True(row.IsCompleted);
+		Click(row.btnComplete);
+		Assert.True(TestGame.RunUntil(() => TrainingManager.Instance.GetCompletedCount() == 0));
+
+		Assert.Equal(agility + 36, boxer.GetStat("agility").baseXp);
+		Assert.Equal(level + 72, boxer.GetTrainingLevel().baseXp);
+		Assert.Empty(stored.Trainings);
+		Assert.Equal(new[] { "agility", "attack", "defense", "stamina", "strength" }.Select(s => boxer.GetStat(s).baseXp), (List<int>)ServerBoxer["stats.xp"]);
+		Assert.Equal(boxer.GetTrainingLevel().baseXp, ServerBoxer["training.xp"]);
+		Assert.Equal(1, PlayerData.Instance.Stats["CAT_TR_GYM"]);
+		Headless.Step();
+		Assert.False(Row<TrainingActivityItem>(UIManager.Find("main/BoxerTraining").GetComponentInChildren<BasicList>(), i => i.activity.id == "CAT_TR_GYM").IsCompleted);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	[Fact]
+	public void QuickCompletesARunningTraining()
+	{
+		BootWithBoxer();
+		SyncTask("LIGHT_ROPE", DateTime.UtcNow.AddSeconds(140));
+		int gems = stored.Gems;
+		TrainingActivityItem row = Row<TrainingActivityItem>(Categories(), i => i.activity.id == "CAT_TR_GYM");
+		Click(row.btnStart);
+		Headless.Step();
+		Click(UIManager.Find("dialogs/CompleteActivity").GetComponent<CompleteActivityDialog>().btnAction);
+		Assert.True(TestGame.RunUntil(() => row.IsCompleted));
+
+		// Under half the time left: half the quick price of 2 gems.
+		Assert.Equal(gems - 1, stored.Gems);
+		Assert.Equal(stored.Gems, PlayerData.Instance.Credits.Gems);
+		Assert.True(DateTime.ParseExact((string)stored.Trainings.Single()["endDate"], DateTimeUtils.TimeFormat, null) <= DateTime.UtcNow);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	[Fact]
+	public void TheTrainingHintGoesToTheBoxers()
+	{
+		BootWithBoxer();
+		Shorcuts.ShowTrainHint("Train first");
+		Headless.Step();
+		Click(UIManager.Find("dialogs/TrainHint").GetComponent<UIDialog>().btn1);
+		Headless.RunFrames(3);
+
+		Assert.Equal(MainMenu.GetInstance().boxers.name, UIManager.Instance.CurrentPanel);
+		Assert.True(UIManager.Context.GetBool("ShowTrainingArrow"));
+		Assert.False(UIManager.Find("dialogs/TrainHint").activeSelf);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	/// <summary>Starts a minigame from its row and runs until its scene plays it.</summary>
+	MiniGameController StartMinigame(string id)
+	{
+		Click(Activity("CAT_TR_MINI", id).btnStart);
+		MiniGameController game = null;
+		Assert.True(TestGame.RunUntil(() => (game = (MiniGameController)UnityEngine.Object.FindObjectOfType(typeof(MiniGameController))) != null && game.Config != null));
+		return game;
+	}
+
+	J ServerMini(string id)
+	{
+		return (J)stored.Minigames.Single(m => (string)m["cid"] == boxer.id)[id];
+	}
+
+	[Fact]
+	public void PlaysAMinigameAndCollectsItsResults()
+	{
+		BootWithBoxer();
+		int energy = boxer.energy.value, attack = boxer.GetStat("attack").baseXp;
+		MiniGameController game = StartMinigame("LIGHT_MINI_TARGETS");
+		TrainingActivity info = game.Config.gameInfo;
+		Assert.Equal(energy - info.GetEnergyCost(boxer), boxer.energy.value);
+		Assert.Equal(boxer.energy.value, ServerBoxer["energy"]);
+		Assert.NotEqual(Time(DateTime.MinValue), ServerMini(info.id)["started"]);
+
+		// Every target is touched as it shows, until the time is over and the menu shows the results.
+		GameObject results = null;
+		Assert.True(TestGame.RunUntil(() => {
+			Targets target = (Targets)UnityEngine.Object.FindObjectOfType(typeof(Targets));
+			if (target != null)
+				target.SendMessage("OnPress", true);
+			results = UIManager.Instance != null ? UIManager.Find("main/MinigameResults") : null;
+			return results != null && results.activeInHierarchy;
+		}));
+		Headless.Step();
+		Click(results.GetComponent<MinigameResults>().collectButton);
+		Assert.True(TestGame.RunUntil(() => MiniGameManager.Instance.GetMiniStatus(info.id) != null));
+
+		Assert.True(boxer.GetStat("attack").baseXp > attack);
+		Assert.Equal(new[] { "agility", "attack", "defense", "stamina", "strength" }.Select(s => boxer.GetStat(s).baseXp), (List<int>)ServerBoxer["stats.xp"]);
+		Assert.Equal(1, MiniGameManager.Instance.GetMiniStatus(info.id).counter);
+		Assert.Equal(1, ServerMini(info.id)["counter"]);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	[Fact]
+	public void SkipsAMinigameFromItsHud()
+	{
+		BootWithBoxer();
+		MiniGameController game = StartMinigame("LIGHT_MINI_HEAVYBAG");
+		Headless.Step();
+		Click(game.gameHud.GetComponent<Mini_HUD>().btnClose);
+		Assert.True(TestGame.RunUntil(() => BootScene.FirstScreenShown));
+
+		Assert.Equal(1, ServerMini("LIGHT_MINI_HEAVYBAG")["counter"]);
+		Assert.Equal(1, MiniGameManager.Instance.GetMiniStatus("LIGHT_MINI_HEAVYBAG").counter);
+		Assert.False(UIManager.Find("main/MinigameResults").activeSelf);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	[Fact]
+	public void LocksAMinigameForItsWaitAfterItsPlays()
+	{
+		BootWithBoxer();
+		for (int i = 0; i < 3; i++) {
+			Click(StartMinigame("LIGHT_MINI_HEAVYBAG").gameHud.GetComponent<Mini_HUD>().btnClose);
+			Assert.True(TestGame.RunUntil(() => BootScene.FirstScreenShown));
+		}
+
+		Assert.True(MiniGameManager.Instance.GetMiniStatus("LIGHT_MINI_HEAVYBAG").IsLocked());
+		DateTime next = DateTime.ParseExact((string)ServerMini("LIGHT_MINI_HEAVYBAG")["nextAvailableDate"], DateTimeUtils.TimeFormat, null);
+		Assert.InRange((next - DateTime.UtcNow).TotalSeconds, 3590, 3600);
+		// The fourth start asks to skip the wait instead.
+		Click(Activity("CAT_TR_MINI", "LIGHT_MINI_HEAVYBAG").btnStart);
+		Assert.True(UIManager.Find("dialogs/QuickSkipDialog").activeSelf);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	[Fact]
+	public void UnlocksALockedMinigameForGems()
+	{
+		BootWithBoxer();
+		stored.Minigames.Add(new J { ["cid"] = boxer.id, ["LIGHT_MINI_TARGETS"] = new J { ["counter"] = 3, ["nextAvailableDate"] = Time(DateTime.UtcNow.AddMinutes(29)), ["started"] = Time(DateTime.UtcNow) } });
+		AsyncCommand sync = MiniGameManager.Instance.Synchronize();
+		sync.Send();
+		Assert.True(TestGame.RunUntil(() => sync.IsCompleted));
+		Headless.Step();
+		int gems = stored.Gems;
+		Click(Activity("CAT_TR_MINI", "LIGHT_MINI_TARGETS").btnStart);
+		Headless.Step();
+		Click(UIManager.Find("dialogs/QuickSkipDialog").GetComponent<QuickSkipDialog>().btnSkip);
+		Assert.True(TestGame.RunUntil(() => !MiniGameManager.Instance.GetMiniStatus("LIGHT_MINI_TARGETS").IsLocked()));
+
+		// Under half of the hour's wait left: half the quick price of 2 gems.
+		Assert.True(TestGame.RunUntil(() => PlayerData.Instance.Credits.Gems == gems - 1));
+		Assert.Equal(gems - 1, stored.Gems);
+		Assert.Equal(0, ServerMini("LIGHT_MINI_TARGETS")["counter"]);
+		Assert.Equal(0, MiniGameManager.Instance.GetMiniStatus("LIGHT_MINI_TARGETS").counter);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+}
