@@ -23,8 +23,8 @@ public class CharacterBaseMarketplace
 		{
 			return Singleton<GameDatabase>.Instance.BaseCharacters.GetCharactersForTutorial(cat);
 		}
-		List<CharacterBase> list;
-		return _charactersByCategory.TryGetValue(cat, out list) ? list : new List<CharacterBase>();
+		// This throws if the last parse produced no offers in that category.
+		return _charactersByCategory[cat];
 	}
 
 	public void ParseFromJSON(object data)

@@ -196,10 +196,12 @@ public class GameManager : MonoBehaviour
 		sync.AddCommand(BettingManager.Instance.Synchronize());
 		sync.AddCommand(RewardManager.Instance.Syncronize());
 		sync.AddCommand(Placements.Instance.RequestContents());
-		int pending = 3;
+		int pending = 4;
 		sync.OnComplete += (cmd) => pending--;
 		sync.Send();
 		GameDatabase.Instance.ShopDB.Synchronize().OnComplete += (cmd) => pending--;
+		// The market's offers by weight: the market screens read them before they ask for new ones.
+		CharacterManager.Instance.SynchronizeMarket().OnComplete += (cmd) => pending--;
 		TournamentManager.Instance.Status(() => pending--);
 		while (pending > 0)
 			yield return null;

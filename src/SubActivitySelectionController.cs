@@ -314,9 +314,11 @@ public class SubActivitySelectionController : MonoBehaviour
             trainingTask.subActivity.weight_category + trainingTask.subActivity.category);
 
         NGUITools.PlaySound(boughtClip);
-        Analytics.SendValueEvent(Analytics.EventArea.GP, "BOXER_TRAINING", "Buy", currentSelection.subActivity.weight_category, currentSelection.subActivity.category, currentSelection.subActivity.activity_id);
-        // Back runs OnClosing, which clears currentSelection, so it comes after the line above.
+        // Back is called before the analytics line below, which still reads currentSelection, so
+        // OnClosing must not run first or currentSelection would be null.
         UIManager.Instance.Back();
+
+        Analytics.SendValueEvent(Analytics.EventArea.GP, "BOXER_TRAINING", "Buy", currentSelection.subActivity.weight_category, currentSelection.subActivity.category, currentSelection.subActivity.activity_id);
         GameEventsTrigger.TrainingStarted();
     }
 

@@ -235,6 +235,7 @@ public class UIManager : MonoBehaviour
 
     void Show(GameObject view)
     {
+        EndClose(view, false);
         view.SetActive(true);
         view.SendMessage("RefreshContents", SendMessageOptions.DontRequireReceiver);
     }
@@ -315,16 +316,20 @@ public class UIManager : MonoBehaviour
 
     /// <summary>
     /// Closes the top screen and the ones under it, then shows the screen below again. The pane's
-    /// first screen stays: TutorActionDialog reads the top as soon as the main page is up.
+    /// first screen stays: TutorActionDialog reads the top as soon as the main page is up. The
+    /// leaving screen gets OnClosing on the next frame, as a closing popup does: callers such as
+    /// SubActivitySelectionController still read their selection after calling Back.
     /// </summary>
     public void Back(int screens = 1)
     {
         screens = Mathf.Min(screens, menuStack.Count - 1);
         if (screens <= 0)
             return;
-        Hide(menuStack.GetTop());
+        GameObject top = menuStack.GetTop();
         menuStack.RemoveRange(menuStack.Count - screens, screens);
         Show(menuStack.GetTop());
+        closing.Add(top);
+        StartCoroutine(CloseLater(top, false));
     }
 
     /// <summary>

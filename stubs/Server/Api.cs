@@ -39,6 +39,32 @@ namespace GameServer
 			int v;
 			return int.TryParse(this[key], NumberStyles.Integer, CultureInfo.InvariantCulture, out v) ? v : 0;
 		}
+
+		/// <summary>
+		/// Charges cost.coins / cost.gems and the boxer's energy (regained first at ENERGYRATE seconds a point up to
+		/// ENERGYMAX, as the client does): error 91 without the energy, 90 without the currency.
+		/// </summary>
+		public void Pay(J boxer = null, int energy = 0)
+		{
+			if (boxer == null)
+			{
+				P.Pay(Int("cost.coins"), Int("cost.gems"));
+				return;
+			}
+			long now = (long)Math.Ceiling((DateTime.UtcNow - new DateTime(2001, 1, 1)).TotalSeconds), start = Convert.ToInt64(boxer.GetValueOrDefault("regenStart"));
+			int rate = Store.Config("ENERGYRATE"), max = Store.Config("ENERGYMAX"), value = Convert.ToInt32(boxer.GetValueOrDefault("energy"));
+			if (start > 0)
+			{
+				long n = (now - start) / rate;
+				value = (int)Math.Min(max, value + n);
+				start = value >= max ? 0 : start + n * rate;
+			}
+			if (value < energy)
+				throw new Fail(500, 91);
+			P.Pay(Int("cost.coins"), Int("cost.gems"));
+			boxer["energy"] = value - energy;
+			boxer["regenStart"] = value - energy < max && start == 0 ? now : start;
+		}
 	}
 
 	public static class Api

@@ -1,6 +1,5 @@
 // Stand-in for the game's server: betting (a set of matches between boxers made from the CharacterShop
 // templates, the bet on one of them, the result the client's match reports, the gain by the quotes).
-using System.Globalization;
 using System.Text.Json;
 
 namespace GameServer
@@ -20,7 +19,7 @@ namespace GameServer
 				// GameFeature.BETTING is bit 0 of the locks the client unlocks through /me/locks.
 				if ((p.Locks & 1) == 0 || m == null || (bool)m["played"] || p.Bet != null)
 					throw new Fail(500);
-				Pay(p, r.Int("cost.coins"), r.Int("cost.gems"));
+				r.Pay();
 				p.Bet = new J
 				{
 					["match_id"] = m["match_id"], ["match_seed"] = Random.Shared.Next(1, int.MaxValue),
@@ -51,23 +50,23 @@ namespace GameServer
 					throw new Fail(500);
 				int gain = (int)b["gain"];
 				p.Coins += gain;
-				Count(p, "totalBetting", 1);
-				Count(p, "totalBettingWins", gain > 0 ? 1 : 0);
-				Count(p, "totalBetSkipped", (bool)b["match_skip"] ? 1 : 0);
+				p.Count("totalBetting", 1);
+				p.Count("totalBettingWins", gain > 0 ? 1 : 0);
+				p.Count("totalBetSkipped", (bool)b["match_skip"] ? 1 : 0);
 				p.Bet = null;
 				Matches(p).First(x => Equals(x["match_id"], b["match_id"]))["played"] = true;
 				int done = Matches(p).Count(x => (bool)x["played"]);
 				if (done == SetSize)
 				{
-					p.Betting["completed"] = Time(DateTime.UtcNow);
-					p.Betting["unlock_date"] = Time(DateTime.UtcNow.AddHours(WaitHours));
+					p.Betting["completed"] = Store.Time(DateTime.UtcNow);
+					p.Betting["unlock_date"] = Store.Time(DateTime.UtcNow.AddHours(WaitHours));
 				}
 				return new J { ["num_completed"] = done, ["completed"] = p.Betting["completed"], ["unlock_date"] = p.Betting["unlock_date"], ["results"] = Result(b) };
 			});
 			// A new set before the wait is over, for the gems of QuickSkipBetting.
 			app.Post("/betting/unlock", r =>
 			{
-				Pay(r.P, r.Int("cost.coins"), r.Int("cost.gems"));
+				r.Pay();
 				r.P.Betting = NewSet();
 				return new J { ["data"] = r.P.Betting };
 			});
@@ -75,14 +74,14 @@ namespace GameServer
 			app.Get("/betting/new", r =>
 			{
 				J s = Set(r.P);
-				if (Matches(r.P).All(x => (bool)x["played"]) && Parse(s["unlock_date"]) <= DateTime.UtcNow)
+				if (Matches(r.P).All(x => (bool)x["played"]) && Store.Date(s["unlock_date"]) <= DateTime.UtcNow)
 					r.P.Betting = NewSet();
 				return new J { ["data"] = r.P.Betting };
 			});
 			app.Post("/betting/reduce", r =>
 			{
 				foreach (string k in new[] { "completed", "unlock_date" })
-					r.P.Betting[k] = Time(Parse(r.P.Betting[k]).AddSeconds(-r.Int("reduce_time")));
+					r.P.Betting[k] = Store.Time(Store.Date(r.P.Betting[k]).AddSeconds(-r.Int("reduce_time")));
 				return null;
 			});
 		}
@@ -97,19 +96,6 @@ namespace GameServer
 			return (List<J>)Set(p)["matches"];
 		}
 
-		static void Pay(Player p, int coins, int gems)
-		{
-			if (p.Coins < coins || p.Gems < gems)
-				throw new Fail(500, 90);
-			p.Coins -= coins;
-			p.Gems -= gems;
-		}
-
-		static void Count(Player p, string stat, int n)
-		{
-			p.Stats[stat] = p.Stats.GetValueOrDefault(stat) + n;
-		}
-
 		static string Id(object boxer)
 		{
 			return (string)((J)boxer)["id"];
@@ -120,23 +106,13 @@ namespace GameServer
 			return new J { ["match_id"] = b["match_id"], ["winner"] = b["winner"], ["gain"] = b["gain"] };
 		}
 
-		static string Time(DateTime t)
-		{
-			return t.ToString("yyyy/M/d HH:mm:ss", CultureInfo.InvariantCulture);
-		}
-
-		static DateTime Parse(object t)
-		{
-			return DateTime.ParseExact((string)t, "yyyy/M/d HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
-		}
-
 		/// <summary>
 		/// One match per weight: two boxers from the weight's shop templates (not the tutorial ones), their
 		/// stats varied by up to 25%; each quote pays back 90% of the odds from the boxers' stat shares.
 		/// </summary>
 		static J NewSet()
 		{
-			string[] names = System.IO.File.ReadAllLines(System.IO.Path.Combine(Store.DataDir, "..", "names.txt")).Where(l => l.Contains(';')).ToArray();
+			string[] names = Store.Names();
 			List<J> matches = new List<J>();
 			foreach (var weight in Store.Table("CharacterShop").Where(t => t["flag"] != "TUTORIAL").GroupBy(t => t["weight"]).Take(SetSize))
 			{
@@ -149,7 +125,7 @@ namespace GameServer
 					["quote1"] = Quote(s1, s2), ["quote2"] = Quote(s2, s1),
 				});
 			}
-			return new J { ["matches"] = matches, ["completed"] = Time(DateTime.UtcNow), ["unlock_date"] = Time(DateTime.UtcNow) };
+			return new J { ["matches"] = matches, ["completed"] = Store.Time(DateTime.UtcNow), ["unlock_date"] = Store.Time(DateTime.UtcNow) };
 		}
 
 		static float Quote(float own, float other)
@@ -157,23 +133,14 @@ namespace GameServer
 			return MathF.Max(1.05f, MathF.Round(0.9f * (own + other) / own, 2));
 		}
 
-		/// <summary>A boxer as the client's Character.FromJSON reads it.</summary>
+		/// <summary>A boxer of the template with a name of the list, no energy, its stats varied by up to 25%.</summary>
 		static J Boxer(Row t, string[] names)
 		{
 			string[] n = names[Random.Shared.Next(names.Length)].Split(';');
-			string[] stats = { "agility", "attack", "defense", "stamina", "strength" };
-			return new J
-			{
-				["id"] = "bet_" + Guid.NewGuid().ToString("N"), ["name"] = n[Random.Shared.Next(2)], ["alias"] = n[2], ["weight"] = t["weight"],
-				["nation"] = Store.Table("Nations")[0]["id"], ["genCode"] = t["code"], ["max_items_slot"] = 1, ["energy"] = 0,
-				["level.xp"] = Store.Int(t, "level"), ["training.xp"] = 0,
-				["stats.name"] = stats.ToList(), ["stats.xp"] = stats.Select(s => Store.Int(t, "stats." + s) * Random.Shared.Next(75, 126) / 100).ToList(),
-				["career"] = new J
-				{
-					["totalWins"] = 0, ["totalLosses"] = 0, ["totalWinsKO"] = 0, ["totalLossesKO"] = 0, ["totalRounds"] = 0,
-					["totalCoins"] = 0, ["totalGems"] = 0, ["tournamentWins"] = 0, ["belts"] = new List<object>(),
-				},
-			};
+			J b = Gym.Template(t, "bet_" + Guid.NewGuid().ToString("N"), n[Random.Shared.Next(2)], n[2]);
+			b["energy"] = 0;
+			b["stats.xp"] = ((List<int>)b["stats.xp"]).Select(x => x * Random.Shared.Next(75, 126) / 100).ToList();
+			return b;
 		}
 	}
 }

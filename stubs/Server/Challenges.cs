@@ -5,7 +5,6 @@
 // Each boxer's set and running challenge are kept in the /challenges/matches/running shape; costs, match
 // stats, XP, belts and the prize are applied to the player and the boxer as the client applies them.
 using System.Globalization;
-using System.IO;
 using System.Text.Json;
 
 namespace GameServer
@@ -13,7 +12,7 @@ namespace GameServer
 	static class Challenges
 	{
 		const int ACTIVE = 0x1, PROGRESS = 0x2, LOST = 0x4, WON = 0x10, NEW = 0x20;
-		const string TimeFormat = "yyyy/M/d HH:mm:ss", TUTORIAL = "TUTORIAL";
+		const string TUTORIAL = "TUTORIAL";
 		static readonly Random rng = new Random();
 
 		public static void Map(WebApplication app)
@@ -43,12 +42,9 @@ namespace GameServer
 			app.Post("/challenges/arena/start", r =>
 			{
 				J set = Set(r), c = Challenge(r), boxer = Boxer(r);
-				if (c.ContainsKey("unlock_date") && Time((string)c["unlock_date"]) > DateTime.UtcNow)
+				if (c.ContainsKey("unlock_date") && Store.Date(c["unlock_date"]) > DateTime.UtcNow)
 					throw new Fail(1);
-				int energy = (int)((J)Data(c)["cost"])["energy"];
-				SpendEnergy(new J(boxer), energy);
-				Pay(r);
-				SpendEnergy(boxer, energy);
+				r.Pay(boxer, (int)((J)Data(c)["cost"])["energy"]);
 				Start(set, c);
 				return Status(c);
 			});
@@ -75,11 +71,11 @@ namespace GameServer
 					Add(career, k, 1);
 				Add(career, "totalRounds", rounds);
 				Add(career, won ? "totalWinsKO" : "totalLossesKO", ko ? 1 : 0);
-				Count(r.P, "totalMatchArena", 1);
-				Count(r.P, won ? "totalWins" : "totalLosses", 1);
-				Count(r.P, won ? "totalWinsKO" : "totalLossesKO", ko ? 1 : 0);
-				Count(r.P, "totalArenaWins", won ? 1 : 0);
-				Count(r.P, "totalRounds", rounds);
+				r.P.Count("totalMatchArena", 1);
+				r.P.Count(won ? "totalWins" : "totalLosses", 1);
+				r.P.Count(won ? "totalWinsKO" : "totalLossesKO", ko ? 1 : 0);
+				r.P.Count("totalArenaWins", won ? 1 : 0);
+				r.P.Count("totalRounds", rounds);
 				Status(c)["next_match"] = next;
 				c["bits"] = ACTIVE | (won ? 0 : LOST) | (last ? WON : 0);
 				return new J { ["challenge_lost"] = !won, ["challenge_won"] = last, ["next_match"] = next };
@@ -105,8 +101,8 @@ namespace GameServer
 					belts.Add(belt["id"]);
 					career["belts"] = belts;
 					boxer["max_items_slot"] = Math.Min(4, Convert.ToInt32(boxer["max_items_slot"]) + Store.Int(belt, "inc_slot"));
-					Count(p, "totalBelts", 1);
-					Count(p, "total" + (belt["id"].EndsWith("GOLD") ? "Gold" : belt["id"].EndsWith("SILVER") ? "Silver" : "Bronze") + weight, 1);
+					p.Count("totalBelts", 1);
+					p.Count("total" + (belt["id"].EndsWith("GOLD") ? "Gold" : belt["id"].EndsWith("SILVER") ? "Silver" : "Bronze") + weight, 1);
 				}
 				if (((int)c["bits"] & WON) != 0)
 				{
@@ -116,17 +112,17 @@ namespace GameServer
 					p.Gems += gems;
 					Add(career, "totalCoins", coins);
 					Add(career, "totalGems", gems);
-					Count(p, "totalCoins", coins);
-					Count(p, "totalGems", gems);
+					p.Count("totalCoins", coins);
+					p.Count("totalGems", gems);
 				}
 				int score = results.Sum(m => m.GetProperty("matchScore").GetInt32());
-				Count(p, "GLOBAL", score, p.Scores);
-				Count(p, weight, score, p.Scores);
+				p.Count("GLOBAL", score, p.Scores);
+				p.Count(weight, score, p.Scores);
 				set["current"] = "";
 				Reset(c, boxer, NEW);
 				DateTime now = DateTime.UtcNow;
-				c["unlock_start"] = Time(now);
-				c["unlock_date"] = Time(now.AddSeconds((int)d["recovery_time"]));
+				c["unlock_start"] = Store.Time(now);
+				c["unlock_date"] = Store.Time(now.AddSeconds((int)d["recovery_time"]));
 				return new J
 				{
 					["scores"] = new J { ["GLOBAL"] = p.Scores["GLOBAL"], [weight] = p.Scores[weight] }, ["earn_belts"] = earnedBelts,
@@ -137,14 +133,14 @@ namespace GameServer
 			{
 				J c = Challenge(r);
 				int i = r.Int("match_id");
-				Pay(r);
+				r.Pay();
 				((bool[])Status(c)["rematch"])[i] = false;
 				return new J { ["data"] = ((List<string>)c["fights"])[i] = Opponent(c, Boxer(r), i) };
 			});
 			app.Post("/challenges/arena/quick_unlock", r =>
 			{
 				J c = Challenge(r);
-				Pay(r);
+				r.Pay();
 				c.Remove("unlock_date");
 				c.Remove("unlock_start");
 				return null;
@@ -155,7 +151,7 @@ namespace GameServer
 				J c = Challenge(r);
 				foreach (string k in new[] { "unlock_date", "unlock_start" })
 					if (c.ContainsKey(k))
-						c[k] = Time(Time((string)c[k]).AddSeconds(-r.Int("reduce_time")));
+						c[k] = Store.Time(Store.Date(c[k]).AddSeconds(-r.Int("reduce_time")));
 				return null;
 			});
 		}
@@ -172,7 +168,7 @@ namespace GameServer
 
 		static J Boxer(Req r)
 		{
-			return r.P.Boxers.FirstOrDefault(b => (string)b["id"] == r["character_id"]) ?? throw new Fail(1);
+			return r.P.Boxer(r["character_id"]) ?? throw new Fail(1);
 		}
 
 		static List<J> List(J set) { return (List<J>)set["challenges"]; }
@@ -238,7 +234,7 @@ namespace GameServer
 					["cost"] = new J
 					{
 						["coins"] = Store.Int(t, "cost.coins"), ["gems"] = Store.Int(t, "cost.gems"),
-						["energy"] = Math.Min((int)(Store.Int(t, "cost.energy") * factor("cost.energy")), Config("CAP_COST_ENERGY_CHALLENGE")),
+						["energy"] = Math.Min((int)(Store.Int(t, "cost.energy") * factor("cost.energy")), Store.Config("CAP_COST_ENERGY_CHALLENGE")),
 					},
 					["prizes"] = new List<J> { new J { ["coins"] = coins, ["gems"] = (int)(Store.Int(t, "prizes.gems") * factor("prizes.gems1")) } },
 					["recovery_time"] = (int)(Store.Int(t, "recovery_time") * factor("recovery_time")),
@@ -279,58 +275,9 @@ namespace GameServer
 			return JsonSerializer.Serialize(o);
 		}
 
-		/// <summary>The boxer's energy caught up with its regeneration (a point each ENERGYRATE seconds up to ENERGYMAX) less cost; error 91 if short.</summary>
-		static void SpendEnergy(J boxer, int cost)
-		{
-			int max = Config("ENERGYMAX"), rate = Config("ENERGYRATE"), e = Convert.ToInt32(boxer.GetValueOrDefault("energy"));
-			long now = (long)Math.Ceiling((DateTime.UtcNow - new DateTime(2001, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds);
-			long start = Convert.ToInt64(boxer.GetValueOrDefault("regenStart"));
-			if (start > 0)
-			{
-				long k = (now - start) / rate;
-				e = (int)Math.Min(max, e + k);
-				start = e < max ? start + k * rate : 0;
-			}
-			if (e < cost)
-				throw new Fail(500, 91);
-			boxer["energy"] = e - cost;
-			boxer["regenStart"] = e - cost >= max ? 0 : start > 0 ? start : now;
-		}
-
-		/// <summary>Charges the cost.coins/cost.gems sent; error 90 when the balance is short.</summary>
-		static void Pay(Req r)
-		{
-			int coins = r.Int("cost.coins"), gems = r.Int("cost.gems");
-			if (coins > r.P.Coins || gems > r.P.Gems)
-				throw new Fail(500, 90);
-			r.P.Coins -= coins;
-			r.P.Gems -= gems;
-		}
-
 		static void Add(J j, string key, int n)
 		{
 			j[key] = Convert.ToInt32(j.GetValueOrDefault(key)) + n;
-		}
-
-		static void Count(Player p, string key, int n, Counts counts = null)
-		{
-			counts = counts ?? p.Stats;
-			counts[key] = counts.GetValueOrDefault(key) + n;
-		}
-
-		static int Config(string key)
-		{
-			return int.Parse(File.ReadLines(Path.Combine(Store.DataDir, "GameConfiguration.txt")).First(l => l.StartsWith(key + ",")).Split(',')[1]);
-		}
-
-		static string Time(DateTime t)
-		{
-			return t.ToString(TimeFormat, CultureInfo.InvariantCulture);
-		}
-
-		static DateTime Time(string t)
-		{
-			return DateTime.ParseExact(t, TimeFormat, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
 		}
 	}
 }

@@ -1,6 +1,4 @@
 // Stand-in for the game's server: the item shop, the coin packs and the app-store credits.
-using System.IO;
-
 namespace GameServer
 {
 	static class Shop
@@ -15,14 +13,14 @@ namespace GameServer
 			{
 				string id = r["id"], kind = r["kind"];
 				Row item = Store.Table("Items").FirstOrDefault(row => row["weight_category"] + "_" + row["id"] == id);
-				J boxer = r.P.Boxers.FirstOrDefault(b => b["id"].ToString() == r["character_id"]);
+				J boxer = r.P.Boxer(r["character_id"]);
 				int stock = Store.Stocks.GetValueOrDefault(id, -1);
 				if (item == null || stock == 0 || boxer == null && kind != "visual")
 					throw new Fail(2003);
-				Charge(r);
+				r.Pay();
 				int value = Store.Int(item, "action1value.0");
 				if (kind == "energy")
-					boxer["energy"] = Convert.ToInt32(boxer.GetValueOrDefault("energy") ?? 0) + value * Config("ENERGYMAX") / 100;
+					boxer["energy"] = Convert.ToInt32(boxer.GetValueOrDefault("energy") ?? 0) + value * Store.Config("ENERGYMAX") / 100;
 				else if (kind == "boosts")
 				{
 					J boosts = boxer.GetValueOrDefault("training_boosts") as J ?? new J();
@@ -46,28 +44,12 @@ namespace GameServer
 			app.Post("/shop/packs/coins/{packId}", r =>
 			{
 				Row pack = Store.Table("CreditsShop").FirstOrDefault(row => row["id"] == r["packId"] && row["type"] == "coins") ?? throw new Fail(2003);
-				Charge(r);
+				r.Pay();
 				r.P.Coins += Store.Int(pack, "quantity");
 				return null;
 			});
 			// Gems bought with money need the app store's receipt, and no store answers here: nothing is credited.
 			app.Post("/me/credits/purchase/{sku}", r => throw new Fail(2003));
-		}
-
-		/// <summary>Takes what the client says it pays (cost.coins, cost.gems); error 90 when the balance is short.</summary>
-		public static void Charge(Req r)
-		{
-			int coins = r.Int("cost.coins"), gems = r.Int("cost.gems");
-			if (coins > r.P.Coins || gems > r.P.Gems)
-				throw new Fail(500, 90);
-			r.P.Coins -= coins;
-			r.P.Gems -= gems;
-		}
-
-		/// <summary>A number of the game's configuration (GameConfiguration rows KEY,VALUE).</summary>
-		static int Config(string key)
-		{
-			return int.Parse(File.ReadAllLines(Path.Combine(Store.DataDir, "GameConfiguration.txt")).First(l => l.StartsWith(key + ",")).Split(',')[1]);
 		}
 	}
 }

@@ -1,5 +1,6 @@
 // Stand-in for the game's server: the players kept in memory, and the game's own tables it reads.
 global using Row = System.Collections.Generic.Dictionary<string, string>;
+using System.Globalization;
 using System.IO;
 
 namespace GameServer
@@ -28,11 +29,40 @@ namespace GameServer
 		{
 			return new J { ["user_id"] = Id, ["nonce"] = Nonce, ["name"] = Name, ["fbUserId"] = FbUserId, ["friend_id"] = FriendId, ["segments"] = new List<string>() };
 		}
+
+		/// <summary>One of the player's boxers by id; null when he has none such.</summary>
+		public J Boxer(object id)
+		{
+			return Boxers.FirstOrDefault(b => (string)b["id"] == (string)id);
+		}
+
+		/// <summary>The boxers another player sees in his gym: those not on sale.</summary>
+		public List<J> Gym()
+		{
+			return Boxers.Where(b => !(b.GetValueOrDefault("on_sale") is true)).ToList();
+		}
+
+		/// <summary>Takes coins and gems from the balance; error 90 when it is short.</summary>
+		public void Pay(int coins, int gems)
+		{
+			if (coins > Coins || gems > Gems)
+				throw new Fail(500, 90);
+			Coins -= coins;
+			Gems -= gems;
+		}
+
+		/// <summary>Adds n to a count of the player (his stats unless counts is given).</summary>
+		public void Count(string key, int n, Counts counts = null)
+		{
+			counts = counts ?? Stats;
+			counts[key] = counts.GetValueOrDefault(key) + n;
+		}
 	}
 
 	public static class Store
 	{
 		public const int StartCoins = 2000, StartGems = 20;
+		const string TimeFormat = "yyyy/M/d HH:mm:ss";
 		public static readonly object Sync = new object();
 		public static readonly Dictionary<ulong, Player> Players = new Dictionary<ulong, Player>();
 		static readonly Dictionary<string, Player> sessions = new Dictionary<string, Player>();
@@ -75,6 +105,29 @@ namespace GameServer
 		{
 			int v;
 			return int.TryParse(row.GetValueOrDefault(col), out v) ? v : 0;
+		}
+
+		/// <summary>A number of the game's configuration (GameConfiguration rows KEY,VALUE).</summary>
+		public static int Config(string key)
+		{
+			return int.Parse(File.ReadLines(Path.Combine(DataDir, "GameConfiguration.txt")).First(l => l.StartsWith(key + ",")).Split(',')[1]);
+		}
+
+		/// <summary>The lines "first;second;alias" of names.txt beside the Data tables.</summary>
+		public static string[] Names()
+		{
+			return File.ReadAllLines(Path.Combine(DataDir, "..", "names.txt")).Where(l => l.Contains(';')).ToArray();
+		}
+
+		/// <summary>A date as the client writes and reads them (UTC).</summary>
+		public static string Time(DateTime t)
+		{
+			return t.ToString(TimeFormat, CultureInfo.InvariantCulture);
+		}
+
+		public static DateTime Date(object t)
+		{
+			return DateTime.ParseExact((string)t, TimeFormat, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
 		}
 
 		/// <summary>A new player (id 0 = next free id) with the starting balance and no boxers.</summary>

@@ -55,11 +55,6 @@ namespace GameServer
 			return File.ReadLines(Path.Combine(Store.DataDir, "TournamentTiers.txt")).Skip(1).Where(l => l.Trim().Length > 0).Select(l => l.Split(',')[0].Trim()).ToList();
 		}
 
-		static string Time(DateTime t)
-		{
-			return t.ToString("yyyy/M/d HH:mm:ss", CultureInfo.InvariantCulture);
-		}
-
 		/// <summary>The players with a score in tab, best first.</summary>
 		static List<Player> Ranked(string tab)
 		{
@@ -77,7 +72,7 @@ namespace GameServer
 			Row mod = Store.Table("ChallengesMod_TOURNAMENT").First(m => m["id"] == p.Tier);
 			Func<string, double> x = col => double.Parse(mod[col], CultureInfo.InvariantCulture);
 			p.Rivals = Store.Players.Values.Where(o => o != p && (o.Tier ?? tiers[0]) == p.Tier).Take(Size - 1).Select(o => (o, o.Bot ? 0 : o.Scores.GetValueOrDefault("GLOBAL"))).ToList();
-			string[] names = File.ReadAllLines(Path.Combine(Store.DataDir, "..", "names.txt")).Where(l => l.Contains(';')).ToArray();
+			string[] names = Store.Names();
 			List<Row> boxers = Store.Table("CharacterShop").Where(b => b["flag"] == "").ToList();
 			while (p.Rivals.Count < Size - 1)
 			{
@@ -96,7 +91,7 @@ namespace GameServer
 			p.TournamentEnd = now + Length;
 			p.Tournament = new J
 			{
-				["tier"] = p.Tier, ["startDate"] = Time(now), ["endDate"] = Time(p.TournamentEnd), ["finalGroup"] = -1, ["bits"] = 1,
+				["tier"] = p.Tier, ["startDate"] = Store.Time(now), ["endDate"] = Store.Time(p.TournamentEnd), ["finalGroup"] = -1, ["bits"] = 1,
 				["groups"] = groups.Select(g => new J
 				{
 					["ID"] = g.Id, ["RankMin"] = g.Min, ["RankMax"] = g.Max, ["PromoteNext"] = g.Up && p.Tier != tiers[^1], ["DegradePrev"] = g.Down && p.Tier != tiers[0],
@@ -111,15 +106,11 @@ namespace GameServer
 		/// <summary>A computer-made player's boxer, from a catalogue template.</summary>
 		static J Boxer(Player bot, Row t, string name, string alias)
 		{
-			string[] stats = { "agility", "attack", "defense", "stamina", "strength" };
-			J career = new[] { "totalWins", "totalLosses", "totalWinsKO", "totalLossesKO", "totalRounds", "totalCoins", "totalGems", "tournamentWins" }.ToDictionary(k => k, k => (object)0);
-			career["belts"] = new List<string>();
-			return new J
-			{
-				["id"] = "B" + bot.Id, ["name"] = name, ["alias"] = alias, ["weight"] = t["weight"], ["nation"] = Store.Table("Nations")[0]["id"], ["user"] = bot.Id.ToString(),
-				["user_name"] = bot.Name, ["genCode"] = t["code"], ["created"] = Time(DateTime.UtcNow), ["max_items_slot"] = 1, ["level.xp"] = Store.Int(t, "level"),
-				["training.xp"] = 0, ["stats.name"] = stats, ["stats.xp"] = stats.Select(s => Store.Int(t, "stats." + s)).ToList(), ["career"] = career,
-			};
+			J b = Gym.Template(t, "B" + bot.Id, name, alias);
+			b["user"] = bot.Id.ToString();
+			b["user_name"] = bot.Name;
+			b["created"] = Store.Time(DateTime.UtcNow);
+			return b;
 		}
 
 		/// <summary>The player's tournament with its standings; at the end it is completed (bits 2) and the standings stay.</summary>
@@ -163,7 +154,7 @@ namespace GameServer
 			p.Coins += coins;
 			p.Gems += gems;
 			if (FinalGroup(p) == 0)
-				p.Trophies[p.Tier] = p.Trophies.GetValueOrDefault(p.Tier) + 1;
+				p.Count(p.Tier, 1, p.Trophies);
 			p.TierCondition = (bool)g["PromoteNext"] ? 0 : (bool)g["DegradePrev"] ? 1 : 2;
 			p.Tier = tiers[tier + (p.TierCondition == 0 ? 1 : p.TierCondition == 1 ? -1 : 0)];
 			if (p.TierCondition == 1)

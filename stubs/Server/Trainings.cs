@@ -1,15 +1,10 @@
 // Stand-in for the game's server: trainings and minigames.
 using System.Collections;
-using System.Globalization;
-using System.IO;
 
 namespace GameServer
 {
 	static class Trainings
 	{
-		const string TimeFormat = "yyyy/M/d HH:mm:ss";
-		static readonly DateTime RefDate = new DateTime(2001, 1, 1);
-
 		public static void Map(WebApplication app)
 		{
 			app.Get("/trainings/status", r => r.P.Trainings);
@@ -20,28 +15,28 @@ namespace GameServer
 			app.Post("/trainings/{trainingId}/{characterId}/start", r =>
 			{
 				string id = r["trainingId"];
-				J boxer = Boxer(r.P, r["characterId"]);
+				J boxer = r.P.Boxer(r["characterId"]) ?? throw new Fail(500);
 				Row row = Store.Table("Training").First(t => t["weight_category"] + "_" + t["id"] == id);
 				Row mult = Multipliers(boxer);
-				Charge(r, boxer, Math.Min(Store.Int(row, "costs.energy") * Store.Int(mult, boxer["weight"] + ".energy") / 100, Config("CAP_COST_ENERGY_CHALLENGE")));
+				r.Pay(boxer, Math.Min(Store.Int(row, "costs.energy") * Store.Int(mult, boxer["weight"] + ".energy") / 100, Store.Config("CAP_COST_ENERGY_CHALLENGE")));
 				List<string> stats = row.Keys.Where(k => k.StartsWith("gains.") && row[k] != "").Select(k => k.Substring(6)).ToList();
 				J boost = TakeBoost(boxer, id);
 				DateTime now = DateTime.UtcNow, end = now.AddSeconds(Store.Int(row, "duration"));
 				r.P.Trainings.Add(new J
 				{
-					["subActivity"] = id, ["cid"] = r["characterId"], ["startDate"] = Time(now), ["endDate"] = Time(end), ["stats"] = stats,
+					["subActivity"] = id, ["cid"] = r["characterId"], ["startDate"] = Store.Time(now), ["endDate"] = Store.Time(end), ["stats"] = stats,
 					["gains"] = stats.Select(s => Store.Int(row, "gains." + s) * Store.Int(mult, boxer["weight"] + ".gain") / 100).ToList(),
 					["boosts"] = stats.Select(s => Convert.ToInt32(boost.GetValueOrDefault(s, 0))).ToList(),
 				});
-				return new J { ["endDate"] = Time(end) };
+				return new J { ["endDate"] = Store.Time(end) };
 			});
 			app.Post("/trainings/{trainingId}/{characterId}/quick", r =>
 			{
 				J task = Task(r);
-				if (Parse(task["endDate"]) > DateTime.UtcNow)
+				if (Store.Date(task["endDate"]) > DateTime.UtcNow)
 				{
-					Charge(r, null, 0);
-					task["endDate"] = Time(DateTime.UtcNow);
+					r.Pay();
+					task["endDate"] = Store.Time(DateTime.UtcNow);
 				}
 				return null;
 			});
@@ -49,9 +44,9 @@ namespace GameServer
 			app.Post("/trainings/{trainingId}/{characterId}/consume", r =>
 			{
 				J task = Task(r);
-				if (Parse(task["endDate"]) > DateTime.UtcNow)
+				if (Store.Date(task["endDate"]) > DateTime.UtcNow)
 					throw new Fail(500);
-				J boxer = Boxer(r.P, r["characterId"]);
+				J boxer = r.P.Boxer(r["characterId"]) ?? throw new Fail(500);
 				List<string> stats = (List<string>)task["stats"];
 				for (int i = 0; i < stats.Count; i++)
 					EarnXp(boxer, stats[i], ((List<int>)task["gains"])[i] * (100 + ((List<int>)task["boosts"])[i]) / 100);
@@ -61,18 +56,18 @@ namespace GameServer
 
 			app.Post("/minigames/{trainingId}/start", r =>
 			{
-				J boxer = Boxer(r.P, r["character"]);
+				J boxer = r.P.Boxer(r["character"]) ?? throw new Fail(500);
 				J mini = Mini(r);
-				if (Parse(mini["nextAvailableDate"]) > DateTime.UtcNow)
+				if (Store.Date(mini["nextAvailableDate"]) > DateTime.UtcNow)
 					throw new Fail(500);
-				Charge(r, boxer, r.Int("cost.energy"));
-				mini["started"] = Time(DateTime.UtcNow);
+				r.Pay(boxer, r.Int("cost.energy"));
+				mini["started"] = Store.Time(DateTime.UtcNow);
 				return null;
 			});
 			// stats: "stat,xp,stat,xp..." earned by the play, before the boxer's boost for the minigame (used up here).
 			app.Post("/minigames/{trainingId}/completed", r =>
 			{
-				J boxer = Boxer(r.P, r["character"]);
+				J boxer = r.P.Boxer(r["character"]) ?? throw new Fail(500);
 				J boost = TakeBoost(boxer, r["trainingId"]);
 				string[] f = r["stats"].Split(',', StringSplitOptions.RemoveEmptyEntries);
 				for (int i = 0; i + 1 < f.Length; i += 2)
@@ -88,41 +83,18 @@ namespace GameServer
 			app.Post("/minigames/{trainingId}/unlock", r =>
 			{
 				J mini = Mini(r);
-				Charge(r, null, 0);
+				r.Pay();
 				mini["counter"] = 0;
-				mini["nextAvailableDate"] = Time(DateTime.MinValue);
+				mini["nextAvailableDate"] = Store.Time(DateTime.MinValue);
 				return null;
 			});
 			// A rewarded video shortens the wait by reduce_time seconds.
 			app.Post("/minigames/{trainingId}/reduce", r =>
 			{
 				J mini = Mini(r);
-				mini["nextAvailableDate"] = Time(Parse(mini["nextAvailableDate"]).AddSeconds(-r.Int("reduce_time")));
+				mini["nextAvailableDate"] = Store.Time(Store.Date(mini["nextAvailableDate"]).AddSeconds(-r.Int("reduce_time")));
 				return null;
 			});
-		}
-
-		static string Time(DateTime t)
-		{
-			return t.ToString(TimeFormat, CultureInfo.InvariantCulture);
-		}
-
-		static DateTime Parse(object t)
-		{
-			return DateTime.ParseExact((string)t, TimeFormat, CultureInfo.InvariantCulture);
-		}
-
-		static int Config(string key)
-		{
-			return int.Parse(File.ReadLines(Path.Combine(Store.DataDir, "GameConfiguration.txt")).First(l => l.StartsWith(key + ",")).Split(',')[1]);
-		}
-
-		static J Boxer(Player p, string id)
-		{
-			J b = p.Boxers.FirstOrDefault(x => Convert.ToString(x["id"]) == id);
-			if (b == null)
-				throw new Fail(500);
-			return b;
 		}
 
 		static J Task(Req r)
@@ -165,36 +137,6 @@ namespace GameServer
 			boxer["training.xp"] = Math.Min(Convert.ToInt32(boxer.GetValueOrDefault("training.xp", 0)) + now - old, Store.Int(last, "training_level"));
 		}
 
-		/// <summary>
-		/// Charges cost.coins / cost.gems and the energy (regained first at ENERGYRATE seconds a point, as the client does):
-		/// error 91 without the energy, 90 without the currency.
-		/// </summary>
-		static void Charge(Req r, J boxer, int energy)
-		{
-			int coins = r.Int("cost.coins"), gems = r.Int("cost.gems");
-			if (boxer != null)
-			{
-				long now = (long)Math.Ceiling((DateTime.UtcNow - RefDate).TotalSeconds), start = Convert.ToInt64(boxer.GetValueOrDefault("regenStart", 0L));
-				int rate = Config("ENERGYRATE"), max = Config("ENERGYMAX"), value = Convert.ToInt32(boxer.GetValueOrDefault("energy", 0));
-				if (start > 0)
-				{
-					long n = (now - start) / rate;
-					value = (int)Math.Min(max, value + n);
-					start = value >= max ? 0 : start + n * rate;
-				}
-				if (value < energy)
-					throw new Fail(500, 91);
-				if (coins > r.P.Coins || gems > r.P.Gems)
-					throw new Fail(500, 90);
-				boxer["energy"] = value - energy;
-				boxer["regenStart"] = value - energy < max && start == 0 ? now : start;
-			}
-			else if (coins > r.P.Coins || gems > r.P.Gems)
-				throw new Fail(500, 90);
-			r.P.Coins -= coins;
-			r.P.Gems -= gems;
-		}
-
 		/// <summary>The boxer's status of the minigame (made on first use), in the /minigames/status list.</summary>
 		static J Mini(Req r)
 		{
@@ -203,7 +145,7 @@ namespace GameServer
 			if (entry == null)
 				r.P.Minigames.Add(entry = new J { ["cid"] = cid });
 			if (!entry.ContainsKey(r["trainingId"]))
-				entry[r["trainingId"]] = new J { ["counter"] = 0, ["nextAvailableDate"] = Time(DateTime.MinValue), ["started"] = Time(DateTime.MinValue) };
+				entry[r["trainingId"]] = new J { ["counter"] = 0, ["nextAvailableDate"] = Store.Time(DateTime.MinValue), ["started"] = Store.Time(DateTime.MinValue) };
 			return (J)entry[r["trainingId"]];
 		}
 
@@ -214,11 +156,11 @@ namespace GameServer
 			Row row = Store.Table("Minigames").First(t => t["weight_category"] + "_" + t["id"] == r["trainingId"]);
 			DateTime now = DateTime.UtcNow;
 			int counter = (int)mini["counter"], limit = Store.Int(row, "limit_counter");
-			if (counter >= limit && Parse(mini["nextAvailableDate"]) <= now)
+			if (counter >= limit && Store.Date(mini["nextAvailableDate"]) <= now)
 				counter = 0;
 			mini["counter"] = ++counter;
 			if (counter >= limit)
-				mini["nextAvailableDate"] = Time(now.AddSeconds(Store.Int(row, "recovery_time")));
+				mini["nextAvailableDate"] = Store.Time(now.AddSeconds(Store.Int(row, "recovery_time")));
 		}
 	}
 }

@@ -87,6 +87,8 @@ public class UIManagerTests
 
 		a.SetDelegates(() => openedA++, null);
 		ui.Back();
+		Assert.Equal(0, closedB);
+		Headless.Step();
 		Assert.Equal(1, closedB);
 		Assert.False(b.gameObject.activeSelf);
 		Assert.True(a.gameObject.activeSelf);
