@@ -4,6 +4,7 @@
 // (BettingScreenSelector, locked until GameFeature.BETTING), the unlock popup, the quick-skip dialog and the tutorial's
 // arrows and tutor popup the screens use.
 using UnityEngine;
+using static BootScene;
 
 public static class BettingScene
 {
@@ -38,9 +39,7 @@ public static class BettingScene
 		details.AddComponent<MatchLoader>();
 
 		GameObject listView = View(root, "main/Betting");
-		GameObject scroll = Child(listView, "ScrollView");
-		scroll.AddComponent<UIPanel>();
-		scroll.AddComponent<UIDraggablePanel>();
+		GameObject scroll = Scroll(listView, "ScrollView");
 		scroll.AddComponent<BoxCollider>();
 		GameObject grid = Child(scroll, "Grid");
 		grid.AddComponent<UIGrid>();
@@ -89,17 +88,10 @@ public static class BettingScene
 		lockCondition.feature = GameFeature.BETTING;
 		lockCondition.imgLock = Child(button, "img_lock").AddComponent<UISprite>();
 
-		// The tutorial's arrows over the first bet button and the popup's fight button (graphic first), idle until activated.
-		foreach (string name in new[] { "BetArrow", "SmallRightArrow" }) {
-			GameObject arrow = Child(root, "TutorPanel/" + name);
-			if (arrow.GetComponent<TutorialArrow>() != null)
-				continue;
-			arrow.AddComponent<TutorialArrow>().enabled = false;
-			arrow.AddComponent<Animation>();
-			Child(arrow, "arrow");
-		}
+		// The tutorial's arrows over the first bet button and the popup's fight button.
+		Arrows(root, "BetArrow", "SmallRightArrow");
 		// The popup that tells betting is unlocked (GameEventsTrigger.tutorBettingUnlocked).
-		View(root, "dialogs/BettingUnlocked").AddComponent<FeatureUnlockedDialog>().feature = GameFeature.BETTING;
+		Unlocked(root, "dialogs/BettingUnlocked", GameFeature.BETTING);
 
 		// The quick-skip dialog that offers a new set before the wait is over.
 		GameObject skip = Child(root, "dialogs/QuickSkipDialog");
@@ -114,10 +106,7 @@ public static class BettingScene
 			q.skipText = Label(skip, "Skip/txt_skip");
 			q.reductionText = Label(skip, "Reduce/txt_reduce");
 		}
-		GameObject tutor = Child(root, "main/TutorPopup");
-		tutor.SetActive(false);
-		if (tutor.GetComponent<TutorialPopupScreen>() == null)
-			tutor.AddComponent<TutorialPopupScreen>().tutorialText = Label(tutor, "txt_tutor");
+		TutorPopup(root);
 	}
 
 	/// <summary>A boxer's panel: name, nickname, quote, level bar and head picture.</summary>
@@ -139,38 +128,5 @@ public static class BettingScene
 		Child(head, "texture").AddComponent<BoxerSnapTexture>();
 		Child(head, "winner");
 		return head;
-	}
-
-	static GameObject Button(GameObject parent, string path)
-	{
-		GameObject b = Child(parent, path);
-		b.AddComponent<UIImageButtonEx>();
-		b.AddComponent<BoxCollider>();
-		return b;
-	}
-
-	static UILabel Label(GameObject parent, string path)
-	{
-		return Child(parent, path).AddComponent<UILabel>();
-	}
-
-	static GameObject View(GameObject root, string path)
-	{
-		GameObject view = Child(root, path);
-		view.SetActive(false);
-		return view;
-	}
-
-	static GameObject Child(GameObject parent, string path)
-	{
-		foreach (string name in path.Split('/')) {
-			Transform t = parent.transform.Find(name);
-			if (t == null) {
-				t = new GameObject(name).transform;
-				t.parent = parent.transform;
-			}
-			parent = t.gameObject;
-		}
-		return parent;
 	}
 }

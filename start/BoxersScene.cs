@@ -2,8 +2,8 @@
 // (BoxerSelection with one item per gym slot), another user's gym (ParticipantGym), the catalogue market
 // (LocalMarket with its offer list, weight tabs, 3D stage, tutorial arrow and the edit popup that
 // hires the boxer), and the tutor popup of its help screen.
-using System.Linq;
 using UnityEngine;
+using static BootScene;
 
 public static class BoxersScene
 {
@@ -13,26 +13,21 @@ public static class BoxersScene
 		BuildParticipantGym(root);
 		GameObject market = main.market;
 		// Components start in the order they are added: the tabs and the list before the screen.
-		TabBar tabs = Child(market, "Tabs").AddComponent<TabBar>();
-		tabs.tabs = CharacterAttributes.categories.Select(c => Child(tabs.gameObject, c)).ToArray();
-		GameObject scroll = Child(market, "ScrollView");
-		scroll.AddComponent<UIPanel>();
-		scroll.AddComponent<UIDraggablePanel>();
+		TabBar tabs = WeightTabs(market);
+		GameObject scroll = Scroll(market, "ScrollView");
 		GameObject list = Child(scroll, "List");
 		for (int i = 0; i < 3; i++) {
 			GameObject row = Child(list, "Item" + i);
 			CharacterBaseShopItem item = row.AddComponent<CharacterBaseShopItem>();
 			item.btnBuy = Child(row, "ibtn_buy");
 			item.price = Child(row, "price");
-			Child(item.price, "coins").AddComponent<UILabel>();
-			Child(item.price, "gems").AddComponent<UILabel>();
-			item.level = Child(row, "level");
-			item.level.AddComponent<LevelBar>().value = Child(item.level, "value").AddComponent<UILabel>();
+			Label(item.price, "coins");
+			Label(item.price, "gems");
+			item.level = Level(row);
 		}
 		list.AddComponent<UIArrayListWrapped>();
 		list.AddComponent<UICenterOnChild>();
-		Child(market, "BoxerTexture/Texture").AddComponent<UITexture>();
-		Child(market, "BoxerTexture").AddComponent<UIBoxerTexture>();
+		BoxerTexture(market, "BoxerTexture");
 		market.AddComponent<BoxerSlotCheck>();
 		LocalMarket local = market.AddComponent<LocalMarket>();
 		local.stage = Stage(market, local.cameraName);
@@ -40,16 +35,10 @@ public static class BoxersScene
 		local.tabs = tabs;
 		local.btnClose = Child(market, "ibtn_close");
 		local.boxerEditPopup = EditPopup(root);
-		// The tutorial's arrow over the weight tabs (its graphic is the first child), idle until activated.
-		GameObject arrow = Child(root, "TutorPanel/TabsArrow");
-		arrow.AddComponent<TutorialArrow>().enabled = false;
-		arrow.AddComponent<Animation>();
-		Child(arrow, "arrow");
+		// The tutorial's arrow over the weight tabs.
+		Arrows(root, "TabsArrow");
 		// The tutor popup that shows the market's help screen once the tutorial is over.
-		GameObject tutor = Child(root, "main/TutorPopup");
-		tutor.SetActive(false);
-		if (tutor.GetComponent<TutorialPopupScreen>() == null)
-			tutor.AddComponent<TutorialPopupScreen>().tutorialText = Child(tutor, "txt_tutor").AddComponent<UILabel>();
+		TutorPopup(root);
 	}
 
 	/// <summary>
@@ -57,26 +46,21 @@ public static class BoxersScene
 	/// </summary>
 	static void BuildRoster(GameObject root, GameObject boxers)
 	{
-		GameObject scroll = Child(boxers, "ScrollView");
-		scroll.AddComponent<UIPanel>();
-		scroll.AddComponent<UIDraggablePanel>();
+		GameObject scroll = Scroll(boxers, "ScrollView");
 		Child(scroll, "list").AddComponent<UICenterOnChild>();
-		Child(boxers, "boxer/BoxerTexture/Texture").AddComponent<UITexture>();
-		Child(boxers, "boxer/BoxerTexture").AddComponent<UIBoxerTexture>();
+		BoxerTexture(boxers, "boxer/BoxerTexture");
 		BoxerSelection selection = boxers.AddComponent<BoxerSelection>();
 		selection.scrollView = scroll;
 		selection.stage = Stage(boxers, "CameraLarge");
-		selection.equipView = Child(root, "main/BoxerEquip");
-		selection.trainingView = Child(root, "main/BoxerTraining");
-		foreach (GameObject view in new[] { selection.equipView, selection.trainingView })
-			view.SetActive(false);
+		selection.equipView = View(root, "main/BoxerEquip");
+		selection.trainingView = View(root, "main/BoxerTraining");
 		selection.trainingSpinner = Child(boxers, "TrainingSpinner").transform;
 		selection.trainingSpinner.gameObject.AddComponent<AttachToObject>();
 		GameObject injury = Child(boxers, "Injury");
 		injury.AddComponent<AttachToObject>();
-		injury.AddComponent<CharacterInjured>().timerText = Child(injury, "txt_timer").AddComponent<UILabel>();
+		injury.AddComponent<CharacterInjured>().timerText = Label(injury, "txt_timer");
 		selection.injuryObject = injury.transform;
-		selection.boxerItemPrefab = RosterItem(Child(root, "Prefabs/BoxerItem"));
+		selection.boxerItemPrefab = RosterItem(View(root, "Prefabs/BoxerItem"));
 	}
 
 	/// <summary>
@@ -85,26 +69,25 @@ public static class BoxersScene
 	/// </summary>
 	static GameObject RosterItem(GameObject item)
 	{
-		item.SetActive(false);
 		CharacterSelectionItem slot = item.AddComponent<CharacterSelectionItem>();
 		GameObject full = Child(item, "BC_FullSlot"), empty = Child(item, "BC_EmptySlot");
 		slot.fullSlot = full.transform;
 		slot.emptySlot = empty.transform;
 		foreach (string b in new[] { "ibtn_equip", "ibtn_stat", "ibtn_train" }) {
 			Child(full, b).AddComponent<UIImageButtonEx>();
-			Child(full, b + "/text").AddComponent<UILabel>();
+			Label(full, b + "/text");
 		}
 		BoxerInfo(Child(full, "boxer_info"));
 		foreach (string b in new[] { "activities", "training_note" }) {
 			Child(full, b).AddComponent<ActivitiesBubble>();
-			Child(full, b + "/count").AddComponent<UILabel>();
+			Label(full, b + "/count");
 			Child(full, b + "/count").AddComponent<UISprite>();
 		}
 		Child(empty, "ibtn_action").AddComponent<UIImageButtonEx>();
-		Child(empty, "ibtn_action/text").AddComponent<UILabel>();
-		Child(empty, "price/coins").AddComponent<UILabel>();
-		Child(empty, "price/gems").AddComponent<UILabel>();
-		Child(empty, "txt_empty").AddComponent<UILabel>();
+		Label(empty, "ibtn_action/text");
+		Label(empty, "price/coins");
+		Label(empty, "price/gems");
+		Label(empty, "txt_empty");
 		foreach (string i in new[] { "img_plus", "img_lock", "img_lock2" })
 			Child(empty, i);
 		return item;
@@ -117,19 +100,15 @@ public static class BoxersScene
 	static void BoxerInfo(GameObject panel)
 	{
 		foreach (string l in new[] { "txt_name", "txt_nickname", "txt_category", "txt_country" })
-			Child(panel, "info/" + l).AddComponent<UILabel>();
+			Label(panel, "info/" + l);
 		Child(panel, "info/img_country/image").AddComponent<UISprite>();
-		GameObject level = Child(panel, "level");
-		level.AddComponent<LevelBar>().value = Child(level, "value").AddComponent<UILabel>();
-		GameObject belts = Child(panel, "belts");
-		belts.AddComponent<BeltsList>();
-		for (int i = 0; i < 3; i++)
-			Child(belts, "belt" + i).AddComponent<UISprite>();
+		Level(panel);
+		Belts(panel);
 		Child(panel, "stats").AddComponent<StatsPanel>();
 		GameObject career = Child(panel, "statistics");
 		career.AddComponent<CharacterCareerPanel>();
 		foreach (string l in new[] { "wins", "winsKO", "losses", "lossesKO", "rounds", "coins", "gems" })
-			Child(career, "txt_" + l + "_value").AddComponent<UILabel>();
+			Label(career, "txt_" + l + "_value");
 	}
 
 	/// <summary>
@@ -138,16 +117,14 @@ public static class BoxersScene
 	/// </summary>
 	static void BuildParticipantGym(GameObject root)
 	{
-		GameObject view = Child(root, "main/ParticipantGym");
-		view.SetActive(false);
+		GameObject view = View(root, "main/ParticipantGym");
 		GameObject scroll = Child(view, "ScrollView");
 		scroll.AddComponent<UIPanel>();
 		GameObject grid = Child(scroll, "Grid");
 		grid.AddComponent<UICenterOnChild>();
-		Child(view, "BoxerTexture/Texture").AddComponent<UITexture>();
-		Child(view, "BoxerTexture").AddComponent<UIBoxerTexture>();
+		BoxerTexture(view, "BoxerTexture");
 		ParticipantInfo user = Child(view, "user").AddComponent<ParticipantInfo>();
-		user.userName = Child(view, "user/txt_name").AddComponent<UILabel>();
+		user.userName = Label(view, "user/txt_name");
 		user.picture = Child(view, "user/picture").AddComponent<FbPicture>();
 		user.picture.image = Child(view, "user/picture/image").AddComponent<UITexture>();
 		ParticipantGym gym = view.AddComponent<ParticipantGym>();
@@ -155,8 +132,7 @@ public static class BoxersScene
 		gym.listView = grid.AddComponent<UIGrid>();
 		gym.stage = Stage(view, "CameraLarge");
 		gym.userDetails = user;
-		GameObject item = Child(root, "Prefabs/BoxerDetails");
-		item.SetActive(false);
+		GameObject item = View(root, "Prefabs/BoxerDetails");
 		BoxerInfo(item);
 		Child(item, "ibtn_stat");
 		item.AddComponent<CharacterSelectionDetails>();
@@ -183,34 +159,18 @@ public static class BoxersScene
 
 	static GameObject EditPopup(GameObject root)
 	{
-		GameObject popup = Child(root, "dialogs/BoxerEdit");
-		popup.SetActive(false);
+		GameObject popup = View(root, "dialogs/BoxerEdit");
 		BoxerEditPopup edit = popup.AddComponent<BoxerEditPopup>();
 		edit.nameInput = Child(popup, "input_name").AddComponent<ChangeNameInputField>();
 		edit.aliasInput = Child(popup, "input_alias").AddComponent<ChangeNameInputField>();
-		GameObject nations = Child(popup, "nation");
-		nations.AddComponent<UIPanel>();
-		nations.AddComponent<UIDraggablePanel>();
+		GameObject nations = Scroll(popup, "nation");
 		GameObject nationList = Child(nations, "list");
 		nationList.AddComponent<UIArrayListWrapped>();
 		edit.nationPicker = nations.AddComponent<NationPicker>();
 		edit.nationPicker.popup = Child(nations, "popup");
-		edit.nationPicker.label = Child(nations, "label").AddComponent<UILabel>();
+		edit.nationPicker.label = Label(nations, "label");
 		edit.nationPicker.listView = nationList.transform;
 		edit.btnConfirm = Child(popup, "ibtn_confirm");
 		return popup;
-	}
-
-	static GameObject Child(GameObject parent, string path)
-	{
-		foreach (string name in path.Split('/')) {
-			Transform t = parent.transform.Find(name);
-			if (t == null) {
-				t = new GameObject(name).transform;
-				t.parent = parent.transform;
-			}
-			parent = t.gameObject;
-		}
-		return parent;
 	}
 }

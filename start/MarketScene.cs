@@ -3,8 +3,8 @@
 // gym's boxers and sales, 3D stage), its options panel (CharacterSellOptions) and the market screen's
 // buttons that open the two screens.
 using System;
-using System.Linq;
 using UnityEngine;
+using static BootScene;
 
 public static class MarketScene
 {
@@ -12,8 +12,7 @@ public static class MarketScene
 	{
 		GameObject world = View(root, "main/MarketBuyWorld");
 		// Components start in the order they are added: the tabs and the list before the screen.
-		TabBar tabs = Child(world, "Tabs").AddComponent<TabBar>();
-		tabs.tabs = CharacterAttributes.categories.Select(c => Child(tabs.gameObject, c)).ToArray();
+		TabBar tabs = WeightTabs(world);
 		GameObject worldList = List(world, WorldRow);
 		NoBoxers(world);
 		world.AddComponent<ListView>();
@@ -24,8 +23,7 @@ public static class MarketScene
 
 		GameObject sellView = View(root, "main/MarketSell");
 		GameObject sellList = List(sellView, SellRow);
-		Child(sellView, "BoxerTexture/Texture").AddComponent<UITexture>();
-		Child(sellView, "BoxerTexture").AddComponent<UIBoxerTexture>();
+		BoxerTexture(sellView, "BoxerTexture");
 		sellView.AddComponent<ListView>();
 		CharacterSell sell = sellView.AddComponent<CharacterSell>();
 		sell.scrollView = sellList;
@@ -36,9 +34,9 @@ public static class MarketScene
 		Child(sell.stage, "Light").AddComponent<Light>();
 		sell.sellOptionsView = View(root, "main/MarketSellOptions");
 		CharacterSellOptions options = sell.sellOptionsView.AddComponent<CharacterSellOptions>();
-		options.boxerName = Label(sell.sellOptionsView, "txt_name").GetComponent<UILabel>();
+		options.boxerName = Label(sell.sellOptionsView, "txt_name");
 		options.coinsGauge = Child(sell.sellOptionsView, "gauge").AddComponent<IntegerGauge>();
-		options.coinsGauge.label = Label(options.coinsGauge.gameObject, "txt_value").GetComponent<UILabel>();
+		options.coinsGauge.label = Label(options.coinsGauge.gameObject, "txt_value");
 		options.coinsGauge.btnUp = Child(options.coinsGauge.gameObject, "ibtn_up");
 		options.coinsGauge.btnDown = Child(options.coinsGauge.gameObject, "ibtn_down");
 		options.promoGroup = Child(sell.sellOptionsView, "promos");
@@ -63,9 +61,7 @@ public static class MarketScene
 	/// </summary>
 	static GameObject List(GameObject parent, Action<GameObject> row)
 	{
-		GameObject scroll = Child(parent, "ScrollView");
-		scroll.AddComponent<UIPanel>();
-		scroll.AddComponent<UIDraggablePanel>();
+		GameObject scroll = Scroll(parent, "ScrollView");
 		GameObject grid = Child(scroll, "Grid");
 		grid.AddComponent<UIGrid>();
 		for (int i = 0; i < 4; i++)
@@ -81,13 +77,14 @@ public static class MarketScene
 		item.imgHead = Child(row, "img_head");
 		item.imgHead.AddComponent<UITexture>();
 		item.imgHead.AddComponent<BoxerSnapTexture>();
-		item.txtBoxerName = Label(row, "txt_name");
-		item.txtNick = Label(row, "txt_nick");
-		item.expired = Label(row, "expired");
+		item.txtBoxerName = Label(row, "txt_name").gameObject;
+		item.txtNick = Label(row, "txt_nick").gameObject;
+		item.expired = Label(row, "expired").gameObject;
 		item.expired.AddComponent<UISprite>();
 		item.txtTimer = Label(row, "timer/txt_expire").transform.parent.gameObject;
 		item.txtTimer.AddComponent<TextRelativeLayout>();
-		Label(item.txtTimer, "txt_time").AddComponent<Timer>().target = item.txtTimer.transform.Find("txt_time").GetComponent<UILabel>();
+		UILabel time = Label(item.txtTimer, "txt_time");
+		time.gameObject.AddComponent<Timer>().target = time;
 		item.boxerLevel = Level(row);
 		item.price = Price(row);
 		foreach (string img in new[] { "img_promobronze", "img_promogreen", "img_promoyellow" })
@@ -97,20 +94,17 @@ public static class MarketScene
 	static void SellRow(GameObject row)
 	{
 		CharacterSaleItem item = row.AddComponent<CharacterSaleItem>();
-		item.btnSell = Label(row, "ibtn_sell");
+		item.btnSell = Label(row, "ibtn_sell").gameObject;
 		item.btnSell.AddComponent<UIImageButtonSkinned>();
-		item.status = Label(row, "status");
+		item.status = Label(row, "status").gameObject;
 		item.saleStatus = Child(row, "sale_status");
-		item.txtPromoLabel = Label(row, "txt_promo");
+		item.txtPromoLabel = Label(row, "txt_promo").gameObject;
 		item.txtSaleTime = Label(row, "sale_time/txt_timer").transform.parent.gameObject;
 		item.price = Price(row);
 		foreach (string text in new[] { "txt_name", "txt_nickname", "txt_category", "txt_country" })
 			Label(row, text);
 		Child(row, "stats").AddComponent<StatsPanel>();
-		GameObject belts = Child(row, "belts");
-		belts.AddComponent<BeltsList>();
-		for (int i = 0; i < 3; i++)
-			Child(belts, "belt" + i).AddComponent<UISprite>();
+		Belts(row);
 		Level(row);
 	}
 
@@ -118,17 +112,10 @@ public static class MarketScene
 	{
 		GameObject noBoxers = Child(parent, "no_boxers");
 		TextBaloon baloon = noBoxers.AddComponent<TextBaloon>();
-		baloon.label = Label(noBoxers, "txt").GetComponent<UILabel>();
+		baloon.label = Label(noBoxers, "txt");
 		baloon.label.font = baloon.label.gameObject.AddComponent<UIFont>();
 		baloon.slicedBg = Child(noBoxers, "bg").AddComponent<UISlicedSprite>();
 		return noBoxers;
-	}
-
-	static GameObject Level(GameObject row)
-	{
-		GameObject level = Child(row, "level");
-		level.AddComponent<LevelBar>().value = Label(level, "value").GetComponent<UILabel>();
-		return level;
 	}
 
 	static GameObject Price(GameObject parent)
@@ -139,32 +126,5 @@ public static class MarketScene
 		Child(price, "img_ico_coins");
 		Child(price, "img_ico_dollars");
 		return price;
-	}
-
-	static GameObject Label(GameObject parent, string path)
-	{
-		GameObject label = Child(parent, path);
-		label.AddComponent<UILabel>();
-		return label;
-	}
-
-	static GameObject View(GameObject parent, string path)
-	{
-		GameObject view = Child(parent, path);
-		view.SetActive(false);
-		return view;
-	}
-
-	static GameObject Child(GameObject parent, string path)
-	{
-		foreach (string name in path.Split('/')) {
-			Transform t = parent.transform.Find(name);
-			if (t == null) {
-				t = new GameObject(name).transform;
-				t.parent = parent.transform;
-			}
-			parent = t.gameObject;
-		}
-		return parent;
 	}
 }

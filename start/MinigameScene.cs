@@ -5,7 +5,7 @@
 // The speed bag (MINI03, TargetBar) is not built.
 using System.Collections.Generic;
 using UnityEngine;
-using static TrainingScene;
+using static BootScene;
 
 public static class MinigameScene
 {
@@ -29,8 +29,7 @@ public static class MinigameScene
 		c.audioEvents.gameObject.AddComponent<AudioSource>();
 
 		c.gameHud = Child(game, "HUD");
-		GameObject prefabs = Child(game, "prefabs");
-		prefabs.SetActive(false);
+		GameObject prefabs = View(game, "prefabs");
 		HitTargetSpawner spawner = c.gameHud.AddComponent<HitTargetSpawner>();
 		spawner.targetPrefab = Child(prefabs, "target");
 		spawner.targetPrefab.AddComponent<BoxCollider>();

@@ -4,6 +4,7 @@
 // the placement and rating dialogs, the toasts, the menu bar's badges and the feature-unlocked popups of
 // the game-event trigger.
 using UnityEngine;
+using static BootScene;
 
 public static class OptionsScene
 {
@@ -21,8 +22,7 @@ public static class OptionsScene
 
 		GymBar bar = Child(root, "TopBar/GymBar").AddComponent<GymBar>();
 		bar.playerName = Label(bar.gameObject, "txt_name");
-		bar.picture = Child(bar.gameObject, "picture").AddComponent<FbPicture>();
-		bar.picture.image = bar.picture.gameObject.AddComponent<UITexture>();
+		bar.picture = Picture(bar.gameObject);
 		bar.boxer_counter = Label(bar.gameObject, "txt_boxers");
 		bar.bronze_counter = Label(bar.gameObject, "txt_bronze");
 		bar.silver_counter = Label(bar.gameObject, "txt_silver");
@@ -58,10 +58,8 @@ public static class OptionsScene
 		Badge<SoldCharactersAdvertise>(root, "MenuBar/tab_market/badge");
 
 		GameEventsTrigger trigger = (GameEventsTrigger)Object.FindObjectOfType(typeof(GameEventsTrigger));
-		trigger.tutorMarketUnlocked = View(root, "dialogs/TutorMarketUnlocked");
-		trigger.tutorMarketUnlocked.AddComponent<FeatureUnlockedDialog>().feature = GameFeature.MARKET;
-		trigger.tutorBettingUnlocked = View(root, "dialogs/TutorBettingUnlocked");
-		trigger.tutorBettingUnlocked.AddComponent<FeatureUnlockedDialog>().feature = GameFeature.BETTING;
+		trigger.tutorMarketUnlocked = Unlocked(root, "dialogs/TutorMarketUnlocked", GameFeature.MARKET);
+		trigger.tutorBettingUnlocked = Unlocked(root, "dialogs/TutorBettingUnlocked", GameFeature.BETTING);
 	}
 
 	/// <summary>A counter on a tab: its bubble sprite and number.</summary>
@@ -71,30 +69,5 @@ public static class OptionsScene
 		badge.AddComponent<T>();
 		Child(badge, "img").AddComponent<UISprite>();
 		Label(badge, "txt");
-	}
-
-	static UILabel Label(GameObject parent, string path)
-	{
-		return Child(parent, path).AddComponent<UILabel>();
-	}
-
-	static GameObject View(GameObject parent, string path)
-	{
-		GameObject view = Child(parent, path);
-		view.SetActive(false);
-		return view;
-	}
-
-	static GameObject Child(GameObject parent, string path)
-	{
-		foreach (string name in path.Split('/')) {
-			Transform t = parent.transform.Find(name);
-			if (t == null) {
-				t = new GameObject(name).transform;
-				t.parent = parent.transform;
-			}
-			parent = t.gameObject;
-		}
-		return parent;
 	}
 }

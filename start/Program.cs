@@ -103,12 +103,7 @@ public static class BootScene
 		ui.Top_UI = Child(root, "Top_UI");
 		View(ui.Top_UI, "BlackScreen").AddComponent<UIBlackScreen>();
 
-		GameObject dialog = View(root, "dialogs/Dialog");
-		UIDialog d = dialog.AddComponent<UIDialog>();
-		d.text = Child(dialog, "txt_message").AddComponent<UILabel>();
-		d.btnCancel = Child(dialog, "ibtn_cancel");
-		Child(dialog, "black_bg");
-		ui.dialog = dialog;
+		ui.dialog = Dialog(root, "dialogs/Dialog").gameObject;
 		View(root, "dialogs/PlacementDialog").AddComponent<PlacementDialog>();
 		foreach (string v in new[] { "main/TutorGotoFight", "dialogs/QuickSkipDialog", "dialogs/QuickActionDialog", "dialogs/RateDialog", "SponsoredBy" })
 			View(root, v);
@@ -155,10 +150,12 @@ public static class BootScene
 		TournamentScene.Build(root);
 	}
 
+	// The helpers the scenes share (the *Scene files use them through "using static BootScene").
+
 	/// <summary>
 	/// The object at path under parent, made with its missing parents.
 	/// </summary>
-	static GameObject Child(GameObject parent, string path)
+	internal static GameObject Child(GameObject parent, string path)
 	{
 		foreach (string name in path.Split('/')) {
 			Transform t = parent.transform.Find(name);
@@ -174,10 +171,111 @@ public static class BootScene
 	/// <summary>
 	/// A view: made inactive, so its components wake when it is first shown.
 	/// </summary>
-	static GameObject View(GameObject parent, string path)
+	internal static GameObject View(GameObject parent, string path)
 	{
 		GameObject view = Child(parent, path);
 		view.SetActive(false);
 		return view;
+	}
+
+	internal static UILabel Label(GameObject parent, string path)
+	{
+		return Child(parent, path).AddComponent<UILabel>();
+	}
+
+	internal static GameObject Button(GameObject parent, string path)
+	{
+		GameObject b = Child(parent, path);
+		b.AddComponent<UIImageButtonEx>();
+		b.AddComponent<BoxCollider>();
+		return b;
+	}
+
+	/// <summary>A scrolled panel (panel, draggable panel).</summary>
+	internal static GameObject Scroll(GameObject parent, string path)
+	{
+		GameObject scroll = Child(parent, path);
+		scroll.AddComponent<UIPanel>();
+		scroll.AddComponent<UIDraggablePanel>();
+		return scroll;
+	}
+
+	/// <summary>An option dialog (inactive): its message, cancel button and backdrop.</summary>
+	internal static UIDialog Dialog(GameObject root, string path)
+	{
+		GameObject dialog = View(root, path);
+		UIDialog d = dialog.AddComponent<UIDialog>();
+		d.text = Label(dialog, "txt_message");
+		d.btnCancel = Child(dialog, "ibtn_cancel");
+		Child(dialog, "black_bg");
+		return d;
+	}
+
+	/// <summary>The tutor popup (inactive) with its text, made once.</summary>
+	internal static void TutorPopup(GameObject root)
+	{
+		GameObject tutor = View(root, "main/TutorPopup");
+		if (tutor.GetComponent<TutorialPopupScreen>() == null)
+			tutor.AddComponent<TutorialPopupScreen>().tutorialText = Label(tutor, "txt_tutor");
+	}
+
+	/// <summary>The tutorial's arrows (their graphic is the first child), idle until activated; each made once.</summary>
+	internal static void Arrows(GameObject root, params string[] names)
+	{
+		foreach (string name in names) {
+			GameObject arrow = Child(root, "TutorPanel/" + name);
+			if (arrow.GetComponent<TutorialArrow>() != null)
+				continue;
+			arrow.AddComponent<TutorialArrow>().enabled = false;
+			arrow.AddComponent<Animation>();
+			Child(arrow, "arrow");
+		}
+	}
+
+	/// <summary>The popup (inactive) that tells a feature is unlocked.</summary>
+	internal static GameObject Unlocked(GameObject root, string path, GameFeature feature)
+	{
+		GameObject dlg = View(root, path);
+		dlg.AddComponent<FeatureUnlockedDialog>().feature = feature;
+		return dlg;
+	}
+
+	/// <summary>The weight tabs: one per category.</summary>
+	internal static TabBar WeightTabs(GameObject parent)
+	{
+		TabBar tabs = Child(parent, "Tabs").AddComponent<TabBar>();
+		tabs.tabs = CharacterAttributes.categories.Select(c => Child(tabs.gameObject, c)).ToArray();
+		return tabs;
+	}
+
+	/// <summary>The 2D picture of the 3D boxer.</summary>
+	internal static void BoxerTexture(GameObject parent, string path)
+	{
+		Child(parent, path + "/Texture").AddComponent<UITexture>();
+		Child(parent, path).AddComponent<UIBoxerTexture>();
+	}
+
+	/// <summary>A level bar with its value.</summary>
+	internal static GameObject Level(GameObject parent)
+	{
+		GameObject level = Child(parent, "level");
+		level.AddComponent<LevelBar>().value = Label(level, "value");
+		return level;
+	}
+
+	internal static void Belts(GameObject parent)
+	{
+		GameObject belts = Child(parent, "belts");
+		belts.AddComponent<BeltsList>();
+		for (int i = 0; i < 3; i++)
+			Child(belts, "belt" + i).AddComponent<UISprite>();
+	}
+
+	/// <summary>A user's picture (its texture on itself).</summary>
+	internal static FbPicture Picture(GameObject parent)
+	{
+		FbPicture picture = Child(parent, "picture").AddComponent<FbPicture>();
+		picture.image = picture.gameObject.AddComponent<UITexture>();
+		return picture;
 	}
 }

@@ -3,6 +3,7 @@
 // animations (BonusAnimations) that fly gained coins and gems to it, the credits shop and the popup
 // that offers to pay missing coins in gems.
 using UnityEngine;
+using static BootScene;
 
 public static class ShopScene
 {
@@ -48,23 +49,13 @@ public static class ShopScene
 		MissingCoinsDialog missing = credits.missingCoinsDialog.AddComponent<MissingCoinsDialog>();
 		missing.btnConfirm = Child(missing.gameObject, "ibtn_ok");
 		missing.btnCancel = Child(missing.gameObject, "ibtn_cancel");
-		missing.txtMessage = Child(missing.gameObject, "txt_message").AddComponent<UILabel>();
-	}
-
-	static GameObject View(GameObject parent, string path)
-	{
-		GameObject view = Child(parent, path);
-		view.SetActive(false);
-		return view;
+		missing.txtMessage = Label(missing.gameObject, "txt_message");
 	}
 
 	/// <summary>A bonus popup's list, "grid" in its scrolled panel "scroll".</summary>
 	static BasicList List(GameObject popup, GameObject prefab)
 	{
-		GameObject scroll = Child(popup, "scroll");
-		scroll.AddComponent<UIPanel>();
-		scroll.AddComponent<UIDraggablePanel>();
-		BasicList list = Child(scroll, "grid").AddComponent<BasicList>();
+		BasicList list = Child(Scroll(popup, "scroll"), "grid").AddComponent<BasicList>();
 		list.prefab = prefab;
 		return list;
 	}
@@ -79,12 +70,12 @@ public static class ShopScene
 		btn.AddComponent<BoxCollider>();
 		btn.AddComponent<UIImageButtonEx>();
 		Child(item, "img_item").AddComponent<UISprite>();
-		Child(item, "txt_inviteDescription").AddComponent<UILabel>();
+		Label(item, "txt_inviteDescription");
 		Child(item, "img_check_ok_bg");
 		Child(item, "sticker_coins/img_coins");
 		Child(item, "sticker_coins/img_gems");
-		Child(item, "sticker_coins/txt_quantity").AddComponent<UILabel>();
-		Child(item, "sticker_bucks/txt_quantity").AddComponent<UILabel>();
+		Label(item, "sticker_coins/txt_quantity");
+		Label(item, "sticker_bucks/txt_quantity");
 		return item;
 	}
 
@@ -92,21 +83,8 @@ public static class ShopScene
 	static CurrencyFx Fx(GameObject icon)
 	{
 		return new CurrencyFx {
-			label = Child(icon, "txt").AddComponent<UILabel>(), particles = icon.AddComponent<ParticleSystem>(),
+			label = Label(icon, "txt"), particles = icon.AddComponent<ParticleSystem>(),
 			source = icon.AddComponent<AudioSource>(), clip = new AudioClip(), maxAnimTime = 1, minAnimTime = 0.5f, lowFrequency = 0.8f,
 		};
-	}
-
-	static GameObject Child(GameObject parent, string path)
-	{
-		foreach (string name in path.Split('/')) {
-			Transform t = parent.transform.Find(name);
-			if (t == null) {
-				t = new GameObject(name).transform;
-				t.parent = parent.transform;
-			}
-			parent = t.gameObject;
-		}
-		return parent;
 	}
 }

@@ -4,6 +4,7 @@
 // trigger shows (TournamentCompleteDlg), the ranking screen (Ranking with its GLOBAL tab and the
 // player's own row) and the tutorial's arrows over the list's item and the play button.
 using UnityEngine;
+using static BootScene;
 
 public static class TournamentScene
 {
@@ -27,9 +28,7 @@ public static class TournamentScene
 		GameObject list = View(root, "main/Tournaments");
 		TournamentSelection selection = list.AddComponent<TournamentSelection>();
 		selection.prefab = item;
-		GameObject scroll = Child(list, "scroll");
-		scroll.AddComponent<UIPanel>();
-		scroll.AddComponent<UIDraggablePanel>();
+		GameObject scroll = Scroll(list, "scroll");
 		selection.grid = Child(scroll, "grid").AddComponent<UIGrid>();
 		selection.grid.gameObject.AddComponent<UICenterOnChild>();
 		Child(list, "pleasewait");
@@ -39,9 +38,7 @@ public static class TournamentScene
 		view.pageTitle = Label(standings, "txt_title");
 		view.playMatch = Child(standings, "ibtn_play").AddComponent<UIImageButtonEx>();
 		Child(standings, "ANCHOR_R/ibtn_close").AddComponent<UIImageButtonEx>();
-		scroll = Child(standings, "scroll_view");
-		scroll.AddComponent<UIPanel>();
-		scroll.AddComponent<UIDraggablePanel>();
+		scroll = Scroll(standings, "scroll_view");
 		view.grid = Child(scroll, "grid").transform;
 		view.grid.gameObject.AddComponent<UICenterOnChild>();
 		view.posChangedPrefab = Child(prefabs, "PositionChanged");
@@ -51,8 +48,7 @@ public static class TournamentScene
 		participant.userName = Label(view.rowPrefab, "txt_name");
 		participant.points = Label(view.rowPrefab, "txt_points");
 		participant.rank = Label(view.rowPrefab, "txt_rank");
-		participant.picture = Child(view.rowPrefab, "picture").AddComponent<FbPicture>();
-		participant.picture.image = participant.picture.gameObject.AddComponent<UITexture>();
+		participant.picture = Picture(view.rowPrefab);
 		participant.btnShow = Child(view.rowPrefab, "ibtn_show");
 		participant.btnShow.AddComponent<UIImageButtonEx>();
 		participant.btnShow.AddComponent<UIEventListener>();
@@ -91,42 +87,9 @@ public static class TournamentScene
 		row.playerName = Label(r.playerRow, "txt_name");
 		row.playerRank = Label(r.playerRow, "txt_rank");
 		row.playerPoints = Label(r.playerRow, "txt_points");
-		row.picture = Child(r.playerRow, "picture").AddComponent<FbPicture>();
-		row.picture.image = row.picture.gameObject.AddComponent<UITexture>();
+		row.picture = Picture(r.playerRow);
 		r.playerRow.AddComponent<AlternateRow>().bg = Child(r.playerRow, "bg").AddComponent<UISprite>();
 
-		foreach (string name in new[] { "ItemArrow", "SmallLeftArrow" }) {
-			GameObject arrow = Child(root, "TutorPanel/" + name);
-			if (arrow.GetComponent<TutorialArrow>() != null)
-				continue;
-			arrow.AddComponent<TutorialArrow>().enabled = false;
-			arrow.AddComponent<Animation>();
-			Child(arrow, "arrow");
-		}
-	}
-
-	static UILabel Label(GameObject parent, string path)
-	{
-		return Child(parent, path).AddComponent<UILabel>();
-	}
-
-	static GameObject View(GameObject parent, string path)
-	{
-		GameObject view = Child(parent, path);
-		view.SetActive(false);
-		return view;
-	}
-
-	static GameObject Child(GameObject parent, string path)
-	{
-		foreach (string name in path.Split('/')) {
-			Transform t = parent.transform.Find(name);
-			if (t == null) {
-				t = new GameObject(name).transform;
-				t.parent = parent.transform;
-			}
-			parent = t.gameObject;
-		}
-		return parent;
+		Arrows(root, "ItemArrow", "SmallLeftArrow");
 	}
 }

@@ -5,6 +5,7 @@
 // minigame (MinigameResults), with the stats bar its gains fly to; and the option dialog of the training
 // hint (TrainingShortcut) shown before a challenge the boxer is not trained for.
 using UnityEngine;
+using static BootScene;
 
 public static class TrainingScene
 {
@@ -13,23 +14,17 @@ public static class TrainingScene
 
 	public static void Build(GameObject root, MainMenu main)
 	{
-		GameObject hint = Child(root, "dialogs/TrainHint");
-		hint.SetActive(false);
-		UIDialog dialog = hint.AddComponent<UIDialog>();
-		dialog.text = Label(hint, "txt_message");
-		dialog.btnCancel = Child(hint, "ibtn_cancel");
-		Child(hint, "black_bg");
-		dialog.btn1 = Label(hint, "ibtn_opt1").gameObject;
-		dialog.btn2 = Label(hint, "ibtn_opt2").gameObject;
-		main.GetComponent<TrainingShortcut>().dialog = hint;
+		UIDialog dialog = Dialog(root, "dialogs/TrainHint");
+		dialog.btn1 = Label(dialog.gameObject, "ibtn_opt1").gameObject;
+		dialog.btn2 = Label(dialog.gameObject, "ibtn_opt2").gameObject;
+		main.GetComponent<TrainingShortcut>().dialog = dialog.gameObject;
 
 		GameObject view, item;
 		BasicList list = ListView(root, "main/BoxerTraining", out view, out item);
 		ActivitySelectionController c = view.AddComponent<ActivitySelectionController>();
 		c.basicList = list;
 		c.subActivityView = SubActivities(root);
-		c.completeDialog = Child(root, "dialogs/CompleteActivity");
-		c.completeDialog.SetActive(false);
+		c.completeDialog = View(root, "dialogs/CompleteActivity");
 		CompleteActivityDialog d = c.completeDialog.AddComponent<CompleteActivityDialog>();
 		d.btnAction = Label(c.completeDialog, "ibtn_ok").gameObject;
 		d.btnCancel = Child(c.completeDialog, "ibtn_cancel");
@@ -75,8 +70,7 @@ public static class TrainingScene
 	/// <summary>The results of a minigame, and the stats bar (of BonusAnimations) its gains fly to.</summary>
 	static void Results(GameObject root)
 	{
-		GameObject view = Child(root, RESULTS);
-		view.SetActive(false);
+		GameObject view = View(root, RESULTS);
 		MinigameResults r = view.AddComponent<MinigameResults>();
 		r.collectButton = Label(view, "ibtn_collect").gameObject;
 		r.collectButton.AddComponent<BoxCollider>();
@@ -87,8 +81,7 @@ public static class TrainingScene
 		BonusAnimations anims = Child(root, "BonusAnimations").GetComponent<BonusAnimations>();
 		anims.statsBar = Child(view, "stats").transform;
 		anims.statsBar.gameObject.AddComponent<StatsPanel>();
-		GameObject prefabs = Child(root, "prefabs");
-		prefabs.SetActive(false);
+		GameObject prefabs = View(root, "prefabs");
 		GameObject popup = Label(prefabs, "statPopup").gameObject;
 		popup.AddComponent<PopupText>();
 		foreach (string s in Stats) {
@@ -106,13 +99,10 @@ public static class TrainingScene
 	/// <summary>A screen (inactive until shown) with a list whose items are made from a template.</summary>
 	static BasicList ListView(GameObject root, string path, out GameObject view, out GameObject template)
 	{
-		view = Child(root, path);
-		view.SetActive(false);
-		Child(view, "panel").AddComponent<UIPanel>();
-		Child(view, "panel").AddComponent<UIDraggablePanel>();
+		view = View(root, path);
+		Scroll(view, "panel");
 		BasicList list = Child(view, "panel/grid").AddComponent<BasicList>();
-		GameObject prefabs = Child(view, "prefabs");
-		prefabs.SetActive(false);
+		GameObject prefabs = View(view, "prefabs");
 		list.prefab = template = Child(prefabs, "item");
 		return list;
 	}
@@ -127,23 +117,5 @@ public static class TrainingScene
 			Label(gains, s + "/txt_valuePercent");
 		}
 		return gains;
-	}
-
-	internal static UILabel Label(GameObject parent, string path)
-	{
-		return Child(parent, path).AddComponent<UILabel>();
-	}
-
-	internal static GameObject Child(GameObject parent, string path)
-	{
-		foreach (string name in path.Split('/')) {
-			Transform t = parent.transform.Find(name);
-			if (t == null) {
-				t = new GameObject(name).transform;
-				t.parent = parent.transform;
-			}
-			parent = t.gameObject;
-		}
-		return parent;
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using BC_Json;
 using BoxingRules;
 using GameServer;
@@ -14,36 +13,21 @@ using J = System.Collections.Generic.Dictionary<string, object>;
 /// the bet on a boxer, its match played by the rules, the gain paid by the quote, a new set after the wait.
 /// </summary>
 [Collection("Headless")]
-public class BettingTests : IDisposable
+public class BettingTests : GameTest
 {
-	readonly string dataPath = TestGame.NewDataPath();
 	Player server;
 
 	public BettingTests()
 	{
-		Assert.True(TestGame.Boot(dataPath));
-		server = Store.Players[PlayerData.Instance.Player.userID];
-	}
-
-	public void Dispose()
-	{
-		Headless.ResetAll();
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-		Directory.Delete(dataPath, true);
+		server = TestGame.BootPlayer(dataPath);
 	}
 
 	static BettingManager Manager { get { return BettingManager.Instance; } }
 	static BettingDetails Details { get { return UIManager.Find("main/BettingDetails").GetComponent<BettingDetails>(); } }
 
-	static void Click(GameObject go)
-	{
-		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-		Headless.RunFrames(10);
-	}
-
 	static void Click(string path)
 	{
-		Click(UIManager.Find(path));
+		TestGame.Click(UIManager.Find(path), 10);
 	}
 
 	/// <summary>Closes the tutor texts the screens show, as the player does.</summary>
@@ -53,7 +37,7 @@ public class BettingTests : IDisposable
 		for (int i = 0; i < 3; i++) {
 			Headless.RunFrames(20);
 			if (popup.activeSelf)
-				Click(popup);
+				TestGame.Click(popup, 10);
 		}
 	}
 
@@ -74,7 +58,7 @@ public class BettingTests : IDisposable
 		((GameEventsTrigger)UnityEngine.Object.FindObjectOfType(typeof(GameEventsTrigger))).tutorBettingUnlocked = popup;
 		MainMenu.GetInstance().CheckNextHint();
 		Assert.True(TestGame.RunUntil(() => popup.activeSelf));
-		Click(popup);
+		TestGame.Click(popup, 10);
 		Assert.True(TestGame.RunUntil(() => (server.Locks & 1) != 0));
 	}
 
@@ -89,12 +73,12 @@ public class BettingTests : IDisposable
 		Click("main/Betting/ScrollView/Grid/Item0/ibtn_bet");
 		CloseTutors();
 		BettingDetails details = Details;
-		Click(details.btnBet1);
+		TestGame.Click(details.btnBet1, 10);
 		IntegerGauge gauge = details.betPopup.GetComponentInChildren<IntegerGauge>();
 		while (gauge.Value < amount)
-			Click(gauge.btnUp);
+			TestGame.Click(gauge.btnUp, 10);
 		int errors = Debug.ErrorCount;
-		Click(details.betPopup.transform.Find("ibtn_fight").gameObject);
+		TestGame.Click(details.betPopup.transform.Find("ibtn_fight").gameObject, 10);
 		Assert.True(TestGame.RunUntil(() => Manager.Activity != null || Debug.ErrorCount > errors));
 		// The screen loads the fight scene a second later; its match is played here instead (PlayMatch).
 		details.CancelInvoke("LoadSimulation");
@@ -109,18 +93,9 @@ public class BettingTests : IDisposable
 	static ChallengeMatchResults PlayMatch()
 	{
 		ChallengeBattle battle = Manager.CurrentChallenge.CurrentBattle;
-		GameObject go = new GameObject("BoxingSimulation");
-		go.SetActive(false);
-		BoxingSimulation sim = go.AddComponent<BoxingSimulation>();
-		sim.player = new GameObject("player").AddComponent<BoxerGameController>();
-		sim.adversary = new GameObject("adversary").AddComponent<BoxerGameController>();
-		go.SetActive(true);
-		BattleLogic logic = sim.Logic;
-		logic.strategyAI.FromCSV(GameDatabase.Instance.LoadText("CombatRules/StrategyAI", ".txt"));
-		logic.consts.FromCSV(GameDatabase.Instance.LoadText("CombatRules/Params", ".txt"));
-		logic.Init(battle, battle.generator);
-		logic.bettingMode = true;
-		logic.skipped = battle.results.skip2 = true;
+		BoxingSimulation sim = TestGame.Simulation(battle);
+		sim.Logic.bettingMode = true;
+		sim.Logic.skipped = battle.results.skip2 = true;
 		sim.ContinueMatchSimulation();
 		BettingSetResults cmd = new BettingSetResults(op.Serialize(battle.results.ToJSON()));
 		cmd.OnComplete += obj => Manager.OnBetResults(obj.Result, battle.results.skip2);

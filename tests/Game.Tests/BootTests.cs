@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -11,16 +9,8 @@ using Debug = UnityEngine.Debug;
 /// fresh engine and fresh managers, the same PlayerPrefs) logs in as the stored user.
 /// </summary>
 [Collection("Headless")]
-public class BootTests : IDisposable
+public class BootTests : GameTest
 {
-	readonly string dataPath = TestGame.NewDataPath();
-
-	public void Dispose()
-	{
-		Headless.ResetAll();
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-		Directory.Delete(dataPath, true);
-	}
 
 	bool Boot()
 	{

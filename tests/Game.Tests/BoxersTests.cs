@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using GameServer;
 using UnityEngine;
@@ -14,25 +13,8 @@ using J = System.Collections.Generic.Dictionary<string, object>;
 /// injured boxer now for gems through the quick-skip dialog; and another user's gym.
 /// </summary>
 [Collection("Headless")]
-public class BoxersTests : IDisposable
+public class BoxersTests : GameTest
 {
-	readonly string dataPath = TestGame.NewDataPath(), otherPath = TestGame.NewDataPath();
-
-	public void Dispose()
-	{
-		Headless.ResetAll();
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-		foreach (string path in new[] { dataPath, otherPath })
-			if (Directory.Exists(path))
-				Directory.Delete(path, true);
-	}
-
-	static Player Boot(string path)
-	{
-		Assert.True(TestGame.Boot(path));
-		return Store.Players[PlayerData.Instance.Player.userID];
-	}
-
 	static LocalMarket OpenMarket()
 	{
 		MainMenu.GetInstance().GoToMarket();
@@ -45,18 +27,18 @@ public class BoxersTests : IDisposable
 	static BoxerEditPopup Hire(LocalMarket market, Func<CharacterBase, bool> offer)
 	{
 		CharacterBaseShopItem row = market.scrollView.GetComponentsInChildren<CharacterBaseShopItem>().First(i => i.product != null && offer(i.product));
-		UIEventListener.Get(row.btnBuy).onClick(row.btnBuy);
+		TestGame.Tap(row.btnBuy);
 		BoxerEditPopup popup = market.boxerEditPopup.GetComponent<BoxerEditPopup>();
 		Assert.True(popup.gameObject.activeSelf);
 		Headless.Step();
-		UIEventListener.Get(popup.btnConfirm).onClick(popup.btnConfirm);
+		TestGame.Tap(popup.btnConfirm);
 		return popup;
 	}
 
 	[Fact]
 	public void TheTutorialHiresTheFirstBoxerFromTheMarket()
 	{
-		Player p = Boot(dataPath);
+		Player p = TestGame.BootPlayer(dataPath);
 		int coins = p.Coins;
 		LocalMarket market = OpenMarket();
 		Assert.True(Tutorial.Instance.MainTutorial.IsPhase(TutorialPhase.Step4_ArrowMarket));
@@ -81,7 +63,7 @@ public class BoxersTests : IDisposable
 		Assert.Equal(0, Headless.ExceptionCount);
 
 		// The next run syncs the same boxer from /me/characters.
-		Boot(dataPath);
+		TestGame.BootPlayer(dataPath);
 		Assert.Equal(stored["id"], CharacterManager.Instance.Characters.Get(0).id);
 		Assert.Equal(boxer.GetStat("attack").baseXp, CharacterManager.Instance.Characters.Get(0).GetStat("attack").baseXp);
 	}
@@ -89,9 +71,9 @@ public class BoxersTests : IDisposable
 	[Fact]
 	public void AfterTheTutorialTheMarketSyncsItsOffersAndChargesTheHire()
 	{
-		Player p = Boot(dataPath);
+		Player p = TestGame.BootPlayer(dataPath);
 		p.Tutorial = 15;
-		Boot(dataPath);
+		TestGame.BootPlayer(dataPath);
 		int coins = p.Coins;
 		LocalMarket market = OpenMarket();
 		Assert.Equal(p.Market.Count(o => o["templateId"].ToString().StartsWith("BOX_L")), CharacterManager.Instance.BaseMarketplace.GetCharactersByCategory("LIGHT", false).Count);
@@ -113,11 +95,11 @@ public class BoxersTests : IDisposable
 	[Fact]
 	public void SelectingAnotherBoxerInTheRosterMakesItCurrent()
 	{
-		Player p = Boot(dataPath);
+		Player p = TestGame.BootPlayer(dataPath);
 		Hire(OpenMarket(), b => b.tutorial);
 		Assert.True(TestGame.RunUntil(() => CharacterManager.Instance.Characters.Count == 1));
 		p.Tutorial = 15;
-		Boot(dataPath);
+		TestGame.BootPlayer(dataPath);
 		Hire(OpenMarket(), b => b.price.coins > 0);
 		Assert.True(TestGame.RunUntil(() => CharacterManager.Instance.Characters.Count == 2));
 		Character second = CharacterManager.Instance.Characters.Get(1);
@@ -126,8 +108,7 @@ public class BoxersTests : IDisposable
 		MainMenu.GetInstance().GoToBoxers();
 		CharacterSelectionItem item = null;
 		Assert.True(TestGame.RunUntil(() => (item = MainMenu.GetInstance().boxers.GetComponentsInChildren<CharacterSelectionItem>().FirstOrDefault(i => i.data != null && i.data.character == second)) != null));
-		GameObject select = item.fullSlot.Find("ibtn_equip").gameObject;
-		UIEventListener.Get(select).onClick(select);
+		TestGame.Tap(item.fullSlot.Find("ibtn_equip").gameObject);
 
 		Assert.Same(second, CharacterManager.CurrentCharacter());
 		Assert.True(item.data.current);
@@ -138,9 +119,9 @@ public class BoxersTests : IDisposable
 	[Fact]
 	public void TheServerRefusesAHireThePlayerCanNoLongerPay()
 	{
-		Player p = Boot(dataPath);
+		Player p = TestGame.BootPlayer(dataPath);
 		p.Tutorial = 15;
-		Boot(dataPath);
+		TestGame.BootPlayer(dataPath);
 		LocalMarket market = OpenMarket();
 		// Spent elsewhere: the client still shows the old balance.
 		p.Coins = 100;
@@ -157,16 +138,15 @@ public class BoxersTests : IDisposable
 	[Fact]
 	public void BuyingTheNextGymSlotChargesItsPrice()
 	{
-		Player p = Boot(dataPath);
+		Player p = TestGame.BootPlayer(dataPath);
 		// The next slot is for sale once the market is unlocked.
 		p.Locks |= 1 << (int)GameFeature.MARKET;
-		Boot(dataPath);
+		TestGame.BootPlayer(dataPath);
 		int slots = p.GymSlots, coins = p.Coins;
 		MainMenu.GetInstance().GoToBoxers();
 		CharacterSelectionItem next = null;
 		Assert.True(TestGame.RunUntil(() => (next = MainMenu.GetInstance().boxers.GetComponentsInChildren<CharacterSelectionItem>().FirstOrDefault(i => i.data != null && i.data.nextToUnlock)) != null));
-		GameObject buy = next.emptySlot.Find("ibtn_action").gameObject;
-		UIEventListener.Get(buy).onClick(buy);
+		TestGame.Tap(next.emptySlot.Find("ibtn_action").gameObject);
 		Assert.True(TestGame.RunUntil(() => PlayerData.Instance.GymSlotCount == slots + 1));
 
 		Assert.Equal(slots + 1, p.GymSlots);
@@ -179,13 +159,13 @@ public class BoxersTests : IDisposable
 	[Fact]
 	public void HealingNowForGemsEndsTheInjury()
 	{
-		Player p = Boot(dataPath);
+		Player p = TestGame.BootPlayer(dataPath);
 		Hire(OpenMarket(), b => b.tutorial);
 		Assert.True(TestGame.RunUntil(() => CharacterManager.Instance.Characters.Count == 1));
 		// A lost fight leaves a minor injury of an hour, ten minutes of it gone; the next run syncs it.
 		Func<double, string> time = m => DateTime.UtcNow.AddMinutes(m).ToString("yyyy/M/d HH:mm:ss", CultureInfo.InvariantCulture);
 		p.Boxers[0]["injury"] = new J { ["severity"] = "minor", ["start"] = time(-10), ["end"] = time(50) };
-		Boot(dataPath);
+		TestGame.BootPlayer(dataPath);
 		Character boxer = CharacterManager.Instance.Characters.Get(0);
 		Assert.True(boxer.Injured);
 		int gems = p.Gems;
@@ -193,7 +173,7 @@ public class BoxersTests : IDisposable
 		QuickSkipDialog dialog = UIManager.Find("dialogs/QuickSkipDialog").GetComponent<QuickSkipDialog>();
 		MainMenu.GetInstance().boxers.AddComponent<QuickSkipHealing>().QuickHeal(boxer);
 		Headless.Step();
-		UIEventListener.Get(dialog.btnSkip).onClick(dialog.btnSkip);
+		TestGame.Tap(dialog.btnSkip);
 		Assert.True(TestGame.RunUntil(() => !boxer.Injured));
 
 		Assert.False(p.Boxers[0].ContainsKey("injury"));
@@ -205,10 +185,10 @@ public class BoxersTests : IDisposable
 	[Fact]
 	public void AnotherUsersGymShowsTheirBoxers()
 	{
-		Player other = Boot(otherPath);
+		Player other = TestGame.BootPlayer(otherPath);
 		Hire(OpenMarket(), b => b.tutorial);
 		Assert.True(TestGame.RunUntil(() => CharacterManager.Instance.Characters.Count == 1));
-		Boot(dataPath);
+		TestGame.BootPlayer(dataPath);
 
 		// As the tournament standings open it for a participant.
 		UIManager.Context.SetObject("Participant", new ParticipantDetails { userId = other.Id, name = "Other" });

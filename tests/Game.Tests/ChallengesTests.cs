@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using BoxingRules;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -18,17 +16,9 @@ using J = System.Collections.Generic.Dictionary<string, object>;
 /// path (CompleteChallengeMatch: ChallengeSetResults, ShowMatchResults, back to the menu) runs on frames.
 /// </summary>
 [Collection("Headless")]
-public class ChallengesTests : IDisposable
+public class ChallengesTests : GameTest
 {
-	readonly string dataPath = TestGame.NewDataPath();
 	Player player;
-
-	public void Dispose()
-	{
-		Headless.ResetAll();
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-		Directory.Delete(dataPath, true);
-	}
 
 	/// <summary>
 	/// A player past the tutorial with one LIGHT boxer of the given stats' and level's XP and wins: the second boot
@@ -36,8 +26,7 @@ public class ChallengesTests : IDisposable
 	/// </summary>
 	Character Boot(int statXp, int levelXp = 0, int tutorial = 15, int wins = 0)
 	{
-		Assert.True(TestGame.Boot(dataPath));
-		player = Store.Players[PlayerData.Instance.Player.userID];
+		player = TestGame.BootPlayer(dataPath);
 		lock (Store.Sync) {
 			player.Tutorial = tutorial;
 			player.Boxers.Add(new J {
@@ -81,21 +70,9 @@ public class ChallengesTests : IDisposable
 		ChallengeManager.Instance.StartMatch(ch, false);
 		Assert.True(TestGame.RunUntil(() => ch.CurrentBattle != null));
 
-		GameObject go = new GameObject("BoxingSimulation");
-		go.SetActive(false);
-		BoxingSimulation sim = go.AddComponent<BoxingSimulation>();
-		sim.player = new GameObject("player").AddComponent<BoxerGameController>();
-		sim.adversary = new GameObject("adversary").AddComponent<BoxerGameController>();
-		go.AddComponent<AudioSource>();
-		sim.crowd = go.AddComponent<BoxingCrowdFx>();
-		go.SetActive(true);
-		ChallengeBattle battle = ch.CurrentBattle;
-		typeof(BoxingSimulation).GetField("_battle", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sim, battle);
-		BattleLogic logic = sim.Logic;
-		logic.strategyAI.FromCSV(GameDatabase.Instance.LoadText("CombatRules/StrategyAI", ".txt"));
-		logic.consts.FromCSV(GameDatabase.Instance.LoadText("CombatRules/Params", ".txt"));
-		logic.Init(battle, battle.generator);
-		logic.interactiveSim = true;
+		BoxingSimulation sim = TestGame.Simulation(ch.CurrentBattle, true);
+		typeof(BoxingSimulation).GetField("_battle", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sim, ch.CurrentBattle);
+		sim.Logic.interactiveSim = true;
 		sim.SkipSim();
 		// The results reach the server, and the fight's scene gives way to the menu.
 		Assert.True(TestGame.RunUntil(() => sim == null && BootScene.FirstScreenShown));

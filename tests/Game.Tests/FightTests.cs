@@ -38,20 +38,8 @@ public class FightTests
 	{
 		ChallengeBattle battle = new ChallengeBattle();
 		battle.InitTest(Boxer("player", playerXp), Boxer("adversary", adversaryXp), 0, seed, false);
-
-		// The scene's boxers are in place before the simulation wakes.
-		GameObject go = new GameObject("BoxingSimulation");
-		go.SetActive(false);
-		BoxingSimulation sim = go.AddComponent<BoxingSimulation>();
-		sim.player = new GameObject("player").AddComponent<BoxerGameController>();
-		sim.adversary = new GameObject("adversary").AddComponent<BoxerGameController>();
-		go.SetActive(true);
-
-		BattleLogic logic = sim.Logic;
-		logic.strategyAI.FromCSV(Singleton<GameDatabase>.Instance.LoadText("CombatRules/StrategyAI", ".txt"));
-		logic.consts.FromCSV(Singleton<GameDatabase>.Instance.LoadText("CombatRules/Params", ".txt"));
-		logic.Init(battle, battle.generator);
-		logic.interactiveSim = true;
+		BoxingSimulation sim = TestGame.Simulation(battle);
+		sim.Logic.interactiveSim = true;
 		sim.ContinueMatchSimulation();
 		return battle.results;
 	}

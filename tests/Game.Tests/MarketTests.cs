@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using GameServer;
 using UnityEngine;
@@ -13,19 +12,8 @@ using J = System.Collections.Generic.Dictionary<string, object>;
 /// collected or taken back by the seller; the friend's gym; the sell hint.
 /// </summary>
 [Collection("Headless")]
-public class MarketTests : IDisposable
+public class MarketTests : GameTest
 {
-	readonly string seller = TestGame.NewDataPath(), buyer = TestGame.NewDataPath();
-
-	public void Dispose()
-	{
-		Headless.ResetAll();
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-		foreach (string p in new[] { seller, buyer })
-			if (Directory.Exists(p))
-				Directory.Delete(p, true);
-	}
-
 	static CharacterManager Characters { get { return CharacterManager.Instance; } }
 
 	/// <summary>
@@ -34,8 +22,7 @@ public class MarketTests : IDisposable
 	/// </summary>
 	static Player Boot(string path, int boxers)
 	{
-		Assert.True(TestGame.Boot(path));
-		Player p = Store.Players[PlayerData.Instance.Player.userID];
+		Player p = TestGame.BootPlayer(path);
 		if (p.Boxers.Count == 0 && boxers > 0)
 		{
 			for (int i = 0; i < boxers; i++)
@@ -46,33 +33,17 @@ public class MarketTests : IDisposable
 					["level.xp"] = 700, ["training.xp"] = 0, ["stats.name"] = new[] { "agility" }, ["stats.xp"] = new[] { 50 },
 					["career"] = new J { ["totalWins"] = 0, ["totalLosses"] = 0, ["totalWinsKO"] = 0, ["totalLossesKO"] = 0, ["totalRounds"] = 0, ["totalCoins"] = 0, ["totalGems"] = 0, ["tournamentWins"] = 0, ["belts"] = new string[0] },
 				});
-			Characters.SynchronizeCharacters().Send();
-			Assert.True(TestGame.RunUntil(() => Characters.Characters.Count == boxers));
+			TestGame.SyncBoxers(boxers);
 		}
 		PlayerData.Instance.Features.Synchronize(GameFeature.MARKET);
 		Assert.True(TestGame.RunUntil(() => (p.Locks & 1 << (int)GameFeature.MARKET) != 0));
 		return p;
 	}
 
-	static GameObject Child(GameObject parent, string path)
-	{
-		foreach (string name in path.Split('/'))
-		{
-			Transform t = parent.transform.Find(name);
-			if (t == null)
-			{
-				t = new GameObject(name).transform;
-				t.parent = parent.transform;
-			}
-			parent = t.gameObject;
-		}
-		return parent;
-	}
-
 	static GameObject Labels(GameObject parent, params string[] paths)
 	{
 		foreach (string p in paths)
-			Child(parent, p).AddComponent<UILabel>();
+			TestGame.Child(parent, p).AddComponent<UILabel>();
 		return parent;
 	}
 
@@ -92,6 +63,15 @@ public class MarketTests : IDisposable
 		return Open("ibtn_sell", "main/MarketSell").GetComponentsInChildren<CharacterSaleItem>().First(i => i.item != null && which(i.item));
 	}
 
+	/// <summary>The world market's first row of a sale, once the screen has listed it.</summary>
+	static CharacterMarketplaceItem WorldRow()
+	{
+		GameObject world = Open("ibtn_world", "main/MarketBuyWorld");
+		CharacterMarketplaceItem row = null;
+		Assert.True(TestGame.RunUntil(() => (row = world.GetComponentsInChildren<CharacterMarketplaceItem>().FirstOrDefault(i => i.item != null)) != null));
+		return row;
+	}
+
 	/// <summary>Puts the gym's second boxer (the first is the active one, not offered) on sale from the sell screen, with the promotion of that index ticked.</summary>
 	static void Sell(int promotion)
 	{
@@ -104,7 +84,7 @@ public class MarketTests : IDisposable
 		for (int i = 0; i < checks.Length; i++)
 			checks[i].isChecked = i == promotion;
 		options.SendMessage("OnConfirm", options);
-		UIManager.Instance.dialog.SendMessage("OnBtn", new GameObject("ibtn_opt1"));
+		TestGame.Confirm();
 		Assert.True(TestGame.RunUntil(() => Characters.Sales.Count == 1 && !options.activeSelf));
 		Assert.Equal(count - 1, Characters.Characters.Count);
 	}
@@ -113,7 +93,7 @@ public class MarketTests : IDisposable
 	public void SoldBoxerIsBoughtByAnotherPlayerAndCollected()
 	{
 		int errors = Debug.ErrorCount;
-		Player p = Boot(seller, 2);
+		Player p = Boot(dataPath, 2);
 		SellPromotion promo = GameDatabase.Instance.Promotions[1];
 		int coins = p.Coins;
 		Sell(1);
@@ -125,11 +105,9 @@ public class MarketTests : IDisposable
 		Assert.Equal(p.Coins, PlayerData.Instance.Credits.Coins);
 
 		// The second device finds it on the world market's first weight tab and buys it.
-		Player b = Boot(buyer, 0);
+		Player b = Boot(otherPath, 0);
 		int buyerCoins = b.Coins;
-		CharacterMarketplaceItem row = null;
-		GameObject world = Open("ibtn_world", "main/MarketBuyWorld");
-		Assert.True(TestGame.RunUntil(() => (row = world.GetComponentsInChildren<CharacterMarketplaceItem>().FirstOrDefault(i => i.item != null)) != null));
+		CharacterMarketplaceItem row = WorldRow();
 		Assert.Equal(sale["id"], row.item.id);
 		row.btnBuy.SendMessage("OnClick");
 		Assert.True(TestGame.RunUntil(() => Characters.Characters.Count == 1));
@@ -140,7 +118,7 @@ public class MarketTests : IDisposable
 		Assert.Single(b.Boxers);
 
 		// The seller's next run finds the sale sold and collects the coins.
-		Boot(seller, 2);
+		Boot(dataPath, 2);
 		coins = p.Coins;
 		SellRow(s => s.IsSold).btnSell.SendMessage("OnClick");
 		Assert.True(TestGame.RunUntil(() => Characters.Sales.Count == 0));
@@ -156,7 +134,7 @@ public class MarketTests : IDisposable
 	public void ExpiredSaleIsReportedAndTakenBack()
 	{
 		int errors = Debug.ErrorCount;
-		Player p = Boot(seller, 2);
+		Player p = Boot(dataPath, 2);
 		Sell(GameDatabase.Instance.Promotions.Count - 1);
 		p.Sales[0]["endDate"] = DateTime.UtcNow.AddMinutes(-1).ToString("yyyy/M/d HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 		CharacterOnSale sale = Characters.Sales.GetAtIndex(0);
@@ -176,13 +154,11 @@ public class MarketTests : IDisposable
 	public void BuyingASaleSoldMeanwhileMarksItSold()
 	{
 		int errors = Debug.ErrorCount;
-		Player p = Boot(seller, 2);
+		Player p = Boot(dataPath, 2);
 		Sell(GameDatabase.Instance.Promotions.Count - 1);
-		Player b = Boot(buyer, 0);
+		Player b = Boot(otherPath, 0);
 		int coins = b.Coins;
-		GameObject world = Open("ibtn_world", "main/MarketBuyWorld");
-		CharacterMarketplaceItem row = null;
-		Assert.True(TestGame.RunUntil(() => (row = world.GetComponentsInChildren<CharacterMarketplaceItem>().FirstOrDefault(i => i.item != null)) != null));
+		CharacterMarketplaceItem row = WorldRow();
 		// Another player buys it first.
 		p.Sales[0]["sold"] = true;
 		row.btnBuy.SendMessage("OnClick");
@@ -199,39 +175,39 @@ public class MarketTests : IDisposable
 	public void FriendGymListsTheFriendsBoxersNotOnSale()
 	{
 		int errors = Debug.ErrorCount;
-		Player friend = Boot(seller, 3);
+		Player friend = Boot(dataPath, 3);
 		Sell(GameDatabase.Instance.Promotions.Count - 1);
 		friend.FbUserId = "fb_friend";
-		Boot(buyer, 0);
+		Boot(otherPath, 0);
 
 		// The friend's gym screen as FriendListController opens it, with the friend in the context.
-		GameObject view = Child(UIManager.Instance.gameObject, "main/FriendGym");
+		GameObject view = TestGame.Child(UIManager.Instance.gameObject, "main/FriendGym");
 		view.SetActive(false);
 		FriendCharactersList gym = view.AddComponent<FriendCharactersList>();
-		gym.friendsDetails = Child(view, "friend").AddComponent<SelectedFriendInfo>();
-		gym.friendsDetails.friendName = Child(view, "friend/txt_name").AddComponent<UILabel>();
-		gym.friendsDetails.friendPicture = Child(view, "friend/picture").AddComponent<FbPicture>();
+		gym.friendsDetails = TestGame.Child(view, "friend").AddComponent<SelectedFriendInfo>();
+		gym.friendsDetails.friendName = TestGame.Child(view, "friend/txt_name").AddComponent<UILabel>();
+		gym.friendsDetails.friendPicture = TestGame.Child(view, "friend/picture").AddComponent<FbPicture>();
 		gym.friendsDetails.friendPicture.image = gym.friendsDetails.friendPicture.gameObject.AddComponent<UITexture>();
-		Child(view, "Scroll").AddComponent<UIPanel>();
-		gym.scrollView = Child(view, "Scroll").AddComponent<UIDraggablePanel>();
-		gym.listView = Child(view, "Scroll/Grid").AddComponent<UIGrid>();
+		TestGame.Child(view, "Scroll").AddComponent<UIPanel>();
+		gym.scrollView = TestGame.Child(view, "Scroll").AddComponent<UIDraggablePanel>();
+		gym.listView = TestGame.Child(view, "Scroll/Grid").AddComponent<UIGrid>();
 		gym.listView.gameObject.AddComponent<UICenterOnChild>();
-		gym.itemPrefab = Child(view, "Item");
+		gym.itemPrefab = TestGame.Child(view, "Item");
 		gym.itemPrefab.SetActive(false);
 		Labels(gym.itemPrefab, "ibtn_stat", "info/txt_name", "info/txt_nickname", "info/txt_category", "info/txt_country", "statistics", "level/value");
-		Child(gym.itemPrefab, "info/img_country/image").AddComponent<UISprite>();
-		Child(gym.itemPrefab, "stats").AddComponent<StatsPanel>();
-		Child(gym.itemPrefab, "level").AddComponent<LevelBar>().value = Child(gym.itemPrefab, "level/value").GetComponent<UILabel>();
+		TestGame.Child(gym.itemPrefab, "info/img_country/image").AddComponent<UISprite>();
+		TestGame.Child(gym.itemPrefab, "stats").AddComponent<StatsPanel>();
+		TestGame.Child(gym.itemPrefab, "level").AddComponent<LevelBar>().value = TestGame.Child(gym.itemPrefab, "level/value").GetComponent<UILabel>();
 		for (int i = 0; i < 3; i++)
-			Child(gym.itemPrefab, "belts/belt" + i);
-		Child(gym.itemPrefab, "belts").AddComponent<BeltsList>();
+			TestGame.Child(gym.itemPrefab, "belts/belt" + i);
+		TestGame.Child(gym.itemPrefab, "belts").AddComponent<BeltsList>();
 		gym.itemPrefab.AddComponent<CharacterSelectionDetails>();
-		gym.stage = Child(view, "Stage");
-		gym.stage.AddComponent<Character3DSelection>().boxuer = Child(gym.stage, "Boxer");
-		Child(gym.stage, "CameraLarge").AddComponent<Camera>();
-		Child(gym.stage, "Light").AddComponent<Light>();
-		Child(view, "BoxerTexture/Texture").AddComponent<UITexture>();
-		Child(view, "BoxerTexture").AddComponent<UIBoxerTexture>();
+		gym.stage = TestGame.Child(view, "Stage");
+		gym.stage.AddComponent<Character3DSelection>().boxuer = TestGame.Child(gym.stage, "Boxer");
+		TestGame.Child(gym.stage, "CameraLarge").AddComponent<Camera>();
+		TestGame.Child(gym.stage, "Light").AddComponent<Light>();
+		TestGame.Child(view, "BoxerTexture/Texture").AddComponent<UITexture>();
+		TestGame.Child(view, "BoxerTexture").AddComponent<UIBoxerTexture>();
 		UIManager.Context.SetObject("Friends/Selected", new FbUserInfo { fbUserId = friend.FbUserId, name = "Friend" });
 		UIManager.ShowView(view, UIManager.OpenMode.Panel);
 
@@ -245,12 +221,12 @@ public class MarketTests : IDisposable
 	public void SellHintLeadsToTheMarket()
 	{
 		int errors = Debug.ErrorCount;
-		Boot(seller, 3);
+		Boot(dataPath, 3);
 		Assert.Equal(GameDatabase.Instance.Configuration.hintSellMinCount, Characters.Characters.Count);
 		Assert.True(Characters.Characters.Get(0).level > GameDatabase.Instance.Configuration.hintSellMinLevel);
 		MainMenu.GetInstance().GoToMainPage();
 		Assert.True(TestGame.RunUntil(() => UIManager.Instance.dialog.GetComponent<UIDialog>().text.text == TextManager.GetText("HINT_SELL_BOXER")));
-		UIManager.Instance.dialog.SendMessage("OnBtn", new GameObject("ibtn_opt1"));
+		TestGame.Confirm();
 		Assert.True(TestGame.RunUntil(() => MainMenu.GetInstance().market.activeSelf));
 		Assert.Equal(0, Headless.ExceptionCount);
 		Assert.Equal(errors, Debug.ErrorCount);

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -9,30 +7,14 @@ using Xunit;
 /// to buy one (tracked by the client), and its list item redeems the reward once.
 /// </summary>
 [Collection("Headless")]
-public class MissionsTests : IDisposable
+public class MissionsTests : GameTest
 {
-	readonly string dataPath = TestGame.NewDataPath();
-
-	public void Dispose()
-	{
-		Headless.ResetAll();
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-		Directory.Delete(dataPath, true);
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
-	}
 
 	[Fact]
 	public void BoughtGloveCompletesItsMissionWhoseRewardIsRedeemedOnce()
 	{
-		Assert.True(TestGame.Boot(dataPath));
+		Player player = TestGame.BootPlayer(dataPath);
 		int errors = Debug.ErrorCount;
-		Player player = Store.Players[PlayerData.Instance.Player.userID];
 		Mission mission = MissionManager.Instance.Missions["M_BUY_GLOVE"];
 		Assert.Equal(MissionStatus.RUNNING, mission.status);
 
@@ -42,17 +24,17 @@ public class MissionsTests : IDisposable
 		GameObject screen = new GameObject("VisualShop");
 		screen.SetActive(false);
 		VisualShop shop = screen.AddComponent<VisualShop>();
-		shop.listView = Child(screen, "list");
-		Child(shop.listView, "items").AddComponent<UIArrayListWrapped>();
-		shop.tabs = Child(screen, "tabs").AddComponent<TabBar>();
-		Child(Child(screen, "ANCHOR_RIGHT"), "txt_pageTitle").AddComponent<UILabel>();
+		shop.listView = TestGame.Child(screen, "list");
+		TestGame.Child(shop.listView, "items").AddComponent<UIArrayListWrapped>();
+		shop.tabs = TestGame.Child(screen, "tabs").AddComponent<TabBar>();
+		TestGame.Child(TestGame.Child(screen, "ANCHOR_RIGHT"), "txt_pageTitle").AddComponent<UILabel>();
 		screen.SetActive(true);
 		Headless.RunFrames(2);
 		GameObject rows = new GameObject("rows");
 		rows.SetActive(false);
-		ShopBaseItem glove = Child(rows, "row").AddComponent<ShopBaseItem>();
+		ShopBaseItem glove = TestGame.Child(rows, "row").AddComponent<ShopBaseItem>();
 		glove.RefreshData(GameDatabase.Instance.ShopDB.GetProductById("LIGHT_V_GLOVE001"));
-		shop.SendMessage("OnShopBtnPressed", Child(glove.gameObject, "ibtn_buy"));
+		shop.SendMessage("OnShopBtnPressed", TestGame.Child(glove.gameObject, "ibtn_buy"));
 
 		Assert.True(TestGame.RunUntil(() => mission.status == MissionStatus.COMPLETED));
 		Assert.Equal(0, player.Inventory["LIGHT_V_GLOVE001"]);
@@ -60,23 +42,23 @@ public class MissionsTests : IDisposable
 		Assert.Equal(1, MissionManager.Instance.GetNumMissionToRedeem());
 
 		// The mission's item in the list: its redeem button.
-		GameObject row = Child(rows, "mission");
+		GameObject row = TestGame.Child(rows, "mission");
 		MissionListItem item = row.AddComponent<MissionListItem>();
-		item.btnRedeem = Child(row, "ibtn_redeem").AddComponent<UIImageButtonEx>();
+		item.btnRedeem = TestGame.Child(row, "ibtn_redeem").AddComponent<UIImageButtonEx>();
 		item.btnRedeem.gameObject.AddComponent<BoxCollider>();
 		UIEventListener.Get(item.btnRedeem.gameObject);
-		item.txtMission = Child(row, "txt_mission").AddComponent<UILabel>();
-		item.txtDesc = Child(row, "txt_desc").AddComponent<UILabel>();
-		item.reward = Child(row, "reward");
-		Child(item.reward, "coins").AddComponent<UILabel>();
-		Child(item.reward, "gems").AddComponent<UILabel>();
-		Child(item.reward, "img_ico_coins");
-		Child(row, "img_icon").AddComponent<UISprite>();
+		item.txtMission = TestGame.Child(row, "txt_mission").AddComponent<UILabel>();
+		item.txtDesc = TestGame.Child(row, "txt_desc").AddComponent<UILabel>();
+		item.reward = TestGame.Child(row, "reward");
+		TestGame.Child(item.reward, "coins").AddComponent<UILabel>();
+		TestGame.Child(item.reward, "gems").AddComponent<UILabel>();
+		TestGame.Child(item.reward, "img_ico_coins");
+		TestGame.Child(row, "img_icon").AddComponent<UISprite>();
 		item.RefreshData(mission);
 		row.transform.parent = null;
 		Headless.RunFrames(1);
 		Assert.True(item.btnRedeem.gameObject.activeSelf);
-		UIEventListener.Get(item.btnRedeem.gameObject).onClick(item.btnRedeem.gameObject);
+		TestGame.Tap(item.btnRedeem.gameObject);
 
 		Assert.True(TestGame.RunUntil(() => mission.status == MissionStatus.REDEEMED));
 		Assert.Equal(Store.StartCoins - 500 + 150, PlayerData.Instance.Credits.Coins);
@@ -89,10 +71,7 @@ public class MissionsTests : IDisposable
 		// A second redeem of the same mission is refused.
 		ChallengeCommand again = new ChallengeCommand(HttpVerb.Post, "/me/missions");
 		again.SetArg("mission", "M_BUY_GLOVE");
-		bool refused = false;
-		again.OnFailure += c => refused = true;
-		again.Send();
-		Assert.True(TestGame.RunUntil(() => refused));
+		Assert.True(TestGame.Refused(again));
 		Assert.Equal(Store.StartCoins - 500 + 150, player.Coins);
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using GameServer;
 using J = System.Collections.Generic.Dictionary<string, object>;
 using UnityEngine;
@@ -10,23 +9,14 @@ using Xunit;
 /// (logged out: its login is cancelled), placements, feature unlocks, the rating prompt, toasts and badges.
 /// </summary>
 [Collection("Headless")]
-public class OptionsTests : IDisposable
+public class OptionsTests : GameTest
 {
-	readonly string dataPath = TestGame.NewDataPath();
 	Player player;
-
-	public void Dispose()
-	{
-		Headless.ResetAll();
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-		Directory.Delete(dataPath, true);
-	}
 
 	/// <summary>Boots this test's device (the first boot registers the player) and syncs /me/data after edit.</summary>
 	void Boot(Action<Player> edit = null)
 	{
-		Assert.True(TestGame.Boot(dataPath));
-		player = Store.Players[PlayerData.Instance.Player.userID];
+		player = TestGame.BootPlayer(dataPath);
 		if (edit != null)
 			Sync(edit);
 	}
@@ -35,11 +25,7 @@ public class OptionsTests : IDisposable
 	{
 		lock (Store.Sync)
 			edit(player);
-		bool synced = false;
-		ChallengeCommand sync = PlayerData.Instance.Syncronize();
-		sync.OnComplete += c => synced = true;
-		sync.Send();
-		Assert.True(TestGame.RunUntil(() => synced));
+		Assert.True(TestGame.Send(PlayerData.Instance.Syncronize()));
 	}
 
 	static GameObject ShowOptions()
@@ -48,11 +34,6 @@ public class OptionsTests : IDisposable
 		UIManager.ShowView(options, UIManager.OpenMode.SubPanel);
 		Headless.RunFrames(1);
 		return options;
-	}
-
-	static void Click(GameObject go)
-	{
-		UIEventListener.Get(go).onClick(go);
 	}
 
 	static string Text(GameObject root, string path)
@@ -70,10 +51,10 @@ public class OptionsTests : IDisposable
 
 		// Three characters are too few: refused before any request.
 		nick.inputField.text = "abc";
-		Click(nick.btnConfirm.gameObject);
+		TestGame.Tap(nick.btnConfirm.gameObject);
 		Assert.True(nick.txtError.gameObject.activeSelf);
 		nick.inputField.text = "Iron Gym";
-		Click(nick.btnConfirm.gameObject);
+		TestGame.Tap(nick.btnConfirm.gameObject);
 		Assert.True(TestGame.RunUntil(() => !options.activeSelf));
 		Assert.Equal("Iron Gym", player.Name);
 		Assert.Equal("Iron Gym", PlayerData.Instance.Player.playerName);
@@ -91,7 +72,7 @@ public class OptionsTests : IDisposable
 	{
 		Boot();
 		FbLoginButton fb = ShowOptions().GetComponentInChildren<FbLoginButton>();
-		Click(fb.gameObject);
+		TestGame.Tap(fb.gameObject);
 		Headless.RunFrames(10);
 		Assert.False(FacebookWrapper.isLoggedIn);
 		Assert.Equal("TXT_fb_connect", fb.label.text);
@@ -121,11 +102,7 @@ public class OptionsTests : IDisposable
 		Boot();
 		lock (Store.Sync)
 			player.Placements.Add(new J { ["contentId"] = "P1", ["name"] = Placements.MAIN_MENU_PLC, ["text"] = "New season!", ["link"] = "", ["active"] = true });
-		bool synced = false;
-		AsyncCommand sync = Placements.Instance.RequestContents();
-		sync.OnComplete += c => synced = true;
-		sync.Send();
-		Assert.True(TestGame.RunUntil(() => synced));
+		Assert.True(TestGame.Send(Placements.Instance.RequestContents()));
 
 		// As the menu does after its bonus popups.
 		bool closed = false;

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using GameServer;
 using UnityEngine;
@@ -11,30 +10,21 @@ using Xunit;
 /// server's chain of consecutive days.
 /// </summary>
 [Collection("Headless")]
-public class RewardsTests : IDisposable
+public class RewardsTests : GameTest
 {
-	readonly string dataPath = TestGame.NewDataPath();
-
-	public void Dispose()
-	{
-		Headless.ResetAll();
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-		Directory.Delete(dataPath, true);
-	}
 
 	[Fact]
 	public void DailyBonusShownAtStartIsRedeemedOnce()
 	{
 		int errors = Debug.ErrorCount;
-		Assert.True(TestGame.Boot(dataPath));
-		Player player = Store.Players[PlayerData.Instance.Player.userID];
+		Player player = TestGame.BootPlayer(dataPath);
 		GameObject popup = MainMenu.GetInstance().dailyBonus;
 		Assert.True(popup.activeSelf);
 		DailyBonusItem today = popup.GetComponentsInChildren<DailyBonusItem>().Single(i => i.reward != null);
 		Assert.Equal(0, today.ChainIndex);
 
 		GameObject redeem = today.GetComponentInChildren<UIImageButtonEx>().gameObject;
-		UIEventListener.Get(redeem).onClick(redeem);
+		TestGame.Tap(redeem);
 		// Redeemed, the popup gives way to the friends' chain.
 		Assert.True(TestGame.RunUntil(() => MainMenu.GetInstance().friendBonus.activeSelf));
 		Headless.RunFrames(1);
@@ -45,7 +35,7 @@ public class RewardsTests : IDisposable
 		Assert.Equal(DateTime.UtcNow.Date, player.DailyDate);
 		// Closed, the friends' chain gives way to the main page.
 		GameObject close = MainMenu.GetInstance().friendBonus.transform.Find("ibtn_close").gameObject;
-		UIEventListener.Get(close).onClick(close);
+		TestGame.Tap(close);
 		Headless.RunFrames(2);
 		Assert.False(MainMenu.GetInstance().friendBonus.activeSelf);
 		Assert.True(BootScene.FirstScreenShown);
@@ -53,27 +43,18 @@ public class RewardsTests : IDisposable
 		Assert.Equal(errors, Debug.ErrorCount);
 
 		// Once a day: the server has none left to redeem.
-		ChallengeCommand again = new ChallengeCommand(HttpVerb.Post, "/rewards/me/daily");
-		bool refused = false;
-		again.OnFailure += c => refused = true;
-		again.Send();
-		Assert.True(TestGame.RunUntil(() => refused));
+		Assert.True(TestGame.Refused(new ChallengeCommand(HttpVerb.Post, "/rewards/me/daily")));
 		Assert.Equal(Store.StartCoins + 100, player.Coins);
 	}
 
 	[Fact]
 	public void ConsecutiveDaysMoveAlongTheChainAndAMissedDayRestartsIt()
 	{
-		Assert.True(TestGame.Boot(dataPath));
-		Player player = Store.Players[PlayerData.Instance.Player.userID];
+		Player player = TestGame.BootPlayer(dataPath);
 		foreach (var (daysAgo, level, expected) in new[] { (1, 2, 3), (1, 6, 0), (2, 2, 0) }) {
 			player.DailyDate = DateTime.UtcNow.Date.AddDays(-daysAgo);
 			player.DailyLevel = level;
-			bool synced = false;
-			AsyncCommand sync = RewardManager.Instance.Syncronize();
-			sync.OnComplete += c => synced = true;
-			sync.Send();
-			Assert.True(TestGame.RunUntil(() => synced));
+			Assert.True(TestGame.Send(RewardManager.Instance.Syncronize()));
 			Assert.Equal(expected, RewardManager.Instance.DailyReward.chainLevel);
 			Assert.Equal(RewardManager.Instance.DailyChain[expected].id, RewardManager.Instance.DailyReward.rewardId);
 		}

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using GameServer;
 using UnityEngine;
@@ -13,9 +12,8 @@ using Xunit;
 /// changes nothing.
 /// </summary>
 [Collection("Headless")]
-public class ShopTests : IDisposable
+public class ShopTests : GameTest
 {
-	readonly string dataPath = TestGame.NewDataPath();
 	readonly Player player;
 	readonly Character boxer;
 	readonly GameObject prefabs = new GameObject("prefabs");
@@ -23,28 +21,11 @@ public class ShopTests : IDisposable
 
 	public ShopTests()
 	{
-		Assert.True(TestGame.Boot(dataPath));
-		player = Store.Players[PlayerData.Instance.Player.userID];
-		ChallengeCommand hire = new ChallengeCommand(HttpVerb.Post, "/marketplace/base/buy");
-		hire.SetArg("character", "TUT_L1");
-		hire.SetArg("name", "Sam Stone");
-		hire.SetArg("alias", "Rock");
-		hire.SetArg("nation", "USA");
-		hire.SetArg("custom", "00000000-00000000-32-303030-000000-FFFFFF");
-		hire.OnComplete += c => CharacterManager.Instance.SynchronizeCharacters().Send();
-		hire.Send();
-		Assert.True(TestGame.RunUntil(() => CharacterManager.Instance.Characters.Count == 1));
-		boxer = CharacterManager.Instance.Characters.Get(0);
+		player = TestGame.BootPlayer(dataPath);
+		boxer = TestGame.HireBoxer();
 		CharacterManager.SetCurrent(boxer);
 		prefabs.SetActive(false);
 		errors = Debug.ErrorCount;
-	}
-
-	public void Dispose()
-	{
-		Headless.ResetAll();
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-		Directory.Delete(dataPath, true);
 	}
 
 	static GameObject Child(GameObject parent, string name)
@@ -135,8 +116,7 @@ public class ShopTests : IDisposable
 	static void Buy(GameObject list)
 	{
 		Assert.True(TestGame.RunUntil(() => list.GetComponentInChildren<ShopBaseItem>() != null));
-		GameObject buy = list.GetComponentInChildren<ShopBaseItem>().btnBuy;
-		UIEventListener.Get(buy).onClick(buy);
+		TestGame.Tap(list.GetComponentInChildren<ShopBaseItem>().btnBuy);
 	}
 
 	[Fact]
@@ -178,7 +158,7 @@ public class ShopTests : IDisposable
 		Assert.True(dialog.activeSelf);
 		Headless.RunFrames(1);
 		GameObject ok = dialog.transform.Find("ibtn_ok").gameObject;
-		UIEventListener.Get(ok).onClick(ok);
+		TestGame.Tap(ok);
 
 		Assert.True(TestGame.RunUntil(() => boxer.energy.value == energy + 25));
 		int gems = VirtualCurrency.ConvertCoinsToGems(50);

@@ -8,6 +8,7 @@ using System.Threading;
 using GameServer;
 using Microsoft.AspNetCore.Builder;
 using UnityEngine;
+using Xunit;
 
 /// <summary>
 /// The game as the start runs it: the stand-in server on a loopback port (one for the test run) and
@@ -56,5 +57,123 @@ static class TestGame
 			Thread.Sleep(1);
 		}
 		return condition();
+	}
+
+	/// <summary>Boots the device of that folder; the player as the server keeps it.</summary>
+	public static Player BootPlayer(string dataPath)
+	{
+		Assert.True(Boot(dataPath));
+		return Store.Players[PlayerData.Instance.Player.userID];
+	}
+
+	/// <summary>Sends the request and runs frames until its answer was handled; false if it failed or none came.</summary>
+	public static bool Send(AsyncCommand cmd)
+	{
+		bool done = false;
+		cmd.OnComplete += c => done = true;
+		cmd.Send();
+		return RunUntil(() => done);
+	}
+
+	/// <summary>Sends the request; true once the server refused it.</summary>
+	public static bool Refused(AsyncCommand cmd)
+	{
+		bool refused = false;
+		cmd.OnFailure += c => refused = true;
+		cmd.Send();
+		return RunUntil(() => refused);
+	}
+
+	/// <summary>The gym synced from the server (/me/characters), as the boot syncs it, until it holds that many boxers.</summary>
+	public static void SyncBoxers(int count)
+	{
+		CharacterManager.Instance.SynchronizeCharacters().Send();
+		Assert.True(RunUntil(() => CharacterManager.Instance.Characters.Count == count));
+	}
+
+	/// <summary>
+	/// The tutorial's first boxer hired as the market's edit popup hires it (/marketplace/base/buy), edit run
+	/// on the server's state, then the gym synced; the hired boxer, not yet current.
+	/// </summary>
+	public static Character HireBoxer(Action edit = null)
+	{
+		ChallengeCommand hire = new ChallengeCommand(HttpVerb.Post, "/marketplace/base/buy");
+		string[] args = { "character", "TUT_L1", "name", "Sam Stone", "alias", "Rock", "nation", "USA", "custom", "00000000-00000000-32-303030-000000-FFFFFF" };
+		for (int i = 0; i < args.Length; i += 2)
+			hire.SetArg(args[i], args[i + 1]);
+		Assert.True(Send(hire));
+		edit?.Invoke();
+		SyncBoxers(1);
+		return CharacterManager.Instance.Characters.Get(0);
+	}
+
+	/// <summary>
+	/// The fight scene's BoxingSimulation, its boxers in place before it wakes, and its BattleLogic set up on the
+	/// battle as Play sets it up (the CombatRules tables); with crowd, the crowd's sound and effects as well.
+	/// </summary>
+	public static BoxingSimulation Simulation(ChallengeBattle battle, bool crowd = false)
+	{
+		GameObject go = new GameObject("BoxingSimulation");
+		go.SetActive(false);
+		BoxingSimulation sim = go.AddComponent<BoxingSimulation>();
+		sim.player = new GameObject("player").AddComponent<BoxerGameController>();
+		sim.adversary = new GameObject("adversary").AddComponent<BoxerGameController>();
+		if (crowd) {
+			go.AddComponent<AudioSource>();
+			sim.crowd = go.AddComponent<BoxingCrowdFx>();
+		}
+		go.SetActive(true);
+		sim.Logic.strategyAI.FromCSV(GameDatabase.Instance.LoadText("CombatRules/StrategyAI", ".txt"));
+		sim.Logic.consts.FromCSV(GameDatabase.Instance.LoadText("CombatRules/Params", ".txt"));
+		sim.Logic.Init(battle, battle.generator);
+		return sim;
+	}
+
+	/// <summary>A tap on the button (its UIEventListener).</summary>
+	public static void Tap(GameObject go)
+	{
+		UIEventListener.Get(go).onClick(go);
+	}
+
+	/// <summary>The button's OnClick message, then that many frames.</summary>
+	public static void Click(GameObject go, int frames = 0)
+	{
+		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		Headless.RunFrames(frames);
+	}
+
+	/// <summary>The first option of the standard dialog.</summary>
+	public static void Confirm()
+	{
+		UIManager.Instance.dialog.SendMessage("OnBtn", new GameObject("ibtn_opt1"));
+	}
+
+	/// <summary>The object at that path under parent, the missing ones made on the way.</summary>
+	public static GameObject Child(GameObject parent, string path)
+	{
+		foreach (string name in path.Split('/')) {
+			Transform t = parent.transform.Find(name);
+			if (t == null) {
+				t = new GameObject(name).transform;
+				t.parent = parent.transform;
+			}
+			parent = t.gameObject;
+		}
+		return parent;
+	}
+}
+
+/// <summary>A test with devices of its own (data folders); at its end the engine is reset and the folders go.</summary>
+public abstract class GameTest : IDisposable
+{
+	protected readonly string dataPath = TestGame.NewDataPath(), otherPath = TestGame.NewDataPath();
+
+	public void Dispose()
+	{
+		Headless.ResetAll();
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
+		foreach (string path in new[] { dataPath, otherPath })
+			if (Directory.Exists(path))
+				Directory.Delete(path, true);
 	}
 }

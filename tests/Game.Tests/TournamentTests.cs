@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using GameServer;
 using UnityEngine;
@@ -12,24 +11,15 @@ using Xunit;
 /// global ranking screen.
 /// </summary>
 [Collection("Headless")]
-public class TournamentTests : IDisposable
+public class TournamentTests : GameTest
 {
-	readonly string dataPath = TestGame.NewDataPath();
 	readonly Player stored;
 	readonly int exceptions;
 
 	public TournamentTests()
 	{
-		Assert.True(TestGame.Boot(dataPath));
-		stored = Store.Players[PlayerData.Instance.Player.userID];
+		stored = TestGame.BootPlayer(dataPath);
 		exceptions = Headless.ExceptionCount;
-	}
-
-	public void Dispose()
-	{
-		Headless.ResetAll();
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-		Directory.Delete(dataPath, true);
 	}
 
 	static UserTournament T { get { return TournamentManager.Instance.activeTournament; } }
@@ -183,15 +173,7 @@ public class TournamentTests : IDisposable
 	/// <summary>The player's boxer, hired and synced (with tournament wins from earlier tournaments), current.</summary>
 	Character Hire(int tournamentWins = 0)
 	{
-		ChallengeCommand hire = new ChallengeCommand(HttpVerb.Post, "/marketplace/base/buy");
-		hire.SetArg("character", "TUT_L1");
-		hire.SetArg("custom", "00000000-00000000-32-303030-000000-FFFFFF");
-		hire.Send();
-		Assert.True(TestGame.RunUntil(() => stored.Boxers.Count == 1));
-		((Dictionary<string, object>)stored.Boxers[0]["career"])["tournamentWins"] = tournamentWins;
-		CharacterManager.Instance.SynchronizeCharacters().Send();
-		Assert.True(TestGame.RunUntil(() => CharacterManager.Instance.Characters.Count == 1));
-		CharacterManager.SetCurrent(CharacterManager.Instance.Characters.Get(0));
+		CharacterManager.SetCurrent(TestGame.HireBoxer(() => ((Dictionary<string, object>)stored.Boxers[0]["career"])["tournamentWins"] = tournamentWins));
 		return CharacterManager.CurrentCharacter();
 	}
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using GameServer;
 using UnityEngine;
@@ -13,34 +12,16 @@ using J = System.Collections.Generic.Dictionary<string, object>;
 /// catalogue as the tutorial does.
 /// </summary>
 [Collection("Headless")]
-public class TrainingTests : IDisposable
+public class TrainingTests : GameTest
 {
-	readonly string dataPath = TestGame.NewDataPath();
 	Player stored;
 	Character boxer;
 
-	public void Dispose()
-	{
-		Headless.ResetAll();
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-		Directory.Delete(dataPath, true);
-	}
-
-	/// <summary>Boots, hires the tutorial's first boxer (/marketplace/base/buy) and syncs the gym as the boot does.</summary>
+	/// <summary>Boots, hires the tutorial's first boxer and picks the current one as the boot does.</summary>
 	void BootWithBoxer()
 	{
-		Assert.True(TestGame.Boot(dataPath));
-		stored = Store.Players[PlayerData.Instance.Player.userID];
-		CharacterBase first = GameDatabase.Instance.BaseCharacters.GetCharactersForTutorial("LIGHT")[0];
-		ChallengeCommand buy = new ChallengeCommand(HttpVerb.Post, "/marketplace/base/buy");
-		string[] args = { "character", first.id, "name", "Joe", "alias", "Jab", "nation", Store.Table("Nations")[0]["id"], "custom", first.customization };
-		for (int i = 0; i < args.Length; i += 2)
-			buy.SetArg(args[i], args[i + 1]);
-		buy.Send();
-		Assert.True(TestGame.RunUntil(() => buy.IsCompleted));
-		AsyncCommand sync = CharacterManager.Instance.SynchronizeCharacters();
-		sync.Send();
-		Assert.True(TestGame.RunUntil(() => sync.IsCompleted));
+		stored = TestGame.BootPlayer(dataPath);
+		TestGame.HireBoxer();
 		CharacterManager.Instance.LoadSelection();
 		boxer = CharacterManager.CurrentCharacter();
 	}
@@ -55,9 +36,7 @@ public class TrainingTests : IDisposable
 			["subActivity"] = training, ["cid"] = boxer.id, ["startDate"] = Time(end.AddSeconds(-300)), ["endDate"] = Time(end),
 			["stats"] = new List<string> { "agility", "stamina" }, ["gains"] = new List<int> { 36, 36 }, ["boosts"] = new List<int> { 0, 0 },
 		});
-		AsyncCommand sync = TrainingManager.Instance.Syncronize();
-		sync.Send();
-		Assert.True(TestGame.RunUntil(() => sync.IsCompleted));
+		Assert.True(TestGame.Send(TrainingManager.Instance.Syncronize()));
 		Headless.Step();
 	}
 
@@ -84,14 +63,9 @@ public class TrainingTests : IDisposable
 	/// <summary>A category's activity list, opened from the category list.</summary>
 	static TrainingSubActivityItem Activity(string category, string id)
 	{
-		Click(Row<TrainingActivityItem>(Categories(), i => i.activity.id == category).btnStart);
+		TestGame.Click(Row<TrainingActivityItem>(Categories(), i => i.activity.id == category).btnStart);
 		Headless.RunFrames(3);
 		return Row<TrainingSubActivityItem>(UIManager.Find("main/TrainingActivities").GetComponentInChildren<BasicList>(), i => i.subActivity.id == id);
-	}
-
-	static void Click(GameObject button)
-	{
-		button.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 	}
 
 	[Fact]
@@ -100,7 +74,7 @@ public class TrainingTests : IDisposable
 		BootWithBoxer();
 		int coins = stored.Coins, energy = boxer.energy.value;
 		TrainingSubActivityItem rope = Activity("CAT_TR_GYM", "LIGHT_ROPE");
-		Click(rope.btnStart);
+		TestGame.Click(rope.btnStart);
 		Assert.True(TestGame.RunUntil(() => boxer.HasRunningTraining()));
 
 		J task = stored.Trainings.Single();
@@ -124,7 +98,7 @@ public class TrainingTests : IDisposable
 		SyncTask("LIGHT_ROPE", DateTime.UtcNow.AddSeconds(-1));
 		TrainingActivityItem row = Row<TrainingActivityItem>(Categories(), i => i.activity.id == "CAT_TR_GYM");
 		Assert.True(row.IsCompleted);
-		Click(row.btnComplete);
+		TestGame.Click(row.btnComplete);
 		Assert.True(TestGame.RunUntil(() => TrainingManager.Instance.GetCompletedCount() == 0));
 
 		Assert.Equal(agility + 36, boxer.GetStat("agility").baseXp);
@@ -145,9 +119,9 @@ public class TrainingTests : IDisposable
 		SyncTask("LIGHT_ROPE", DateTime.UtcNow.AddSeconds(140));
 		int gems = stored.Gems;
 		TrainingActivityItem row = Row<TrainingActivityItem>(Categories(), i => i.activity.id == "CAT_TR_GYM");
-		Click(row.btnStart);
+		TestGame.Click(row.btnStart);
 		Headless.Step();
-		Click(UIManager.Find("dialogs/CompleteActivity").GetComponent<CompleteActivityDialog>().btnAction);
+		TestGame.Click(UIManager.Find("dialogs/CompleteActivity").GetComponent<CompleteActivityDialog>().btnAction);
 		Assert.True(TestGame.RunUntil(() => row.IsCompleted));
 
 		// Under half the time left: half the quick price of 2 gems.
@@ -163,7 +137,7 @@ public class TrainingTests : IDisposable
 		BootWithBoxer();
 		Shorcuts.ShowTrainHint("Train first");
 		Headless.Step();
-		Click(UIManager.Find("dialogs/TrainHint").GetComponent<UIDialog>().btn1);
+		TestGame.Click(UIManager.Find("dialogs/TrainHint").GetComponent<UIDialog>().btn1);
 		Headless.RunFrames(3);
 
 		Assert.Equal(MainMenu.GetInstance().boxers.name, UIManager.Instance.CurrentPanel);
@@ -175,7 +149,7 @@ public class TrainingTests : IDisposable
 	/// <summary>Starts a minigame from its row and runs until its scene plays it.</summary>
 	MiniGameController StartMinigame(string id)
 	{
-		Click(Activity("CAT_TR_MINI", id).btnStart);
+		TestGame.Click(Activity("CAT_TR_MINI", id).btnStart);
 		MiniGameController game = null;
 		Assert.True(TestGame.RunUntil(() => (game = (MiniGameController)UnityEngine.Object.FindObjectOfType(typeof(MiniGameController))) != null && game.Config != null));
 		return game;
@@ -207,7 +181,7 @@ public class TrainingTests : IDisposable
 			return results != null && results.activeInHierarchy;
 		}));
 		Headless.Step();
-		Click(results.GetComponent<MinigameResults>().collectButton);
+		TestGame.Click(results.GetComponent<MinigameResults>().collectButton);
 		Assert.True(TestGame.RunUntil(() => MiniGameManager.Instance.GetMiniStatus(info.id) != null));
 
 		Assert.True(boxer.GetStat("attack").baseXp > attack);
@@ -223,7 +197,7 @@ public class TrainingTests : IDisposable
 		BootWithBoxer();
 		MiniGameController game = StartMinigame("LIGHT_MINI_HEAVYBAG");
 		Headless.Step();
-		Click(game.gameHud.GetComponent<Mini_HUD>().btnClose);
+		TestGame.Click(game.gameHud.GetComponent<Mini_HUD>().btnClose);
 		Assert.True(TestGame.RunUntil(() => BootScene.FirstScreenShown));
 
 		Assert.Equal(1, ServerMini("LIGHT_MINI_HEAVYBAG")["counter"]);
@@ -237,7 +211,7 @@ public class TrainingTests : IDisposable
 	{
 		BootWithBoxer();
 		for (int i = 0; i < 3; i++) {
-			Click(StartMinigame("LIGHT_MINI_HEAVYBAG").gameHud.GetComponent<Mini_HUD>().btnClose);
+			TestGame.Click(StartMinigame("LIGHT_MINI_HEAVYBAG").gameHud.GetComponent<Mini_HUD>().btnClose);
 			Assert.True(TestGame.RunUntil(() => BootScene.FirstScreenShown));
 		}
 
@@ -245,7 +219,7 @@ public class TrainingTests : IDisposable
 		DateTime next = DateTime.ParseExact((string)ServerMini("LIGHT_MINI_HEAVYBAG")["nextAvailableDate"], DateTimeUtils.TimeFormat, null);
 		Assert.InRange((next - DateTime.UtcNow).TotalSeconds, 3590, 3600);
 		// The fourth start asks to skip the wait instead.
-		Click(Activity("CAT_TR_MINI", "LIGHT_MINI_HEAVYBAG").btnStart);
+		TestGame.Click(Activity("CAT_TR_MINI", "LIGHT_MINI_HEAVYBAG").btnStart);
 		Assert.True(UIManager.Find("dialogs/QuickSkipDialog").activeSelf);
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
@@ -255,14 +229,12 @@ public class TrainingTests : IDisposable
 	{
 		BootWithBoxer();
 		stored.Minigames.Add(new J { ["cid"] = boxer.id, ["LIGHT_MINI_TARGETS"] = new J { ["counter"] = 3, ["nextAvailableDate"] = Time(DateTime.UtcNow.AddMinutes(29)), ["started"] = Time(DateTime.UtcNow) } });
-		AsyncCommand sync = MiniGameManager.Instance.Synchronize();
-		sync.Send();
-		Assert.True(TestGame.RunUntil(() => sync.IsCompleted));
+		Assert.True(TestGame.Send(MiniGameManager.Instance.Synchronize()));
 		Headless.Step();
 		int gems = stored.Gems;
-		Click(Activity("CAT_TR_MINI", "LIGHT_MINI_TARGETS").btnStart);
+		TestGame.Click(Activity("CAT_TR_MINI", "LIGHT_MINI_TARGETS").btnStart);
 		Headless.Step();
-		Click(UIManager.Find("dialogs/QuickSkipDialog").GetComponent<QuickSkipDialog>().btnSkip);
+		TestGame.Click(UIManager.Find("dialogs/QuickSkipDialog").GetComponent<QuickSkipDialog>().btnSkip);
 		Assert.True(TestGame.RunUntil(() => !MiniGameManager.Instance.GetMiniStatus("LIGHT_MINI_TARGETS").IsLocked()));
 
 		// Under half of the hour's wait left: half the quick price of 2 gems.

@@ -18,38 +18,22 @@ public class UIManagerTests
 		GameObject root = new GameObject("UIRoot");
 		root.tag = "UI_Root";
 		ui = root.AddComponent<UIManager>();
-		cam = Child(root, "Camera").AddComponent<UICamera>();
-		GameObject dialog = Child(root, "dialogs/Dialog");
+		cam = TestGame.Child(root, "Camera").AddComponent<UICamera>();
+		GameObject dialog = TestGame.Child(root, "dialogs/Dialog");
 		UIDialog d = dialog.AddComponent<UIDialog>();
-		d.text = Child(dialog, "txt_message").AddComponent<UILabel>();
-		d.btnCancel = Child(dialog, "ibtn_cancel");
-		Child(dialog, "black_bg");
+		d.text = TestGame.Child(dialog, "txt_message").AddComponent<UILabel>();
+		d.btnCancel = TestGame.Child(dialog, "ibtn_cancel");
+		TestGame.Child(dialog, "black_bg");
 		dialog.SetActive(false);
 		ui.dialog = dialog;
-	}
-
-	static GameObject Child(GameObject parent, string path)
-	{
-		foreach (string name in path.Split('/'))
-		{
-			Transform t = parent.transform.Find(name);
-			if (t == null)
-			{
-				GameObject go = new GameObject(name);
-				go.transform.parent = parent.transform;
-				t = go.transform;
-			}
-			parent = t.gameObject;
-		}
-		return parent;
 	}
 
 	// A tutor screen: RefreshContents pushes the black effect and calls onOpen, OnClosing pops it and calls onClose.
 	TutorialPopupScreen Screen(string name, Action opened, Action closed)
 	{
-		GameObject go = Child(ui.gameObject, "main/" + name);
+		GameObject go = TestGame.Child(ui.gameObject, "main/" + name);
 		TutorialPopupScreen s = go.AddComponent<TutorialPopupScreen>();
-		s.tutorialText = Child(go, "txt").AddComponent<UILabel>();
+		s.tutorialText = TestGame.Child(go, "txt").AddComponent<UILabel>();
 		s.SetText(name);
 		s.SetDelegates(opened, closed);
 		go.SetActive(false);
