@@ -148,6 +148,7 @@ public static class BootScene
 		tutorial.tutorPanel = Child(root, "TutorPanel").transform;
 		OptionsScene.Build(root, main);
 		TournamentScene.Build(root);
+		CareerScene.Build(root);
 	}
 
 	// The helpers the scenes share (the *Scene files use them through "using static BootScene").

@@ -17,8 +17,9 @@ namespace GameServer
 
 		public static void Map(WebApplication app)
 		{
-			// Only the boxers still in the gym: the client looks each one up.
-			app.Get("/challenges/matches/running", r => r.P.Challenges.Where(s => r.P.Boxers.Any(b => (string)b["id"] == (string)s["boxer_id"])).ToList());
+			// One set per boxer of the gym (an empty one for a boxer without): the career screens read each boxer's list.
+			app.Get("/challenges/matches/running", r => r.P.Boxers.Select(b => r.P.Challenges.FirstOrDefault(s => (string)s["boxer_id"] == (string)b["id"])
+				?? new J { ["boxer_id"] = b["id"], ["challenges"] = new List<J>(), ["current"] = "" }).ToList());
 			// The boxer's set is made anew when it holds none of the asked category (a new boxer or a level up).
 			app.Get("/challenges/matches/new", r =>
 			{

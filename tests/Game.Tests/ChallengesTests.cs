@@ -9,7 +9,8 @@ using Xunit;
 using J = System.Collections.Generic.Dictionary<string, object>;
 
 /// <summary>
-/// Career challenges against the stand-in server, driven as their screens drive ChallengeManager. The
+/// Career challenges against the stand-in server: the main job through the menu scene's career screens, the
+/// others driven as their screens drive ChallengeManager. The
 /// fight scene's rig can't run headless (BoxingSimulation.Play initialises the boxers' customisation and
 /// animation graph and the HUD), so the fight is the scene's skip path: a BoxingSimulation holding the
 /// match's battle, set up as Play sets up its rules, is skipped to the end (SkipSim), and its own results
@@ -82,24 +83,70 @@ public class ChallengesTests : GameTest
 		Assert.True(TestGame.RunUntil(() => completed == 1));
 	}
 
+	static GameObject Screen(string path)
+	{
+		return UIManager.Instance.transform.Find(path).gameObject;
+	}
+
+	/// <summary>
+	/// The way in to the career from the main page: the tournament list, its current tier's select, then
+	/// (with no challenge running) the standings' play button. TournamentChallengesController picks the screen.
+	/// </summary>
+	static void OpenCareer()
+	{
+		GameObject list = Screen("main/Tournaments");
+		UIManager.ShowView(list, UIManager.OpenMode.Panel);
+		Assert.True(TestGame.RunUntil(() => list.GetComponent<TournamentSelection>().grid.gameObject.activeSelf));
+		Headless.RunFrames(2);
+		list.SendMessage("OnTournamentSelected");
+		if (UIManager.Instance.CurrentPanel == "TournamentView")
+			Screen("main/TournamentView").SendMessage("OnPlayMatch", (GameObject)null);
+	}
+
 	/// <summary>
 	/// The fight's rules leave a strong boxer a small chance to lose, and the server picks the seeds: the
-	/// prize is checked as the challenge went.
+	/// prize is checked as the challenge went. Through the career screens: the opponents' loading, the list's
+	/// row, the match list; each match (the fight skipped) comes back to the match results' Proceed, the last
+	/// to the challenge results' redeem, then the level-up panel if any, and the boxers screen.
 	/// </summary>
 	[Fact]
 	public void PickStartPlayAndCompleteAChallenge()
 	{
 		Character boxer = Boot(1400);
 		int coins = PlayerData.Instance.Credits.Coins, energy = boxer.energy.value, xp = boxer.levelXp;
-		Challenge ch = Start(boxer, 2);
+		OpenCareer();
+		Assert.Equal("ChallengeLoading", UIManager.Instance.CurrentPanel);
+		Assert.True(TestGame.RunUntil(() => UIManager.Instance.CurrentPanel == "ChallengeList"));
+		ChallengeListItem[] rows = null;
+		Assert.True(TestGame.RunUntil(() => (rows = Screen("main/ChallengeList").GetComponentsInChildren<ChallengeListItem>()).Length == 3 && rows.All(r => r.Descriptor != null)));
+		ChallengeListItem row = rows.First(r => r.Descriptor.NumMatches == 2);
+		Challenge ch = row.Descriptor;
+		TestGame.Tap(row.btnPlay);
+		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetRunningChallenge(boxer) == ch));
+		Assert.Equal("ChallengeMatchList", UIManager.Instance.CurrentPanel);
 		Assert.True(ch.Cost.coins > 0);
 		Assert.Equal(coins - ch.Cost.coins, player.Coins);
 		Assert.Equal(energy - ch.EnergyCost, boxer.energy.value);
 		Assert.Equal(boxer.energy.value, ServerBoxer["energy"]);
 		int prize = ch.Reward.coins;
 
-		while (!ch.WasLastMatch())
-			PlayMatch(ch);
+		while (!ch.WasLastMatch()) {
+			// The fight scene takes the menu's place (the start builds none: the match is its skip path), and
+			// the match starts as the match list's fight button starts it.
+			Headless.LoadLevel(GameManager.FIGHT_SCENE);
+			ChallengeManager.Instance.StartMatch(ch, false);
+			Assert.True(TestGame.RunUntil(() => ch.CurrentBattle != null));
+			BoxingSimulation sim = TestGame.Simulation(ch.CurrentBattle, true);
+			typeof(BoxingSimulation).GetField("_battle", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sim, ch.CurrentBattle);
+			sim.Logic.interactiveSim = true;
+			sim.SkipSim();
+			Assert.True(TestGame.RunUntil(() => sim == null && BootScene.FirstScreenShown));
+			Assert.True(ch.NeedShowResults);
+			OpenCareer();
+			Assert.Equal("ChallengeMatchResults", UIManager.Instance.CurrentPanel);
+			TestGame.Tap(Screen("main/ChallengeMatchResults").GetComponent<ChallengeMatchResultsController>().btnProceed);
+			Assert.True(TestGame.RunUntil(() => UIManager.Instance.CurrentPanel == (ch.WasLastMatch() ? "ChallengeResults" : "ChallengeMatchList")));
+		}
 		bool won = ch.is_won;
 		J career = (J)ServerBoxer["career"];
 		Assert.Equal(career["totalWins"], boxer.career.stats.totalWins);
@@ -107,8 +154,8 @@ public class ChallengesTests : GameTest
 		Assert.Equal(ch.NumResults, player.Stats["totalMatchArena"]);
 		Assert.Equal(ch.NumResults, PlayerData.Instance.Stats[PlayerStats.Field.totalMatchArena]);
 
-		// ChallengeResultsController's redeem.
-		ChallengeManager.Instance.CompleteChallenge(ch);
+		Headless.RunFrames(2);
+		TestGame.Tap(Screen("main/ChallengeResults").GetComponent<ChallengeResultsController>().btnRedeem);
 		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetRunningChallenge(boxer) == null));
 		Assert.Equal(coins - ch.Cost.coins + (won ? prize : 0), PlayerData.Instance.Credits.Coins);
 		Assert.Equal(player.Coins, PlayerData.Instance.Credits.Coins);
@@ -118,6 +165,12 @@ public class ChallengesTests : GameTest
 		Assert.Equal("", player.Challenges[0]["current"]);
 		// It comes back with new opponents, locked for its recovery time.
 		Assert.True(ch.IsLocked(ChallengeClient.Now));
+		Assert.True(TestGame.RunUntil(() => UIManager.Instance.CurrentPanel != "ChallengeResults"));
+		if (UIManager.Instance.CurrentPanel == "BoxerLevelUp") {
+			Headless.RunFrames(2);
+			TestGame.Tap(Screen("main/BoxerLevelUp").GetComponent<BoxerLevelUp>().ibtnRedeem.gameObject);
+		}
+		Assert.Equal("Boxers", UIManager.Instance.CurrentPanel);
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 
