@@ -88,6 +88,8 @@ public static class BootScene
 			BuildMenu();
 		else if (scene == GameManager.RELOAD_SCENE)
 			new GameObject("ReloadLevel").AddComponent<ReloadLevel>();
+		else if (scene == GameManager.FIGHT_SCENE)
+			FightScene.Build();
 		else if (scene.StartsWith("MINI"))
 			MinigameScene.Build(scene);
 		else

@@ -10,11 +10,10 @@ using J = System.Collections.Generic.Dictionary<string, object>;
 
 /// <summary>
 /// Career challenges against the stand-in server: the main job through the menu scene's career screens, the
-/// others driven as their screens drive ChallengeManager. The
-/// fight scene's rig can't run headless (BoxingSimulation.Play initialises the boxers' customisation and
-/// animation graph and the HUD), so the fight is the scene's skip path: a BoxingSimulation holding the
-/// match's battle, set up as Play sets up its rules, is skipped to the end (SkipSim), and its own results
-/// path (CompleteChallengeMatch: ChallengeSetResults, ShowMatchResults, back to the menu) runs on frames.
+/// others driven as their screens drive ChallengeManager. The main job plays its matches in the start's
+/// fight scene (skipped with the HUD's button); the others skip a BoxingSimulation holding the match's
+/// battle, set up as Play sets up its rules, to the end (SkipSim). Either way its own results path
+/// (CompleteChallengeMatch: ChallengeSetResults, ShowMatchResults, back to the menu) runs on frames.
 /// </summary>
 [Collection("Headless")]
 public class ChallengesTests : GameTest
@@ -131,15 +130,22 @@ public class ChallengesTests : GameTest
 		int prize = ch.Reward.coins;
 
 		while (!ch.WasLastMatch()) {
-			// The fight scene takes the menu's place (the start builds none: the match is its skip path), and
-			// the match starts as the match list's fight button starts it.
-			Headless.LoadLevel(GameManager.FIGHT_SCENE);
-			ChallengeManager.Instance.StartMatch(ch, false);
-			Assert.True(TestGame.RunUntil(() => ch.CurrentBattle != null));
-			BoxingSimulation sim = TestGame.Simulation(ch.CurrentBattle, true);
-			typeof(BoxingSimulation).GetField("_battle", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sim, ch.CurrentBattle);
-			sim.Logic.interactiveSim = true;
-			sim.SkipSim();
+			// The match list's fight button (its hints, the tutor popup, closed with a tap) loads the fight scene.
+			// The HUD's skip button stops the intro; in the round, confirmed, it plays the rest by the rules.
+			Headless.RunFrames(2);
+			TestGame.Tap(Screen("main/ChallengeMatchList").GetComponentsInChildren<ChallengeMatchListItem>().First(m => m.btnFight.activeSelf).btnFight);
+			GameObject tutor = Screen("main/TutorPopup");
+			BoxingSimulation sim = null;
+			Assert.True(TestGame.RunUntil(() => {
+				if (tutor != null && tutor.activeSelf)
+					TestGame.Click(tutor);
+				return (sim = (BoxingSimulation)UnityEngine.Object.FindObjectOfType(typeof(BoxingSimulation))) != null && sim.Battle == ch.CurrentBattle && sim.cameraMng.activeCamera == "CameraIntro";
+			}));
+			TestGame.Tap(sim.hud.skipBtn);
+			Headless.RunFrames(150);
+			Assert.True(sim.Logic.roundStarted);
+			TestGame.Tap(sim.hud.skipBtn);
+			TestGame.Confirm();
 			Assert.True(TestGame.RunUntil(() => sim == null && BootScene.FirstScreenShown));
 			Assert.True(ch.NeedShowResults);
 			OpenCareer();

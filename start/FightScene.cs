@@ -1,0 +1,223 @@
+// The fight scene, built with the game's classes: BoxingSimulation with its ring marks, the two
+// BoxerGameController boxers (rig under BASE_Pugile with IK arm chains and gloves, Animation with
+// the BoxerAttackConfig clips by name, RootMotionComputer, CharacterController, customisation), the
+// intro's camera paths, the TV cameras, fader, flashes, crowd, speaker, event skin, combat tutorial
+// and the HUD (bars, stats, items, flyers, recovery, events, skip button) under a UI root with its
+// dialog, for the skip's confirmation.
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using static BootScene;
+
+public static class FightScene
+{
+	static readonly string[] Stats = { "agility", "attack", "defense", "stamina", "strength" };
+	static readonly string[] Punches = { "jab", "cross", "cross_b", "l_hook", "r_hook", "l_upper", "r_upper", "l_hook_b", "r_hook_b", "l_upper_b", "r_upper_b" };
+
+	public static void Build()
+	{
+		GameObject scene = new GameObject("Fight");
+		scene.SetActive(false);
+		BoxingSimulation sim = scene.AddComponent<BoxingSimulation>();
+		scene.AddComponent<AudioSource>();
+		sim.crowd = scene.AddComponent<BoxingCrowdFx>();
+		sim.ringFlashes = scene.AddComponent<SceneFlash>();
+		sim.speaker = Child(scene, "Speaker").AddComponent<BoxingSpeaker>();
+		sim.speaker.gameObject.AddComponent<AudioSource>();
+		sim.speaker.counterClips = new AudioClip[10];
+		sim.eventSkin = ScriptableObject.CreateInstance<HUDEventSkin>();
+		foreach (string t in new[] { "playerCornerTransform", "playerCenterTransform", "playerCelebration", "adversaryCornerTransform", "adversaryCenterTransform", "adversaryCelebration", "ringCenter" })
+			typeof(BoxingSimulation).GetField(t).SetValue(sim, Child(scene, "Ring/" + t).transform);
+
+		BoxerAttackConfig config = AttackConfig();
+		sim.player = Boxer(scene, "Player", config);
+		sim.adversary = Boxer(scene, "Adversary", config);
+		sim.player.boxerOpponent = sim.adversary;
+		sim.adversary.boxerOpponent = sim.player;
+
+		sim.cameraMng = Cameras(scene, sim);
+		sim.intro = Intro(scene, sim);
+		sim.boxingTutorial = Child(scene, "Tutorial").AddComponent<CombatTutorial>();
+		sim.boxingTutorial.sim = sim;
+		sim.boxingTutorial.enabled = false;
+		Hud(scene, sim);
+		scene.SetActive(true);
+	}
+
+	static BoxerGameController Boxer(GameObject scene, string name, BoxerAttackConfig config)
+	{
+		GameObject b = Child(scene, name);
+		BoxerGameController c = b.AddComponent<BoxerGameController>();
+		c.animConfig = config;
+		GameObject rig = Child(b, "BASE_Pugile");
+		Child(rig, "Hips/Spine/Spine1/Spine2/Neck/Head");
+		Child(rig, "mixamo:mixamo");
+		c.bodyNode = rig.transform.Find("Hips/Spine/Spine1/Spine2");
+		c.leftShoulder = Arm(c.bodyNode.gameObject, "LeftShoulder");
+		c.rightShoulder = Arm(c.bodyNode.gameObject, "RightShoulder");
+		b.AddComponent<Mixamo.RootMotionComputer>().anim = b.AddComponent<Animation>();
+		b.AddComponent<CharacterController>();
+		b.AddComponent<AudioSource>();
+		b.AddComponent<BoxerFx>();
+		b.AddComponent<CharacterCustomization>().root = rig;
+		return c;
+	}
+
+	/// <summary>The IK chain under the shoulder: arm, forearm, hand, then the glove's hitbox.</summary>
+	static Transform Arm(GameObject spine, string shoulder)
+	{
+		GameObject s = Child(spine, shoulder);
+		GameObject glove = Child(s, "Arm/ForeArm/Hand/Glove");
+		glove.AddComponent<BoxCollider>().enabled = false;
+		glove.AddComponent<GloveCollider>();
+		return s.transform;
+	}
+
+	/// <summary>The clips by name (1 s each): moves, punches, guards and reactions.</summary>
+	static BoxerAttackConfig AttackConfig()
+	{
+		BoxerAttackConfig config = ScriptableObject.CreateInstance<BoxerAttackConfig>();
+		List<BoxerAnim> anims = new List<BoxerAnim>(), reactions = new List<BoxerAnim>();
+		foreach (string n in "idle step_r step_l step_f step_b warmup intro".Split(' '))
+			anims.Add(new BoxerAnim { clip = new AnimationClip(), animName = n, clampMode = WrapMode.Loop });
+		foreach (string n in "winner loser".Split(' '))
+			anims.Add(new BoxerAnim { clip = new AnimationClip(), animName = n });
+		List<AttackAttributes> attacks = new List<AttackAttributes>();
+		foreach (string p in Punches) {
+			attacks.Add(new AttackAttributes { clip = new AnimationClip(), animName = p, leftSide = p == "jab" || p.StartsWith("l"), headTarget = !p.EndsWith("_b"), ikStartIN = 0.2f, ikEndIN = 0.5f, ikStartOUT = 0.7f, ikEndOUT = 0.9f });
+			reactions.Add(new BoxerAnim { clip = new AnimationClip(), animName = p });
+		}
+		foreach (string n in "ko_back ko_stomach getup_back getup_stomach".Split(' '))
+			reactions.Add(new BoxerAnim { clip = new AnimationClip(), animName = n });
+		List<DefenseAnim> defenses = new List<DefenseAnim>();
+		foreach (string n in "block block_low block_high block_bob_left block_bob_right dodge_left dodge_right".Split(' '))
+			defenses.Add(new DefenseAnim { clip = new AnimationClip(), animName = n, layer = n == "block" ? 1 : 0, clampMode = n == "block" ? WrapMode.Loop : WrapMode.Once });
+		foreach (var l in new (string, object)[] { ("listAnimations", anims), ("listAttacks", attacks), ("listDefenses", defenses), ("listReactions", reactions) })
+			typeof(BoxerAttackConfig).GetField(l.Item1, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(config, l.Item2);
+		return config;
+	}
+
+	/// <summary>The TV cameras (each a camera object with a child), the first the one GetCamera finds.</summary>
+	static CameraManager Cameras(GameObject scene, BoxingSimulation sim)
+	{
+		CameraManager m = Child(scene, "Cameras").AddComponent<CameraManager>();
+		foreach (string n in new[] { "CameraFarRound", "CameraIntro", "CameraCelebration" }) {
+			FollowPosition cam = Child(m.gameObject, n).AddComponent<FollowPosition>();
+			cam.target = sim.ringCenter;
+			cam.targetCamera = Camera(cam.gameObject);
+		}
+		HIDCameraConfig config = ScriptableObject.CreateInstance<HIDCameraConfig>();
+		typeof(HIDCameraConfig).GetField("cameraParams", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(config, new List<HIDCameraConfig.Params> { new HIDCameraConfig.Params { strategy = "", fov = 40, minDist = 20, minHeight = 5 } });
+		config.weakShake.threshold = 1000;
+		m.strategyCamera = Child(m.gameObject, "CameraStrategy").AddComponent<StrategyCamera>();
+		m.strategyCamera.config = sim.cameraConfig = config;
+		m.strategyCamera.mainTarget = sim.player.transform;
+		m.strategyCamera.sparring = sim.adversary.transform;
+		m.strategyCamera.targetCamera = m.strategyCamera.gameObject.AddComponent<Camera>();
+		m.koCamera = Child(m.gameObject, "CameraKnockout").AddComponent<KnockoutCamera>();
+		m.koCamera.targetCamera = Camera(m.koCamera.gameObject);
+		m.koCamera.enabled = false;
+		return m;
+	}
+
+	static Camera Camera(GameObject parent)
+	{
+		GameObject cam = Child(parent, "Camera");
+		Child(cam, "Fx").SetActive(false);
+		return cam.AddComponent<Camera>();
+	}
+
+	/// <summary>The fly-around, then the close-ups of the player and of the opponent.</summary>
+	static BoxingIntro Intro(GameObject scene, BoxingSimulation sim)
+	{
+		BoxingIntro intro = Child(scene, "Intro").AddComponent<BoxingIntro>();
+		intro.pathAnimatorIntro = Child(intro.gameObject, "FlyAround").AddComponent<CameraPathBezierAnimator>();
+		intro.pathAnimatorClosePlayer = Child(intro.gameObject, "ClosePlayer").AddComponent<CameraPathBezierAnimator>();
+		intro.pathAnimatorCloseOpponent = Child(intro.gameObject, "CloseOpponent").AddComponent<CameraPathBezierAnimator>();
+		intro.pathAnimatorIntro.nextAnimation = intro.pathAnimatorClosePlayer;
+		intro.pathAnimatorClosePlayer.nextAnimation = intro.pathAnimatorCloseOpponent;
+		intro.scene = intro.gameManager = scene;
+		intro.playerBoxer = sim.player.gameObject;
+		intro.opponentBoxer = sim.adversary.gameObject;
+		intro.playerRingEntryPoint = intro.playerCorner = sim.playerCornerTransform;
+		intro.opponentRingEntryPoint = intro.opponentCorner = sim.adversaryCornerTransform;
+		intro.cameraManager = sim.cameraMng;
+		return intro;
+	}
+
+	static void Hud(GameObject scene, BoxingSimulation sim)
+	{
+		GameObject root = Child(scene, "UIRoot");
+		root.tag = "UI_Root";
+		UIManager ui = root.AddComponent<UIManager>();
+		sim.hudCamera = Child(root, "Camera").AddComponent<UICamera>();
+		ui.Top_UI = Child(root, "Top_UI");
+		View(ui.Top_UI, "BlackScreen").AddComponent<UIBlackScreen>();
+		ui.dialog = Dialog(root, "dialogs/Dialog").gameObject;
+
+		GameObject fader = Child(root, "Fader");
+		fader.AddComponent<UIPanel>();
+		sim.sceneFader = fader.AddComponent<SceneFader>();
+		sim.sceneFader.widget = Child(fader, "black").AddComponent<UISprite>();
+		sim.sceneFader.curve = new AnimationCurve { keys = new[] { new Keyframe { time = 0, value = 0 }, new Keyframe { time = 1, value = 1 } } };
+		sim.sceneFader.fadeToClearTime = sim.sceneFader.fadeToBlackTime = 0.5f;
+
+		GameObject h = Child(root, "HUD");
+		HUDController hud = sim.hud = h.AddComponent<HUDController>();
+		hud.skipBtn = Button(h, "ibtn_skip");
+		Child(hud.skipBtn, "Background").AddComponent<UISprite>();
+		hud.roundTimer = Label(h, "txt_timer");
+		hud.roundDetail = Label(h, "txt_round");
+		hud.strategyBar = Child(h, "StrategyBar");
+		hud.energybar = new GameObject[2];
+		hud.statsbar = new GameObject[2];
+		hud.items = new GameObject[2];
+		for (int i = 0; i < 2; i++) {
+			GameObject bar = hud.energybar[i] = Child(h, "energy" + i);
+			Label(bar, "txt_name");
+			Child(bar, "img_focus");
+			Child(bar, "face").AddComponent<UITexture>();
+			bar.transform.Find("face").gameObject.AddComponent<BoxerSnapTexture>();
+			HUDEnergyBar ko = Child(bar, "boxer_ko").AddComponent<HUDEnergyBar>();
+			ko.hitSlider = Child(ko.gameObject, "slider").AddComponent<UIFilledSprite>();
+			ko.damageSprite = Child(ko.gameObject, "damage").AddComponent<UISlicedSprite>();
+			ko.valueText = Label(ko.gameObject, "txt_value");
+			Child(ko.gameObject, "blink").AddComponent<TweenColor>().enabled = false;
+
+			GameObject stats = hud.statsbar[i] = Child(h, "stats" + i);
+			stats.AddComponent<HUDStats>();
+			foreach (string s in Stats) {
+				HUD_StatBar stat = Child(stats, s).AddComponent<HUD_StatBar>();
+				stat.levelBar = Child(stat.gameObject, "img_orangeBG").AddComponent<UIFilledSprite>();
+				stat.value = Label(stat.gameObject, "txt_" + s + "Value");
+				Child(stat.gameObject, "white").AddComponent<TweenAlpha>().enabled = false;
+			}
+			hud.items[i] = Child(h, "items" + i);
+			for (int k = 0; k < 3; k++) {
+				GameObject item = Child(hud.items[i], "item" + k);
+				item.AddComponent<ChallengeEquipIcon>();
+			}
+		}
+		hud.flyersGroup = Child(h, "Flyers");
+		foreach (string f in new[] { "knockdown", "round", "knockout" }) {
+			GameObject flyer = Child(hud.flyersGroup, f);
+			Label(flyer, "txt_event");
+			Label(flyer, "txt_detail");
+		}
+		hud.flyersGroup.transform.Find("knockdown").gameObject.AddComponent<HUDCountdown>().timer = Label(hud.flyersGroup, "knockdown/txt_timer");
+
+		GameObject recovery = Child(h, "Recovery");
+		hud.recoveryHUD = recovery.AddComponent<HUDRecovery>();
+		hud.recoveryHUD.simulation = sim;
+		hud.recoveryHUD.koRecoveryItem = Child(recovery, "item");
+		Child(hud.recoveryHUD.koRecoveryItem, "energy").AddComponent<StatBoostIcon>();
+		hud.recoveryHUD.txtCriticalKo = Label(recovery, "txt_critical").gameObject;
+		Button(recovery, "btn_next");
+
+		hud.events = Child(h, "Events").AddComponent<HUDBoxerEvents>();
+		hud.events.sim = sim;
+		hud.events.anchors = new[] { Child(hud.events.gameObject, "left").transform, Child(hud.events.gameObject, "right").transform };
+		hud.events.popupPrefab = Label(View(h, "prefabs"), "popup").gameObject;
+		hud.events.popupPrefab.AddComponent<PopupText>();
+	}
+}
