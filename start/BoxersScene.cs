@@ -1,7 +1,9 @@
 // The boxers' part of the menu scene, built in code with the game's classes: the roster
 // (BoxerSelection with one item per gym slot), another user's gym (ParticipantGym), the catalogue market
 // (LocalMarket with its offer list, weight tabs, 3D stage, tutorial arrow and the edit popup that
-// hires the boxer), and the tutor popup of its help screen.
+// hires the boxer), the tutor popup of its help screen, the looks screen (CharacterEquipController with
+// the visual and upgrade shops) and the boxer details view (CharacterView).
+using System.Linq;
 using UnityEngine;
 using static BootScene;
 
@@ -10,7 +12,10 @@ public static class BoxersScene
 	public static void Build(GameObject root, MainMenu main)
 	{
 		BuildRoster(root, main.boxers);
+		// The boxers' textures (none in the headless build), as the engine deserialises them.
+		new GameObject("BoxerTextureDB").AddComponent<BoxerTextureDB>().OnAfterDeserialize();
 		BuildParticipantGym(root);
+		DetailsView(root);
 		GameObject market = main.market;
 		// Components start in the order they are added: the tabs and the list before the screen.
 		TabBar tabs = WeightTabs(market);
@@ -52,7 +57,7 @@ public static class BoxersScene
 		BoxerSelection selection = boxers.AddComponent<BoxerSelection>();
 		selection.scrollView = scroll;
 		selection.stage = Stage(boxers, "CameraLarge");
-		selection.equipView = View(root, "main/BoxerEquip");
+		selection.equipView = EquipView(root);
 		selection.trainingView = View(root, "main/BoxerTraining");
 		selection.trainingSpinner = Child(boxers, "TrainingSpinner").transform;
 		selection.trainingSpinner.gameObject.AddComponent<AttachToObject>();
@@ -61,6 +66,111 @@ public static class BoxersScene
 		injury.AddComponent<CharacterInjured>().timerText = Label(injury, "txt_timer");
 		selection.injuryObject = injury.transform;
 		selection.boxerItemPrefab = RosterItem(View(root, "Prefabs/BoxerItem"));
+	}
+
+	/// <summary>
+	/// The looks screen (CharacterEquipController): its stage, item list by category, and the visual
+	/// and upgrade shops it opens.
+	/// </summary>
+	static GameObject EquipView(GameObject root)
+	{
+		GameObject view = View(root, "main/BoxerEquip");
+		BoxerTexture(view, "BoxerTexture");
+		CharacterEquipController equip = view.AddComponent<CharacterEquipController>();
+		equip.stage = Stage(view, "CameraEquip");
+		equip.scrollList = Scroll(view, "ScrollView");
+		GameObject list = Child(equip.scrollList, "list");
+		list.AddComponent<MultiColWrapped>();
+		list.AddComponent<UICenterOnChild>();
+		equip.btnBack = Button(view, "ibtn_back");
+		equip.btnUpgrade = Button(view, "ibtn_upgrade");
+		equip.btnShop = Button(view, "ibtn_shop");
+		equip.itemCateogories = Categories(view);
+		equip.itemCateogories.tabDefault = ShopItemsConstants.GlovesCategory;
+		GameObject bar = View(view, "StatusBar");
+		equip.statusBar = bar.AddComponent<StatusBar>();
+		equip.statusBar.statsPanel = Child(view, "stats");
+		equip.statusBar.statsPanel.AddComponent<StatsPanel>();
+		GameObject popup = Label(View(bar, "prefabs"), "statPopup").gameObject;
+		popup.AddComponent<PopupText>();
+		foreach (string s in new[] { "agility", "attack", "defense", "stamina", "strength" }) {
+			StatBarAnimation stat = Child(equip.statusBar.statsPanel, s).AddComponent<StatBarAnimation>();
+			stat.imgIcon = Child(stat.gameObject, "img_ico_" + s).AddComponent<UISprite>();
+			stat.textValue = Label(stat.gameObject, "txt_value");
+			stat.whiteBG = Child(stat.gameObject, "white").AddComponent<UISprite>();
+			stat.particles = Child(stat.gameObject, "fx").AddComponent<ParticleSystem>();
+			stat.spawner = Child(stat.gameObject, "popups").AddComponent<PopupSpawner>();
+			stat.spawner.popupPrefab = popup;
+			XpBaseAttributeBar xp = stat.gameObject.AddComponent<XpBaseAttributeBar>();
+			xp.xpFill = Child(stat.gameObject, "fill").AddComponent<UIFilledSprite>();
+			xp.levelBar = Child(stat.gameObject, "level").AddComponent<UIFilledSprite>();
+		}
+		GameObject shop = View(root, "main/VisualShop");
+		VisualShop visual = shop.AddComponent<VisualShop>();
+		visual.listView = Scroll(shop, "list");
+		Child(visual.listView, "items").AddComponent<UIArrayListWrapped>();
+		visual.tabs = Categories(shop);
+		Label(shop, "ANCHOR_RIGHT/txt_pageTitle");
+		equip.visualShop = shop;
+		GameObject upgrade = View(root, "main/UpgradeShop");
+		UpgradeShop up = upgrade.AddComponent<UpgradeShop>();
+		up.listView = Scroll(upgrade, "list");
+		GameObject items = Child(up.listView, "items");
+		for (int i = 0; i < 2; i++)
+			UpgradeRow(Child(items, "Item" + i));
+		items.AddComponent<UIArrayListWrapped>();
+		up.tabs = Categories(upgrade);
+		equip.upgradeShop = upgrade;
+		return view;
+	}
+
+	/// <summary>An owned item's upgrade row: level bar, current and next stats, price, button.</summary>
+	static void UpgradeRow(GameObject row)
+	{
+		Button(row, "ibtn_upgrade");
+		Child(row, "fullUpgrade");
+		Child(row, "img_arrow0");
+		Child(row, "img_icon").AddComponent<UISprite>();
+		Child(row, "flash").AddComponent<TweenAlpha>().enabled = false;
+		Label(row, "price/coins");
+		Label(row, "price/gems");
+		GameObject bar = Child(row, "levelBar");
+		bar.AddComponent<ConsumableBar>();
+		for (int i = 0; i < 4; i++)
+			Child(bar, "bar" + i).AddComponent<UISprite>();
+		foreach (string s in new[] { "currentStats", "upgradedStats" })
+			for (int i = 0; i < 2; i++) {
+				GameObject stat = Child(row, s + "/stat" + i);
+				Child(stat, "img_icon").AddComponent<UISprite>();
+				Label(stat, "value");
+				stat.AddComponent<StatModifierIcon>();
+			}
+		row.AddComponent<UpgradableItem>();
+	}
+
+	static TabBar Categories(GameObject parent)
+	{
+		TabBar tabs = Child(parent, "Categories").AddComponent<TabBar>();
+		tabs.tabs = new[] { ShopItemsConstants.GlovesCategory, ShopItemsConstants.ShortsCategory, ShopItemsConstants.ShoesCategory,
+			ShopItemsConstants.TattooArmCategory, ShopItemsConstants.TattooChestCategory, ShopItemsConstants.TattooBackCategory }.Select(c => Child(tabs.gameObject, c)).ToArray();
+		return tabs;
+	}
+
+	/// <summary>
+	/// The full-screen details of a boxer (CharacterView, the market's and the career's details view):
+	/// its details panel and stage.
+	/// </summary>
+	static void DetailsView(GameObject root)
+	{
+		GameObject view = View(root, "main/BoxerDetails");
+		BoxerTexture(view, "BoxerTexture");
+		CharacterView details = view.AddComponent<CharacterView>();
+		details.stage = Stage(view, "CameraLarge");
+		details.btnBack = Button(view, "ibtn_back");
+		details.details = Child(view, "details");
+		BoxerInfo(details.details);
+		Child(details.details, "ibtn_stat");
+		details.details.AddComponent<CharacterSelectionDetails>();
 	}
 
 	/// <summary>
@@ -152,7 +262,12 @@ public static class BoxersScene
 		selection.boxuer = Child(stage, "Boxer");
 		selection.boxuer.AddComponent<Animation>();
 		Child(selection.boxuer, "Hips/Spine/Spine1/Spine2/Neck/Head");
-		Child(selection.boxuer, "mixamo:mixamo");
+		// One model per body (its materials: body, pants, boots, gloves), as the customisation picks them.
+		GameObject models = Child(selection.boxuer, "mixamo:mixamo");
+		foreach (string m in BoxerConfig.Instance.config.models)
+			foreach (string b in BoxerConfig.Instance.config.bodynessBinding.Distinct())
+				Child(models, CharacterCustomization.BuildBodyModelName(m, b)).AddComponent<SkinnedMeshRenderer>().materials =
+					new[] { "Body", "RT_Pants", "RT_Stiv", "Guanto" }.Select(n => new Material(null) { name = n }).ToArray();
 		selection.boxuer.AddComponent<CharacterCustomization>();
 		return stage;
 	}

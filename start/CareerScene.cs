@@ -77,6 +77,7 @@ public static class CareerScene
 	static GameObject List(GameObject view)
 	{
 		ChallengeListController list = view.AddComponent<ChallengeListController>();
+		list.opponentView = UIManager.Find("main/BoxerDetails");
 		list.pageTitle = Label(view, "txt_title").gameObject;
 		list.scrollView = Scroll(view, "scroll");
 		GameObject grid = Child(list.scrollView, "list");
@@ -144,7 +145,9 @@ public static class CareerScene
 		Level(row, "lvl_player");
 		Level(row, "lvl_opponent");
 		Child(Child(row, "ibtn_change"), "image").AddComponent<UISprite>().gameObject.AddComponent<TweenColor>();
-		view.AddComponent<ChallengeMatchListController>().listView = list;
+		ChallengeMatchListController matches = view.AddComponent<ChallengeMatchListController>();
+		matches.listView = list;
+		matches.opponentView = UIManager.Find("main/BoxerDetails");
 		return view;
 	}
 

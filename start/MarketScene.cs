@@ -20,6 +20,7 @@ public static class MarketScene
 		WorldMarket market = world.AddComponent<WorldMarket>();
 		market.tabs = tabs;
 		market.scrollView = worldList;
+		market.detailsView = Child(root, "main/BoxerDetails");
 
 		GameObject sellView = View(root, "main/MarketSell");
 		GameObject sellList = List(sellView, SellRow);

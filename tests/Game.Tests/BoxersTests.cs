@@ -10,7 +10,8 @@ using J = System.Collections.Generic.Dictionary<string, object>;
 /// The gym's boxers against the stand-in server: hiring from the catalogue market (the tutorial's
 /// first boxer, then a paid offer) through the market screen and its edit popup as the start builds
 /// them, choosing the current boxer and buying the next gym slot in the roster, and healing an
-/// injured boxer now for gems through the quick-skip dialog; and another user's gym.
+/// injured boxer now for gems through the quick-skip dialog; equipping an owned glove and upgrading it
+/// from the looks screen; a boxer's details; and another user's gym.
 /// </summary>
 [Collection("Headless")]
 public class BoxersTests : GameTest
@@ -199,6 +200,91 @@ public class BoxersTests : GameTest
 
 		Assert.Equal(other.Boxers.Single()["id"], items.Single().boxer.id);
 		Assert.Equal(other.Boxers.Single()["name"], items.Single().boxer.Name);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	/// <summary>A hired boxer owning a glove of its weight (given on the server, synced on the next run); opens its looks screen from the roster.</summary>
+	CharacterEquipController OpenEquip(Player p, out string glove)
+	{
+		Hire(OpenMarket(), b => b.tutorial);
+		Assert.True(TestGame.RunUntil(() => CharacterManager.Instance.Characters.Count == 1));
+		glove = CharacterManager.CurrentCharacter().Weight + "_V_GLOVE001";
+		p.Inventory[glove] = 0;
+		p.Tutorial = 15;
+		TestGame.BootPlayer(dataPath);
+		MainMenu.GetInstance().GoToBoxers();
+		CharacterSelectionItem item = null;
+		Assert.True(TestGame.RunUntil(() => (item = MainMenu.GetInstance().boxers.GetComponentsInChildren<CharacterSelectionItem>().FirstOrDefault(i => i.data != null && i.data.current)) != null));
+		TestGame.Tap(item.fullSlot.Find("ibtn_equip").gameObject);
+		CharacterEquipController equip = UIManager.Find("main/BoxerEquip").GetComponent<CharacterEquipController>();
+		Assert.True(equip.gameObject.activeSelf);
+		// The stage shows the boxer once its fade is over.
+		Headless.RunFrames(30);
+		return equip;
+	}
+
+	[Fact]
+	public void EquippingAnOwnedGloveChangesTheBoxersLook()
+	{
+		Player p = TestGame.BootPlayer(dataPath);
+		CharacterEquipController equip = OpenEquip(p, out string glove);
+		Character boxer = CharacterManager.CurrentCharacter();
+		string look = boxer.customization;
+		// The glove's entry in the list, as its tap reports it.
+		VisualItem visual = PlayerData.Instance.Inventory.FilterVisual(ShopItemsConstants.GlovesCategory, boxer.Weight).Single();
+		GameObject row = new GameObject("row");
+		row.SetActive(false);
+		CharacterEquipItem entry = TestGame.Child(row, "item").AddComponent<CharacterEquipItem>();
+		entry.equipData = new CharacterEquipController.EquippedItem { visual = visual, itemClass = ShopItemClass.VisualGloves };
+		equip.SendMessage("OnItemEquipped", entry.gameObject);
+		TestGame.Tap(equip.btnBack);
+		Assert.True(TestGame.RunUntil(() => !equip.gameObject.activeSelf));
+
+		Assert.NotEqual(look, boxer.customization);
+		Assert.Same(visual, boxer.visualItems[ShopItemClass.VisualGloves]);
+		Assert.Equal(glove, visual.proxy.ID);
+		Assert.Equal(boxer.customization, p.Boxers[0]["genCode"]);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	[Fact]
+	public void UpgradingAnOwnedItemChargesItsPriceAndStoresTheLevel()
+	{
+		Player p = TestGame.BootPlayer(dataPath);
+		CharacterEquipController equip = OpenEquip(p, out string glove);
+		Assert.True(equip.btnUpgrade.activeSelf);
+		TestGame.Tap(equip.btnUpgrade);
+		UpgradableItem row = null;
+		Assert.True(TestGame.RunUntil(() => (row = equip.upgradeShop.GetComponentsInChildren<UpgradableItem>().FirstOrDefault(i => i.visual != null)) != null));
+		Headless.Step();
+		int coins = p.Coins, price = row.visual.GetUpgradePrice().coins;
+		TestGame.Tap(row.transform.Find("ibtn_upgrade").gameObject);
+		Assert.True(TestGame.RunUntil(() => row.visual.itemLevel == 1));
+
+		Assert.Equal(1, p.Inventory[glove]);
+		Assert.Equal(coins - price, p.Coins);
+		Assert.Equal(p.Coins, PlayerData.Instance.Credits.Coins);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	[Fact]
+	public void TheWorldMarketOpensABoxersDetails()
+	{
+		TestGame.BootPlayer(dataPath);
+		Hire(OpenMarket(), b => b.tutorial);
+		Assert.True(TestGame.RunUntil(() => CharacterManager.Instance.Characters.Count == 1));
+		Character boxer = CharacterManager.CurrentCharacter();
+		Headless.RunFrames(2);
+		// As WorldMarket.OnMarketInfo opens a sale's boxer.
+		GameObject view = UIManager.Find("main/MarketBuyWorld").GetComponent<WorldMarket>().detailsView;
+		UIManager.Context.SetObject("CharacterViewData", boxer);
+		UIManager.ShowView(view, UIManager.OpenMode.SubPanel, null);
+		Headless.RunFrames(2);
+
+		Assert.Same(boxer, view.GetComponentInChildren<CharacterSelectionDetails>().boxer);
+		Assert.Equal(boxer.Name, view.transform.Find("details/info/txt_name").GetComponent<UILabel>().text);
+		TestGame.Tap(view.GetComponent<CharacterView>().btnBack);
+		Assert.True(TestGame.RunUntil(() => !view.activeSelf));
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 }
