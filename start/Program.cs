@@ -158,7 +158,7 @@ public static class BootScene
 	/// <summary>
 	/// The object at path under parent, made with its missing parents.
 	/// </summary>
-	internal static GameObject Child(GameObject parent, string path)
+	public static GameObject Child(GameObject parent, string path)
 	{
 		foreach (string name in path.Split('/')) {
 			Transform t = parent.transform.Find(name);

@@ -234,7 +234,7 @@ public class BoxersTests : GameTest
 		VisualItem visual = PlayerData.Instance.Inventory.FilterVisual(ShopItemsConstants.GlovesCategory, boxer.Weight).Single();
 		GameObject row = new GameObject("row");
 		row.SetActive(false);
-		CharacterEquipItem entry = TestGame.Child(row, "item").AddComponent<CharacterEquipItem>();
+		CharacterEquipItem entry = BootScene.Child(row, "item").AddComponent<CharacterEquipItem>();
 		entry.equipData = new CharacterEquipController.EquippedItem { visual = visual, itemClass = ShopItemClass.VisualGloves };
 		equip.SendMessage("OnItemEquipped", entry.gameObject);
 		TestGame.Tap(equip.btnBack);

@@ -43,7 +43,7 @@ public class MarketTests : GameTest
 	static GameObject Labels(GameObject parent, params string[] paths)
 	{
 		foreach (string p in paths)
-			TestGame.Child(parent, p).AddComponent<UILabel>();
+			BootScene.Child(parent, p).AddComponent<UILabel>();
 		return parent;
 	}
 
@@ -181,33 +181,33 @@ public class MarketTests : GameTest
 		Boot(otherPath, 0);
 
 		// The friend's gym screen as FriendListController opens it, with the friend in the context.
-		GameObject view = TestGame.Child(UIManager.Instance.gameObject, "main/FriendGym");
+		GameObject view = BootScene.Child(UIManager.Instance.gameObject, "main/FriendGym");
 		view.SetActive(false);
 		FriendCharactersList gym = view.AddComponent<FriendCharactersList>();
-		gym.friendsDetails = TestGame.Child(view, "friend").AddComponent<SelectedFriendInfo>();
-		gym.friendsDetails.friendName = TestGame.Child(view, "friend/txt_name").AddComponent<UILabel>();
-		gym.friendsDetails.friendPicture = TestGame.Child(view, "friend/picture").AddComponent<FbPicture>();
+		gym.friendsDetails = BootScene.Child(view, "friend").AddComponent<SelectedFriendInfo>();
+		gym.friendsDetails.friendName = BootScene.Child(view, "friend/txt_name").AddComponent<UILabel>();
+		gym.friendsDetails.friendPicture = BootScene.Child(view, "friend/picture").AddComponent<FbPicture>();
 		gym.friendsDetails.friendPicture.image = gym.friendsDetails.friendPicture.gameObject.AddComponent<UITexture>();
-		TestGame.Child(view, "Scroll").AddComponent<UIPanel>();
-		gym.scrollView = TestGame.Child(view, "Scroll").AddComponent<UIDraggablePanel>();
-		gym.listView = TestGame.Child(view, "Scroll/Grid").AddComponent<UIGrid>();
+		BootScene.Child(view, "Scroll").AddComponent<UIPanel>();
+		gym.scrollView = BootScene.Child(view, "Scroll").AddComponent<UIDraggablePanel>();
+		gym.listView = BootScene.Child(view, "Scroll/Grid").AddComponent<UIGrid>();
 		gym.listView.gameObject.AddComponent<UICenterOnChild>();
-		gym.itemPrefab = TestGame.Child(view, "Item");
+		gym.itemPrefab = BootScene.Child(view, "Item");
 		gym.itemPrefab.SetActive(false);
 		Labels(gym.itemPrefab, "ibtn_stat", "info/txt_name", "info/txt_nickname", "info/txt_category", "info/txt_country", "statistics", "level/value");
-		TestGame.Child(gym.itemPrefab, "info/img_country/image").AddComponent<UISprite>();
-		TestGame.Child(gym.itemPrefab, "stats").AddComponent<StatsPanel>();
-		TestGame.Child(gym.itemPrefab, "level").AddComponent<LevelBar>().value = TestGame.Child(gym.itemPrefab, "level/value").GetComponent<UILabel>();
+		BootScene.Child(gym.itemPrefab, "info/img_country/image").AddComponent<UISprite>();
+		BootScene.Child(gym.itemPrefab, "stats").AddComponent<StatsPanel>();
+		BootScene.Child(gym.itemPrefab, "level").AddComponent<LevelBar>().value = BootScene.Child(gym.itemPrefab, "level/value").GetComponent<UILabel>();
 		for (int i = 0; i < 3; i++)
-			TestGame.Child(gym.itemPrefab, "belts/belt" + i);
-		TestGame.Child(gym.itemPrefab, "belts").AddComponent<BeltsList>();
+			BootScene.Child(gym.itemPrefab, "belts/belt" + i);
+		BootScene.Child(gym.itemPrefab, "belts").AddComponent<BeltsList>();
 		gym.itemPrefab.AddComponent<CharacterSelectionDetails>();
-		gym.stage = TestGame.Child(view, "Stage");
-		gym.stage.AddComponent<Character3DSelection>().boxuer = TestGame.Child(gym.stage, "Boxer");
-		TestGame.Child(gym.stage, "CameraLarge").AddComponent<Camera>();
-		TestGame.Child(gym.stage, "Light").AddComponent<Light>();
-		TestGame.Child(view, "BoxerTexture/Texture").AddComponent<UITexture>();
-		TestGame.Child(view, "BoxerTexture").AddComponent<UIBoxerTexture>();
+		gym.stage = BootScene.Child(view, "Stage");
+		gym.stage.AddComponent<Character3DSelection>().boxuer = BootScene.Child(gym.stage, "Boxer");
+		BootScene.Child(gym.stage, "CameraLarge").AddComponent<Camera>();
+		BootScene.Child(gym.stage, "Light").AddComponent<Light>();
+		BootScene.Child(view, "BoxerTexture/Texture").AddComponent<UITexture>();
+		BootScene.Child(view, "BoxerTexture").AddComponent<UIBoxerTexture>();
 		UIManager.Context.SetObject("Friends/Selected", new FbUserInfo { fbUserId = friend.FbUserId, name = "Friend" });
 		UIManager.ShowView(view, UIManager.OpenMode.Panel);
 

@@ -24,17 +24,17 @@ public class MissionsTests : GameTest
 		GameObject screen = new GameObject("VisualShop");
 		screen.SetActive(false);
 		VisualShop shop = screen.AddComponent<VisualShop>();
-		shop.listView = TestGame.Child(screen, "list");
-		TestGame.Child(shop.listView, "items").AddComponent<UIArrayListWrapped>();
-		shop.tabs = TestGame.Child(screen, "tabs").AddComponent<TabBar>();
-		TestGame.Child(TestGame.Child(screen, "ANCHOR_RIGHT"), "txt_pageTitle").AddComponent<UILabel>();
+		shop.listView = BootScene.Child(screen, "list");
+		BootScene.Child(shop.listView, "items").AddComponent<UIArrayListWrapped>();
+		shop.tabs = BootScene.Child(screen, "tabs").AddComponent<TabBar>();
+		BootScene.Child(BootScene.Child(screen, "ANCHOR_RIGHT"), "txt_pageTitle").AddComponent<UILabel>();
 		screen.SetActive(true);
 		Headless.RunFrames(2);
 		GameObject rows = new GameObject("rows");
 		rows.SetActive(false);
-		ShopBaseItem glove = TestGame.Child(rows, "row").AddComponent<ShopBaseItem>();
+		ShopBaseItem glove = BootScene.Child(rows, "row").AddComponent<ShopBaseItem>();
 		glove.RefreshData(GameDatabase.Instance.ShopDB.GetProductById("LIGHT_V_GLOVE001"));
-		shop.SendMessage("OnShopBtnPressed", TestGame.Child(glove.gameObject, "ibtn_buy"));
+		shop.SendMessage("OnShopBtnPressed", BootScene.Child(glove.gameObject, "ibtn_buy"));
 
 		Assert.True(TestGame.RunUntil(() => mission.status == MissionStatus.COMPLETED));
 		Assert.Equal(0, player.Inventory["LIGHT_V_GLOVE001"]);
@@ -42,18 +42,18 @@ public class MissionsTests : GameTest
 		Assert.Equal(1, MissionManager.Instance.GetNumMissionToRedeem());
 
 		// The mission's item in the list: its redeem button.
-		GameObject row = TestGame.Child(rows, "mission");
+		GameObject row = BootScene.Child(rows, "mission");
 		MissionListItem item = row.AddComponent<MissionListItem>();
-		item.btnRedeem = TestGame.Child(row, "ibtn_redeem").AddComponent<UIImageButtonEx>();
+		item.btnRedeem = BootScene.Child(row, "ibtn_redeem").AddComponent<UIImageButtonEx>();
 		item.btnRedeem.gameObject.AddComponent<BoxCollider>();
 		UIEventListener.Get(item.btnRedeem.gameObject);
-		item.txtMission = TestGame.Child(row, "txt_mission").AddComponent<UILabel>();
-		item.txtDesc = TestGame.Child(row, "txt_desc").AddComponent<UILabel>();
-		item.reward = TestGame.Child(row, "reward");
-		TestGame.Child(item.reward, "coins").AddComponent<UILabel>();
-		TestGame.Child(item.reward, "gems").AddComponent<UILabel>();
-		TestGame.Child(item.reward, "img_ico_coins");
-		TestGame.Child(row, "img_icon").AddComponent<UISprite>();
+		item.txtMission = BootScene.Child(row, "txt_mission").AddComponent<UILabel>();
+		item.txtDesc = BootScene.Child(row, "txt_desc").AddComponent<UILabel>();
+		item.reward = BootScene.Child(row, "reward");
+		BootScene.Child(item.reward, "coins").AddComponent<UILabel>();
+		BootScene.Child(item.reward, "gems").AddComponent<UILabel>();
+		BootScene.Child(item.reward, "img_ico_coins");
+		BootScene.Child(row, "img_icon").AddComponent<UISprite>();
 		item.RefreshData(mission);
 		row.transform.parent = null;
 		Headless.RunFrames(1);

@@ -147,20 +147,6 @@ static class TestGame
 	{
 		UIManager.Instance.dialog.SendMessage("OnBtn", new GameObject("ibtn_opt1"));
 	}
-
-	/// <summary>The object at that path under parent, the missing ones made on the way.</summary>
-	public static GameObject Child(GameObject parent, string path)
-	{
-		foreach (string name in path.Split('/')) {
-			Transform t = parent.transform.Find(name);
-			if (t == null) {
-				t = new GameObject(name).transform;
-				t.parent = parent.transform;
-			}
-			parent = t.gameObject;
-		}
-		return parent;
-	}
 }
 
 /// <summary>A test with devices of its own (data folders); at its end the engine is reset and the folders go.</summary>

@@ -18,12 +18,12 @@ public class UIManagerTests
 		GameObject root = new GameObject("UIRoot");
 		root.tag = "UI_Root";
 		ui = root.AddComponent<UIManager>();
-		cam = TestGame.Child(root, "Camera").AddComponent<UICamera>();
-		GameObject dialog = TestGame.Child(root, "dialogs/Dialog");
+		cam = BootScene.Child(root, "Camera").AddComponent<UICamera>();
+		GameObject dialog = BootScene.Child(root, "dialogs/Dialog");
 		UIDialog d = dialog.AddComponent<UIDialog>();
-		d.text = TestGame.Child(dialog, "txt_message").AddComponent<UILabel>();
-		d.btnCancel = TestGame.Child(dialog, "ibtn_cancel");
-		TestGame.Child(dialog, "black_bg");
+		d.text = BootScene.Child(dialog, "txt_message").AddComponent<UILabel>();
+		d.btnCancel = BootScene.Child(dialog, "ibtn_cancel");
+		BootScene.Child(dialog, "black_bg");
 		dialog.SetActive(false);
 		ui.dialog = dialog;
 	}
@@ -31,9 +31,9 @@ public class UIManagerTests
 	// A tutor screen: RefreshContents pushes the black effect and calls onOpen, OnClosing pops it and calls onClose.
 	TutorialPopupScreen Screen(string name, Action opened, Action closed)
 	{
-		GameObject go = TestGame.Child(ui.gameObject, "main/" + name);
+		GameObject go = BootScene.Child(ui.gameObject, "main/" + name);
 		TutorialPopupScreen s = go.AddComponent<TutorialPopupScreen>();
-		s.tutorialText = TestGame.Child(go, "txt").AddComponent<UILabel>();
+		s.tutorialText = BootScene.Child(go, "txt").AddComponent<UILabel>();
 		s.SetText(name);
 		s.SetDelegates(opened, closed);
 		go.SetActive(false);
