@@ -150,6 +150,7 @@ public static class FightScene
 		GameObject root = Child(scene, "UIRoot");
 		root.tag = "UI_Root";
 		UIManager ui = root.AddComponent<UIManager>();
+		Child(root, "Camera").AddComponent<Camera>();
 		sim.hudCamera = Child(root, "Camera").AddComponent<UICamera>();
 		ui.Top_UI = Child(root, "Top_UI");
 		View(ui.Top_UI, "BlackScreen").AddComponent<UIBlackScreen>();

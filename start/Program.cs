@@ -101,7 +101,9 @@ public static class BootScene
 		GameObject root = new GameObject("UIRoot");
 		root.tag = "UI_Root";
 		UIManager ui = root.AddComponent<UIManager>();
-		Child(root, "Camera").AddComponent<UICamera>();
+		GameObject camera = Child(root, "Camera");
+		camera.AddComponent<Camera>();
+		camera.AddComponent<UICamera>();
 		ui.Top_UI = Child(root, "Top_UI");
 		View(ui.Top_UI, "BlackScreen").AddComponent<UIBlackScreen>();
 
@@ -203,13 +205,15 @@ public static class BootScene
 		return scroll;
 	}
 
-	/// <summary>An option dialog (inactive): its message, cancel button and backdrop.</summary>
+	/// <summary>An option dialog (inactive): its message, option and cancel buttons and backdrop.</summary>
 	internal static UIDialog Dialog(GameObject root, string path)
 	{
 		GameObject dialog = View(root, path);
 		UIDialog d = dialog.AddComponent<UIDialog>();
 		d.text = Label(dialog, "txt_message");
 		d.btnCancel = Child(dialog, "ibtn_cancel");
+		d.btn1 = Label(dialog, "ibtn_opt1").gameObject;
+		d.btn2 = Label(dialog, "ibtn_opt2").gameObject;
 		Child(dialog, "black_bg");
 		return d;
 	}

@@ -14,10 +14,7 @@ public static class TrainingScene
 
 	public static void Build(GameObject root, MainMenu main)
 	{
-		UIDialog dialog = Dialog(root, "dialogs/TrainHint");
-		dialog.btn1 = Label(dialog.gameObject, "ibtn_opt1").gameObject;
-		dialog.btn2 = Label(dialog.gameObject, "ibtn_opt2").gameObject;
-		main.GetComponent<TrainingShortcut>().dialog = dialog.gameObject;
+		main.GetComponent<TrainingShortcut>().dialog = Dialog(root, "dialogs/TrainHint").gameObject;
 
 		GameObject view, item;
 		BasicList list = ListView(root, "main/BoxerTraining", out view, out item);

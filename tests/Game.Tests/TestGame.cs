@@ -24,8 +24,8 @@ static class TestGame
 	}
 
 	/// <summary>
-	/// A new process: an empty scene and no managers (ServiceLocator keeps the Singletons for the
-	/// process, and a second registration throws). Runs frames until the first screen is shown.
+	/// A new process: an empty scene and no managers (ServiceLocator keeps the Singletons and
+	/// EventPublisher its listeners for the process, and a second registration throws). Runs frames until the first screen is shown.
 	/// A new data folder means a new device, which registers a new player.
 	/// </summary>
 	public static bool Boot(string dataPath)
@@ -36,6 +36,7 @@ static class TestGame
 		Headless.ResetAll();
 		Type locator = typeof(PlayerData).Assembly.GetType("ServiceLocator");
 		((IDictionary)locator.GetField("registry", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+		((IDictionary)typeof(EventPublisher).GetField("listeners", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		BootScene.Build(server.Urls.First());
 		Stopwatch clock = Stopwatch.StartNew();
 		while (!BootScene.FirstScreenShown && clock.Elapsed.TotalSeconds < 30) {
