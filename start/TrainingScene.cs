@@ -90,6 +90,9 @@ public static class TrainingScene
 			bar.spawner = Child(bar.gameObject, "popups").AddComponent<PopupSpawner>();
 			bar.spawner.popupPrefab = popup;
 			bar.animTime = 0.5f;
+			XpBaseAttributeBar xp = bar.gameObject.AddComponent<XpBaseAttributeBar>();
+			xp.xpFill = Child(bar.gameObject, "fill").AddComponent<UIFilledSprite>();
+			xp.levelBar = Child(bar.gameObject, "level").AddComponent<UIFilledSprite>();
 		}
 	}
 

@@ -192,6 +192,55 @@ public class TrainingTests : GameTest
 	}
 
 	[Fact]
+	public void PlaysTheSpeedBagWithTapsAndHoldsAndCollectsItsResults()
+	{
+		BootWithBoxer();
+		int agility = boxer.GetStat("agility").baseXp, defense = boxer.GetStat("defense").baseXp;
+		Mini03_GameController game = (Mini03_GameController)StartMinigame("LIGHT_MINI_SPEEDBAG");
+		GameObject bar = game.targetBar;
+		Animation anim = game.boxer.GetComponent<Animation>();
+
+		// As the engine's UICamera would: the bar's collider is pressed as the oldest target reaches the
+		// hit area's middle, and released at once for a tap, or as its end gets there for a hold.
+		int taps = 0, holds = 0;
+		GameObject results = null;
+		Action<bool> press = down => {
+			bar.SendMessage("OnPress", down);
+			if (!down)
+				bar.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		};
+		Assert.True(TestGame.RunUntil(() => {
+			AbstractTarget t = bar == null ? null : bar.GetComponentsInChildren<AbstractTarget>().Where(a => a.CanReceiveTouch).OrderBy(a => a.transform.localPosition.x).FirstOrDefault();
+			PushAndHoldTargets hold = t as PushAndHoldTargets;
+			if (t != null && t.state == AbstractTarget.State.ACTIVATED && t.transform.localPosition.x <= 0) {
+				press(true);
+				if (hold == null) {
+					press(false);
+					taps++;
+				}
+			} else if (hold != null && t.state == AbstractTarget.State.PRESSED && t.transform.localPosition.x + hold.Length <= 0) {
+				press(false);
+				holds++;
+			}
+			results = UIManager.Instance != null ? UIManager.Find("main/MinigameResults") : null;
+			return results != null && results.activeInHierarchy;
+		}));
+		Assert.True(taps > 0 && holds > 0);
+		// Hits on time speed the boxer's speed-bag loop up to its top.
+		Assert.Equal(1.75f, anim["Boxer@punching a speedbag - loop"].speed);
+		Headless.Step();
+		TestGame.Click(results.GetComponent<MinigameResults>().collectButton);
+		Assert.True(TestGame.RunUntil(() => MiniGameManager.Instance.GetMiniStatus("LIGHT_MINI_SPEEDBAG") != null));
+		// The gains fly to the results' stat bars, which count up to the new values.
+		Headless.RunFrames(90);
+
+		Assert.True(boxer.GetStat("agility").baseXp > agility && boxer.GetStat("defense").baseXp > defense);
+		Assert.Equal(new[] { "agility", "attack", "defense", "stamina", "strength" }.Select(s => boxer.GetStat(s).baseXp), (List<int>)ServerBoxer["stats.xp"]);
+		Assert.Equal(1, ServerMini("LIGHT_MINI_SPEEDBAG")["counter"]);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	[Fact]
 	public void SkipsAMinigameFromItsHud()
 	{
 		BootWithBoxer();

@@ -6,7 +6,7 @@ using UnityEngine;
 
 public class UIWidget : MonoBehaviour
 {
-	public enum Pivot { Center, Right }
+	public enum Pivot { Left, Center, Right }
 
 	public Pivot pivot = Pivot.Center;
 	Color mColor = Color.white;
@@ -17,9 +17,9 @@ public class UIWidget : MonoBehaviour
 	public virtual Vector2 relativeSize { get { return Vector2.one; } }
 
 	/// <summary>Offset of the widget's top-left corner from its pivot, in relativeSize units (y grows upwards).</summary>
-	public Vector2 pivotOffset { get { return new Vector2(pivot == Pivot.Right ? -1f : -0.5f, 0.5f); } }
+	public Vector2 pivotOffset { get { return new Vector2(pivot == Pivot.Right ? -1f : pivot == Pivot.Left ? 0f : -0.5f, 0.5f); } }
 
-	/// <summary>1 while the widget's centre lies inside the clip rectangle of its panel (or it has no clipped panel), else 0.</summary>
+	/// <summary>1 while the widget's rectangle overlaps the clip rectangle of its panel (or it has no clipped panel), else 0.</summary>
 	public int visibleFlag
 	{
 		get
@@ -27,9 +27,11 @@ public class UIWidget : MonoBehaviour
 			UIPanel p = NGUITools.FindInParents<UIPanel>(gameObject);
 			if (p == null || p.clipRange.z <= 0f || p.clipRange.w <= 0f) return 1;
 			Vector2 o = pivotOffset, s = relativeSize;
-			Vector3 c = p.transform.InverseTransformPoint(transform.TransformPoint(new Vector3((o.x + 0.5f) * s.x, (o.y - 0.5f) * s.y, 0f)));
+			Vector3 a = p.transform.InverseTransformPoint(transform.TransformPoint(new Vector3(o.x * s.x, o.y * s.y, 0f)));
+			Vector3 b = p.transform.InverseTransformPoint(transform.TransformPoint(new Vector3((o.x + 1f) * s.x, (o.y - 1f) * s.y, 0f)));
 			Vector4 r = p.clipRange;
-			return Mathf.Abs(c.x - r.x) <= r.z * 0.5f && Mathf.Abs(c.y - r.y) <= r.w * 0.5f ? 1 : 0;
+			return Mathf.Max(a.x, b.x) >= r.x - r.z * 0.5f && Mathf.Min(a.x, b.x) <= r.x + r.z * 0.5f
+				&& Mathf.Max(a.y, b.y) >= r.y - r.w * 0.5f && Mathf.Min(a.y, b.y) <= r.y + r.w * 0.5f ? 1 : 0;
 		}
 	}
 
