@@ -196,6 +196,7 @@ public class TrainingTests : GameTest
 	{
 		BootWithBoxer();
 		int agility = boxer.GetStat("agility").baseXp, defense = boxer.GetStat("defense").baseXp;
+		UnityEngine.Random.seed = 15; // the bar draws taps or holds: a fixed run holds both
 		Mini03_GameController game = (Mini03_GameController)StartMinigame("LIGHT_MINI_SPEEDBAG");
 		GameObject bar = game.targetBar;
 		Animation anim = game.boxer.GetComponent<Animation>();
