@@ -35,6 +35,8 @@ public class BoxerEditPopup : MonoBehaviour
 	void OnConfirm()
 	{
 		BuyBaseCharacter cmd = new BuyBaseCharacter(product.id, nameInput.text, aliasInput.text, nationPicker.Current.id, product.customization);
+		cmd.SetArg("cost.coins", GameActivities.LastPrice.coins);
+		cmd.SetArg("cost.gems", GameActivities.LastPrice.gems);
 		cmd.OnComplete += OnHired;
 		cmd.Send();
 	}

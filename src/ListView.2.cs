@@ -588,7 +588,7 @@ public class ListView : MonoBehaviour, IDynamicList
     }
     /// <summary>
     /// Full rebuild: fill up to the pool size, lay out from zero, refill data, and queue a reset
-    /// plus, with autoCenter, an instant recenter.
+    /// plus, with autoCenter and some data, an instant recenter.
     /// </summary>
     private void SetNewContents()
     {
@@ -612,7 +612,7 @@ public class ListView : MonoBehaviour, IDynamicList
         UpdateItemData();
         itemIndexToCenter = -1;
         needReposition = true;
-        needRecenter = autoCenter;
+        needRecenter = autoCenter && adapter.Count > 0;
         needRecenterNow = autoCenter;
         centeredItem = -1;
     }

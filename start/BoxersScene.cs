@@ -80,6 +80,9 @@ public static class BoxersScene
 		equip.stage = Stage(view, "CameraEquip");
 		equip.scrollList = Scroll(view, "ScrollView");
 		GameObject list = Child(equip.scrollList, "list");
+		for (int i = 0; i < 3; i++)
+			for (int c = 0; c < 2; c++)
+				EquipItem(Child(list, "Row" + i + "/Item" + c));
 		list.AddComponent<MultiColWrapped>();
 		list.AddComponent<UICenterOnChild>();
 		equip.btnBack = Button(view, "ibtn_back");
@@ -122,6 +125,25 @@ public static class BoxersScene
 		up.tabs = Categories(upgrade);
 		equip.upgradeShop = upgrade;
 		return view;
+	}
+
+	/// <summary>An item of the looks list (two a row): its icon in a frame, stat boosts, level bar, tap hint and equipped mark.</summary>
+	static void EquipItem(GameObject go)
+	{
+		CharacterEquipItem item = go.AddComponent<CharacterEquipItem>();
+		item.icon = Child(go, "frame/img_icon").AddComponent<UISprite>();
+		item.statBoost = Child(go, "statBoost");
+		for (int i = 0; i < 2; i++) {
+			StatModifierIcon stat = Child(item.statBoost, "stat" + i).AddComponent<StatModifierIcon>();
+			stat.imgIcon = Child(stat.gameObject, "img_icon").AddComponent<UISprite>();
+			stat.txtValue = Label(stat.gameObject, "value");
+		}
+		item.barSmall = Child(go, "barSmall");
+		item.barSmall.AddComponent<ConsumableBar>();
+		for (int i = 0; i < 4; i++)
+			Child(item.barSmall, "bar" + i).AddComponent<UISprite>();
+		Label(go, "txt_tap");
+		Child(go, "equipped");
 	}
 
 	/// <summary>An owned item's upgrade row: level bar, current and next stats, price, button.</summary>
@@ -253,7 +275,7 @@ public static class BoxersScene
 	/// The 3D stage: a camera of the given name, its light and the boxer: its animation and the rig
 	/// the customisation looks into (head bone, model group; no meshes).
 	/// </summary>
-	static GameObject Stage(GameObject parent, string camera)
+	internal static GameObject Stage(GameObject parent, string camera)
 	{
 		GameObject stage = Child(parent, "Stage");
 		Character3DSelection selection = stage.AddComponent<Character3DSelection>();
@@ -278,11 +300,20 @@ public static class BoxersScene
 		BoxerEditPopup edit = popup.AddComponent<BoxerEditPopup>();
 		edit.nameInput = Child(popup, "input_name").AddComponent<ChangeNameInputField>();
 		edit.aliasInput = Child(popup, "input_alias").AddComponent<ChangeNameInputField>();
-		GameObject nations = Scroll(popup, "nation");
-		GameObject nationList = Child(nations, "list");
-		nationList.AddComponent<UIArrayListWrapped>();
+		GameObject nations = Child(popup, "nation");
 		edit.nationPicker = nations.AddComponent<NationPicker>();
-		edit.nationPicker.popup = Child(nations, "popup");
+		// The picker's popup, built closed: a vertical scroll of nation rows (flag and name).
+		edit.nationPicker.popup = Scroll(nations, "popup");
+		edit.nationPicker.popup.SetActive(false);
+		edit.nationPicker.popup.GetComponent<UIDraggablePanel>().scale = new Vector3(0f, 1f, 0f);
+		GameObject nationList = Child(edit.nationPicker.popup, "list");
+		for (int i = 0; i < 4; i++) {
+			GameObject row = Child(nationList, "Item" + i);
+			row.AddComponent<UISprite>();
+			Label(row, "txt_name");
+			row.AddComponent<NationPickerEntry>();
+		}
+		nationList.AddComponent<UIArrayListWrapped>();
 		edit.nationPicker.label = Label(nations, "label");
 		edit.nationPicker.listView = nationList.transform;
 		edit.btnConfirm = Child(popup, "ibtn_confirm");

@@ -29,10 +29,7 @@ public static class MarketScene
 		CharacterSell sell = sellView.AddComponent<CharacterSell>();
 		sell.scrollView = sellList;
 		sell.no_boxers = NoBoxers(sellView);
-		sell.stage = Child(sellView, "Stage");
-		sell.stage.AddComponent<Character3DSelection>().boxuer = Child(sell.stage, "Boxer");
-		Child(sell.stage, sell.cameraName).AddComponent<Camera>();
-		Child(sell.stage, "Light").AddComponent<Light>();
+		sell.stage = BoxersScene.Stage(sellView, sell.cameraName);
 		sell.sellOptionsView = View(root, "main/MarketSellOptions");
 		CharacterSellOptions options = sell.sellOptionsView.AddComponent<CharacterSellOptions>();
 		options.boxerName = Label(sell.sellOptionsView, "txt_name");
@@ -40,6 +37,7 @@ public static class MarketScene
 		options.coinsGauge.label = Label(options.coinsGauge.gameObject, "txt_value");
 		options.coinsGauge.btnUp = Child(options.coinsGauge.gameObject, "ibtn_up");
 		options.coinsGauge.btnDown = Child(options.coinsGauge.gameObject, "ibtn_down");
+		UIEventListener.Get(Button(sell.sellOptionsView, "ibtn_confirm")).onClick = go => options.SendMessage("OnConfirm", go);
 		options.promoGroup = Child(sell.sellOptionsView, "promos");
 		// One child per promotion, in their order; the last (no promotion) is ticked.
 		int promos = GameDatabase.Instance.Promotions.Count;

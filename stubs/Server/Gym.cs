@@ -21,7 +21,7 @@ namespace GameServer
 			{
 				["templateId"] = t["id"], ["id"] = "O" + ++lastId, ["code"] = t["code"], ["expire"] = Store.Time(DateTime.UtcNow.AddHours(OfferHours)),
 			}).ToList());
-			// "character" is an offer of the market, or a tutorial template (the first boxer); the template's price is charged.
+			// "character" is an offer of the market, or a tutorial template (the first boxer); the price sent is charged.
 			app.Post("/marketplace/base/buy", r =>
 			{
 				Player p = r.P;
@@ -29,7 +29,7 @@ namespace GameServer
 				Row t = Store.Table("CharacterShop").FirstOrDefault(row => row["id"] == (offer != null ? (string)offer["templateId"] : r["character"]));
 				if (t == null || (offer == null && t["flag"] != "TUTORIAL") || offer != null && Store.Date(offer["expire"]) < DateTime.UtcNow)
 					throw new Fail(2003);
-				p.Pay(Store.Int(t, "coins"), Store.Int(t, "gems"));
+				r.Pay();
 				p.Market.Remove(offer);
 				J boxer = Boxer(t, r["name"], r["alias"]);
 				boxer["nation"] = r["nation"];

@@ -70,23 +70,51 @@ public class BoxersTests : GameTest
 	}
 
 	[Fact]
-	public void AfterTheTutorialTheMarketSyncsItsOffersAndChargesTheHire()
+	public void AfterTheTutorialTheMarketHiresAnOfferWithAPickedNationPayingMissingCoinsInGems()
 	{
 		Player p = TestGame.BootPlayer(dataPath);
 		p.Tutorial = 15;
+		p.Coins = 1000;
+		p.Gems = 20;
 		TestGame.BootPlayer(dataPath);
-		int coins = p.Coins;
 		LocalMarket market = OpenMarket();
 		Assert.Equal(p.Market.Count(o => o["templateId"].ToString().StartsWith("BOX_L")), CharacterManager.Instance.BaseMarketplace.GetCharactersByCategory("LIGHT", false).Count);
-		BoxerEditPopup popup = Hire(market, b => b.price.coins > 0);
+		CharacterBaseShopItem row = market.scrollView.GetComponentsInChildren<CharacterBaseShopItem>().First(i => i.product != null && i.product.price.coins > 1000);
+		CharacterBase offer = row.product;
+		int gems = 20 - offer.price.gems - VirtualCurrency.ConvertCoinsToGems(offer.price.coins - 1000);
+		TestGame.Tap(row.btnBuy);
+		// The missing coins are paid in gems once the conversion dialog is confirmed.
+		GameObject dialog = UIManager.Find("dialogs/MissingCoinsDialog");
+		Assert.True(dialog.activeSelf);
+		Headless.RunFrames(1);
+		TestGame.Tap(dialog.transform.Find("ibtn_ok").gameObject);
+		BoxerEditPopup popup = market.boxerEditPopup.GetComponent<BoxerEditPopup>();
+		Assert.True(TestGame.RunUntil(() => popup.gameObject.activeSelf));
+		Headless.Step();
+		// The nation picker opens on a tap; a tap on its third row picks that nation and closes it.
+		NationPicker picker = popup.nationPicker;
+		Assert.False(picker.popup.activeSelf);
+		TestGame.Click(picker.gameObject, 2);
+		Transform nationRow = picker.listView.GetChild(2);
+		Nation nation = GameDatabase.Instance.Nations[2];
+		Assert.Equal(nation.icon, nationRow.GetComponent<UISprite>().spriteName);
+		UICamera.currentTouch.pos = nationRow.position;
+		TestGame.Tap(picker.popup);
+		Assert.False(picker.popup.activeSelf);
+		Assert.Same(nation, picker.Current);
+		TestGame.Tap(popup.btnConfirm);
 		Assert.True(TestGame.RunUntil(() => CharacterManager.Instance.Characters.Count == 1));
 
-		CharacterBase offer = CharacterManager.Instance.BaseMarketplace.GetCharactersByCategory("LIGHT", false).Single(b => b.hired);
+		Assert.True(offer.hired);
 		Assert.DoesNotContain(p.Market, o => (string)o["id"] == offer.id);
-		Assert.Equal(coins - offer.price.coins, p.Coins);
-		Assert.Equal(p.Coins, PlayerData.Instance.Credits.Coins);
+		Assert.Equal(0, p.Coins);
+		Assert.Equal(gems, p.Gems);
+		Assert.True(TestGame.RunUntil(() => PlayerData.Instance.Credits.Gems == gems));
+		Assert.Equal(0, PlayerData.Instance.Credits.Coins);
 		Assert.Equal("BOX_L1", offer.templateId);
 		Assert.Equal(p.Boxers.Single()["id"], CharacterManager.Instance.Characters.Get(0).id);
+		Assert.Equal(nation.id, p.Boxers.Single()["nation"]);
+		Assert.Equal(nation.id, CharacterManager.Instance.Characters.Get(0).Nation);
 		Assert.Equal("Market", UIManager.Instance.CurrentPanel);
 		// The stage shows the offer in the middle of the list once its fade is over.
 		Headless.RunFrames(30);
@@ -230,13 +258,11 @@ public class BoxersTests : GameTest
 		CharacterEquipController equip = OpenEquip(p, out string glove);
 		Character boxer = CharacterManager.CurrentCharacter();
 		string look = boxer.customization;
-		// The glove's entry in the list, as its tap reports it.
+		// A tap on the glove's row in the list.
 		VisualItem visual = PlayerData.Instance.Inventory.FilterVisual(ShopItemsConstants.GlovesCategory, boxer.Weight).Single();
-		GameObject row = new GameObject("row");
-		row.SetActive(false);
-		CharacterEquipItem entry = BootScene.Child(row, "item").AddComponent<CharacterEquipItem>();
-		entry.equipData = new CharacterEquipController.EquippedItem { visual = visual, itemClass = ShopItemClass.VisualGloves };
-		equip.SendMessage("OnItemEquipped", entry.gameObject);
+		CharacterEquipItem row = equip.scrollList.GetComponentsInChildren<CharacterEquipItem>().Single(i => i.equipData != null && i.equipData.visual == visual);
+		TestGame.Click(row.gameObject);
+		Assert.True(row.equipData.equipped);
 		TestGame.Tap(equip.btnBack);
 		Assert.True(TestGame.RunUntil(() => !equip.gameObject.activeSelf));
 

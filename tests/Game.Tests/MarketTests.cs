@@ -72,7 +72,10 @@ public class MarketTests : GameTest
 		return row;
 	}
 
-	/// <summary>Puts the gym's second boxer (the first is the active one, not offered) on sale from the sell screen, with the promotion of that index ticked.</summary>
+	/// <summary>
+	/// Puts the gym's second boxer (the first is the active one, not offered) on sale from the sell screen: a tap on the
+	/// promotion of that index (the last, no promotion, is ticked already), on confirm, then on the dialog's OK.
+	/// </summary>
 	static void Sell(int promotion)
 	{
 		int count = Characters.Characters.Count;
@@ -80,10 +83,11 @@ public class MarketTests : GameTest
 		SellRow(s => s.character == boxer).btnSell.SendMessage("OnClick");
 		GameObject options = UIManager.Find("main/MarketSellOptions");
 		Headless.RunFrames(2);
-		UICheckbox[] checks = options.GetComponentsInChildren<UICheckbox>();
-		for (int i = 0; i < checks.Length; i++)
-			checks[i].isChecked = i == promotion;
-		options.SendMessage("OnConfirm", options);
+		UICheckbox check = options.GetComponentsInChildren<UICheckbox>()[promotion];
+		if (!check.isChecked)
+			TestGame.Click(check.gameObject);
+		Assert.True(check.isChecked);
+		TestGame.Tap(options.transform.Find("ibtn_confirm").gameObject);
 		TestGame.Confirm();
 		Assert.True(TestGame.RunUntil(() => Characters.Sales.Count == 1 && !options.activeSelf));
 		Assert.Equal(count - 1, Characters.Characters.Count);
@@ -103,6 +107,11 @@ public class MarketTests : GameTest
 		Assert.Equal(promo.id, sale["promoCode"]);
 		Assert.Equal(coins - promo.price.coins, p.Coins);
 		Assert.Equal(p.Coins, PlayerData.Instance.Credits.Coins);
+		// The seller's own sale isn't listed to them: the world market shows none.
+		GameObject world = Open("ibtn_world", "main/MarketBuyWorld");
+		Assert.True(TestGame.RunUntil(() => world.transform.Find("no_boxers").gameObject.activeSelf));
+		Headless.RunFrames(30);
+		Assert.Equal(0, Headless.ExceptionCount);
 
 		// The second device finds it on the world market's first weight tab and buys it.
 		Player b = Boot(otherPath, 0);
@@ -126,6 +135,8 @@ public class MarketTests : GameTest
 		Assert.Single(p.Boxers);
 		Assert.Equal(coins + (int)sale["coins"], p.Coins);
 		Assert.Equal(p.Coins, PlayerData.Instance.Credits.Coins);
+		// The stage shows the boxer left once its fade is over.
+		Headless.RunFrames(30);
 		Assert.Equal(0, Headless.ExceptionCount);
 		Assert.Equal(errors, Debug.ErrorCount);
 	}

@@ -1,7 +1,8 @@
 // Stands in for the NGUI 2.x widgets the game uses (UIWidget, UILabel, UISprite, UISlicedSprite,
 // UIFilledSprite, UITexture, UIFont, UIPanel, UIInput, UICheckbox, IgnoreTimeScale, EventDelegate).
-// Nothing is drawn: widgets keep the state the code sets; sizes follow NGUI 2's convention (the
-// transform's localScale is the size in pixels, relativeSize the size in those units).
+// Nothing is drawn: widgets keep the state the code sets (a checkbox toggles on a click); sizes
+// follow NGUI 2's convention (the transform's localScale is the size in pixels, relativeSize the size
+// in those units).
 using UnityEngine;
 
 public class UIWidget : MonoBehaviour
@@ -144,6 +145,8 @@ public class UIInput : MonoBehaviour
 public class UICheckbox : MonoBehaviour
 {
 	public bool isChecked;
+
+	void OnClick() { isChecked = !isChecked; }
 }
 
 public class IgnoreTimeScale : MonoBehaviour { }
