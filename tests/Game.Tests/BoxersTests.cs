@@ -8,10 +8,11 @@ using J = System.Collections.Generic.Dictionary<string, object>;
 
 /// <summary>
 /// The gym's boxers against the stand-in server: hiring from the catalogue market (the tutorial's
-/// first boxer, then a paid offer) through the market screen and its edit popup as the start builds
-/// them, choosing the current boxer and buying the next gym slot in the roster, and healing an
-/// injured boxer now for gems through the quick-skip dialog; equipping an owned glove and upgrading it
-/// from the looks screen; a boxer's details; and another user's gym.
+/// first boxer, then a paid offer with a picked nation, its missing coins paid in gems) through the
+/// market screen and its edit popup as the start builds them, choosing the current boxer and buying
+/// the next gym slot in the roster, and healing an injured boxer now for gems through the quick-skip
+/// dialog; equipping an owned glove from its row and upgrading it from the looks screen; a boxer's
+/// details; and another user's gym.
 /// </summary>
 [Collection("Headless")]
 public class BoxersTests : GameTest
