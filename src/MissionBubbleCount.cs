@@ -45,4 +45,16 @@ public class MissionBubbleCount : MonoBehaviour
         UpdateMissionCompletedCounter();
     }
 
+    /// <summary>
+    /// MenuBar broadcasts this whenever a screen opens, so missions completed or redeemed in the
+    /// session show without a reboot.
+    /// </summary>
+    void OnMenuBarShown(bool active)
+    {
+        if (active && started)
+        {
+            UpdateMissionCompletedCounter();
+        }
+    }
+
 }

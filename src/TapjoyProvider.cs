@@ -162,6 +162,7 @@ public class TapjoyProvider
 
 
         };
+        cmd.Send();
     }
 
     #region query

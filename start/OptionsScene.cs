@@ -1,8 +1,8 @@
 // The menu scene's options, social and notification parts, built with the game's classes: the options
 // screen (gym name, Facebook button), the top bar's gym bar, the Facebook link watcher, the friends
-// screen (its list and invite buttons need a Facebook session), the contents of
-// the placement and rating dialogs, the toasts, the menu bar's badges and the feature-unlocked popups of
-// the game-event trigger.
+// screen (its list and invite buttons need a Facebook session), the version panel, the contents and buttons of
+// the placement and rating dialogs, the toasts (a tap opens their screen), the menu bar's badges, the
+// feature-unlocked popups of the game-event trigger and the missions screen (its rows redeem their reward).
 using UnityEngine;
 using static BootScene;
 
@@ -19,6 +19,10 @@ public static class OptionsScene
 		nick.inputField.label = Label(options, "input/txt");
 		FbLoginButton fb = Child(options, "btn_facebook").AddComponent<FbLoginButton>();
 		fb.label = Label(fb.gameObject, "txt");
+		GameObject version = Child(options, "VersionPanel");
+		Label(version, "version");
+		Label(version, "build");
+		version.AddComponent<VersionPanel>();
 
 		GymBar bar = Child(root, "TopBar/GymBar").AddComponent<GymBar>();
 		bar.playerName = Label(bar.gameObject, "txt_name");
@@ -41,10 +45,14 @@ public static class OptionsScene
 		GameObject placement = UIManager.Find("dialogs/PlacementDialog");
 		Label(placement, "txt_text");
 		Label(placement, "btn_link/text");
+		UIEventListener.Get(Button(placement, "btn_link")).onClick = go => placement.SendMessage("OnLink");
+		UIEventListener.Get(Button(placement, "ibtn_close")).onClick = go => placement.SendMessage("OnClosed");
 		GameObject rate = UIManager.Find("dialogs/RateDialog");
 		rate.AddComponent<RatingDialog>();
 		Label(rate, "txt_title");
 		Label(rate, "txt_body");
+		UIEventListener.Get(Button(rate, "ibtn_rate")).onClick = go => rate.SendMessage("OnRateApp", go);
+		UIEventListener.Get(Button(rate, "ibtn_decline")).onClick = go => rate.SendMessage("OnDeclineRate", go);
 
 		UIToast toast = Child(root, "UIToast").AddComponent<UIToast>();
 		toast.anchor = toast.transform;
@@ -53,6 +61,7 @@ public static class OptionsScene
 		toast.toastView.AddComponent<BoxCollider>();
 		Label(toast.toastView, "txt_title");
 		Label(toast.toastView, "txt_message");
+		UIEventListener.Get(toast.toastView).onClick = go => toast.SendMessage("OnToastImpression");
 
 		Badge<MissionBubbleCount>(root, "MenuBar/tab_missions/badge");
 		Badge<SoldCharactersAdvertise>(root, "MenuBar/tab_market/badge");
@@ -60,6 +69,43 @@ public static class OptionsScene
 		GameEventsTrigger trigger = (GameEventsTrigger)Object.FindObjectOfType(typeof(GameEventsTrigger));
 		trigger.tutorMarketUnlocked = Unlocked(root, "dialogs/TutorMarketUnlocked", GameFeature.MARKET);
 		trigger.tutorBettingUnlocked = Unlocked(root, "dialogs/TutorBettingUnlocked", GameFeature.BETTING);
+		Missions(main);
+	}
+
+	/// <summary>The missions screen: its counter, close button, "no missions" notice and a list of mission rows.</summary>
+	static void Missions(MainMenu main)
+	{
+		GameObject view = main.missions;
+		view.AddComponent<BoxCollider>();
+		view.AddComponent<ListView>();
+		MissionListView missions = view.AddComponent<MissionListView>();
+		missions.missionCounter = Label(view, "txt_counter");
+		missions.btnClose = Button(view, "ibtn_close");
+		ActivateScreen close = missions.btnClose.AddComponent<ActivateScreen>();
+		close.target = main.mainPage;
+		close.screenType = UIManager.OpenMode.Panel;
+		missions.noMissions = Child(view, "no_missions");
+		TextBaloon baloon = missions.noMissions.AddComponent<TextBaloon>();
+		baloon.label = Label(missions.noMissions, "txt");
+		baloon.label.font = baloon.label.gameObject.AddComponent<UIFont>();
+		baloon.slicedBg = Child(missions.noMissions, "bg").AddComponent<UISlicedSprite>();
+		missions.scrollView = Scroll(view, "scroll");
+		GameObject grid = Child(missions.scrollView, "grid");
+		grid.AddComponent<UIGrid>();
+		for (int i = 0; i < 4; i++) {
+			GameObject row = Child(grid, "Item" + i);
+			MissionListItem item = row.AddComponent<MissionListItem>();
+			item.btnRedeem = Button(row, "ibtn_redeem").GetComponent<UIImageButtonEx>();
+			UIEventListener.Get(item.btnRedeem.gameObject);
+			item.txtMission = Label(row, "txt_mission");
+			item.txtDesc = Label(row, "txt_desc");
+			item.reward = Child(row, "reward");
+			Label(item.reward, "coins");
+			Label(item.reward, "gems");
+			Child(item.reward, "img_ico_coins");
+			Child(item.reward, "img_ico_dollars");
+			Child(row, "img_icon").AddComponent<UISprite>();
+		}
 	}
 
 	/// <summary>A counter on a tab: its bubble sprite and number.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for the game's server: daily, friend and install rewards (ads rewards are never earned: no ads here).
+// Stand-in for the game's server: daily, friend and install rewards, and the pending ads rewards (nothing here earns any).
 namespace GameServer
 {
 	public partial class Player
@@ -50,6 +50,17 @@ namespace GameServer
 				p.InstallRedeemed = true;
 				p.Install = null;
 				return null;
+			});
+			// The ad coins and gems pending for the player; the POST credits them and clears them, answering what it credited.
+			app.Get("/rewards/me/ads", r => new J { ["coins"] = r.P.AdsCoins, ["gems"] = r.P.AdsGems });
+			app.Post("/rewards/me/ads", r =>
+			{
+				Player p = r.P;
+				J credited = new J { ["coins"] = p.AdsCoins, ["gems"] = p.AdsGems };
+				p.Coins += p.AdsCoins;
+				p.Gems += p.AdsGems;
+				p.AdsCoins = p.AdsGems = 0;
+				return credited;
 			});
 			app.Post("/rewards/me/friends", r =>
 			{

@@ -1,10 +1,12 @@
+using System.Linq;
 using GameServer;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// The missions against the stand-in server: a glove bought in the visual shop completes the mission
-/// to buy one (tracked by the client), and its list item redeems the reward once.
+/// to buy one (tracked by the client), counted by the missions tab's badge, and its row in the missions
+/// screen redeems the reward once.
 /// </summary>
 [Collection("Headless")]
 public class MissionsTests : GameTest
@@ -13,6 +15,7 @@ public class MissionsTests : GameTest
 	[Fact]
 	public void BoughtGloveCompletesItsMissionWhoseRewardIsRedeemedOnce()
 	{
+		TestGame.BootPlayer(dataPath).Tutorial = 15;
 		Player player = TestGame.BootPlayer(dataPath);
 		int errors = Debug.ErrorCount;
 		Mission mission = MissionManager.Instance.Missions["M_BUY_GLOVE"];
@@ -41,30 +44,25 @@ public class MissionsTests : GameTest
 		Assert.Equal(Store.StartCoins - 500, player.Coins);
 		Assert.Equal(1, MissionManager.Instance.GetNumMissionToRedeem());
 
-		// The mission's item in the list: its redeem button.
-		GameObject row = BootScene.Child(rows, "mission");
-		MissionListItem item = row.AddComponent<MissionListItem>();
-		item.btnRedeem = BootScene.Child(row, "ibtn_redeem").AddComponent<UIImageButtonEx>();
-		item.btnRedeem.gameObject.AddComponent<BoxCollider>();
-		UIEventListener.Get(item.btnRedeem.gameObject);
-		item.txtMission = BootScene.Child(row, "txt_mission").AddComponent<UILabel>();
-		item.txtDesc = BootScene.Child(row, "txt_desc").AddComponent<UILabel>();
-		item.reward = BootScene.Child(row, "reward");
-		BootScene.Child(item.reward, "coins").AddComponent<UILabel>();
-		BootScene.Child(item.reward, "gems").AddComponent<UILabel>();
-		BootScene.Child(item.reward, "img_ico_coins");
-		BootScene.Child(row, "img_icon").AddComponent<UISprite>();
-		item.RefreshData(mission);
-		row.transform.parent = null;
-		Headless.RunFrames(1);
-		Assert.True(item.btnRedeem.gameObject.activeSelf);
+		// The missions tab: its badge counts the mission, whose row redeems it.
+		GameObject badge = GameObject.Find("UIRoot/MenuBar/tab_missions/badge");
+		Assert.False(badge.GetComponentInChildren<UISprite>().enabled);
+		TestGame.Click(GameObject.Find("UIRoot/MenuBar/tab_missions"), 2);
+		Assert.Equal("Missions", UIManager.Instance.CurrentPanel);
+		Assert.True(badge.GetComponentInChildren<UISprite>().enabled);
+		Assert.Equal("1", badge.GetComponentInChildren<UILabel>().text);
+		MissionListItem item = MainMenu.GetInstance().missions.GetComponentsInChildren<MissionListItem>().Single(i => i.mission == mission);
 		TestGame.Tap(item.btnRedeem.gameObject);
 
 		Assert.True(TestGame.RunUntil(() => mission.status == MissionStatus.REDEEMED));
+		Assert.Equal(1, player.Missions["M_BUY_GLOVE"]);
 		Assert.Equal(Store.StartCoins - 500 + 150, PlayerData.Instance.Credits.Coins);
 		Assert.Equal(Store.StartCoins - 500 + 150, player.Coins);
-		Assert.Equal(1, player.Missions["M_BUY_GLOVE"]);
-		Assert.False(item.btnRedeem.gameObject.activeSelf);
+		Assert.DoesNotContain(MainMenu.GetInstance().missions.GetComponentsInChildren<MissionListItem>(), i => i.mission == mission);
+		// Closed back to the main page: the badge is gone.
+		TestGame.Click(MainMenu.GetInstance().missions.transform.Find("ibtn_close").gameObject, 2);
+		Assert.True(BootScene.FirstScreenShown);
+		Assert.False(badge.GetComponentInChildren<UISprite>().enabled);
 		Assert.Equal(0, Headless.ExceptionCount);
 		Assert.Equal(errors, Debug.ErrorCount);
 
