@@ -6,7 +6,8 @@ using Xunit;
 
 /// <summary>
 /// Options, social and notifications against the stand-in server: the gym name, the Facebook button
-/// (logged out: its login is cancelled), placements, feature unlocks, the rating prompt, toasts and badges.
+/// (logged out: its login is cancelled), the version panel, placements, feature unlocks, the rating prompt,
+/// toasts and badges; dialogs and toasts are tapped through their buttons.
 /// </summary>
 [Collection("Headless")]
 public class OptionsTests : GameTest
@@ -48,6 +49,8 @@ public class OptionsTests : GameTest
 		GameObject options = ShowOptions();
 		ChangeUsername nick = options.GetComponent<ChangeUsername>();
 		Assert.Equal(player.Name, nick.inputField.text);
+		Assert.Equal(ClientConfig.Instance.VERSION, Text(options, "VersionPanel/version"));
+		Assert.Equal(ClientConfig.Instance.BUILD.ToString(), Text(options, "VersionPanel/build"));
 
 		// Three characters are too few: refused before any request.
 		nick.inputField.text = "abc";
@@ -112,7 +115,7 @@ public class OptionsTests : GameTest
 		Assert.True(dialog.activeSelf);
 		Assert.Equal("New season!", Text(dialog, "txt_text"));
 		Assert.False(dialog.transform.Find("btn_link").gameObject.activeSelf);
-		dialog.SendMessage("OnClosed");
+		TestGame.Tap(dialog.transform.Find("ibtn_close").gameObject);
 		Assert.True(closed);
 		Assert.False(dialog.activeSelf);
 		Assert.True(TestGame.RunUntil(() => !(bool)player.Placements[0]["active"]));
@@ -155,7 +158,7 @@ public class OptionsTests : GameTest
 		Headless.RunFrames(1);
 		Assert.True(dialog.activeSelf);
 		Assert.Equal(TextManager.GetFormattedText("TXT_rateus_first", player.Name), Text(dialog, "txt_body"));
-		dialog.SendMessage("OnRateApp", dialog);
+		TestGame.Tap(dialog.transform.Find("ibtn_rate").gameObject);
 		Assert.False(dialog.activeSelf);
 		Assert.Equal(1, PlayerData.Instance.LocalData.GetInt("RateUs_Rated"));
 
@@ -180,7 +183,7 @@ public class OptionsTests : GameTest
 
 		// Tapped while it is in.
 		Assert.True(TestGame.RunUntil(() => toast.toastView.GetComponent<Collider>().enabled));
-		toast.SendMessage("OnToastImpression");
+		TestGame.Tap(toast.toastView);
 		Assert.Equal("Missions", UIManager.Instance.CurrentPanel);
 		Assert.True(TestGame.RunUntil(() => !toast.toastView.activeSelf));
 	}

@@ -6,8 +6,8 @@ using Xunit;
 
 /// <summary>
 /// The bonus rewards against the stand-in server: the day's bonus that the menu shows after the boot,
-/// redeemed from its popup (then the friends' chain shows, closed back to the main page), and the
-/// server's chain of consecutive days.
+/// redeemed from its popup (then the friends' chain shows, closed back to the main page), the server's
+/// chain of consecutive days, an invited player's install bonus and the ads rewards the server keeps.
 /// </summary>
 [Collection("Headless")]
 public class RewardsTests : GameTest
@@ -45,6 +45,62 @@ public class RewardsTests : GameTest
 		// Once a day: the server has none left to redeem.
 		Assert.True(TestGame.Refused(new ChallengeCommand(HttpVerb.Post, "/rewards/me/daily")));
 		Assert.Equal(Store.StartCoins + 100, player.Coins);
+	}
+
+	[Fact]
+	public void AnInvitedPlayerRedeemsTheInstallBonusFromItsPopupOnce()
+	{
+		// Invited by a friend (as the server holds it once linked), the day's bonus already taken.
+		Player player = TestGame.BootPlayer(dataPath);
+		player.FriendId = "inviter";
+		player.DailyDate = DateTime.UtcNow.Date;
+		TestGame.BootPlayer(dataPath);
+		int errors = Debug.ErrorCount;
+		GameObject popup = MainMenu.GetInstance().installBonus;
+		Assert.True(popup.activeSelf);
+		FirstInstallBonusItem item = popup.GetComponentInChildren<FirstInstallBonusItem>();
+		Assert.Equal("inviter", item.reward.rewardUser);
+		Assert.Equal("TXT_fb_bonus", item.transform.Find("txt_inviteDescription").GetComponent<UILabel>().text);
+
+		TestGame.Tap(item.GetComponentInChildren<UIImageButtonEx>().gameObject);
+		Assert.True(TestGame.RunUntil(() => !popup.activeSelf && BootScene.FirstScreenShown));
+		Assert.Equal(Store.StartCoins + 500, PlayerData.Instance.Credits.Coins);
+		Assert.Equal(Store.StartGems + 2, PlayerData.Instance.Credits.Gems);
+		Assert.Equal(Store.StartCoins + 500, player.Coins);
+		Assert.Equal(Store.StartGems + 2, player.Gems);
+		Assert.Null(RewardManager.Instance.FbReward);
+		Assert.Equal(0, Headless.ExceptionCount);
+		Assert.Equal(errors, Debug.ErrorCount);
+
+		// Once: the next session shows no install bonus.
+		TestGame.BootPlayer(dataPath);
+		Assert.False(MainMenu.GetInstance().installBonus.activeSelf);
+	}
+
+	[Fact]
+	public void PendingAdRewardsAreReadByTheTapPointsCheckAndCreditedOnce()
+	{
+		Player player = TestGame.BootPlayer(dataPath);
+		lock (Store.Sync) {
+			player.AdsCoins = 30;
+			player.AdsGems = 3;
+		}
+		AdsManager.Tapjoy.CheckTapPoints();
+		Assert.True(TestGame.RunUntil(() => RewardManager.Instance.HasAdsRewardPending));
+		Assert.Equal(30, RewardManager.Instance.AdsRewards.coins);
+		Assert.Equal(3, RewardManager.Instance.AdsRewards.gems);
+
+		// Redeemed (as the ads reward popup asks), then nothing is left to credit.
+		foreach (int credited in new[] { 30, 0 }) {
+			ChallengeCommand redeem = new ChallengeCommand(HttpVerb.Post, "/rewards/me/ads");
+			Assert.True(TestGame.Send(redeem));
+			VirtualCurrency.Credits credits = VirtualCurrency.Zero;
+			credits.ParseFromJSON(redeem.Result);
+			Assert.Equal(credited, credits.coins);
+			Assert.Equal(Store.StartCoins + 30, player.Coins);
+			Assert.Equal(Store.StartGems + 3, player.Gems);
+		}
+		Assert.Equal(0, player.AdsCoins);
 	}
 
 	[Fact]
