@@ -1,8 +1,9 @@
 // The menu scene's options, social and notification parts, built with the game's classes: the options
 // screen (gym name, Facebook button), the top bar's gym bar, the Facebook link watcher, the friends
-// screen (its list and invite buttons need a Facebook session), the version panel, the contents and buttons of
-// the placement and rating dialogs, the toasts (a tap opens their screen), the menu bar's badges, the
-// feature-unlocked popups of the game-event trigger and the missions screen (its rows redeem their reward).
+// screen (its list and invite buttons need a Facebook session), the contents of
+// the placement and rating dialogs with their buttons, the toasts (a tap opens their screen), the menu
+// bar's badges, the feature-unlocked popups of the game-event trigger, the version panel in the options
+// and the missions screen (its rows redeem their mission's reward).
 using UnityEngine;
 using static BootScene;
 

@@ -1,5 +1,5 @@
 // The menu scene's shop and bonus parts, built with the game's classes: the item lists of the daily and
-// friends bonus popups and the install bonus popup's item (the menu shows them at its start), the top bar's cash panel and the reward
+// friends bonus popups (the menu shows them at its start), the top bar's cash panel and the reward
 // animations (BonusAnimations) that fly gained coins and gems to it, the credits shop and the popup
 // that offers to pay missing coins in gems.
 using UnityEngine;

@@ -60,7 +60,7 @@ public class RewardsTests : GameTest
 		Assert.True(popup.activeSelf);
 		FirstInstallBonusItem item = popup.GetComponentInChildren<FirstInstallBonusItem>();
 		Assert.Equal("inviter", item.reward.rewardUser);
-		Assert.Equal("TXT_fb_bonus", item.transform.Find("txt_inviteDescription").GetComponent<UILabel>().text);
+		Assert.Equal(TextManager.GetText("TXT_fb_bonus"), item.transform.Find("txt_inviteDescription").GetComponent<UILabel>().text);
 
 		TestGame.Tap(item.GetComponentInChildren<UIImageButtonEx>().gameObject);
 		Assert.True(TestGame.RunUntil(() => !popup.activeSelf && BootScene.FirstScreenShown));
