@@ -17,6 +17,7 @@ public static class ShopScene
 		friends.scrollList = List(main.friendBonus, Item<FriendBonusItem>(prefabs));
 		friends.btnClose = Child(main.friendBonus, "ibtn_close");
 		friends.btnInvite = Child(main.friendBonus, "ibtn_invite");
+		main.installBonus.GetComponent<FirstInstallBonusController>().itemRedeem = Item<FirstInstallBonusItem>(main.installBonus);
 
 		CashPanel cash = Child(root, "TopBar/CashPanel").AddComponent<CashPanel>();
 		cash.coinsBtn = Child(cash.gameObject, "coins");
