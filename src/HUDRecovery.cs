@@ -137,7 +137,7 @@ public class HUDRecovery : MonoBehaviour
 		yield return new WaitForSeconds(1f);
 		SingletonMonobehavior<AdsManager>.Instance.onAdOpened += OnAdsShown;
 		SingletonMonobehavior<AdsManager>.Instance.onAdClosed += OnAdsClosed;
-		if (!AdsManager.ShowTag("YOUR_AD_ZONE_ID", null))
+		if (!AdsManager.ShowTag(AdsManager.TAG_KORECOVERY, null))
 			OnAdsClosed();
 	}
 

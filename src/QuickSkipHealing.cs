@@ -93,7 +93,7 @@ public class QuickSkipHealing : MonoBehaviour, QuickSkipDelegate
     /// </summary>
     public void OnReduce()
     {
-        AdsManager.ShowTag("YOUR_AD_PLACEMENT_ID");
+        AdsManager.ShowTag(AdsManager.TAG_QUICKSKIP);
 
         SingletonMonobehavior<AdsManager>.Instance.onAdClosed += AdsClosed;
     }
@@ -134,7 +134,7 @@ public class QuickSkipHealing : MonoBehaviour, QuickSkipDelegate
             cmd.Send();
 
             // Request video for future use
-            AdsManager.Prefetch("YOUR_AD_PLACEMENT_ID");
+            AdsManager.Prefetch(AdsManager.TAG_QUICKSKIP);
 
             Analytics.SendDesignEvent(Analytics.EventArea.GP, "BOXER_INJURIES", "QuickBuyAds", toUnlock.Weight, toUnlock.InjurySeverity);
             Analytics.SendDesignEvent(Analytics.EventArea.GP, "MONEY_ADS", "Vungle", "QuickSkip");

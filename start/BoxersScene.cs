@@ -253,7 +253,7 @@ public static class BoxersScene
 	/// The 3D stage: a camera of the given name, its light and the boxer: its animation and the rig
 	/// the customisation looks into (head bone, model group; no meshes).
 	/// </summary>
-	static GameObject Stage(GameObject parent, string camera)
+	internal static GameObject Stage(GameObject parent, string camera)
 	{
 		GameObject stage = Child(parent, "Stage");
 		Character3DSelection selection = stage.AddComponent<Character3DSelection>();

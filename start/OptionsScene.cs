@@ -1,6 +1,7 @@
 // The menu scene's options, social and notification parts, built with the game's classes: the options
 // screen (gym name, Facebook button), the top bar's gym bar, the Facebook link watcher, the friends
-// screen (its list and invite buttons need a Facebook session), the contents of
+// screen (its list and invite buttons need a Facebook session) with the friends list, a friend's gym and
+// the invite screen they open, the contents of
 // the placement and rating dialogs, the toasts, the menu bar's badges and the feature-unlocked popups of
 // the game-event trigger.
 using UnityEngine;
@@ -36,6 +37,9 @@ public static class OptionsScene
 			Child(main.friends, b + "/button").AddComponent<BoxCollider>();
 			Child(main.friends, b + "/button").AddComponent<UIImageButtonEx>();
 			Child(main.friends, b + "/button/img").AddComponent<UISprite>();
+			ActivateScreen open = Child(main.friends, b + "/button").AddComponent<ActivateScreen>();
+			open.target = b == "friendsList" ? FriendsList(root) : FriendsInvite(root);
+			open.screenType = UIManager.OpenMode.SubPanel;
 		}
 
 		GameObject placement = UIManager.Find("dialogs/PlacementDialog");
@@ -60,6 +64,69 @@ public static class OptionsScene
 		GameEventsTrigger trigger = (GameEventsTrigger)Object.FindObjectOfType(typeof(GameEventsTrigger));
 		trigger.tutorMarketUnlocked = Unlocked(root, "dialogs/TutorMarketUnlocked", GameFeature.MARKET);
 		trigger.tutorBettingUnlocked = Unlocked(root, "dialogs/TutorBettingUnlocked", GameFeature.BETTING);
+	}
+
+	/// <summary>
+	/// The friends who play (FriendListController): a row per friend with name, gym, score, picture and
+	/// the button that opens the friend's gym (FriendCharactersList, like ParticipantGym).
+	/// </summary>
+	static GameObject FriendsList(GameObject root)
+	{
+		GameObject view = View(root, "main/FriendsList");
+		FriendListController list = view.AddComponent<FriendListController>();
+		list.noFriends = Child(view, "no_friends");
+		list.friendsPicker = Rows(list.scrollView = Scroll(view, "ScrollView").GetComponent<UIDraggablePanel>(), row => {
+			FriendListItem item = row.AddComponent<FriendListItem>();
+			item.fbName = Label(row, "txt_name");
+			item.gymName = Label(row, "txt_gym");
+			item.points = Label(row, "txt_points");
+			item.picture = Picture(row);
+			item.btnDetails = Button(row, "ibtn_details");
+		});
+
+		GameObject gym = list.charactersView = View(root, "main/FriendGym");
+		FriendCharactersList boxers = gym.AddComponent<FriendCharactersList>();
+		boxers.friendsDetails = Child(gym, "friend").AddComponent<SelectedFriendInfo>();
+		boxers.friendsDetails.friendName = Label(gym, "friend/txt_name");
+		boxers.friendsDetails.friendPicture = Picture(boxers.friendsDetails.gameObject);
+		boxers.scrollView = Scroll(gym, "ScrollView").GetComponent<UIDraggablePanel>();
+		boxers.listView = Child(boxers.scrollView.gameObject, "Grid").AddComponent<UIGrid>();
+		boxers.listView.gameObject.AddComponent<UICenterOnChild>();
+		boxers.itemPrefab = Child(root, "Prefabs/BoxerDetails");
+		boxers.stage = BoxersScene.Stage(gym, "CameraLarge");
+		BoxerTexture(gym, "BoxerTexture");
+		return view;
+	}
+
+	/// <summary>The friends to invite (FacebookFriendsInviteController): a row per friend with its check marks.</summary>
+	static GameObject FriendsInvite(GameObject root)
+	{
+		GameObject view = View(root, "main/FriendsInvite");
+		FacebookFriendsInviteController invite = view.AddComponent<FacebookFriendsInviteController>();
+		invite.btnInvite = Button(view, "ibtn_invite").GetComponent<UIImageButtonEx>();
+		invite.btnClear = Button(view, "ibtn_clear").GetComponent<UIImageButtonEx>();
+		Child(view, "no_friends");
+		invite.friendsPicker = Rows(Scroll(view, "ScrollView").GetComponent<UIDraggablePanel>(), row => {
+			FriendsListInviteItemFb item = row.AddComponent<FriendsListInviteItemFb>();
+			item.fbName = Label(row, "txt_name");
+			item.picture = Picture(row);
+			item.checkOff = Child(row, "check_off");
+			item.checkOn = Child(row, "check_on");
+			item.checkOn.AddComponent<UISprite>();
+		});
+		TutorPopup(root);
+		return view;
+	}
+
+	/// <summary>A list of one item a row (MultiColWrapped) in the scrolled panel, its rows made by item.</summary>
+	static MultiColWrapped Rows(UIDraggablePanel scroll, System.Action<GameObject> item)
+	{
+		GameObject list = Child(scroll.gameObject, "list");
+		for (int i = 0; i < 4; i++)
+			item(Child(list, "Item" + i));
+		MultiColWrapped rows = list.AddComponent<MultiColWrapped>();
+		rows.numColPerRow = 1;
+		return rows;
 	}
 
 	/// <summary>A counter on a tab: its bubble sprite and number.</summary>

@@ -61,8 +61,8 @@ public static class BootScene
 		new GameObject("JukeBox").AddComponent<JukeBox>();
 
 		AdsManager ads = new GameObject("AdsManager").AddComponent<AdsManager>();
-		ads.fusePrefab = Child(ads.gameObject, "FuseSDK");
-		ads.fusePrefab.SetActive(false);
+		// The prefab under an inactive holder: only the copy the game makes wakes (and starts the session).
+		ads.fusePrefab = Child(View(ads.gameObject, "Prefabs"), "FuseSDK");
 		ads.fusePrefab.AddComponent<FuseSDK>();
 
 		GameObject splash = new GameObject("Splash");

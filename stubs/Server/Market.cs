@@ -98,6 +98,13 @@ namespace GameServer
 				Player friend = Store.Players.Values.FirstOrDefault(p => p.FbUserId != null && p.FbUserId == r["friend_id"]);
 				return friend == null ? new List<J>() : friend.Gym();
 			});
+			// The players with those Facebook ids (users: ids separated by commas): gym name and global score.
+			app.Post("/me/friends/batch", r =>
+			{
+				string[] ids = r["users"].Split(',');
+				return Store.Players.Values.Where(p => p.FbUserId != null && ids.Contains(p.FbUserId))
+					.Select(p => new J { ["fbUserId"] = p.FbUserId, ["name"] = p.Name, ["score"] = p.Scores.GetValueOrDefault("GLOBAL") }).ToList();
+			});
 		}
 
 		static J Sale(Player p, string id)

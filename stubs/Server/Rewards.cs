@@ -15,7 +15,7 @@ namespace GameServer
 		{
 			// The day's bonus is the next DailyBonus row after yesterday's, else the first; none once redeemed today.
 			// The install bonus (FriendsBonus row 0) is due once to a player invited by a friend; a friend level
-			// (row n) once as many players as its num_friends were invited by this player.
+			// (row n) once as many players as its num_friends were invited by this player (friend_id: its user id).
 			app.Get("/rewards/me", r =>
 			{
 				Player p = r.P;
@@ -23,8 +23,8 @@ namespace GameServer
 				List<Row> days = Store.Table("DailyBonus"), friends = Store.Table("FriendsBonus");
 				int level = p.DailyDate == today.AddDays(-1) ? (p.DailyLevel + 1) % days.Count : 0;
 				p.Daily = p.DailyDate == today ? null : Reward("daily", days[level], level, "");
-				p.Install = p.FriendId == null || p.InstallRedeemed ? null : Reward("friend_install", friends[0], 0, p.FriendId);
-				p.FriendBonusAdded = Store.Players.Values.Count(o => p.FbUserId != null && o.FriendId == p.FbUserId);
+				p.Install = Install(p);
+				p.FriendBonusAdded = Store.Players.Values.Count(o => o.FriendId == p.Id.ToString());
 				p.FriendRewards = friends.Select((row, i) => Reward("friend", row, i, ""))
 					.Where(w => (int)w["chainLevel"] > p.FriendBonusLevel && Store.Int(friends[(int)w["chainLevel"]], "num_friends") <= p.FriendBonusAdded).ToList();
 				return new J
@@ -46,7 +46,8 @@ namespace GameServer
 			app.Post("/rewards/me/signin", r =>
 			{
 				Player p = r.P;
-				Redeem(p, p.Install != null && r["friend"] == p.FriendId ? p.Install : null, "FriendsBonus");
+				// Due from the link with the friend on, also before /rewards/me was asked again.
+				Redeem(p, r["friend"] == p.FriendId ? Install(p) : null, "FriendsBonus");
 				p.InstallRedeemed = true;
 				p.Install = null;
 				return null;
@@ -60,6 +61,11 @@ namespace GameServer
 				p.FriendRewards.Remove(reward);
 				return null;
 			});
+		}
+
+		static J Install(Player p)
+		{
+			return p.FriendId == null || p.InstallRedeemed ? null : Reward("friend_install", Store.Table("FriendsBonus")[0], 0, p.FriendId);
 		}
 
 		static J Reward(string type, Row row, int level, string user)

@@ -40,13 +40,6 @@ public class MarketTests : GameTest
 		return p;
 	}
 
-	static GameObject Labels(GameObject parent, params string[] paths)
-	{
-		foreach (string p in paths)
-			BootScene.Child(parent, p).AddComponent<UILabel>();
-		return parent;
-	}
-
 	/// <summary>Opens the market tab, then the screen behind that button of it.</summary>
 	static GameObject Open(string button, string view)
 	{
@@ -181,33 +174,8 @@ public class MarketTests : GameTest
 		Boot(otherPath, 0);
 
 		// The friend's gym screen as FriendListController opens it, with the friend in the context.
-		GameObject view = BootScene.Child(UIManager.Instance.gameObject, "main/FriendGym");
-		view.SetActive(false);
-		FriendCharactersList gym = view.AddComponent<FriendCharactersList>();
-		gym.friendsDetails = BootScene.Child(view, "friend").AddComponent<SelectedFriendInfo>();
-		gym.friendsDetails.friendName = BootScene.Child(view, "friend/txt_name").AddComponent<UILabel>();
-		gym.friendsDetails.friendPicture = BootScene.Child(view, "friend/picture").AddComponent<FbPicture>();
-		gym.friendsDetails.friendPicture.image = gym.friendsDetails.friendPicture.gameObject.AddComponent<UITexture>();
-		BootScene.Child(view, "Scroll").AddComponent<UIPanel>();
-		gym.scrollView = BootScene.Child(view, "Scroll").AddComponent<UIDraggablePanel>();
-		gym.listView = BootScene.Child(view, "Scroll/Grid").AddComponent<UIGrid>();
-		gym.listView.gameObject.AddComponent<UICenterOnChild>();
-		gym.itemPrefab = BootScene.Child(view, "Item");
-		gym.itemPrefab.SetActive(false);
-		Labels(gym.itemPrefab, "ibtn_stat", "info/txt_name", "info/txt_nickname", "info/txt_category", "info/txt_country", "statistics", "level/value");
-		BootScene.Child(gym.itemPrefab, "info/img_country/image").AddComponent<UISprite>();
-		BootScene.Child(gym.itemPrefab, "stats").AddComponent<StatsPanel>();
-		BootScene.Child(gym.itemPrefab, "level").AddComponent<LevelBar>().value = BootScene.Child(gym.itemPrefab, "level/value").GetComponent<UILabel>();
-		for (int i = 0; i < 3; i++)
-			BootScene.Child(gym.itemPrefab, "belts/belt" + i);
-		BootScene.Child(gym.itemPrefab, "belts").AddComponent<BeltsList>();
-		gym.itemPrefab.AddComponent<CharacterSelectionDetails>();
-		gym.stage = BootScene.Child(view, "Stage");
-		gym.stage.AddComponent<Character3DSelection>().boxuer = BootScene.Child(gym.stage, "Boxer");
-		BootScene.Child(gym.stage, "CameraLarge").AddComponent<Camera>();
-		BootScene.Child(gym.stage, "Light").AddComponent<Light>();
-		BootScene.Child(view, "BoxerTexture/Texture").AddComponent<UITexture>();
-		BootScene.Child(view, "BoxerTexture").AddComponent<UIBoxerTexture>();
+		GameObject view = UIManager.Find("main/FriendGym");
+		FriendCharactersList gym = view.GetComponent<FriendCharactersList>();
 		UIManager.Context.SetObject("Friends/Selected", new FbUserInfo { fbUserId = friend.FbUserId, name = "Friend" });
 		UIManager.ShowView(view, UIManager.OpenMode.Panel);
 

@@ -5,8 +5,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Options, social and notifications against the stand-in server: the gym name, the Facebook button
-/// (logged out: its login is cancelled), placements, feature unlocks, the rating prompt, toasts and badges.
+/// Options, social and notifications against the stand-in server: the gym name, the Facebook sign-in,
+/// invites and friends of two devices, placements, feature unlocks, the rating prompt, toasts and badges.
 /// </summary>
 [Collection("Headless")]
 public class OptionsTests : GameTest
@@ -67,19 +67,79 @@ public class OptionsTests : GameTest
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 
-	[Fact]
-	public void AFacebookLoginIsCancelledAndLinksNothing()
+	/// <summary>Boots the device, hires its first boxer and signs in with Facebook from the options; waits for the link.</summary>
+	static Player SignIn(string path)
 	{
-		Boot();
+		Player p = TestGame.BootPlayer(path);
+		if (p.Boxers.Count == 0)
+			TestGame.HireBoxer();
 		FbLoginButton fb = ShowOptions().GetComponentInChildren<FbLoginButton>();
 		TestGame.Tap(fb.gameObject);
-		Headless.RunFrames(10);
-		Assert.False(FacebookWrapper.isLoggedIn);
-		Assert.Equal("TXT_fb_connect", fb.label.text);
-		Assert.Null(player.FbUserId);
-		Assert.Null(PlayerData.Instance.Player.fbUserID);
-		// Cancelled is no error: no alert.
-		Assert.False(UIManager.Find("dialogs/Dialog").activeSelf);
+		Assert.True(TestGame.RunUntil(() => p.FbUserId != null && PlayerData.Instance.Player.fbUserID == FacebookWrapper.CurrentUser));
+		Assert.Equal("TXT_fb_change", fb.label.text);
+		return p;
+	}
+
+	/// <summary>The friends tab's button (list or invite) and the screen it opens.</summary>
+	static GameObject OpenFriends(string button)
+	{
+		GameObject.Find("UIRoot/MenuBar").GetComponent<MenuBar>().ActivateTab("tab_friends");
+		Headless.RunFrames(1);
+		TestGame.Click(MainMenu.GetInstance().friends.transform.Find(button + "/button").gameObject, 1);
+		return UIManager.Find(button == "friendsList" ? "main/FriendsList" : "main/FriendsInvite");
+	}
+
+	/// <summary>The friends list shows the friend (gym name, score); its details button opens the friend's gym with their boxer.</summary>
+	static void SeeFriendsGym(Player friend)
+	{
+		GameObject list = OpenFriends("friendsList");
+		FriendListItem row = null;
+		Assert.True(TestGame.RunUntil(() => (row = list.GetComponentInChildren<FriendListItem>()) != null && row.gymName.text == friend.Name));
+		Assert.Equal("User " + friend.FbUserId, row.fbName.text);
+		Headless.Step();
+		TestGame.Tap(row.btnDetails);
+		FriendCharactersList gym = UIManager.Find("main/FriendGym").GetComponent<FriendCharactersList>();
+		Assert.True(TestGame.RunUntil(() => gym.listAdapter != null && gym.listAdapter.Count == 1));
+		Assert.Equal(friend.Boxers[0]["id"], gym.listAdapter[0].id);
+	}
+
+	[Fact]
+	public void ADeviceInvitesAnotherThatLinksWithTheInviterAndBothSeeEachOther()
+	{
+		int errors = Debug.ErrorCount;
+		// The other device has run once (its Facebook identity exists); this one signs in and invites it.
+		Player invited = TestGame.BootPlayer(otherPath);
+		invited.Tutorial = 15;
+		Player inviter = SignIn(dataPath);
+		Assert.Equal(FacebookWrapper.CurrentUser, inviter.FbUserId);
+		Assert.Null(inviter.FriendId);
+		GameObject invite = OpenFriends("friendsInvite");
+		FacebookFriendsInviteController controller = invite.GetComponent<FacebookFriendsInviteController>();
+		Assert.True(TestGame.RunUntil(() => invite.GetComponentInChildren<FriendsListInviteItemFb>() != null));
+		TestGame.Tap(controller.btnInvite.gameObject);
+		Assert.True(TestGame.RunUntil(() => FacebookWrapper.FriendsCache.fbFriendsWithoutGame[0].inviteSent && !invite.activeSelf));
+
+		// The invited device signs in: it reads the invitation, links with the inviter's user id and is due the install bonus.
+		int coins = invited.Coins;
+		SignIn(otherPath);
+		Assert.Equal(inviter.Id.ToString(), invited.FriendId);
+		Assert.Equal(inviter.Id.ToString(), PlayerData.Instance.Player.invitedByUser);
+		UserReward install = RewardManager.Instance.FbReward;
+		Assert.Equal(inviter.Id.ToString(), install.rewardUser);
+		Assert.True(TestGame.RunUntil(() => FacebookWrapper.Instance.PendingRequests.Count == 0));
+		// Redeemed as the install bonus popup's item does.
+		Assert.True(TestGame.Send(RewardManager.Instance.RedeemReward(install)));
+		Assert.Equal(coins + RewardManager.Instance.FriendInstallBonus.coins, invited.Coins);
+		Assert.Equal(invited.Coins, PlayerData.Instance.Credits.Coins);
+		SeeFriendsGym(inviter);
+
+		// The inviter's next run: the friends bonus counts the invite, and the invited friend is in the list.
+		TestGame.BootPlayer(dataPath);
+		Assert.Equal(1, inviter.FriendBonusAdded);
+		Assert.True(RewardManager.Instance.ShowFriendsChain);
+		SeeFriendsGym(invited);
+		Assert.Equal(0, Headless.ExceptionCount);
+		Assert.Equal(errors, Debug.ErrorCount);
 	}
 
 	[Fact]

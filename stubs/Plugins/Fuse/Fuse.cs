@@ -1,6 +1,8 @@
 // Stands in for the Fuse ads SDK (FuseSDK, a MonoBehaviour on the prefab the game instantiates, and
-// FuseMisc): no session starts offline and no ad is available; a preload answers "none available" on
-// the next frame.
+// FuseMisc): the instantiated SDK starts its session on the next frame; every zone has an ad while
+// none is showing (a preload answers "available" on the next frame), and a shown ad plays as watched
+// on the next frames: AdDidShow, then the rewarded completion if a rewarded user id was set, then
+// AdWillClose.
 using System;
 using System.Collections.Generic;
 using FuseMisc;
@@ -37,15 +39,45 @@ public class FuseSDK : MonoBehaviour
 	public static event Action<int, int> AdDidShow;
 	public static event Action<RewardedInfo> RewardedAdCompletedWithObject;
 
-	public static bool IsAdAvailableForZoneID(string zoneId) { return false; }
+	static bool showing;
+	static string rewardedUserId;
+
+	/// <summary>A new SDK object is a new session: the listeners and the ad of an earlier one are dropped.</summary>
+	void Awake()
+	{
+		SessionStartReceived = AdWillClose = AdFailedToDisplay = null;
+		SessionLoginError = null;
+		AdAvailabilityResponse = null;
+		AdDidShow = null;
+		RewardedAdCompletedWithObject = null;
+		showing = false;
+		PluginRunner.Later(() => { if (SessionStartReceived != null) SessionStartReceived(); });
+	}
+
+	public static bool IsAdAvailableForZoneID(string zoneId) { return !showing; }
 
 	public static void PreloadAdForZoneID(string zoneId)
 	{
-		PluginRunner.Later(() => { if (AdAvailabilityResponse != null) AdAvailabilityResponse(false, FuseError.error_NONE); });
+		PluginRunner.Later(() => { if (AdAvailabilityResponse != null) AdAvailabilityResponse(!showing, FuseError.error_NONE); });
 	}
 
-	public static void ShowAdForZoneID(string zoneId, Dictionary<string, string> options) { }
-	public static void SetRewardedVideoUserID(string userId) { }
+	public static void ShowAdForZoneID(string zoneId, Dictionary<string, string> options)
+	{
+		if (showing) return;
+		showing = true;
+		bool rewarded = rewardedUserId != null;
+		rewardedUserId = null;
+		PluginRunner.Later(() => {
+			if (AdDidShow != null) AdDidShow(0, 0);
+			PluginRunner.Later(() => {
+				showing = false;
+				if (rewarded && RewardedAdCompletedWithObject != null) RewardedAdCompletedWithObject(new RewardedInfo());
+				if (AdWillClose != null) AdWillClose();
+			});
+		});
+	}
+
+	public static void SetRewardedVideoUserID(string userId) { rewardedUserId = userId; }
 	public static void RegisterLevel(int level) { }
 	public static void RegisterCurrency(int type, int balance) { }
 	public static void RegisterIOSInAppPurchaseList(Product[] products) { }

@@ -1,5 +1,6 @@
-// Stands in for the Tapjoy SDK (TapjoyUnity): offline it never connects and no placement has content,
-// so the offer wall is "not available".
+// Stands in for the Tapjoy SDK (TapjoyUnity): Connect connects (OnConnectSuccess on the next frame); a
+// placement's content is ready on the frame after it is requested while connected, and shown content
+// is dismissed on the next frame. No offer is ever completed, so nothing is credited through it.
 using System;
 
 namespace TapjoyUnity
@@ -8,9 +9,16 @@ namespace TapjoyUnity
 	{
 		public static event Action OnConnectSuccess;
 
-		public static bool IsConnected { get { return false; } }
+		public static bool IsConnected { get; private set; }
 
-		public static void Connect() { }
+		public static void Connect()
+		{
+			PluginRunner.Later(() => {
+				IsConnected = true;
+				if (OnConnectSuccess != null) OnConnectSuccess();
+			});
+		}
+
 		public static void SetUserID(string userId) { }
 		public static void SetUserLevel(int level) { }
 		public static void SetUserCohortVariable(int variableIndex, string value) { }
@@ -23,15 +31,32 @@ namespace TapjoyUnity
 		public static event Action<TJPlacement, string> OnRequestFailure;
 
 		readonly string name;
+		bool ready;
 
 		TJPlacement(string name) { this.name = name; }
 
 		public static TJPlacement CreatePlacement(string name) { return new TJPlacement(name); }
 
 		public string GetName() { return name; }
-		public void RequestContent() { }
-		public void ShowContent() { }
-		public bool IsContentAvailable() { return false; }
-		public bool IsContentReady() { return false; }
+
+		public void RequestContent()
+		{
+			PluginRunner.Later(() => {
+				ready = Tapjoy.IsConnected;
+				if (ready && OnContentReady != null) OnContentReady(this);
+				else if (!ready && OnRequestFailure != null) OnRequestFailure(this, "not connected");
+			});
+		}
+
+		public void ShowContent()
+		{
+			if (!ready) return;
+			ready = false;
+			if (OnContentShow != null) OnContentShow(this);
+			PluginRunner.Later(() => { if (OnContentDismiss != null) OnContentDismiss(this); });
+		}
+
+		public bool IsContentAvailable() { return ready; }
+		public bool IsContentReady() { return ready; }
 	}
 }
