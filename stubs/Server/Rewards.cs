@@ -1,4 +1,4 @@
-// Stand-in for the game's server: daily, friend and install rewards (ads rewards are never earned: no ads here).
+// Stand-in for the game's server: daily, friend and install rewards (ads rewards are never earned: no ad offer is completed).
 namespace GameServer
 {
 	public partial class Player

@@ -10,7 +10,7 @@ using J = System.Collections.Generic.Dictionary<string, object>;
 /// The gym's boxers against the stand-in server: hiring from the catalogue market (the tutorial's
 /// first boxer, then a paid offer) through the market screen and its edit popup as the start builds
 /// them, choosing the current boxer and buying the next gym slot in the roster, and healing an
-/// injured boxer now for gems through the quick-skip dialog; equipping an owned glove and upgrading it
+/// injured boxer through the quick-skip dialog (a video, then gems); equipping an owned glove and upgrading it
 /// from the looks screen; a boxer's details; and another user's gym.
 /// </summary>
 [Collection("Headless")]
@@ -158,25 +158,41 @@ public class BoxersTests : GameTest
 	}
 
 	[Fact]
-	public void HealingNowForGemsEndsTheInjury()
+	public void AVideoShortensTheInjuryAndGemsEndIt()
 	{
 		Player p = TestGame.BootPlayer(dataPath);
 		Hire(OpenMarket(), b => b.tutorial);
 		Assert.True(TestGame.RunUntil(() => CharacterManager.Instance.Characters.Count == 1));
-		// A lost fight leaves a minor injury of an hour, ten minutes of it gone; the next run syncs it.
+		// A lost fight leaves a minor injury of ten hours, ten minutes of it gone; the next run syncs it.
 		Func<double, string> time = m => DateTime.UtcNow.AddMinutes(m).ToString("yyyy/M/d HH:mm:ss", CultureInfo.InvariantCulture);
-		p.Boxers[0]["injury"] = new J { ["severity"] = "minor", ["start"] = time(-10), ["end"] = time(50) };
+		J injury = new J { ["severity"] = "minor", ["start"] = time(-10), ["end"] = time(590) };
+		DateTime ends = Store.Date(injury["end"]);
+		p.Boxers[0]["injury"] = injury;
+		p.Tutorial = 15;
 		TestGame.BootPlayer(dataPath);
 		Character boxer = CharacterManager.Instance.Characters.Get(0);
-		Assert.True(boxer.Injured);
-		int gems = p.Gems;
+		DateTime end = boxer.InjuryRecovery;
+		int gems = p.Gems, reduce = GameDatabase.Instance.Injuries.GetQuickSkip(boxer.Weight, boxer.InjurySeverity);
 
+		// The roster's heal button opens the quick-skip dialog; Reduce plays the ad, then the injury ends sooner.
+		MainMenu.GetInstance().GoToBoxers();
+		CharacterSelectionItem item = null;
+		Assert.True(TestGame.RunUntil(() => (item = MainMenu.GetInstance().boxers.GetComponentsInChildren<CharacterSelectionItem>().FirstOrDefault(i => i.data != null && i.data.current)) != null));
 		QuickSkipDialog dialog = UIManager.Find("dialogs/QuickSkipDialog").GetComponent<QuickSkipDialog>();
-		MainMenu.GetInstance().boxers.AddComponent<QuickSkipHealing>().QuickHeal(boxer);
+		TestGame.Tap(item.fullSlot.Find("ibtn_equip").gameObject);
 		Headless.Step();
+		Assert.True(dialog.btnReduce.activeSelf);
+		TestGame.Tap(dialog.btnReduce);
+		Assert.True(TestGame.RunUntil(() => boxer.InjuryRecovery < end));
+		Assert.Equal(end.AddSeconds(-reduce), boxer.InjuryRecovery);
+		Assert.True(TestGame.RunUntil(() => Store.Date(injury["end"]) == ends.AddSeconds(-reduce)));
+
+		// Once more: the video's cap is reached, so only gems are offered, and they heal now.
+		TestGame.Tap(item.fullSlot.Find("ibtn_equip").gameObject);
+		Headless.Step();
+		Assert.False(dialog.btnReduce.activeSelf);
 		TestGame.Tap(dialog.btnSkip);
 		Assert.True(TestGame.RunUntil(() => !boxer.Injured));
-
 		Assert.False(p.Boxers[0].ContainsKey("injury"));
 		Assert.True(p.Gems < gems);
 		Assert.Equal(p.Gems, PlayerData.Instance.Credits.Gems);
