@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using GameServer;
 using J = System.Collections.Generic.Dictionary<string, object>;
 using UnityEngine;
@@ -94,7 +95,7 @@ public class OptionsTests : GameTest
 	{
 		GameObject list = OpenFriends("friendsList");
 		FriendListItem row = null;
-		Assert.True(TestGame.RunUntil(() => (row = list.GetComponentInChildren<FriendListItem>()) != null && row.gymName.text == friend.Name));
+		Assert.True(TestGame.RunUntil(() => (row = list.GetComponentsInChildren<FriendListItem>().FirstOrDefault(r => r.gymName.text == friend.Name)) != null));
 		Assert.Equal("User " + friend.FbUserId, row.fbName.text);
 		Headless.Step();
 		TestGame.Tap(row.btnDetails);
