@@ -144,7 +144,9 @@ public static class CareerScene
 		}
 		Level(row, "lvl_player");
 		Level(row, "lvl_opponent");
-		Child(Child(row, "ibtn_change"), "image").AddComponent<UISprite>().gameObject.AddComponent<TweenColor>();
+		GameObject change = Button(row, "ibtn_change");
+		change.AddComponent<ButtonSendMessageUpward>().messageName = "OnChangeOpponent";
+		Child(change, "image").AddComponent<UISprite>().gameObject.AddComponent<TweenColor>();
 		ChallengeMatchListController matches = view.AddComponent<ChallengeMatchListController>();
 		matches.listView = list;
 		matches.opponentView = UIManager.Find("main/BoxerDetails");

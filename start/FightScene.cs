@@ -169,7 +169,7 @@ public static class FightScene
 		Child(hud.skipBtn, "Background").AddComponent<UISprite>();
 		hud.roundTimer = Label(h, "txt_timer");
 		hud.roundDetail = Label(h, "txt_round");
-		hud.strategyBar = Child(h, "StrategyBar");
+		hud.strategyBar = StrategyBar(h, sim);
 		hud.energybar = new GameObject[2];
 		hud.statsbar = new GameObject[2];
 		hud.items = new GameObject[2];
@@ -194,9 +194,11 @@ public static class FightScene
 				Child(stat.gameObject, "white").AddComponent<TweenAlpha>().enabled = false;
 			}
 			hud.items[i] = Child(h, "items" + i);
-			for (int k = 0; k < 3; k++) {
+			for (int k = 0; k < 4; k++) {
 				GameObject item = Child(hud.items[i], "item" + k);
-				item.AddComponent<ChallengeEquipIcon>();
+				item.AddComponent<ChallengeEquipIcon>().icon = Child(item, "icon");
+				Child(item, "icon").AddComponent<UISprite>();
+				Child(item, "consum_bar_small").AddComponent<ConsumableBar>();
 			}
 		}
 		hud.flyersGroup = Child(h, "Flyers");
@@ -211,14 +213,46 @@ public static class FightScene
 		hud.recoveryHUD = recovery.AddComponent<HUDRecovery>();
 		hud.recoveryHUD.simulation = sim;
 		hud.recoveryHUD.koRecoveryItem = Child(recovery, "item");
-		Child(hud.recoveryHUD.koRecoveryItem, "energy").AddComponent<StatBoostIcon>();
+		StatBoostIcon energy = Child(hud.recoveryHUD.koRecoveryItem, "energy").AddComponent<StatBoostIcon>();
+		energy.imgIcon = Child(energy.gameObject, "img_icon").AddComponent<UISprite>();
+		energy.txtValue = Label(energy.gameObject, "txt_value");
+		energy.fillSprite = Child(energy.gameObject, "fill").AddComponent<UIFilledSprite>();
+		Child(hud.recoveryHUD.koRecoveryItem, "sponsored");
+		ButtonSendMessageUpward use = Button(hud.recoveryHUD.koRecoveryItem, "ibtn_use").AddComponent<ButtonSendMessageUpward>();
+		use.messageName = "OnUseKORecharge";
+		use.include_sender = true;
 		hud.recoveryHUD.txtCriticalKo = Label(recovery, "txt_critical").gameObject;
-		Button(recovery, "btn_next");
+		Button(recovery, "btn_next").AddComponent<ButtonSendMessageUpward>().messageName = "OnNextRound";
+		hud.recoveryHUD.offeredBy = Label(recovery, "txt_offered_by").gameObject;
+		hud.recoveryHUD.offeredBy.SetActive(false);
+		hud.recoveryHUD.playerKoBar = hud.energybar[0].transform.Find("boxer_ko");
 
 		hud.events = Child(h, "Events").AddComponent<HUDBoxerEvents>();
 		hud.events.sim = sim;
 		hud.events.anchors = new[] { Child(hud.events.gameObject, "left").transform, Child(hud.events.gameObject, "right").transform };
 		hud.events.popupPrefab = Label(View(h, "prefabs"), "popup").gameObject;
 		hud.events.popupPrefab.AddComponent<PopupText>();
+	}
+
+	/// <summary>The strategy bar: its four buttons (attack, super attack, defense, super defense), each with its energy.</summary>
+	static GameObject StrategyBar(GameObject h, BoxingSimulation sim)
+	{
+		GameObject go = Child(h, "StrategyBar");
+		HUDStrategyBar bar = go.AddComponent<HUDStrategyBar>();
+		bar.sim = sim;
+		foreach (string n in new[] { "attack", "superAttack", "defense", "superDefense" }) {
+			GameObject b = Child(go, "btn_" + n);
+			b.AddComponent<BoxCollider>();
+			HUD_StrategyButton button = b.AddComponent<HUD_StrategyButton>();
+			button.spritePrefix = n;
+			button.targetBG = Child(b, "bg").AddComponent<UISprite>();
+			button.targetIcon = Child(b, "icon").AddComponent<UISprite>();
+			HUDStrategyEnergy energy = b.AddComponent<HUDStrategyEnergy>();
+			energy.energy = Child(b, "energy").AddComponent<UISpriteSlice>();
+			energy.damage = Child(b, "damage").AddComponent<UISpriteSlice>();
+			energy.readyText = Label(b, "txt_ready");
+			typeof(HUDStrategyBar).GetField(n).SetValue(bar, button);
+		}
+		return go;
 	}
 }

@@ -105,7 +105,7 @@ public static class BootScene
 		camera.AddComponent<Camera>();
 		camera.AddComponent<UICamera>();
 		ui.Top_UI = Child(root, "Top_UI");
-		View(ui.Top_UI, "BlackScreen").AddComponent<UIBlackScreen>();
+		View(ui.Top_UI, "BlackScreen").AddComponent<UIBlackScreen>().text = Label(ui.Top_UI, "BlackScreen/txt_message");
 
 		ui.dialog = Dialog(root, "dialogs/Dialog").gameObject;
 		View(root, "dialogs/PlacementDialog").AddComponent<PlacementDialog>();

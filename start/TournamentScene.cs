@@ -1,8 +1,9 @@
 // The menu scene's tournaments and rankings, built with the game's classes: the tournament list
 // (TournamentSelection, one TournamentItem per tier), the standings (TournamentView with its pools of
 // group headers and participant rows), the tournament-over dialog that the game's event
-// trigger shows (TournamentCompleteDlg), the ranking screen (Ranking with its GLOBAL tab and the
-// player's own row) and the tutorial's arrows over the list's item and the play button.
+// trigger shows (TournamentCompleteDlg), the ranking screen (Ranking with its GLOBAL and weight tabs,
+// its list's rows with their show button, and the player's own row) and the tutorial's arrows over the list's item and the play button.
+using System.Linq;
 using UnityEngine;
 using static BootScene;
 
@@ -36,7 +37,8 @@ public static class TournamentScene
 		GameObject standings = View(root, "main/TournamentView");
 		TournamentView view = standings.AddComponent<TournamentView>();
 		view.pageTitle = Label(standings, "txt_title");
-		view.playMatch = Child(standings, "ibtn_play").AddComponent<UIImageButtonEx>();
+		view.playMatch = Button(standings, "ibtn_play").GetComponent<UIImageButtonEx>();
+		UIEventListener.Get(view.playMatch.gameObject).onClick = go => standings.SendMessage("OnPlayMatch", go);
 		Child(standings, "ANCHOR_R/ibtn_close").AddComponent<UIImageButtonEx>();
 		scroll = Scroll(standings, "scroll_view");
 		view.grid = Child(scroll, "grid").transform;
@@ -78,18 +80,31 @@ public static class TournamentScene
 		GameObject ranking = View(root, "main/Ranking");
 		Ranking r = ranking.AddComponent<Ranking>();
 		r.tabs = Child(ranking, "tabs").AddComponent<TabBar>();
-		r.tabs.tabs = new[] { Child(r.tabs.gameObject, "GLOBAL") };
+		r.tabs.tabs = new[] { "GLOBAL" }.Concat(CharacterAttributes.categories).Select(t => Child(r.tabs.gameObject, t)).ToArray();
 		Child(r.tabs.gameObject, "gamecenter");
-		r.scrollView = Child(ranking, "scroll");
-		Child(r.scrollView, "list").AddComponent<UIArrayListWrapped>();
-		r.playerRow = Child(ranking, "me");
-		RankingRow row = r.playerRow.AddComponent<RankingRow>();
-		row.playerName = Label(r.playerRow, "txt_name");
-		row.playerRank = Label(r.playerRow, "txt_rank");
-		row.playerPoints = Label(r.playerRow, "txt_points");
-		row.picture = Picture(r.playerRow);
-		r.playerRow.AddComponent<AlternateRow>().bg = Child(r.playerRow, "bg").AddComponent<UISprite>();
+		r.scrollView = Scroll(ranking, "scroll");
+		GameObject rows = Child(r.scrollView, "list");
+		for (int i = 0; i < 8; i++) {
+			RankingRow other = RankRow(Child(rows, "row" + i));
+			other.btnShow = Child(other.gameObject, "ibtn_show");
+			other.btnShow.AddComponent<UIImageButtonEx>();
+			other.btnShow.AddComponent<UIEventListener>();
+		}
+		rows.AddComponent<UIArrayListWrapped>();
+		r.playerRow = RankRow(Child(ranking, "me")).gameObject;
 
 		Arrows(root, "ItemArrow", "SmallLeftArrow");
+	}
+
+	/// <summary>A ranking row: the user's name, rank, points, picture and the row's shade.</summary>
+	static RankingRow RankRow(GameObject go)
+	{
+		RankingRow row = go.AddComponent<RankingRow>();
+		row.playerName = Label(go, "txt_name");
+		row.playerRank = Label(go, "txt_rank");
+		row.playerPoints = Label(go, "txt_points");
+		row.picture = Picture(go);
+		go.AddComponent<AlternateRow>().bg = Child(go, "bg").AddComponent<UISprite>();
+		return row;
 	}
 }

@@ -83,7 +83,7 @@ namespace GameServer
 			});
 			// XP: a tenth of the base score of the matches fought, capped at the top level's XP. A belt when the
 			// boxer's wins reach the next one's victories for its weight. The prize when won. The challenge then
-			// comes back with new opponents, locked for its recovery time.
+			// comes back with new opponents (but a rematch), locked for its recovery time.
 			app.Post("/challenges/arena/completed", r =>
 			{
 				Player p = r.P;
@@ -120,7 +120,15 @@ namespace GameServer
 				p.Count("GLOBAL", score, p.Scores);
 				p.Count(weight, score, p.Scores);
 				set["current"] = "";
+				int lost = ((int)c["bits"] & LOST) != 0 ? results.Count - 1 : -1;
+				string beaten = lost < 0 ? null : ((List<string>)c["fights"])[lost];
 				Reset(c, boxer, NEW);
+				// A lost challenge comes back with the opponent who won at that match, as a rematch (its change button).
+				if (lost >= 0)
+				{
+					((List<string>)c["fights"])[lost] = beaten;
+					((bool[])Status(c)["rematch"])[lost] = true;
+				}
 				DateTime now = DateTime.UtcNow;
 				c["unlock_start"] = Store.Time(now);
 				c["unlock_date"] = Store.Time(now.AddSeconds((int)d["recovery_time"]));

@@ -24,7 +24,7 @@ public class ChallengesTests : GameTest
 	/// A player past the tutorial with one LIGHT boxer of the given stats' and level's XP and wins: the second boot
 	/// logs in and syncs it as the current boxer.
 	/// </summary>
-	Character Boot(int statXp, int levelXp = 0, int tutorial = 15, int wins = 0)
+	Character Boot(int statXp, int levelXp = 0, int tutorial = 15, int wins = 0, params string[] items)
 	{
 		player = TestGame.BootPlayer(dataPath);
 		lock (Store.Sync) {
@@ -32,7 +32,7 @@ public class ChallengesTests : GameTest
 			player.Boxers.Add(new J {
 				["id"] = "B1", ["name"] = "Rocky", ["alias"] = "R", ["weight"] = "LIGHT", ["nation"] = "USA", ["max_items_slot"] = 1,
 				["genCode"] = "00000000-00000000-3C-5A3A1E-000100-FFFFFF",
-				["energy"] = 100, ["level.xp"] = levelXp, ["training.xp"] = 7000,
+				["energy"] = 100, ["level.xp"] = levelXp, ["training.xp"] = 7000, ["fight_items"] = items,
 				["career"] = "totalWins totalLosses totalWinsKO totalLossesKO totalRounds totalCoins totalGems tournamentWins".Split(' ').ToDictionary(k => k, k => (object)(k == "tournamentWins" ? wins : 0)),
 				["stats.name"] = new[] { "agility", "attack", "defense", "stamina", "strength" }, ["stats.xp"] = Enumerable.Repeat(statXp, 5).ToArray(),
 			});
@@ -99,7 +99,25 @@ public class ChallengesTests : GameTest
 		Headless.RunFrames(2);
 		list.SendMessage("OnTournamentSelected");
 		if (UIManager.Instance.CurrentPanel == "TournamentView")
-			Screen("main/TournamentView").SendMessage("OnPlayMatch", (GameObject)null);
+			TestGame.Tap(Screen("main/TournamentView").GetComponent<TournamentView>().playMatch.gameObject);
+	}
+
+	/// <summary>
+	/// The match list's fight button (its hints, the tutor popup, closed with a tap) loads the fight scene; its
+	/// simulation once the intro runs.
+	/// </summary>
+	static BoxingSimulation Fight(Challenge ch)
+	{
+		Headless.RunFrames(2);
+		TestGame.Tap(Screen("main/ChallengeMatchList").GetComponentsInChildren<ChallengeMatchListItem>().First(m => m.btnFight.activeSelf).btnFight);
+		GameObject tutor = Screen("main/TutorPopup");
+		BoxingSimulation sim = null;
+		Assert.True(TestGame.RunUntil(() => {
+			if (tutor != null && tutor.activeSelf)
+				TestGame.Click(tutor);
+			return (sim = (BoxingSimulation)UnityEngine.Object.FindObjectOfType(typeof(BoxingSimulation))) != null && sim.Battle == ch.CurrentBattle && sim.cameraMng.activeCamera == "CameraIntro";
+		}));
+		return sim;
 	}
 
 	/// <summary>
@@ -130,17 +148,8 @@ public class ChallengesTests : GameTest
 		int prize = ch.Reward.coins;
 
 		while (!ch.WasLastMatch()) {
-			// The match list's fight button (its hints, the tutor popup, closed with a tap) loads the fight scene.
 			// The HUD's skip button stops the intro; in the round, confirmed, it plays the rest by the rules.
-			Headless.RunFrames(2);
-			TestGame.Tap(Screen("main/ChallengeMatchList").GetComponentsInChildren<ChallengeMatchListItem>().First(m => m.btnFight.activeSelf).btnFight);
-			GameObject tutor = Screen("main/TutorPopup");
-			BoxingSimulation sim = null;
-			Assert.True(TestGame.RunUntil(() => {
-				if (tutor != null && tutor.activeSelf)
-					TestGame.Click(tutor);
-				return (sim = (BoxingSimulation)UnityEngine.Object.FindObjectOfType(typeof(BoxingSimulation))) != null && sim.Battle == ch.CurrentBattle && sim.cameraMng.activeCamera == "CameraIntro";
-			}));
+			BoxingSimulation sim = Fight(ch);
 			TestGame.Tap(sim.hud.skipBtn);
 			Headless.RunFrames(150);
 			Assert.True(sim.Logic.roundStarted);
@@ -177,6 +186,46 @@ public class ChallengesTests : GameTest
 			TestGame.Tap(Screen("main/BoxerLevelUp").GetComponent<BoxerLevelUp>().ibtnRedeem.gameObject);
 		}
 		Assert.Equal("Boxers", UIManager.Instance.CurrentPanel);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	/// <summary>
+	/// A boxer carrying two KO restores fights from the match list, its items on the HUD. It throws no punch
+	/// until the strategy bar's attack is held. Drained at a round's end it is offered a KO restore: the
+	/// item's use button restores its HP, the next time the recovery's next-round button goes on without it.
+	/// </summary>
+	[Fact]
+	public void FightWithTheStrategyBarItemsAndKoRecovery()
+	{
+		Character boxer = Boot(1400, 0, 15, 0, "LIGHT_C_KORESTORE", "LIGHT_C_KORESTORE");
+		Challenge ch = Start(boxer, 1);
+		OpenCareer();
+		BoxingSimulation sim = Fight(ch);
+		Assert.Equal(new[] { "c_korestore_small", "c_korestore_small" }, sim.hud.items[0].GetComponentsInChildren<ChallengeEquipIcon>(true).Where(i => i.gameObject.activeSelf).Select(i => i.icon.GetComponent<UISprite>().spriteName));
+		TestGame.Tap(sim.hud.skipBtn);
+		Assert.True(TestGame.RunUntil(() => sim.Logic.roundStarted));
+		Fighter me = sim.GetFighter(0), other = sim.GetFighter(1);
+		Headless.RunFrames(90);
+		Assert.Equal(0, me.numAttacks);
+		GameObject attack = sim.hud.GetStrategyBar().attack.gameObject;
+		attack.SendMessage("OnPress", true);
+		Assert.True(TestGame.RunUntil(() => me.numAttacks > 0 && other.hp.current < other.hp.max));
+		attack.SendMessage("OnPress", false);
+
+		HUDRecovery recovery = sim.hud.recoveryHUD;
+		foreach (string button in new[] { "item/ibtn_use", "btn_next" }) {
+			int round = sim.Logic.round;
+			Assert.True(TestGame.RunUntil(() => !sim.Logic.roundStarted));
+			me.hp.Consume(me.hp.current - me.hp.max / 5);
+			Assert.True(TestGame.RunUntil(() => recovery.koRecoveryItem.activeSelf));
+			int hp = me.hp.current, items = me.koRestoreItems.Count;
+			TestGame.Click(recovery.transform.Find(button).gameObject);
+			Assert.True(TestGame.RunUntil(() => sim.Logic.roundStarted));
+			Assert.Equal(round + 1, sim.Logic.round);
+			Assert.False(recovery.koRecoveryItem.activeSelf);
+			Assert.Equal(button == "btn_next" ? items : items - 1, me.koRestoreItems.Count);
+			Assert.Equal(button == "btn_next" ? hp : hp + me.hp.max * 30 / 100, me.hp.current);
+		}
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 
@@ -232,20 +281,48 @@ public class ChallengesTests : GameTest
 		Assert.Equal(energy, ServerBoxer["energy"]);
 	}
 
-	/// <summary>ChallengeMatchListController.QuickChangeOpponent: gems for a new opponent of the next match.</summary>
+	/// <summary>
+	/// A lost challenge comes back with the opponent who won as a rematch: started again (its lock bought off),
+	/// the match list's change button opens the quick-action dialog, whose action buys a new opponent.
+	/// </summary>
 	[Fact]
-	public void ChangeOpponentReplacesTheNextMatch()
+	public void ChangeOpponentReplacesARematch()
 	{
-		Character boxer = Boot(600);
-		Challenge ch = Start(boxer, 2);
+		Character boxer = Boot(0, 3200);
+		Challenge ch = Start(boxer, 1);
+		string winner = ((List<string>)ServerChallenge(ch)["fights"])[0];
+		PlayMatch(ch);
+		Assert.True(ch.is_lost);
+		ChallengeManager.Instance.CompleteChallenge(ch);
+		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetRunningChallenge(boxer) == null));
+		Assert.Equal(winner, ((List<string>)ServerChallenge(ch)["fights"])[0]);
+		GameActivities.BeginPurchase(ch.QuickCost, () => ChallengeManager.Instance.QuickUnlock(ch, 50, ChallengeClient.Now));
+		Assert.True(TestGame.RunUntil(() => !ch.IsLocked(ChallengeClient.Now)));
+		GameActivities.BeginPurchase(ch.Cost, () => ChallengeManager.Instance.StartChallenge(ch));
+		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetRunningChallenge(boxer) == ch));
+		Assert.True(ch.IsRematch(0));
+
+		OpenCareer();
+		GameObject list = Screen("main/ChallengeMatchList"), tutor = Screen("main/TutorPopup");
+		GameObject change = null;
+		Assert.True(TestGame.RunUntil(() => {
+			if (tutor.activeSelf)
+				TestGame.Click(tutor);
+			return (change = list.GetComponentInChildren<ChallengeMatchListItem>()?.transform.Find("ibtn_change").gameObject) != null && change.activeSelf && !tutor.activeSelf;
+		}));
 		Character old = ch.NextOpponent;
 		int gems = player.Gems;
-		GameActivities.BeginPurchase(ch.QuickChangeCost, () => ChallengeManager.Instance.ChangeChallengeOpponent(ch));
+		TestGame.Click(change);
+		Assert.True(Screen("dialogs/QuickActionDialog").activeSelf);
+		list.SendMessage("QuickChangeOpponent");
 		Assert.True(TestGame.RunUntil(() => ch.NextOpponent != old));
 		Assert.True(ch.QuickChangeCost.gems > 0);
 		Assert.Equal(gems - ch.QuickChangeCost.gems, player.Gems);
 		Assert.Equal(player.Gems, PlayerData.Instance.Credits.Gems);
 		Assert.Contains("\"" + ch.NextOpponent.id + "\"", ((List<string>)ServerChallenge(ch)["fights"])[0]);
+		Assert.NotEqual(winner, ((List<string>)ServerChallenge(ch)["fights"])[0]);
+		Assert.False(ch.IsRematch(0));
+		Assert.False(change.activeSelf);
 	}
 
 	/// <summary>QuickSkipChallenge.OnSkip on a challenge the server locked: gems for the lock's end.</summary>

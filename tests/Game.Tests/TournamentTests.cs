@@ -8,7 +8,7 @@ using Xunit;
 /// <summary>
 /// Tournaments against the stand-in server, through the menu scene's screens and TournamentManager:
 /// the list joins a tier's group, the standings, the result dialog completes and redeems; and the
-/// global ranking screen.
+/// ranking screen.
 /// </summary>
 [Collection("Headless")]
 public class TournamentTests : GameTest
@@ -149,12 +149,17 @@ public class TournamentTests : GameTest
 		Assert.Equal(UserTournament.Condition.DROPPED, T.condition);
 	}
 
-	/// <summary>The GLOBAL tab of the ranking screen: the server's top list, and the player's own rank asked apart.</summary>
+	/// <summary>
+	/// The ranking screen: the GLOBAL tab's rows are the server's top list, the player's own rank asked apart;
+	/// a weight's tab lists that weight's scores; a row's show button opens that user's gym.
+	/// </summary>
 	[Fact]
-	public void GlobalRankingShowsTheTopAndThePlayersRank()
+	public void RankingShowsEachTabsTopAndOpensAUsersGym()
 	{
 		Run(TournamentManager.Instance.Join);
 		Win(1);
+		Player rival = Store.Players[T.mParticipants.First(p => !p.isPlayer).userId];
+		rival.Scores["LIGHT"] = 1000000;
 		GameObject screen = Screen("main/Ranking");
 		Ranking ranking = screen.GetComponent<Ranking>();
 		ranking.numRankings = 3;
@@ -163,10 +168,18 @@ public class TournamentTests : GameTest
 		Assert.True(TestGame.RunUntil(() => me.rankRow != null && me.rankRow.rank > 0));
 
 		List<Player> best = Store.Players.Values.Where(p => p.Scores.GetValueOrDefault("GLOBAL") > 0).OrderByDescending(p => p.Scores["GLOBAL"]).ToList();
-		UIArrayListWrapped list = ranking.scrollView.GetComponentInChildren<UIArrayListWrapped>();
-		Assert.Equal(best.Take(3).Select(p => p.Id), list.Contents.Cast<RankRow>().Select(r => r.userId));
+		Func<RankingRow[]> rows = () => ranking.scrollView.GetComponentsInChildren<RankingRow>().OrderBy(r => r.rankRow.rank).ToArray();
+		Assert.Equal(best.Take(3).Select(p => p.Name), rows().Select(r => r.playerName.text));
 		Assert.Equal(best.IndexOf(stored) + 1, me.rankRow.rank);
 		Assert.Equal(me.rankRow.rank.ToString(), me.playerRank.text);
+
+		TestGame.Tap(ranking.tabs.transform.Find("LIGHT").gameObject);
+		Assert.True(TestGame.RunUntil(() => rows().Length > 0 && rows()[0].rankRow.userId == rival.Id));
+		Assert.Equal("1000000", rows()[0].playerPoints.text);
+		Assert.Equal(Math.Min(3, Store.Players.Values.Count(p => p.Scores.GetValueOrDefault("LIGHT") > 0)), rows().Length);
+		TestGame.Tap(rows()[0].btnShow);
+		Assert.Equal("ParticipantGym", UIManager.Instance.CurrentPanel);
+		Assert.Equal(rival.Id, ((ParticipantDetails)UIManager.Context.GetObject("Participant")).userId);
 		Assert.Equal(exceptions, Headless.ExceptionCount);
 	}
 
