@@ -2,7 +2,8 @@
 // (TournamentSelection, one TournamentItem per tier), the standings (TournamentView with its pools of
 // group headers and participant rows), the tournament-over dialog that the game's event
 // trigger shows (TournamentCompleteDlg), the ranking screen (Ranking with its GLOBAL and weight tabs,
-// its list's rows with their show button, and the player's own row) and the tutorial's arrows over the list's item and the play button.
+// its list's rows with their show button, and the player's own row) and the tutorial's arrows over
+// the list's item and the play button.
 using System.Linq;
 using UnityEngine;
 using static BootScene;
@@ -86,8 +87,7 @@ public static class TournamentScene
 		GameObject rows = Child(r.scrollView, "list");
 		for (int i = 0; i < 8; i++) {
 			RankingRow other = RankRow(Child(rows, "row" + i));
-			other.btnShow = Child(other.gameObject, "ibtn_show");
-			other.btnShow.AddComponent<UIImageButtonEx>();
+			other.btnShow = Button(other.gameObject, "ibtn_show");
 			other.btnShow.AddComponent<UIEventListener>();
 		}
 		rows.AddComponent<UIArrayListWrapped>();
