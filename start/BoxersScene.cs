@@ -108,6 +108,8 @@ public static class BoxersScene
 		GameObject shop = View(root, "main/VisualShop");
 		VisualShop visual = shop.AddComponent<VisualShop>();
 		visual.listView = Scroll(shop, "list");
+		for (int i = 0; i < 3; i++)
+			ShopScene.Dressable(Child(visual.listView, "items/Item" + i));
 		Child(visual.listView, "items").AddComponent<UIArrayListWrapped>();
 		visual.tabs = Categories(shop);
 		Label(shop, "ANCHOR_RIGHT/txt_pageTitle");

@@ -137,6 +137,9 @@ public static class CareerScene
 		item.opponentItems = ItemBar(row, "opponent_items");
 		GameObject buttons = Child(item.playerItems, "buttons");
 		buttons.AddComponent<BoxCollider>();
+		ButtonSendMessageUpward buy = buttons.AddComponent<ButtonSendMessageUpward>();
+		buy.messageName = "OnBuyFightItem";
+		buy.include_sender = true;
 		for (int i = 0; i < 4; i++) {
 			GameObject slot = Child(buttons, "slot" + i);
 			Child(slot, "image").AddComponent<UISprite>().gameObject.AddComponent<TweenColor>();

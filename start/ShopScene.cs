@@ -1,7 +1,8 @@
 // The menu scene's shop and bonus parts, built with the game's classes: the item lists of the daily and
 // friends bonus popups (the menu shows them at its start), the top bar's cash panel and the reward
 // animations (BonusAnimations) that fly gained coins and gems to it, the credits shop and the popup
-// that offers to pay missing coins in gems.
+// that offers to pay missing coins in gems, with the ads-reward popup; the energy shop, the fight items'
+// categories and products, and the training boosts, each with its rows.
 using UnityEngine;
 using static BootScene;
 
@@ -40,16 +41,179 @@ public static class ShopScene
 		credits.virtualCreditsShop = View(root, "main/CreditsShop");
 		CreditsShop shop = credits.virtualCreditsShop.AddComponent<CreditsShop>();
 		credits.virtualCreditsShop.AddComponent<AdsRewardListener>();
-		shop.btnBucks = Child(shop.gameObject, "tab_bucks");
-		shop.btnBucks.AddComponent<UIImageButtonEx>();
-		shop.btnCoins = Child(shop.gameObject, "tab_coins");
-		shop.btnCoins.AddComponent<UIImageButtonEx>();
-		shop.scrollList = Child(shop.gameObject, "list").AddComponent<UIArrayListWrapped>();
+		credits.virtualCreditsShop.GetComponent<AdsRewardListener>().adsRewardPopup = AdsReward(root);
+		shop.btnBucks = Tab(shop.gameObject, "tab_bucks");
+		shop.btnCoins = Tab(shop.gameObject, "tab_coins");
+		shop.scrollList = Wrapped(shop.gameObject, 3, Sku);
 		credits.missingCoinsDialog = View(root, "dialogs/MissingCoinsDialog");
 		MissingCoinsDialog missing = credits.missingCoinsDialog.AddComponent<MissingCoinsDialog>();
 		missing.btnConfirm = Child(missing.gameObject, "ibtn_ok");
 		missing.btnCancel = Child(missing.gameObject, "ibtn_cancel");
 		missing.txtMessage = Label(missing.gameObject, "txt_message");
+
+		NotEnoughEnergy energy = main.GetComponent<NotEnoughEnergy>();
+		energy.energyShop = View(root, "main/EnergyShop");
+		EnergyShop bars = energy.energyShop.AddComponent<EnergyShop>();
+		bars.txtPageTitle = Label(bars.gameObject, "ANCHOR_RIGHT/txt_pageTitle").gameObject;
+		bars.sponsoredBy = Label(bars.gameObject, "sponsoredBy").gameObject;
+		bars.sponsoredBy.SetActive(false);
+		bars.scrollList = Wrapped(bars.gameObject, 3, EnergyRow);
+
+		ShopShortcut shortcut = main.GetComponent<ShopShortcut>();
+		shortcut.shopProductList = View(root, "main/ShopProducts");
+		ShopProductListController products = shortcut.shopProductList.AddComponent<ShopProductListController>();
+		products.listView = Grid(products.gameObject);
+		products.txtPageTitle = Label(products.gameObject, "ANCHOR_RIGHT/txt_pageTitle").gameObject;
+		products.collectEnergyRestore = Product<ShopCollectEnergyRestore>(Child(prefabs, "restore")).gameObject;
+		products.collectEnergyRestore.GetComponent<ShopCollectEnergyRestore>().energy = Label(products.collectEnergyRestore, "energy").gameObject;
+		products.collectTechnique = Product<ShopCollectTechnique>(Child(prefabs, "technique")).gameObject;
+		products.collectTechnique.GetComponent<ShopCollectTechnique>().fightParam = Child(products.collectTechnique, "fightParam");
+		Label(products.collectTechnique, "fightParam/txt_statValue");
+		Label(products.collectTechnique, "fightParam/txt_statDesc");
+		products.collectStatsBoost = Product<ShopCollectStatsBoostItem>(Child(prefabs, "boost")).gameObject;
+		products.collectStatsBoost.GetComponent<ShopCollectStatsBoostItem>().stats = Stats(products.collectStatsBoost);
+		shortcut.shopCategoryList = View(root, "main/ShopCategories");
+		ShopCategoryController categories = shortcut.shopCategoryList.AddComponent<ShopCategoryController>();
+		categories.btnBack = Button(categories.gameObject, "ibtn_back");
+		categories.shopItemListView = shortcut.shopProductList;
+		categories.listView = Wrapped(categories.gameObject, 4, CategoryRow).transform.parent.gameObject;
+
+		shortcut.shopTrainingBoost = View(root, "main/BoostShop");
+		BoostShopController boosts = shortcut.shopTrainingBoost.AddComponent<BoostShopController>();
+		boosts.listView = Grid(boosts.gameObject);
+		boosts.txtPageTitle = Label(boosts.gameObject, "ANCHOR_RIGHT/txt_pageTitle").gameObject;
+		ShopTrainingBoost drink = Product<ShopTrainingBoost>(Child(prefabs, "drink"));
+		drink.gameObject.AddComponent<GrayWidgets>();
+		drink.stats = Stats(drink.gameObject);
+		boosts.trainingBoost = drink.gameObject;
+	}
+
+	/// <summary>A screen's recycled list: "items" in the scrolled panel "list", with count rows that row builds.</summary>
+	static UIArrayListWrapped Wrapped(GameObject view, int count, System.Action<GameObject> row)
+	{
+		GameObject items = Child(Scroll(view, "list"), "items");
+		for (int i = 0; i < count; i++)
+			row(Child(items, "Item" + i));
+		return items.AddComponent<UIArrayListWrapped>();
+	}
+
+	/// <summary>A screen's list made from templates: "grid" in the scrolled panel "list", with its centring.</summary>
+	static GameObject Grid(GameObject view)
+	{
+		GameObject list = Scroll(view, "list");
+		Child(list, "grid").AddComponent<BasicList>();
+		Child(list, "grid").AddComponent<UICenterOnChild>().enabled = false;
+		return list;
+	}
+
+	/// <summary>What a shop row shows: icon, description, level limit, price in coins and gems, buy button, flash and sponsored mark.</summary>
+	static T Product<T>(GameObject row) where T : ShopBaseItem
+	{
+		T item = row.AddComponent<T>();
+		item.imgIcon = Child(row, "img_icon");
+		item.imgIcon.AddComponent<UISprite>();
+		item.txtDesc = Label(row, "txt_desc").gameObject;
+		item.boxerLevel = Label(row, "lvl/txt_boxer_level").transform.parent.gameObject;
+		item.price = Price(row);
+		item.btnBuy = Button(row, "ibtn_buy");
+		Label(item.btnBuy, "txt");
+		Child(row, "flash").AddComponent<TweenAlpha>().enabled = false;
+		Child(row, "sponsored");
+		return item;
+	}
+
+	static GameObject Price(GameObject row)
+	{
+		Label(row, "price/coins/txt_coins");
+		return Label(row, "price/dollars/txt_dollars").transform.parent.parent.gameObject;
+	}
+
+	/// <summary>A row's stats: five stat icons (icon and value).</summary>
+	static GameObject Stats(GameObject row)
+	{
+		GameObject stats = Child(row, "stats");
+		for (int i = 0; i < 5; i++) {
+			StatModifierIcon stat = Child(stats, "stat" + i).AddComponent<StatModifierIcon>();
+			stat.txtValue = Label(stat.gameObject, "txt");
+			stat.imgIcon = Child(stat.gameObject, "img_icon").AddComponent<UISprite>();
+		}
+		return stats;
+	}
+
+	/// <summary>A visual item of the looks' shop: its stats and bought mark, with the shop row's parts.</summary>
+	internal static void Dressable(GameObject row)
+	{
+		ShopDressableItem item = Product<ShopDressableItem>(row);
+		item.stats = Stats(row);
+		item.purchased = Child(row, "purchased");
+	}
+
+	/// <summary>An energy bar of the energy shop: its energy gain, with the shop row's parts.</summary>
+	static void EnergyRow(GameObject row)
+	{
+		ShopEnergyBar bar = row.AddComponent<ShopEnergyBar>();
+		StatBoostIcon gain = Child(row, "energy").AddComponent<StatBoostIcon>();
+		gain.txtValue = Label(gain.gameObject, "txt");
+		gain.imgIcon = Child(gain.gameObject, "img_icon").AddComponent<UISprite>();
+		gain.fillSprite = Child(gain.gameObject, "fill").AddComponent<UIFilledSprite>();
+		bar.energy = gain.gameObject;
+		bar.imgIcon = Child(row, "img_icon");
+		bar.imgIcon.AddComponent<UISprite>();
+		bar.boxerLevel = Label(row, "lvl/txt_boxer_level").transform.parent.gameObject;
+		bar.price = Price(row);
+		bar.btnBuy = Button(row, "ibtn_buy");
+		Label(bar.btnBuy, "txt");
+		Child(row, "flash").AddComponent<TweenAlpha>().enabled = false;
+		Child(row, "sponsored");
+	}
+
+	/// <summary>A shop category's button: name and icon.</summary>
+	static void CategoryRow(GameObject row)
+	{
+		ShopCategoryItem item = row.AddComponent<ShopCategoryItem>();
+		item.btnSelect = Button(row, "ibtn_select");
+		item.txtCategoryName = Label(row, "txt_name").gameObject;
+		item.imgIcon = Child(row, "img_icon");
+		item.imgIcon.AddComponent<UISprite>();
+		row.AddComponent<GrayWidgets>();
+	}
+
+	/// <summary>A pack of the credits shop: its amount (paid) or free mark, discounts and the buy button with its price.</summary>
+	static void Sku(GameObject row)
+	{
+		row.AddComponent<VirtualCreditsSku>();
+		Child(row, "img_coin2").AddComponent<UISprite>();
+		Child(row, "paid").AddComponent<UISprite>();
+		Label(row, "paid/txt");
+		Child(row, "paid/img_ico_coins");
+		Child(row, "free").AddComponent<UISprite>();
+		Label(Button(row, "ibtn_redeem"), "text");
+		Child(row, "ibtn_redeem/img_icon").AddComponent<UISprite>();
+		Label(row, "discount_bucks/txt_value");
+		Label(row, "discount_coins/txt_value");
+		Child(row, "freepack");
+	}
+
+	/// <summary>A tab of the credits shop: a tap tells the shop which (by its name).</summary>
+	static GameObject Tab(GameObject shop, string name)
+	{
+		GameObject tab = Button(shop, name);
+		ButtonSendMessageUpward send = tab.AddComponent<ButtonSendMessageUpward>();
+		send.messageName = "OnButtonActivated";
+		send.include_sender = true;
+		return tab;
+	}
+
+	/// <summary>The popup (inactive) that gives the gems earned by ads: their amount and the redeem button.</summary>
+	static GameObject AdsReward(GameObject root)
+	{
+		GameObject view = View(root, "dialogs/AdsRewardPopup");
+		AdsRewardPopup popup = view.AddComponent<AdsRewardPopup>();
+		popup.txtBucks = Label(view, "popup/txt_bucks");
+		popup.buttonRedeem = Button(view, "popup/ibtn_redeem").GetComponent<UIImageButtonEx>();
+		Child(view, "popup/img_ico_coins");
+		Child(view, "popup/img_ico_dollars");
+		return view;
 	}
 
 	/// <summary>A bonus popup's list, "grid" in its scrolled panel "scroll".</summary>

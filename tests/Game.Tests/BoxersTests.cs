@@ -268,6 +268,29 @@ public class BoxersTests : GameTest
 	}
 
 	[Fact]
+	public void BuyingAVisualItemInTheLooksShopChargesIt()
+	{
+		Player p = TestGame.BootPlayer(dataPath);
+		CharacterEquipController equip = OpenEquip(p, out string glove);
+		TestGame.Tap(equip.btnShop);
+		ShopDressableItem row = null;
+		Assert.True(TestGame.RunUntil(() => (row = equip.visualShop.GetComponentsInChildren<ShopDressableItem>().FirstOrDefault(i => i.product != null && i.product.ID != glove)) != null));
+		Headless.Step();
+		ShopProductProxy product = row.product;
+		int coins = p.Coins, gems = p.Gems;
+		TestGame.Tap(row.btnBuy);
+		Assert.True(TestGame.RunUntil(() => product.Bought));
+
+		Assert.Equal(coins - product.price.coins, p.Coins);
+		Assert.Equal(gems - product.price.gems, p.Gems);
+		Assert.Equal(0, p.Inventory[product.ID]);
+		Assert.Equal(p.Coins, PlayerData.Instance.Credits.Coins);
+		Assert.Equal(p.Gems, PlayerData.Instance.Credits.Gems);
+		Assert.Contains(PlayerData.Instance.Inventory.FilterVisual(product.Details.category, product.Details.weight_category), v => v.proxy == product);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	[Fact]
 	public void TheWorldMarketOpensABoxersDetails()
 	{
 		TestGame.BootPlayer(dataPath);

@@ -6,17 +6,16 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The shop's jobs through its screens against the stand-in server: a boxer (hired from the catalogue)
-/// gets an energy bar, a fight item and a training boost; missing coins are paid in gems once confirmed;
-/// coins are bought with gems, paid gems stay unavailable, and a purchase the server can't charge
-/// changes nothing.
+/// The shop's jobs through its screens in the menu scene, by taps, against the stand-in server: a boxer
+/// (hired from the catalogue) gets an energy bar and a fight item; missing coins are paid in gems once
+/// confirmed; coins are bought with gems, paid gems stay unavailable, and a purchase the server can't
+/// charge changes nothing. (The training boost is in TrainingTests, the visual item in BoxersTests.)
 /// </summary>
 [Collection("Headless")]
 public class ShopTests : GameTest
 {
 	readonly Player player;
 	readonly Character boxer;
-	readonly GameObject prefabs = new GameObject("prefabs");
 	readonly int errors;
 
 	public ShopTests()
@@ -24,15 +23,7 @@ public class ShopTests : GameTest
 		player = TestGame.BootPlayer(dataPath);
 		boxer = TestGame.HireBoxer();
 		CharacterManager.SetCurrent(boxer);
-		prefabs.SetActive(false);
 		errors = Debug.ErrorCount;
-	}
-
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
 	}
 
 	static bool BalanceIs(int coins, int gems)
@@ -40,29 +31,28 @@ public class ShopTests : GameTest
 		return PlayerData.Instance.Credits.Coins == coins && PlayerData.Instance.Credits.Gems == gems;
 	}
 
-	EnergyShop OpenEnergyShop()
+	/// <summary>The row of the screen that shows what match picks, once the screen has listed it (and the row has started).</summary>
+	static T Row<T>(string screen, Func<T, bool> match) where T : Component
 	{
-		EnergyShop shop = new GameObject("EnergyShop").AddComponent<EnergyShop>();
-		shop.scrollList = Child(prefabs, "list").AddComponent<UIArrayListWrapped>();
-		shop.txtPageTitle = Child(shop.gameObject, "title").AddComponent<UILabel>().gameObject;
-		shop.sponsoredBy = Child(shop.gameObject, "sponsored");
+		T row = null;
 		Headless.RunFrames(2);
-		return shop;
+		Assert.True(TestGame.RunUntil(() => (row = UIManager.Find(screen).GetComponentsInChildren<T>().FirstOrDefault(match)) != null));
+		Headless.Step();
+		return row;
 	}
 
-	/// <summary>The energy bar's buy button, as the screen's list shows it.</summary>
-	void BuyEnergyBar(EnergyShop shop)
+	/// <summary>The energy shop, opened as the energy bar's plus button opens it: the energy bar's row.</summary>
+	static ShopEnergyBar EnergyBar()
 	{
-		ShopEnergyBar bar = Child(prefabs, "bar").AddComponent<ShopEnergyBar>();
-		bar.RefreshData(GameDatabase.Instance.ShopDB.GetProductById("LIGHT_I_ENERGYBAR"));
-		shop.SendMessage("OnBuyItem", bar);
+		Shorcuts.GoToEnergyShop();
+		return Row<ShopEnergyBar>("main/EnergyShop", b => b.product != null && b.product.ID == "LIGHT_I_ENERGYBAR");
 	}
 
 	[Fact]
 	public void EnergyBarRestoresTheBoxersEnergy()
 	{
 		int energy = boxer.energy.value;
-		BuyEnergyBar(OpenEnergyShop());
+		TestGame.Tap(EnergyBar().btnBuy);
 
 		Assert.True(TestGame.RunUntil(() => boxer.energy.value == energy + 25));
 		Assert.True(BalanceIs(Store.StartCoins - 150, Store.StartGems));
@@ -77,46 +67,13 @@ public class ShopTests : GameTest
 	{
 		player.Coins = 100;
 		int energy = boxer.energy.value;
-		BuyEnergyBar(OpenEnergyShop());
+		TestGame.Tap(EnergyBar().btnBuy);
 
 		Assert.True(TestGame.RunUntil(() => UIManager.Instance.dialog.activeSelf));
 		Headless.RunFrames(5);
 		Assert.Equal(energy, boxer.energy.value);
 		Assert.True(BalanceIs(Store.StartCoins, Store.StartGems));
 		Assert.Equal(100, player.Coins);
-	}
-
-	/// <summary>A shop list's item prefab: icon, buy button, price, sponsored mark, flash.</summary>
-	T Item<T>() where T : ShopBaseItem
-	{
-		T item = Child(prefabs, "item").AddComponent<T>();
-		item.imgIcon = Child(item.gameObject, "img").AddComponent<UISprite>().gameObject;
-		item.btnBuy = Child(item.gameObject, "btn");
-		item.btnBuy.AddComponent<BoxCollider>();
-		Child(item.btnBuy, "txt").AddComponent<UILabel>();
-		item.price = Child(item.gameObject, "price");
-		Child(Child(item.price, "coins"), "txt_coins").AddComponent<UILabel>();
-		Child(Child(item.price, "dollars"), "txt_dollars").AddComponent<UILabel>();
-		Child(item.gameObject, "sponsored");
-		Child(item.gameObject, "flash").AddComponent<TweenAlpha>();
-		return item;
-	}
-
-	/// <summary>A shop screen's scrolled list view.</summary>
-	static GameObject List(GameObject screen)
-	{
-		GameObject list = Child(screen, "list");
-		list.AddComponent<UIPanel>();
-		list.AddComponent<UIDraggablePanel>();
-		Child(list, "grid").AddComponent<BasicList>();
-		return list;
-	}
-
-	/// <summary>Presses the buy button of the list's item, once the screen has listed it.</summary>
-	static void Buy(GameObject list)
-	{
-		Assert.True(TestGame.RunUntil(() => list.GetComponentInChildren<ShopBaseItem>() != null));
-		TestGame.Tap(list.GetComponentInChildren<ShopBaseItem>().btnBuy);
 	}
 
 	[Fact]
@@ -132,11 +89,11 @@ public class ShopTests : GameTest
 			bar.UpdateItemStatus(ChallengeClient.Now);
 			Assert.Equal(1, bar.Stock);
 
-			EnergyShop shop = OpenEnergyShop();
-			BuyEnergyBar(shop);
+			ShopEnergyBar row = EnergyBar();
+			TestGame.Tap(row.btnBuy);
 			Assert.True(TestGame.RunUntil(() => BalanceIs(Store.StartCoins - 150, Store.StartGems)));
 			Assert.Equal(0, Store.Stocks[id]);
-			BuyEnergyBar(shop);
+			TestGame.Tap(row.btnBuy);
 			Assert.True(TestGame.RunUntil(() => UIManager.Instance.dialog.activeSelf));
 			Headless.RunFrames(5);
 			Assert.True(BalanceIs(Store.StartCoins - 150, Store.StartGems));
@@ -153,7 +110,7 @@ public class ShopTests : GameTest
 		player.Coins = 100;
 		PlayerData.Instance.Credits.Initialize(100, Store.StartGems);
 		int energy = boxer.energy.value;
-		BuyEnergyBar(OpenEnergyShop());
+		TestGame.Tap(EnergyBar().btnBuy);
 		GameObject dialog = UIManager.Find("dialogs/MissingCoinsDialog");
 		Assert.True(dialog.activeSelf);
 		Headless.RunFrames(1);
@@ -169,86 +126,46 @@ public class ShopTests : GameTest
 		Assert.Equal(errors, Debug.ErrorCount);
 	}
 
+	/// <summary>The fight items' categories (as the match list's "buy fight item" opens them), the KO category's row, its item's buy button.</summary>
 	[Fact]
 	public void FightItemGoesToTheBoxer()
 	{
-		UIManager.Context.SetString("Shop/Category", "ICC_KO");
-		GameObject screen = new GameObject("FightShop");
-		screen.SetActive(false);
-		ShopProductListController shop = screen.AddComponent<ShopProductListController>();
-		shop.listView = List(screen);
-		shop.txtPageTitle = Child(screen, "title").AddComponent<UILabel>().gameObject;
-		shop.collectEnergyRestore = Item<ShopBaseItem>().gameObject;
-		screen.SetActive(true);
-		Buy(shop.listView);
+		Shorcuts.GoToShopCategories("COLLECT");
+		TestGame.Tap(Row<ShopCategoryItem>("main/ShopCategories", c => c.category.id == "ICC_KO").btnSelect);
+		TestGame.Tap(Row<ShopBaseItem>("main/ShopProducts", i => i.product.ID == "LIGHT_C_KORESTORE").btnBuy);
+
 		Assert.True(TestGame.RunUntil(() => boxer.items.Count == 1));
 		Assert.Equal("LIGHT_C_KORESTORE", boxer.items[0]);
 		Assert.True(BalanceIs(Store.StartCoins - 300, Store.StartGems));
 		Assert.Equal(Store.StartCoins - 300, player.Coins);
 		Assert.Equal("LIGHT_C_KORESTORE", Assert.Single((List<object>)player.Boxers[0]["fight_items"]));
 		Assert.Equal(1, PlayerData.Instance.Stats[PlayerStats.Field.totalEquipFight]);
+		// The bought consumable goes back past the categories.
+		Assert.True(TestGame.RunUntil(() => !UIManager.Find("main/ShopCategories").activeSelf));
 		Assert.Equal(0, Headless.ExceptionCount);
 		Assert.Equal(errors, Debug.ErrorCount);
 	}
 
-	[Fact]
-	public void TrainingBoostIsAddedToTheTraining()
+	/// <summary>Past the tutorial (synced on the next run), the credits shop opened from the cash panel's gems, the tab tapped, then the pack's buy button.</summary>
+	void BuyPack(string tab, string id)
 	{
-		ShopTrainingBoost item = Item<ShopTrainingBoost>();
-		item.gameObject.AddComponent<GrayWidgets>();
-		item.stats = Child(item.gameObject, "stats");
-		for (int i = 0; i < 5; i++) {
-			StatModifierIcon stat = Child(item.stats, "stat" + i).AddComponent<StatModifierIcon>();
-			stat.txtValue = Child(stat.gameObject, "txt").AddComponent<UILabel>();
-			stat.imgIcon = Child(stat.gameObject, "img_icon").AddComponent<UISprite>();
-		}
-		UIManager.Context.SetString("Training/Activity/TrainingCat", "CAT_TR_GYM");
-		UIManager.Context.SetString("Training/Activity/TrainingId", "LIGHT_ROPE");
-		GameObject screen = new GameObject("BoostShop");
-		screen.SetActive(false);
-		BoostShopController shop = screen.AddComponent<BoostShopController>();
-		shop.listView = List(screen);
-		shop.txtPageTitle = Child(screen, "title").AddComponent<UILabel>().gameObject;
-		shop.trainingBoost = item.gameObject;
-		screen.SetActive(true);
-		Buy(shop.listView);
-
-		Assert.True(TestGame.RunUntil(() => boxer.GetTrainingBoost("LIGHT_ROPE") != null));
-		Assert.Equal(25, boxer.GetTrainingBoost("LIGHT_ROPE").GetBoost("attack"));
-		// The drink's 100 coins, times the boost multiplier of the boxer's training level.
-		int price = 100 * GameDatabase.Instance.TrainingMultipliers.GetBoostMultiplier(boxer.Weight, boxer.trainingLevel) / 100;
-		Assert.True(BalanceIs(Store.StartCoins - price, Store.StartGems));
-		Assert.Equal(Store.StartCoins - price, player.Coins);
-		Assert.Equal(25, ((Dictionary<string, object>)((Dictionary<string, object>)player.Boxers[0]["training_boosts"])["LIGHT_ROPE"])["attack"]);
-		Assert.Equal(0, Headless.ExceptionCount);
-		Assert.Equal(errors, Debug.ErrorCount);
-	}
-
-	/// <summary>The menu's credits shop, opened on the currency's tab as the cash panel opens it.</summary>
-	static CreditsShop OpenCreditsShop(string currency)
-	{
-		Shorcuts.GoToCreditsShop(currency);
+		player.Tutorial = 15;
+		Assert.True(TestGame.Boot(dataPath));
+		TestGame.Tap(UIManager.Find("TopBar/CashPanel/dollars"));
 		Headless.RunFrames(2);
-		return UIManager.Find("main/CreditsShop").GetComponent<CreditsShop>();
-	}
-
-	/// <summary>A pack's buy button, as the shop's list shows it.</summary>
-	static void BuyPack(CreditsShop shop, string id, GameObject prefabs)
-	{
-		VirtualCreditsSku sku = Child(prefabs, "sku").AddComponent<VirtualCreditsSku>();
-		Child(Child(sku.gameObject, "paid"), "img_ico_coins");
-		sku.RefreshData(GameDatabase.Instance.CreditsShopCatalog.bucksPacks.Concat(GameDatabase.Instance.CreditsShopCatalog.coinsPacks).First(p => p.id == id));
-		shop.SendMessage("OnBuyCreditSku", sku);
+		TestGame.Click(UIManager.Find("main/CreditsShop/" + tab));
+		TestGame.Tap(Row<VirtualCreditsSku>("main/CreditsShop", s => s.sku.id == id).transform.Find("ibtn_redeem").gameObject);
 	}
 
 	[Fact]
 	public void CoinsPackIsPaidWithGems()
 	{
-		BuyPack(OpenCreditsShop("coins"), "COINS_PACK_1", prefabs);
+		BuyPack("tab_coins", "COINS_PACK_1");
 
 		Assert.True(TestGame.RunUntil(() => BalanceIs(Store.StartCoins + 1000, Store.StartGems - 10)));
 		Assert.Equal(Store.StartCoins + 1000, player.Coins);
 		Assert.Equal(Store.StartGems - 10, player.Gems);
+		Assert.True(TestGame.RunUntil(() => !UIManager.Find("main/CreditsShop").activeSelf));
 		Assert.Equal(0, Headless.ExceptionCount);
 		Assert.Equal(errors, Debug.ErrorCount);
 	}
@@ -256,11 +173,12 @@ public class ShopTests : GameTest
 	[Fact]
 	public void GemsCantBeBoughtWithMoney()
 	{
-		BuyPack(OpenCreditsShop("gems"), "GEMS_PACK_1", prefabs);
+		BuyPack("tab_bucks", "GEMS_PACK_1");
 		Headless.RunFrames(10);
 
 		Assert.True(BalanceIs(Store.StartCoins, Store.StartGems));
 		Assert.Equal(Store.StartGems, player.Gems);
 		Assert.True(UIManager.Instance.dialog.activeSelf);
+		Assert.Equal(0, Headless.ExceptionCount);
 	}
 }

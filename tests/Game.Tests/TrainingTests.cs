@@ -131,6 +131,29 @@ public class TrainingTests : GameTest
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 
+	/// <summary>The activity row's boost button opens the boost shop; its drink's buy button.</summary>
+	[Fact]
+	public void BuysATrainingBoostFromItsRow()
+	{
+		BootWithBoxer();
+		TestGame.Tap(Activity("CAT_TR_GYM", "LIGHT_ROPE").btnBoost);
+		ShopTrainingBoost drink = null;
+		Assert.True(TestGame.RunUntil(() => (drink = UIManager.Find("main/BoostShop").GetComponentInChildren<ShopTrainingBoost>()) != null));
+		Headless.Step();
+		int coins = stored.Coins;
+		TestGame.Tap(drink.btnBuy);
+
+		Assert.True(TestGame.RunUntil(() => boxer.GetTrainingBoost("LIGHT_ROPE") != null));
+		Assert.Equal(25, boxer.GetTrainingBoost("LIGHT_ROPE").GetBoost("attack"));
+		// The drink's 100 coins, times the boost multiplier of the boxer's training level.
+		int price = 100 * GameDatabase.Instance.TrainingMultipliers.GetBoostMultiplier(boxer.Weight, boxer.trainingLevel) / 100;
+		Assert.Equal(coins - price, stored.Coins);
+		Assert.Equal(stored.Coins, PlayerData.Instance.Credits.Coins);
+		Assert.Equal(25, ((J)((J)ServerBoxer["training_boosts"])["LIGHT_ROPE"])["attack"]);
+		Assert.True(TestGame.RunUntil(() => UIManager.Instance.CurrentPanel == "TrainingActivities"));
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
 	[Fact]
 	public void TheTrainingHintGoesToTheBoxers()
 	{
