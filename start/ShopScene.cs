@@ -106,26 +106,29 @@ public static class ShopScene
 		return list;
 	}
 
-	/// <summary>What a shop row shows: icon, description, level limit, price in coins and gems, buy button, flash and sponsored mark.</summary>
-	static T Product<T>(GameObject row) where T : ShopBaseItem
+	/// <summary>The parts of a shop row: icon, level limit, price in coins and gems, buy button, flash and sponsored mark.</summary>
+	static void Parts(GameObject row)
 	{
-		T item = row.AddComponent<T>();
-		item.imgIcon = Child(row, "img_icon");
-		item.imgIcon.AddComponent<UISprite>();
-		item.txtDesc = Label(row, "txt_desc").gameObject;
-		item.boxerLevel = Label(row, "lvl/txt_boxer_level").transform.parent.gameObject;
-		item.price = Price(row);
-		item.btnBuy = Button(row, "ibtn_buy");
-		Label(item.btnBuy, "txt");
+		Child(row, "img_icon").AddComponent<UISprite>();
+		Label(row, "lvl/txt_boxer_level");
+		Label(row, "price/coins/txt_coins");
+		Label(row, "price/dollars/txt_dollars");
+		Label(Button(row, "ibtn_buy"), "txt");
 		Child(row, "flash").AddComponent<TweenAlpha>().enabled = false;
 		Child(row, "sponsored");
-		return item;
 	}
 
-	static GameObject Price(GameObject row)
+	/// <summary>A shop row of the item lists, with its description.</summary>
+	static T Product<T>(GameObject row) where T : ShopBaseItem
 	{
-		Label(row, "price/coins/txt_coins");
-		return Label(row, "price/dollars/txt_dollars").transform.parent.parent.gameObject;
+		Parts(row);
+		T item = row.AddComponent<T>();
+		item.imgIcon = Child(row, "img_icon");
+		item.boxerLevel = Child(row, "lvl");
+		item.price = Child(row, "price");
+		item.btnBuy = Child(row, "ibtn_buy");
+		item.txtDesc = Label(row, "txt_desc").gameObject;
+		return item;
 	}
 
 	/// <summary>A row's stats: five stat icons (icon and value).</summary>
@@ -157,14 +160,11 @@ public static class ShopScene
 		gain.imgIcon = Child(gain.gameObject, "img_icon").AddComponent<UISprite>();
 		gain.fillSprite = Child(gain.gameObject, "fill").AddComponent<UIFilledSprite>();
 		bar.energy = gain.gameObject;
+		Parts(row);
 		bar.imgIcon = Child(row, "img_icon");
-		bar.imgIcon.AddComponent<UISprite>();
-		bar.boxerLevel = Label(row, "lvl/txt_boxer_level").transform.parent.gameObject;
-		bar.price = Price(row);
-		bar.btnBuy = Button(row, "ibtn_buy");
-		Label(bar.btnBuy, "txt");
-		Child(row, "flash").AddComponent<TweenAlpha>().enabled = false;
-		Child(row, "sponsored");
+		bar.boxerLevel = Child(row, "lvl");
+		bar.price = Child(row, "price");
+		bar.btnBuy = Child(row, "ibtn_buy");
 	}
 
 	/// <summary>A shop category's button: name and icon.</summary>

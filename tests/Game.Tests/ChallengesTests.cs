@@ -232,6 +232,36 @@ public class ChallengesTests : GameTest
 		Assert.Equal(energy, ServerBoxer["energy"]);
 	}
 
+	/// <summary>The match list's free item slot ("buy fight item") opens the fight items' categories; the KO category's row, its item's buy button.</summary>
+	[Fact]
+	public void BuysAFightItemFromTheMatchList()
+	{
+		Character boxer = Boot(600);
+		Start(boxer, 2);
+		UIManager.ShowView(Screen("main/ChallengeMatchList"), UIManager.OpenMode.Panel);
+		ChallengeMatchListItem match = null;
+		Assert.True(TestGame.RunUntil(() => (match = Screen("main/ChallengeMatchList").GetComponentsInChildren<ChallengeMatchListItem>().FirstOrDefault(m => m.btnFight.activeSelf)) != null));
+		TestGame.Click(match.playerItems.transform.Find("buttons").gameObject, 2);
+		ShopCategoryItem category = Screen("main/ShopCategories").GetComponentsInChildren<ShopCategoryItem>().First(c => c.category.id == "ICC_KO");
+		TestGame.Tap(category.btnSelect);
+		ShopBaseItem item = null;
+		Assert.True(TestGame.RunUntil(() => (item = Screen("main/ShopProducts").GetComponentsInChildren<ShopBaseItem>().FirstOrDefault(i => i.product.ID == "LIGHT_C_KORESTORE")) != null));
+		Headless.Step();
+		int coins = player.Coins, price = item.product.price.coins;
+		TestGame.Tap(item.btnBuy);
+
+		Assert.True(TestGame.RunUntil(() => boxer.items.Count == 1));
+		Assert.Equal("LIGHT_C_KORESTORE", boxer.items[0]);
+		Assert.True(price > 0);
+		Assert.Equal(coins - price, player.Coins);
+		Assert.Equal(player.Coins, PlayerData.Instance.Credits.Coins);
+		Assert.Equal("LIGHT_C_KORESTORE", Assert.Single((List<object>)ServerBoxer["fight_items"]));
+		Assert.Equal(1, PlayerData.Instance.Stats[PlayerStats.Field.totalEquipFight]);
+		// The bought consumable goes back past the categories, to the match list.
+		Assert.True(TestGame.RunUntil(() => UIManager.Instance.CurrentPanel == "ChallengeMatchList"));
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
 	/// <summary>ChallengeMatchListController.QuickChangeOpponent: gems for a new opponent of the next match.</summary>
 	[Fact]
 	public void ChangeOpponentReplacesTheNextMatch()

@@ -7,9 +7,10 @@ using Xunit;
 
 /// <summary>
 /// The shop's jobs through its screens in the menu scene, by taps, against the stand-in server: a boxer
-/// (hired from the catalogue) gets an energy bar and a fight item; missing coins are paid in gems once
-/// confirmed; coins are bought with gems, paid gems stay unavailable, and a purchase the server can't
-/// charge changes nothing. (The training boost is in TrainingTests, the visual item in BoxersTests.)
+/// (hired from the catalogue) gets an energy bar; missing coins are paid in gems once confirmed; coins
+/// are bought with gems, paid gems stay unavailable, and a purchase the server can't charge changes
+/// nothing. (The fight item is in ChallengesTests, the training boost in TrainingTests, the visual item
+/// in BoxersTests.)
 /// </summary>
 [Collection("Headless")]
 public class ShopTests : GameTest
@@ -126,26 +127,6 @@ public class ShopTests : GameTest
 		Assert.Equal(errors, Debug.ErrorCount);
 	}
 
-	/// <summary>The fight items' categories (as the match list's "buy fight item" opens them), the KO category's row, its item's buy button.</summary>
-	[Fact]
-	public void FightItemGoesToTheBoxer()
-	{
-		Shorcuts.GoToShopCategories("COLLECT");
-		TestGame.Tap(Row<ShopCategoryItem>("main/ShopCategories", c => c.category.id == "ICC_KO").btnSelect);
-		TestGame.Tap(Row<ShopBaseItem>("main/ShopProducts", i => i.product.ID == "LIGHT_C_KORESTORE").btnBuy);
-
-		Assert.True(TestGame.RunUntil(() => boxer.items.Count == 1));
-		Assert.Equal("LIGHT_C_KORESTORE", boxer.items[0]);
-		Assert.True(BalanceIs(Store.StartCoins - 300, Store.StartGems));
-		Assert.Equal(Store.StartCoins - 300, player.Coins);
-		Assert.Equal("LIGHT_C_KORESTORE", Assert.Single((List<object>)player.Boxers[0]["fight_items"]));
-		Assert.Equal(1, PlayerData.Instance.Stats[PlayerStats.Field.totalEquipFight]);
-		// The bought consumable goes back past the categories.
-		Assert.True(TestGame.RunUntil(() => !UIManager.Find("main/ShopCategories").activeSelf));
-		Assert.Equal(0, Headless.ExceptionCount);
-		Assert.Equal(errors, Debug.ErrorCount);
-	}
-
 	/// <summary>Past the tutorial (synced on the next run), the credits shop opened from the cash panel's gems, the tab tapped, then the pack's buy button.</summary>
 	void BuyPack(string tab, string id)
 	{
@@ -179,6 +160,21 @@ public class ShopTests : GameTest
 		Assert.True(BalanceIs(Store.StartCoins, Store.StartGems));
 		Assert.Equal(Store.StartGems, player.Gems);
 		Assert.True(UIManager.Instance.dialog.activeSelf);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	/// <summary>An ads reward pending (none can be earned here) shows its popup over the credits shop when it opens.</summary>
+	[Fact]
+	public void PendingAdsRewardShowsItsPopup()
+	{
+		RewardManager.Instance.AddAdsReward(new VirtualCurrency.Credits(0, 5));
+		Shorcuts.GoToCreditsShop("coins");
+		Headless.RunFrames(10);
+
+		AdsRewardPopup popup = UIManager.Find("dialogs/AdsRewardPopup").GetComponent<AdsRewardPopup>();
+		Assert.True(popup.gameObject.activeSelf);
+		Assert.Equal("5", popup.txtBucks.text);
+		Assert.True(popup.buttonRedeem.isEnabled);
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 }
