@@ -48,11 +48,14 @@ public class MainMenu : MonoBehaviour
 	void ShowBonus(int step)
 	{
 		RewardManager rewards = Singleton<RewardManager>.Instance;
-		if (step < 1 && rewards.ShowDailyChain)
+		// Each chain is shown once per sync (the menu starts again after a fight or a minigame).
+		if (step < 1 && rewards.ShowDailyChain) {
+			rewards.ShowDailyChain = false;
 			UIManager.ShowPopup(dailyBonus);
-		else if (step < 2 && rewards.ShowFriendsChain)
+		} else if (step < 2 && rewards.ShowFriendsChain) {
+			rewards.ShowFriendsChain = false;
 			UIManager.ShowPopup(friendBonus);
-		else if (step < 3 && rewards.FbReward != null)
+		} else if (step < 3 && rewards.FbReward != null)
 			UIManager.ShowPopup(installBonus);
 		else if (!Placements.ShowMainMenu(GoToMainPage))
 			GoToMainPage();

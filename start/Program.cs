@@ -105,18 +105,20 @@ public static class BootScene
 		camera.AddComponent<Camera>();
 		camera.AddComponent<UICamera>();
 		ui.Top_UI = Child(root, "Top_UI");
-		View(ui.Top_UI, "BlackScreen").AddComponent<UIBlackScreen>();
+		GameObject black = View(ui.Top_UI, "BlackScreen");
+		black.AddComponent<UIBlackScreen>().text = Label(black, "txt");
 
 		ui.dialog = Dialog(root, "dialogs/Dialog").gameObject;
 		View(root, "dialogs/PlacementDialog").AddComponent<PlacementDialog>();
-		foreach (string v in new[] { "main/TutorGotoFight", "dialogs/QuickSkipDialog", "dialogs/QuickActionDialog", "dialogs/RateDialog", "SponsoredBy" })
+		foreach (string v in new[] { "main/TutorGotoFight", "dialogs/QuickSkipDialog", "dialogs/RateDialog", "SponsoredBy" })
 			View(root, v);
+		ActionDialog(root, "dialogs/QuickActionDialog");
 		Child(root, "TopBar");
 
 		GameObject menu = new GameObject("MainMenu");
 		menu.tag = "MainMenu";
 		MainMenu main = menu.AddComponent<MainMenu>();
-		menu.AddComponent<NotEnoughEnergy>();
+		menu.AddComponent<NotEnoughEnergy>().actionDialog = Dialog(root, "dialogs/EnergyHint").gameObject;
 		menu.AddComponent<TrainingShortcut>();
 		menu.AddComponent<ShopShortcut>();
 		menu.AddComponent<NotEnoughCredits>();
@@ -138,12 +140,19 @@ public static class BootScene
 		TrainingScene.Build(root, main);
 
 		ui.menuBar = Child(root, "MenuBar").AddComponent<MenuBar>();
-		foreach (var tab in new[] { ("tab_fight", main.mainPage), ("tab_boxers", main.boxers), ("tab_market", main.market), ("tab_missions", main.missions), ("tab_friends", main.friends) }) {
+		foreach (var tab in new[] { ("tab_fight", View(root, "main/Tournaments")), ("tab_boxers", main.boxers), ("tab_market", main.market), ("tab_missions", main.missions), ("tab_friends", main.friends) }) {
 			GameObject t = Child(ui.menuBar.gameObject, tab.Item1);
 			t.AddComponent<UIImageButtonEx>();
 			ActivateScreen a = t.AddComponent<ActivateScreen>();
 			a.target = tab.Item2;
 			a.screenType = UIManager.OpenMode.Panel;
+		}
+
+		// The main page's ways into the options and the ranking (the career is the fight tab's).
+		foreach (var entry in new[] { ("ibtn_options", "main/Options"), ("ibtn_ranking", "main/Ranking") }) {
+			ActivateScreen a = Button(main.mainPage, entry.Item1).AddComponent<ActivateScreen>();
+			a.target = View(root, entry.Item2);
+			a.screenType = UIManager.OpenMode.SubPanel;
 		}
 
 		new GameObject("GameEventsTrigger").AddComponent<GameEventsTrigger>();
@@ -216,6 +225,17 @@ public static class BootScene
 		d.btn2 = Label(dialog, "ibtn_opt2").gameObject;
 		Child(dialog, "black_bg");
 		return d;
+	}
+
+	/// <summary>A popup (inactive) that confirms an action for its price (CompleteActivityDialog).</summary>
+	internal static GameObject ActionDialog(GameObject root, string path)
+	{
+		GameObject dialog = View(root, path);
+		CompleteActivityDialog d = dialog.AddComponent<CompleteActivityDialog>();
+		d.btnAction = Label(dialog, "ibtn_ok").gameObject;
+		d.btnCancel = Child(dialog, "ibtn_cancel");
+		d.dialogText = Label(dialog, "txt_message").gameObject;
+		return dialog;
 	}
 
 	/// <summary>The tutor popup (inactive) with its text, made once.</summary>

@@ -21,11 +21,7 @@ public static class TrainingScene
 		ActivitySelectionController c = view.AddComponent<ActivitySelectionController>();
 		c.basicList = list;
 		c.subActivityView = SubActivities(root);
-		c.completeDialog = View(root, "dialogs/CompleteActivity");
-		CompleteActivityDialog d = c.completeDialog.AddComponent<CompleteActivityDialog>();
-		d.btnAction = Label(c.completeDialog, "ibtn_ok").gameObject;
-		d.btnCancel = Child(c.completeDialog, "ibtn_cancel");
-		d.dialogText = Label(c.completeDialog, "txt_message").gameObject;
+		c.completeDialog = ActionDialog(root, "dialogs/CompleteActivity");
 		TrainingActivityItem row = item.AddComponent<TrainingActivityItem>();
 		Label(item, "txt_inviteDescription");
 		row.imgBig = Child(item, "img").AddComponent<UISprite>();

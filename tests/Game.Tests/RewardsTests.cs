@@ -6,8 +6,8 @@ using Xunit;
 
 /// <summary>
 /// The bonus rewards against the stand-in server: the day's bonus that the menu shows after the boot,
-/// redeemed from its popup (then the friends' chain shows, closed back to the main page), and the
-/// server's chain of consecutive days.
+/// redeemed from its popup (then the friends' chain shows, closed back to the main page; neither shows
+/// again when the menu starts anew), and the server's chain of consecutive days.
 /// </summary>
 [Collection("Headless")]
 public class RewardsTests : GameTest
@@ -45,6 +45,15 @@ public class RewardsTests : GameTest
 		// Once a day: the server has none left to redeem.
 		Assert.True(TestGame.Refused(new ChallengeCommand(HttpVerb.Post, "/rewards/me/daily")));
 		Assert.Equal(Store.StartCoins + 100, player.Coins);
+
+		// Back to the menu (as from a fight), twice: the main page with no bonus popup.
+		for (int i = 0; i < 2; i++) {
+			GameManager.Instance.UnloadLoadSimulation();
+			Assert.True(TestGame.RunUntil(() => BootScene.FirstScreenShown));
+			Headless.RunFrames(2);
+			Assert.False(MainMenu.GetInstance().dailyBonus.activeSelf || MainMenu.GetInstance().friendBonus.activeSelf);
+		}
+		Assert.Equal(0, Headless.ExceptionCount);
 	}
 
 	[Fact]

@@ -143,10 +143,11 @@ static class TestGame
 		Headless.RunFrames(frames);
 	}
 
-	/// <summary>The first option of the standard dialog.</summary>
+	/// <summary>A tap on the first option of the standard dialog (its contents are set up once it has started).</summary>
 	public static void Confirm()
 	{
-		UIManager.Instance.dialog.SendMessage("OnBtn", new GameObject("ibtn_opt1"));
+		Headless.RunFrames(1);
+		Tap(UIManager.Instance.dialog.GetComponent<UIDialog>().btn1);
 	}
 }
 

@@ -146,6 +146,28 @@ public class TrainingTests : GameTest
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 
+	/// <summary>Too little energy: the training is refused with the not-enough-energy dialog, which offers the energy shop.</summary>
+	[Fact]
+	public void TooLittleEnergyShowsTheNotEnoughEnergyDialog()
+	{
+		stored = TestGame.BootPlayer(dataPath);
+		TestGame.HireBoxer(() => stored.Boxers[0]["energy"] = 0);
+		CharacterManager.Instance.LoadSelection();
+		boxer = CharacterManager.CurrentCharacter();
+		TestGame.Click(Activity("CAT_TR_GYM", "LIGHT_ROPE").btnStart, 2);
+
+		UIDialog dialog = UIManager.Find("dialogs/EnergyHint").GetComponent<UIDialog>();
+		Assert.True(dialog.gameObject.activeSelf);
+		Assert.Equal(TextManager.GetText("TXT_alert_no_energy_multi"), dialog.text.text);
+		Assert.Equal(TextManager.GetText("TXT_goto_energy"), dialog.btn1.GetComponent<UILabel>().text);
+		Assert.False(boxer.HasRunningTraining());
+		Assert.Empty(stored.Trainings);
+		TestGame.Tap(dialog.btnCancel);
+		Headless.RunFrames(2);
+		Assert.False(dialog.gameObject.activeSelf);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
 	/// <summary>Starts a minigame from its row and runs until its scene plays it.</summary>
 	MiniGameController StartMinigame(string id)
 	{

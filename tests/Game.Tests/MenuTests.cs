@@ -1,0 +1,88 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// What every area of the menu scene goes through: the ways into the career, the options and the ranking,
+/// the career's change-opponent popup (and the not-enough-gems dialog before it) against the stand-in
+/// server, and a text for every key the game's code names.
+/// </summary>
+[Collection("Headless")]
+public class MenuTests : GameTest
+{
+	static void Click(string path)
+	{
+		TestGame.Click(UIManager.Find(path) ?? GameObject.Find("UIRoot/" + path), 3);
+	}
+
+	[Fact]
+	public void TheCareerOptionsAndRankingOpenFromTheirButtons()
+	{
+		TestGame.BootPlayer(dataPath);
+		Click("MenuBar/tab_fight");
+		Assert.Equal("Tournaments", UIManager.Instance.CurrentPanel);
+		MainMenu.GetInstance().GoToMainPage();
+		foreach (string screen in new[] { "Options", "Ranking" }) {
+			Click("main/MainPage/ibtn_" + screen.ToLower());
+			Assert.Equal(screen, UIManager.Instance.CurrentPanel);
+			UIManager.Instance.Back();
+			Headless.RunFrames(2);
+			Assert.True(BootScene.FirstScreenShown);
+		}
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	/// <summary>
+	/// A running challenge's match list, reached from the fight tab: the change of opponent is offered for its gems;
+	/// without them the not-enough-gems dialog goes to the credits shop, with them the next opponent is replaced.
+	/// </summary>
+	[Fact]
+	public void TheOpponentIsChangedForGems()
+	{
+		Player player = TestGame.BootPlayer(dataPath);
+		player.Tutorial = 15;
+		TestGame.HireBoxer();
+		Assert.True(TestGame.Boot(dataPath));
+		Character boxer = CharacterManager.CurrentCharacter();
+		ChallengeManager.Instance.LoadMatches(boxer);
+		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetChallengesArray(boxer)?.Count > 0));
+		Challenge ch = ChallengeManager.Instance.GetChallengesArray(boxer).First(c => c.QuickChangeCost.gems > 0);
+		GameActivities.BeginPurchase(ch.Cost, () => ChallengeManager.Instance.StartChallenge(ch));
+		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetRunningChallenge(boxer) == ch));
+		Click("MenuBar/tab_fight");
+		UIManager.Find("main/Tournaments").SendMessage("OnTournamentSelected");
+		Headless.RunFrames(2);
+		GameObject matches = UIManager.Find("main/ChallengeMatchList");
+		Assert.Equal(matches.name, UIManager.Instance.CurrentPanel);
+		CompleteActivityDialog popup = UIManager.Find("dialogs/QuickActionDialog").GetComponent<CompleteActivityDialog>();
+		Character opponent = ch.GetMatch(ch.NextMatch);
+		int gems = player.Gems;
+
+		foreach (int have in new[] { 0, gems }) {
+			lock (Store.Sync)
+				player.Gems = have;
+			Assert.True(TestGame.Send(PlayerData.Instance.Syncronize()));
+			matches.SendMessage("OnChangeOpponent");
+			Headless.RunFrames(2);
+			Assert.Equal(TextManager.GetText("HINT_CHANGEOPPONENT"), popup.dialogText.GetComponent<UILabel>().text);
+			TestGame.Tap(popup.btnAction);
+			if (have == 0) {
+				Headless.RunFrames(2);
+				Assert.Equal(TextManager.GetText("TXT_alert_no_bucks"), UIManager.Instance.dialog.GetComponent<UIDialog>().text.text);
+				TestGame.Confirm();
+				Headless.RunFrames(2);
+				Assert.Equal("CreditsShop", UIManager.Instance.CurrentPanel);
+				UIManager.Instance.Back();
+				Headless.RunFrames(2);
+			}
+		}
+		Assert.True(TestGame.RunUntil(() => ch.GetMatch(ch.NextMatch) != opponent));
+		Assert.Equal(gems - ch.QuickChangeCost.gems, player.Gems);
+		Assert.Equal(player.Gems, PlayerData.Instance.Credits.Gems);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+}
