@@ -85,4 +85,23 @@ public class MenuTests : GameTest
 		Assert.Equal(player.Gems, PlayerData.Instance.Credits.Gems);
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
+
+	/// <summary>
+	/// Each text key src names literally (the families of the texts, outside the configuration's keys) and each
+	/// tutorial text has its line in the texts, as do the keys the tables give (toasts, trainings, missions...).
+	/// </summary>
+	[Fact]
+	public void EveryTextKeyOfTheCodeHasAText()
+	{
+		new TextManager();
+		string src = AppContext.BaseDirectory;
+		while (!File.Exists(Path.Combine(src, "src", "Game.csproj")))
+			src = Path.GetDirectoryName(src);
+		var keys = Directory.GetFiles(Path.Combine(src, "src"), "*.cs")
+			.SelectMany(f => Regex.Matches(File.ReadAllText(f), @"(?<!importer\[)""((TXT|HINT|HELP|TUTOR|HUD|ERR|WRN)_\w*[^_\W])""").Select(m => m.Groups[1].Value))
+			.Concat(Enum.GetNames(typeof(TutorText)))
+			.Concat(new[] { "TXT_toast_mission_title", "TXT_toast_training_title", "TUTOR_TRAIN_GYM", "CAT_TR_MINI", "MINI_SPEEDBAG", "CH_EASY", "M_FIRST_WIN" });
+		Assert.DoesNotContain(keys.Distinct(), k => TextManager.GetText(k) == k);
+		Assert.Equal("Bronze belt", TextManager.GetSubText("M_BRONZE_LIGHT", (int)LOCALIZABLE_FIELD.NAME));
+	}
 }

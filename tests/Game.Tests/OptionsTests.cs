@@ -75,7 +75,7 @@ public class OptionsTests : GameTest
 		TestGame.Tap(fb.gameObject);
 		Headless.RunFrames(10);
 		Assert.False(FacebookWrapper.isLoggedIn);
-		Assert.Equal("TXT_fb_connect", fb.label.text);
+		Assert.Equal(TextManager.GetText("TXT_fb_connect"), fb.label.text);
 		Assert.Null(player.FbUserId);
 		Assert.Null(PlayerData.Instance.Player.fbUserID);
 		// Cancelled is no error: no alert.
@@ -175,7 +175,7 @@ public class OptionsTests : GameTest
 		MissionDesc mission = GameDatabase.Instance.Missions[0];
 		EventPublisher.Instance.notifyEvent(GameEvent.MISSION_COMPLETED, mission);
 		Assert.True(toast.toastView.activeSelf);
-		Assert.Equal("TXT_toast_mission_title", Text(toast.toastView, "txt_title"));
+		Assert.Equal(TextManager.GetText("TXT_toast_mission_title"), Text(toast.toastView, "txt_title"));
 		Assert.StartsWith("Mission done: ", Text(toast.toastView, "txt_message"));
 
 		// Tapped while it is in.
