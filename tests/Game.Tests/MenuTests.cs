@@ -86,6 +86,30 @@ public class MenuTests : GameTest
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 
+	/// <summary>A hire with the gym full: the slot hint's option goes to the boxers, to pick the slot to buy.</summary>
+	[Fact]
+	public void AFullGymOffersToBuyASlot()
+	{
+		Player player = TestGame.BootPlayer(dataPath);
+		player.Tutorial = 15;
+		player.GymSlots = 1;
+		TestGame.HireBoxer();
+		TestGame.BootPlayer(dataPath);
+		MainMenu.GetInstance().GoToMarket();
+		LocalMarket market = MainMenu.GetInstance().market.GetComponent<LocalMarket>();
+		CharacterBaseShopItem row = null;
+		Assert.True(TestGame.RunUntil(() => (row = market.scrollView.GetComponentsInChildren<CharacterBaseShopItem>().FirstOrDefault(i => i.product != null)) != null));
+		TestGame.Tap(row.btnBuy);
+		Headless.RunFrames(1);
+		Assert.Equal(TextManager.GetText("HINT_BUY_SLOT"), UIManager.Instance.dialog.GetComponent<UIDialog>().text.text);
+		TestGame.Confirm();
+		Headless.RunFrames(2);
+		Assert.Equal(MainMenu.GetInstance().boxers.name, UIManager.Instance.CurrentPanel);
+		Assert.True(UIManager.Context.GetBool("BoxerSelFreeSlotMode"));
+		Assert.False(market.boxerEditPopup.activeSelf);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
 	/// <summary>
 	/// Each text key src names literally (the families of the texts, outside the configuration's keys) and each
 	/// tutorial text has its line in the texts, as do the keys the tables give (toasts, trainings, missions...).
