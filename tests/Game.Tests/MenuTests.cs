@@ -16,7 +16,7 @@ public class MenuTests : GameTest
 {
 	static void Click(string path)
 	{
-		TestGame.Click(UIManager.Find(path) ?? GameObject.Find("UIRoot/" + path), 3);
+		TestGame.Click(UIManager.Find(path), 3);
 	}
 
 	[Fact]
@@ -66,6 +66,7 @@ public class MenuTests : GameTest
 			lock (Store.Sync)
 				player.Gems = have;
 			Assert.True(TestGame.Send(PlayerData.Instance.Syncronize()));
+			// What the match row's change button sends (its wiring is the career buttons' issue).
 			matches.SendMessage("OnChangeOpponent");
 			Headless.RunFrames(2);
 			Assert.Equal(TextManager.GetText("HINT_CHANGEOPPONENT"), popup.dialogText.GetComponent<UILabel>().text);
