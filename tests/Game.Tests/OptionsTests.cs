@@ -80,7 +80,7 @@ public class OptionsTests : GameTest
 		FbLoginButton fb = ShowOptions().GetComponentInChildren<FbLoginButton>();
 		TestGame.Tap(fb.gameObject);
 		Assert.True(TestGame.RunUntil(() => p.FbUserId != null && PlayerData.Instance.Player.fbUserID == FacebookWrapper.CurrentUser));
-		Assert.Equal("TXT_fb_change", fb.label.text);
+		Assert.Equal(TextManager.GetText("TXT_fb_change"), fb.label.text);
 		return p;
 	}
 
@@ -239,7 +239,7 @@ public class OptionsTests : GameTest
 		MissionDesc mission = GameDatabase.Instance.Missions[0];
 		EventPublisher.Instance.notifyEvent(GameEvent.MISSION_COMPLETED, mission);
 		Assert.True(toast.toastView.activeSelf);
-		Assert.Equal("TXT_toast_mission_title", Text(toast.toastView, "txt_title"));
+		Assert.Equal(TextManager.GetText("TXT_toast_mission_title"), Text(toast.toastView, "txt_title"));
 		Assert.StartsWith("Mission done: ", Text(toast.toastView, "txt_message"));
 
 		// Tapped while it is in.
