@@ -61,9 +61,9 @@ public class ChallengesTests : GameTest
 
 	/// <summary>
 	/// ChallengeMatchListController.OnMatchSelected, the fight skipped to its end, then the match results'
-	/// Proceed (ChallengeManager.CompleteMatch).
+	/// Proceed (ChallengeManager.CompleteMatch). To lose it, the player's boxer starts with 1 HP.
 	/// </summary>
-	static void PlayMatch(Challenge ch)
+	static void PlayMatch(Challenge ch, bool lose = false)
 	{
 		int completed = 0;
 		ChallengeManager.Instance.OnMatchCompleted += c => completed++;
@@ -73,6 +73,8 @@ public class ChallengesTests : GameTest
 		BoxingSimulation sim = TestGame.Simulation(ch.CurrentBattle, true);
 		typeof(BoxingSimulation).GetField("_battle", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sim, ch.CurrentBattle);
 		sim.Logic.interactiveSim = true;
+		if (lose)
+			sim.GetFighter(0).hp.Consume(sim.GetFighter(0).hp.current - 1);
 		sim.SkipSim();
 		// The results reach the server, and the fight's scene gives way to the menu.
 		Assert.True(TestGame.RunUntil(() => sim == null && BootScene.FirstScreenShown));
@@ -229,7 +231,7 @@ public class ChallengesTests : GameTest
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 
-	/// <summary>An untrained boxer against level 10 opponents: the first lost match ends the challenge, without the prize.</summary>
+	/// <summary>The first lost match ends a challenge of three, without the prize.</summary>
 	[Fact]
 	public void LostMatchEndsTheChallengeWithoutThePrize()
 	{
@@ -237,8 +239,9 @@ public class ChallengesTests : GameTest
 		int coins = PlayerData.Instance.Credits.Coins;
 		Challenge ch = Start(boxer, 3);
 		while (!ch.WasLastMatch())
-			PlayMatch(ch);
+			PlayMatch(ch, true);
 		Assert.True(ch.is_lost && !ch.is_won);
+		Assert.Equal(1, ch.NextMatch);
 		Assert.Equal(1, ((J)ServerBoxer["career"])["totalLosses"]);
 		ChallengeManager.Instance.CompleteChallenge(ch);
 		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetRunningChallenge(boxer) == null));
@@ -321,7 +324,7 @@ public class ChallengesTests : GameTest
 		Character boxer = Boot(0, 3200);
 		Challenge ch = Start(boxer, 1);
 		string winner = ((List<string>)ServerChallenge(ch)["fights"])[0];
-		PlayMatch(ch);
+		PlayMatch(ch, true);
 		Assert.True(ch.is_lost);
 		ChallengeManager.Instance.CompleteChallenge(ch);
 		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetRunningChallenge(boxer) == null));
@@ -342,9 +345,9 @@ public class ChallengesTests : GameTest
 		}));
 		Character old = ch.NextOpponent;
 		int gems = player.Gems;
-		TestGame.Click(change);
+		TestGame.Click(change, 1);
 		Assert.True(Screen("dialogs/QuickActionDialog").activeSelf);
-		list.SendMessage("QuickChangeOpponent");
+		TestGame.Tap(Screen("dialogs/QuickActionDialog").GetComponent<CompleteActivityDialog>().btnAction);
 		Assert.True(TestGame.RunUntil(() => ch.NextOpponent != old));
 		Assert.True(ch.QuickChangeCost.gems > 0);
 		Assert.Equal(gems - ch.QuickChangeCost.gems, player.Gems);
@@ -353,6 +356,7 @@ public class ChallengesTests : GameTest
 		Assert.NotEqual(winner, ((List<string>)ServerChallenge(ch)["fights"])[0]);
 		Assert.False(ch.IsRematch(0));
 		Assert.False(change.activeSelf);
+		Assert.Equal(0, Headless.ExceptionCount);
 	}
 
 	/// <summary>QuickSkipChallenge.OnSkip on a challenge the server locked: gems for the lock's end.</summary>

@@ -8,7 +8,7 @@ using Xunit;
 
 /// <summary>
 /// What every area of the menu scene goes through: the ways into the career, the options and the ranking,
-/// the career's change-opponent popup (and the not-enough-gems dialog before it) against the stand-in
+/// the career's change-opponent popup without the gems for it (the not-enough-gems dialog) against the stand-in
 /// server, and a text for every key the game's code names.
 /// </summary>
 [Collection("Headless")]
@@ -38,10 +38,10 @@ public class MenuTests : GameTest
 
 	/// <summary>
 	/// A running challenge's match list, reached from the fight tab: the change of opponent is offered for its gems;
-	/// without them the not-enough-gems dialog goes to the credits shop, with them the next opponent is replaced.
+	/// without them the not-enough-gems dialog goes to the credits shop and nothing is changed.
 	/// </summary>
 	[Fact]
-	public void TheOpponentIsChangedForGems()
+	public void WithoutGemsTheChangeOfOpponentGoesToTheCreditsShop()
 	{
 		Player player = TestGame.BootPlayer(dataPath);
 		player.Tutorial = 15;
@@ -53,6 +53,9 @@ public class MenuTests : GameTest
 		Challenge ch = ChallengeManager.Instance.GetChallengesArray(boxer).First(c => c.QuickChangeCost.gems > 0);
 		GameActivities.BeginPurchase(ch.Cost, () => ChallengeManager.Instance.StartChallenge(ch));
 		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetRunningChallenge(boxer) == ch));
+		lock (Store.Sync)
+			player.Gems = 0;
+		Assert.True(TestGame.Send(PlayerData.Instance.Syncronize()));
 		Click("MenuBar/tab_fight");
 		UIManager.Find("main/Tournaments").SendMessage("OnTournamentSelected");
 		Headless.RunFrames(2);
@@ -60,30 +63,18 @@ public class MenuTests : GameTest
 		Assert.Equal(matches.name, UIManager.Instance.CurrentPanel);
 		CompleteActivityDialog popup = UIManager.Find("dialogs/QuickActionDialog").GetComponent<CompleteActivityDialog>();
 		Character opponent = ch.GetMatch(ch.NextMatch);
-		int gems = player.Gems;
 
-		foreach (int have in new[] { 0, gems }) {
-			lock (Store.Sync)
-				player.Gems = have;
-			Assert.True(TestGame.Send(PlayerData.Instance.Syncronize()));
-			// What the match row's change button sends (its wiring is the career buttons' issue).
-			matches.SendMessage("OnChangeOpponent");
-			Headless.RunFrames(2);
-			Assert.Equal(TextManager.GetText("HINT_CHANGEOPPONENT"), popup.dialogText.GetComponent<UILabel>().text);
-			TestGame.Tap(popup.btnAction);
-			if (have == 0) {
-				Headless.RunFrames(2);
-				Assert.Equal(TextManager.GetText("TXT_alert_no_bucks"), UIManager.Instance.dialog.GetComponent<UIDialog>().text.text);
-				TestGame.Confirm();
-				Headless.RunFrames(2);
-				Assert.Equal("CreditsShop", UIManager.Instance.CurrentPanel);
-				UIManager.Instance.Back();
-				Headless.RunFrames(2);
-			}
-		}
-		Assert.True(TestGame.RunUntil(() => ch.GetMatch(ch.NextMatch) != opponent));
-		Assert.Equal(gems - ch.QuickChangeCost.gems, player.Gems);
-		Assert.Equal(player.Gems, PlayerData.Instance.Credits.Gems);
+		// What the match row's change button sends (shown for a rematch: see ChallengesTests.ChangeOpponentReplacesARematch).
+		matches.SendMessage("OnChangeOpponent");
+		Headless.RunFrames(2);
+		Assert.Equal(TextManager.GetText("HINT_CHANGEOPPONENT"), popup.dialogText.GetComponent<UILabel>().text);
+		TestGame.Tap(popup.btnAction);
+		Headless.RunFrames(2);
+		Assert.Equal(TextManager.GetText("TXT_alert_no_bucks"), UIManager.Instance.dialog.GetComponent<UIDialog>().text.text);
+		TestGame.Confirm();
+		Headless.RunFrames(2);
+		Assert.Equal("CreditsShop", UIManager.Instance.CurrentPanel);
+		Assert.Same(opponent, ch.GetMatch(ch.NextMatch));
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 

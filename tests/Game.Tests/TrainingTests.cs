@@ -185,9 +185,11 @@ public class TrainingTests : GameTest
 		Assert.Equal(TextManager.GetText("TXT_goto_energy"), dialog.btn1.GetComponent<UILabel>().text);
 		Assert.False(boxer.HasRunningTraining());
 		Assert.Empty(stored.Trainings);
-		TestGame.Tap(dialog.btnCancel);
+		// Its option opens the energy shop.
+		TestGame.Tap(dialog.btn1);
 		Headless.RunFrames(2);
 		Assert.False(dialog.gameObject.activeSelf);
+		Assert.Equal("EnergyShop", UIManager.Instance.CurrentPanel);
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 
