@@ -229,6 +229,40 @@ public class ChallengesTests : GameTest
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 
+	/// <summary>
+	/// A boxer with no KO restore, drained at a round's end, is offered the sponsored one: its use button plays
+	/// the stand-in's video, then restores the item's HP; the match's results (skipped to its end) say so to the server.
+	/// </summary>
+	[Fact]
+	public void AVideoGivesTheFreeKoRestore()
+	{
+		Character boxer = Boot(1400);
+		Challenge ch = Start(boxer, 1);
+		OpenCareer();
+		BoxingSimulation sim = Fight(ch);
+		TestGame.Tap(sim.hud.skipBtn);
+		Assert.True(TestGame.RunUntil(() => sim.Logic.roundStarted));
+		Fighter me = sim.GetFighter(0);
+		Assert.True(TestGame.RunUntil(() => !sim.Logic.roundStarted));
+		me.hp.Consume(me.hp.current - me.hp.max / 5);
+		HUDRecovery recovery = sim.hud.recoveryHUD;
+		Assert.True(TestGame.RunUntil(() => recovery.koRecoveryItem.activeSelf));
+		Assert.True(recovery.koRecoveryItem.transform.Find("sponsored").gameObject.activeSelf);
+		int hp = me.hp.current;
+		TestGame.Click(recovery.transform.Find("item/ibtn_use").gameObject);
+		Assert.True(TestGame.RunUntil(() => recovery.offeredBy.activeSelf));
+		Assert.True(TestGame.RunUntil(() => sim.Logic.roundStarted));
+		Assert.Equal(hp + me.hp.max * 20 / 100, me.hp.current);
+		Assert.False(recovery.offeredBy.activeSelf);
+		Assert.False(AdsManager.CanShowTag(AdsManager.TAG_KORECOVERY));
+
+		TestGame.Tap(sim.hud.skipBtn);
+		TestGame.Confirm();
+		Assert.True(TestGame.RunUntil(() => sim == null && BootScene.FirstScreenShown));
+		Assert.True(((System.Text.Json.JsonElement)((List<object>)ServerChallenge(ch)["results"])[0]).GetProperty("useSponsored").GetBoolean());
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
 	/// <summary>An untrained boxer against level 10 opponents: the first lost match ends the challenge, without the prize.</summary>
 	[Fact]
 	public void LostMatchEndsTheChallengeWithoutThePrize()

@@ -7,7 +7,7 @@ using Xunit;
 
 /// <summary>
 /// The shop's jobs through its screens in the menu scene, by taps, against the stand-in server: a boxer
-/// (hired from the catalogue) gets an energy bar; missing coins are paid in gems once confirmed; coins
+/// (hired from the catalogue) gets an energy bar, the free one after the ads stand-in's video; missing coins are paid in gems once confirmed; coins
 /// are bought with gems, paid gems stay unavailable, and a purchase the server can't charge changes
 /// nothing. (The fight item is in ChallengesTests, the training boost in TrainingTests, the visual item
 /// in BoxersTests.)
@@ -59,6 +59,24 @@ public class ShopTests : GameTest
 		Assert.True(BalanceIs(Store.StartCoins - 150, Store.StartGems));
 		Assert.Equal(Store.StartCoins - 150, player.Coins);
 		Assert.Equal(energy + 25, (int)player.Boxers[0]["energy"]);
+		Assert.Equal(0, Headless.ExceptionCount);
+		Assert.Equal(errors, Debug.ErrorCount);
+	}
+
+	/// <summary>The energy shop's free bar: its tap plays the stand-in's video, then the bar is given for nothing.</summary>
+	[Fact]
+	public void AVideoGivesTheFreeEnergyBar()
+	{
+		int energy = boxer.energy.value;
+		Shorcuts.GoToEnergyShop();
+		TestGame.Tap(Row<ShopEnergyBar>("main/EnergyShop", b => b.product != null && b.product.IsFree).btnBuy);
+
+		Assert.True(TestGame.RunUntil(() => boxer.energy.value == energy + 25));
+		Assert.Equal(energy + 25, (int)player.Boxers[0]["energy"]);
+		Assert.True(BalanceIs(Store.StartCoins, Store.StartGems));
+		Assert.Equal(Store.StartCoins, player.Coins);
+		Assert.False(UIManager.Find("main/EnergyShop/sponsoredBy").activeSelf);
+		Assert.False(AdsManager.CanShowTag(AdsManager.TAG_ENERGY));
 		Assert.Equal(0, Headless.ExceptionCount);
 		Assert.Equal(errors, Debug.ErrorCount);
 	}
