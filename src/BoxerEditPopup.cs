@@ -55,6 +55,8 @@ public class BoxerEditPopup : MonoBehaviour
 		boxer.Weight = product.Weight;
 		boxer.customization = product.customization;
 		boxer.created = ChallengeClient.Now;
+		// No career yet: the belts to win are the database's (the challenge results show the next one).
+		boxer.career.belts.ParseFromJSON(null);
 		boxer.GetLevel().SetXpTable(Singleton<GameDatabase>.Instance.XpChart.GetChart(boxer.Weight));
 		boxer.GetLevel().SetCurrentXp(product.levelXp);
 		foreach (XpBasedAttribute stat in boxer.GetStats().Values)

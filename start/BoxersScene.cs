@@ -1,5 +1,5 @@
 // The boxers' part of the menu scene, built in code with the game's classes: the roster
-// (BoxerSelection with one item per gym slot), another user's gym (ParticipantGym), the catalogue market
+// (BoxerSelection with one item per gym slot, and the MatchLoader of the tutorial's fight), another user's gym (ParticipantGym), the catalogue market
 // (LocalMarket with its offer list, weight tabs, 3D stage, tutorial arrow and the edit popup that
 // hires the boxer), the tutor popup of its help screen, the looks screen (CharacterEquipController with
 // the visual and upgrade shops) and the boxer details view (CharacterView).
@@ -55,6 +55,8 @@ public static class BoxersScene
 		Child(scroll, "list").AddComponent<UICenterOnChild>();
 		BoxerTexture(boxers, "boxer/BoxerTexture");
 		BoxerSelection selection = boxers.AddComponent<BoxerSelection>();
+		// The tutorial's fight starts from the roster.
+		boxers.AddComponent<MatchLoader>().sponsoredSplash = Child(root, "SponsoredBy");
 		selection.scrollView = scroll;
 		selection.stage = Stage(boxers, "CameraLarge");
 		selection.equipView = EquipView(root);

@@ -37,11 +37,40 @@ public static class FightScene
 
 		sim.cameraMng = Cameras(scene, sim);
 		sim.intro = Intro(scene, sim);
-		sim.boxingTutorial = Child(scene, "Tutorial").AddComponent<CombatTutorial>();
-		sim.boxingTutorial.sim = sim;
-		sim.boxingTutorial.enabled = false;
+		sim.boxingTutorial = Tutorial(scene, sim);
 		Hud(scene, sim);
 		scene.SetActive(true);
+	}
+
+	/// <summary>
+	/// The combat tutorial and its dialog (a press on it closes the step). Steps 1-3 tell the fight and the
+	/// third's close starts the round; then the player attacks (4, 5) and defends (7-9, the opponent attacking;
+	/// a missed guard shows the step again), each step waiting for its move; past the last the round clock
+	/// runs. The super moves (6, 10) are told, not waited for: their energy starts at 0 (Params) and needs 50
+	/// to be used, more than the tutorial's few moves give while its clock stands still.
+	/// </summary>
+	static CombatTutorial Tutorial(GameObject scene, BoxingSimulation sim)
+	{
+		CombatTutorial t = Child(scene, "Tutorial").AddComponent<CombatTutorial>();
+		// Enabled, so its Start (which resets the step) runs with the scene, not after the tutorial began.
+		t.sim = sim;
+		t.relPos = 0.2f;
+		t.tutorialDlg = View(scene, "UIRoot/TutorialDialog");
+		t.tutorialDlg.AddComponent<BoxCollider>();
+		t.tutorialDlg.AddComponent<NotifyOnPress>();
+		Label(t.tutorialDlg, "tutor/txt_tutor");
+		string[] waits = { null, null, null, "WaitAttackPressed", "WaitAttackPressed", null, "WaitDefensePressed", "WaitDefensePressed", "WaitDefensePressed", null };
+		t.actions = new List<CombatTutorial.TutorialAction>();
+		for (int i = 0; i < waits.Length; i++) {
+			CombatTutorial.TutorialAction step = new CombatTutorial.TutorialAction { text = "TUTOR_COMBAT_STEP_" + (i + 1), details = new GameObject[0], position = i < 3 ? CombatTutorial.TutorPos.Center : CombatTutorial.TutorPos.Top };
+			if (waits[i] != null) {
+				step.waitForUserInput = true;
+				step.actionDelegate = new UnityEngine.Events.UnityEvent();
+				step.actionDelegate.AddListener((UnityEngine.Events.UnityAction)System.Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), t, waits[i]));
+			}
+			t.actions.Add(step);
+		}
+		return t;
 	}
 
 	static BoxerGameController Boxer(GameObject scene, string name, BoxerAttackConfig config)
@@ -84,14 +113,19 @@ public static class FightScene
 			anims.Add(new BoxerAnim { clip = new AnimationClip(), animName = n });
 		List<AttackAttributes> attacks = new List<AttackAttributes>();
 		foreach (string p in Punches) {
-			attacks.Add(new AttackAttributes { clip = new AnimationClip(), animName = p, leftSide = p == "jab" || p.StartsWith("l"), headTarget = !p.EndsWith("_b"), ikStartIN = 0.2f, ikEndIN = 0.5f, ikStartOUT = 0.7f, ikEndOUT = 0.9f });
-			reactions.Add(new BoxerAnim { clip = new AnimationClip(), animName = p });
+			// A punch and the reaction to it go by one name, so one clip; it tells the punch's end by the reaction's end time.
+			AnimationClip clip = new AnimationClip();
+			clip.AddEvent(new AnimationEvent { functionName = "OnAttackFinished", time = 0.85f });
+			attacks.Add(new AttackAttributes { clip = clip, animName = p, leftSide = p == "jab" || p.StartsWith("l"), headTarget = !p.EndsWith("_b"), ikStartIN = 0.2f, ikEndIN = 0.5f, ikStartOUT = 0.7f, ikEndOUT = 0.9f });
+			reactions.Add(new BoxerAnim { clip = clip, animName = p });
 		}
+		// A knocked-down boxer stays down: the fall holds its last pose while the code waits for its end time.
 		foreach (string n in "ko_back ko_stomach getup_back getup_stomach".Split(' '))
-			reactions.Add(new BoxerAnim { clip = new AnimationClip(), animName = n });
+			reactions.Add(new BoxerAnim { clip = new AnimationClip(), animName = n, clampMode = n.StartsWith("ko") ? WrapMode.ClampForever : WrapMode.Once });
 		List<DefenseAnim> defenses = new List<DefenseAnim>();
 		foreach (string n in "block block_low block_high block_bob_left block_bob_right dodge_left dodge_right".Split(' '))
-			defenses.Add(new DefenseAnim { clip = new AnimationClip(), animName = n, layer = n == "block" ? 1 : 0, clampMode = n == "block" ? WrapMode.Loop : WrapMode.Once });
+			// Guards and dodges loop while the opponent's punch goes on (BoxerAnimator's DefenseState waits for its end).
+			defenses.Add(new DefenseAnim { clip = new AnimationClip(), animName = n, layer = n == "block" ? 1 : 0, clampMode = WrapMode.Loop });
 		foreach (var l in new (string, object)[] { ("listAnimations", anims), ("listAttacks", attacks), ("listDefenses", defenses), ("listReactions", reactions) })
 			typeof(BoxerAttackConfig).GetField(l.Item1, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(config, l.Item2);
 		return config;

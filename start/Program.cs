@@ -235,7 +235,7 @@ public static class BootScene
 				continue;
 			arrow.AddComponent<TutorialArrow>().enabled = false;
 			arrow.AddComponent<Animation>();
-			Child(arrow, "arrow");
+			Child(arrow, "arrow").SetActive(false);
 		}
 	}
 

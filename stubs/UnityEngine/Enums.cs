@@ -8,7 +8,7 @@ namespace UnityEngine
 	{
 		A, B, C, D, F, G, H, S, V, X, Z, UpArrow, DownArrow, LeftArrow, RightArrow
 	}
-	public enum WrapMode { Default, Once, Loop }
+	public enum WrapMode { Default, Once, Loop, ClampForever = 8 }
 	public enum AnimationBlendMode { Blend }
 	public enum PlayMode { StopSameLayer, StopAll }
 	public enum CameraClearFlags { Skybox, SolidColor }

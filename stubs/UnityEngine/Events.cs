@@ -1,10 +1,15 @@
-// Stand-in for UnityEngine.Events (UnityEvent) and the empty UnityEngine.SocialPlatforms.
+// Stand-in for UnityEngine.Events (UnityEvent, UnityAction) and the empty UnityEngine.SocialPlatforms.
 namespace UnityEngine.Events
 {
-	/// <summary>Its listeners come from the editor: headless it has none.</summary>
+	public delegate void UnityAction();
+
+	/// <summary>Its listeners come from the editor (here from the scene's code, AddListener); Invoke calls each.</summary>
 	public class UnityEvent
 	{
-		public void Invoke() { }
+		UnityAction calls;
+
+		public void AddListener(UnityAction call) { calls += call; }
+		public void Invoke() { if (calls != null) calls(); }
 	}
 }
 

@@ -63,14 +63,14 @@ public class BettingTests : GameTest
 	}
 
 	/// <summary>
-	/// From the main page's betting button: the first match's bet button, the first boxer, the gauge raised
-	/// to amount, fight; true once the server took the bet.
+	/// From the main page's betting button: the bet button of the list's item (the first by default), the first boxer,
+	/// the gauge raised to amount, fight; true once the server took the bet.
 	/// </summary>
-	bool Bet(int amount)
+	bool Bet(int amount, int item = 0, bool watch = false)
 	{
 		Click("main/MainPage/ibtn_betting");
 		CloseTutors();
-		Click("main/Betting/ScrollView/Grid/Item0/ibtn_bet");
+		Click("main/Betting/ScrollView/Grid/Item" + item + "/ibtn_bet");
 		CloseTutors();
 		BettingDetails details = Details;
 		TestGame.Click(details.btnBet1, 10);
@@ -80,8 +80,9 @@ public class BettingTests : GameTest
 		int errors = Debug.ErrorCount;
 		TestGame.Click(details.betPopup.transform.Find("ibtn_fight").gameObject, 10);
 		Assert.True(TestGame.RunUntil(() => Manager.Activity != null || Debug.ErrorCount > errors));
-		// The screen loads the fight scene a second later; its match is played here instead (PlayMatch).
-		details.CancelInvoke("LoadSimulation");
+		// The screen loads the fight scene a second later; unless watched, its match is played here instead (PlayMatch).
+		if (!watch)
+			details.CancelInvoke("LoadSimulation");
 		return Manager.Activity != null;
 	}
 
@@ -105,6 +106,39 @@ public class BettingTests : GameTest
 		Headless.RunFrames(5);
 		Assert.True(TestGame.RunUntil(() => BootScene.FirstScreenShown));
 		return battle.results;
+	}
+
+	/// <summary>
+	/// Ten bets in a row by taps, each match watched in the fight scene to its end (its results reach the server) and
+	/// collected; a new set by the quick skip once the three are played.
+	/// </summary>
+	[Fact]
+	public void WatchedBettingFightsEndByThemselves()
+	{
+		server.Gems = 100;
+		Unlock();
+		for (int i = 0; i < 10; i++) {
+			if (i % 3 == 0 && i > 0) {
+				Click("main/MainPage/ibtn_betting");
+				CloseTutors();
+				Click("dialogs/QuickSkipDialog/Skip");
+				Assert.True(TestGame.RunUntil(() => !Manager.AllBettingsCompleted));
+				Click("MenuBar/tab_fight");
+			}
+			Assert.True(Bet(50, i % 3, true));
+			BoxingSimulation sim = null;
+			Assert.True(TestGame.RunUntil(() => (sim = (BoxingSimulation)UnityEngine.Object.FindObjectOfType(typeof(BoxingSimulation))) != null));
+			// The fight reaches its end (match end, then exit) within 8000 frames (over four minutes of game time).
+			Assert.True(Headless.RunUntil(() => !sim.canSkipMatch, 8000));
+			Assert.True(TestGame.RunUntil(() => Manager.Activity.seen && BootScene.FirstScreenShown));
+			Assert.Equal(Manager.Activity.winner, server.Bet["winner"]);
+			Click("main/MainPage/ibtn_betting");
+			Click("main/BettingResults/" + (Manager.Activity.gain > 0 ? "ibtn_redeem" : "ibtn_proceed"));
+			Assert.True(TestGame.RunUntil(() => Manager.Activity == null));
+			Click("MenuBar/tab_fight");
+		}
+		Assert.Equal(10, server.Stats["totalBetting"]);
+		Assert.Equal(0, Headless.ExceptionCount);
 	}
 
 	/// <summary>The set as the server keeps it.</summary>
