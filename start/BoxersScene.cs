@@ -1,5 +1,6 @@
 // The boxers' part of the menu scene, built in code with the game's classes: the roster
-// (BoxerSelection with one item per gym slot, and the MatchLoader of the tutorial's fight), another user's gym (ParticipantGym), the catalogue market
+// (BoxerSelection with one item per gym slot, and the MatchLoader of the tutorial's fight), another
+// user's gym (ParticipantGym), the catalogue market
 // (LocalMarket with its offer list, weight tabs, 3D stage, tutorial arrow and the edit popup that
 // hires the boxer), the tutor popup of its help screen, the looks screen (CharacterEquipController with
 // the visual and upgrade shops) and the boxer details view (CharacterView).
