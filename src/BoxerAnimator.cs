@@ -482,7 +482,9 @@ public class BoxerAnimator {
         public override void CheckTransitions(BoxerAnimator animator, Layer layer)
         {
             // update weight
-            if (animState.normalizedTime >= animator.attackAnim.endTime) {
+            // A stopped clip has ended too: a Once clip stops at its end, and the hit reaction of the same name
+            // (one state) switches it off when the boxer punches while it still reels.
+            if (!animState.enabled || animState.normalizedTime >= animator.attackAnim.endTime) {
                 animator.controller.OnAttackFinished();
                 layer.TransitionTo("move", animator.attackAnim.fadeTime);
             }

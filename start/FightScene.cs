@@ -113,11 +113,8 @@ public static class FightScene
 			anims.Add(new BoxerAnim { clip = new AnimationClip(), animName = n });
 		List<AttackAttributes> attacks = new List<AttackAttributes>();
 		foreach (string p in Punches) {
-			// A punch and the reaction to it go by one name, so one clip; it tells the punch's end by the reaction's end time.
-			AnimationClip clip = new AnimationClip();
-			clip.AddEvent(new AnimationEvent { functionName = "OnAttackFinished", time = 0.85f });
-			attacks.Add(new AttackAttributes { clip = clip, animName = p, leftSide = p == "jab" || p.StartsWith("l"), headTarget = !p.EndsWith("_b"), ikStartIN = 0.2f, ikEndIN = 0.5f, ikStartOUT = 0.7f, ikEndOUT = 0.9f });
-			reactions.Add(new BoxerAnim { clip = clip, animName = p });
+			attacks.Add(new AttackAttributes { clip = new AnimationClip(), animName = p, leftSide = p == "jab" || p.StartsWith("l"), headTarget = !p.EndsWith("_b"), ikStartIN = 0.2f, ikEndIN = 0.5f, ikStartOUT = 0.7f, ikEndOUT = 0.9f });
+			reactions.Add(new BoxerAnim { clip = new AnimationClip(), animName = p });
 		}
 		// A knocked-down boxer stays down: the fall holds its last pose while the code waits for its end time.
 		foreach (string n in "ko_back ko_stomach getup_back getup_stomach".Split(' '))

@@ -1,9 +1,7 @@
 // Stand-in for the engine's legacy animation (Animation, AnimationState, AnimationClip,
-// AnimationEvent, AnimationCurve, Keyframe). Nothing is posed: states are kept by name and an enabled
-// state's time runs on game time (a Once state stops and rewinds at its end, a ClampForever one holds
-// its last pose while its time runs on), so code polling it moves on. Each frame, after Update, the
-// time of every playing state is brought up to date and the events of its clip that the time passed
-// are sent to the object's MonoBehaviours, as the engine does.
+// AnimationCurve, Keyframe). Nothing is posed: states are kept by name and an enabled state's time
+// runs on game time (a Once state stops and rewinds at its end, a ClampForever one holds its last
+// pose while its time runs on), so code polling it moves on.
 using System;
 using System.Collections.Generic;
 
@@ -14,14 +12,6 @@ namespace UnityEngine
 		// a clip built in code lasts one second unless set
 		public float length { get; set; } = 1f;
 		public WrapMode wrapMode { get; set; }
-		public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
-		public void AddEvent(AnimationEvent evt) { events = new List<AnimationEvent>(events) { evt }.ToArray(); }
-	}
-
-	public class AnimationEvent
-	{
-		public string functionName { get; set; }
-		public float time { get; set; }
 	}
 
 	public class AnimationState
@@ -29,9 +19,7 @@ namespace UnityEngine
 		float t, stamp, sp = 1f;
 		bool en;
 
-		internal Animation owner;
-
-		internal AnimationState(Animation owner, string name, AnimationClip clip) { this.owner = owner; this.name = name; this.clip = clip; }
+		internal AnimationState(string name, AnimationClip clip) { this.name = name; this.clip = clip; }
 
 		public string name { get; private set; }
 		public AnimationClip clip { get; private set; }
@@ -42,27 +30,17 @@ namespace UnityEngine
 		public float length { get { return clip != null ? clip.length : 1f; } }
 
 		WrapMode Wrap { get { return wrapMode == WrapMode.Default && clip != null ? clip.wrapMode : wrapMode; } }
-		bool Loops { get { return Wrap == WrapMode.Loop; } }
 
-		// advances the clock up to Time.time, then sends the clip's events that it passed (forward play)
-		internal void Sync()
+		// advances the clock up to Time.time
+		void Sync()
 		{
-			float now = Time.time, from = t;
-			bool played = en;
+			float now = Time.time;
 			if (en)
 			{
 				t += (now - stamp) * sp;
-				if (!Loops && Wrap != WrapMode.ClampForever && (sp >= 0 ? t >= length : t <= 0)) { en = false; t = 0; }
+				if (Wrap != WrapMode.Loop && Wrap != WrapMode.ClampForever && (sp >= 0 ? t >= length : t <= 0)) { en = false; t = 0; }
 			}
 			stamp = now;
-			if (!played || sp <= 0 || clip == null) return;
-			float to = en ? t : length;
-			foreach (AnimationEvent e in clip.events)
-				for (float at = e.time; at <= to; at += length)
-				{
-					if (at > from) owner.SendMessage(e.functionName);
-					if (!Loops || length <= 0) break;
-				}
 		}
 
 		public bool enabled { get { Sync(); return en; } set { Sync(); en = value; } }
@@ -70,26 +48,14 @@ namespace UnityEngine
 		public float speed { get { return sp; } set { Sync(); sp = value; } }
 		public float normalizedTime { get { return time / length; } set { time = value * length; } }
 		public float normalizedSpeed { get { return sp / length; } set { speed = value * length; } }
-		internal AnimationState Copy(Animation owner) { AnimationState s = (AnimationState)MemberwiseClone(); s.owner = owner; return s; }
+		internal AnimationState Copy() { return (AnimationState)MemberwiseClone(); }
 		public void AddMixingTransform(Transform mix, bool recursive) { }
 	}
 
 	public class Animation : Behaviour
 	{
-		static readonly List<Animation> all = new List<Animation>();
 		Dictionary<string, AnimationState> table = new Dictionary<string, AnimationState>();
 		object tableOwner;
-
-		Animation() { all.Add(this); }
-
-		// called by the frame loop after Update: the playing states of the active animations run on
-		internal static void Sample()
-		{
-			all.RemoveAll(a => a.destroyed);
-			foreach (Animation a in all.ToArray())
-				if (a.en && a.gameObject.activeInHierarchy)
-					foreach (AnimationState s in new List<AnimationState>(a.states.Values)) s.Sync();
-		}
 
 		// an Instantiate clone (a shallow copy) gets its own copy of the states on first use
 		Dictionary<string, AnimationState> states
@@ -99,7 +65,7 @@ namespace UnityEngine
 				if (!ReferenceEquals(tableOwner, this))
 				{
 					Dictionary<string, AnimationState> copy = new Dictionary<string, AnimationState>();
-					foreach (KeyValuePair<string, AnimationState> kv in table) copy[kv.Key] = kv.Value.Copy(this);
+					foreach (KeyValuePair<string, AnimationState> kv in table) copy[kv.Key] = kv.Value.Copy();
 					table = copy;
 					tableOwner = this;
 				}
@@ -115,12 +81,12 @@ namespace UnityEngine
 			{
 				AnimationState s;
 				if (!states.TryGetValue(name, out s))
-					states[name] = s = new AnimationState(this, name, clip != null && clip.name == name ? clip : null);
+					states[name] = s = new AnimationState(name, clip != null && clip.name == name ? clip : null);
 				return s;
 			}
 		}
 
-		public void AddClip(AnimationClip clip, string newName) { states[newName] = new AnimationState(this, newName, clip); }
+		public void AddClip(AnimationClip clip, string newName) { states[newName] = new AnimationState(newName, clip); }
 
 		public bool isPlaying { get { foreach (AnimationState s in states.Values) if (s.enabled) return true; return false; } }
 		public bool IsPlaying(string name) { AnimationState s; return states.TryGetValue(name, out s) && s.enabled; }

@@ -28,7 +28,7 @@ namespace UnityEngine
 
 		internal sealed class Invocation { internal MonoBehaviour owner; internal string name; internal float due; }
 
-		/// <summary>One frame: Start (not yet started, active and enabled), Update, coroutine steps, Invoke timers, the animations (their clips' events), LateUpdate, then the end of frame (WaitForEndOfFrame, deferred Destroy).</summary>
+		/// <summary>One frame: Start (not yet started, active and enabled), Update, coroutine steps, Invoke timers, LateUpdate, then the end of frame (WaitForEndOfFrame, deferred Destroy).</summary>
 		public static void Step()
 		{
 			Time.deltaTime = FrameTime * Time.timeScale;
@@ -51,7 +51,6 @@ namespace UnityEngine
 				if (!c.done && !(c.wait is WaitForEndOfFrame) && Ready(c)) Advance(c);
 			foreach (Invocation i in invokes.ToArray())
 				if (i.due <= Time.time + 1e-5f && invokes.Remove(i)) Call(i.owner, i.name);
-			Animation.Sample();
 			Each("LateUpdate");
 			foreach (Coroutine c in coroutines.ToArray())
 				if (!c.done && c.wait is WaitForEndOfFrame) Advance(c);

@@ -147,6 +147,7 @@ public class TutorialTests : GameTest
 
 		// The reward redeemed: the tutorial's last step, back on the main page; from the next session on it is over.
 		int coins = server.Coins;
+		Challenge ch = ChallengeManager.Instance.GetRunningChallenge(CharacterManager.CurrentCharacter());
 		Headless.RunFrames(2);
 		TestGame.Tap(Screen("main/ChallengeResults").GetComponent<ChallengeResultsController>().btnRedeem);
 		Assert.True(TestGame.RunUntil(() => UIManager.Instance.CurrentPanel == "MainPage" || UIManager.Instance.CurrentPanel == "BoxerLevelUp"));
@@ -156,7 +157,7 @@ public class TutorialTests : GameTest
 			Assert.True(TestGame.RunUntil(() => UIManager.Instance.CurrentPanel == "MainPage"));
 		}
 		Assert.Equal("", server.Challenges[0]["current"]);
-		Assert.True(server.Coins > coins);
+		Assert.Equal(coins + (ch.NumVictories == ch.NumMatches ? ch.Reward.coins : 0), server.Coins);
 		Assert.Equal(server.Coins, PlayerData.Instance.Credits.Coins);
 		Assert.Equal(2, server.Stats["totalMatchArena"]);
 		Assert.Equal(0, Headless.ExceptionCount);
