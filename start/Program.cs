@@ -255,7 +255,7 @@ public static class BootScene
 				continue;
 			arrow.AddComponent<TutorialArrow>().enabled = false;
 			arrow.AddComponent<Animation>();
-			Child(arrow, "arrow");
+			Child(arrow, "arrow").SetActive(false);
 		}
 	}
 

@@ -1,6 +1,7 @@
 // Stand-in for the engine's legacy animation (Animation, AnimationState, AnimationClip,
 // AnimationCurve, Keyframe). Nothing is posed: states are kept by name and an enabled state's time
-// runs on game time (a Once state stops and rewinds at its end), so code polling it moves on.
+// runs on game time (a Once state stops and rewinds at its end, a ClampForever one holds its last
+// pose while its time runs on), so code polling it moves on.
 using System;
 using System.Collections.Generic;
 
@@ -28,7 +29,7 @@ namespace UnityEngine
 		public AnimationBlendMode blendMode { get; set; }
 		public float length { get { return clip != null ? clip.length : 1f; } }
 
-		bool Loops { get { return (wrapMode == WrapMode.Default && clip != null ? clip.wrapMode : wrapMode) == WrapMode.Loop; } }
+		WrapMode Wrap { get { return wrapMode == WrapMode.Default && clip != null ? clip.wrapMode : wrapMode; } }
 
 		// advances the clock up to Time.time
 		void Sync()
@@ -37,7 +38,7 @@ namespace UnityEngine
 			if (en)
 			{
 				t += (now - stamp) * sp;
-				if (!Loops && (sp >= 0 ? t >= length : t <= 0)) { en = false; t = 0; }
+				if (Wrap != WrapMode.Loop && Wrap != WrapMode.ClampForever && (sp >= 0 ? t >= length : t <= 0)) { en = false; t = 0; }
 			}
 			stamp = now;
 		}
