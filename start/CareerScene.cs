@@ -14,7 +14,7 @@ public static class CareerScene
 	{
 		GameObject main = Child(root, "main");
 		TournamentChallengesController c = main.AddComponent<TournamentChallengesController>();
-		c.tournamentListView = Child(main, "Tournaments");
+		c.tournamentListView = Child(main, "TournamentsList");
 		c.tournamentView = Child(main, "TournamentView");
 		GameObject gym = UIManager.Find("main/ParticipantGym");
 		c.tournamentView.GetComponent<TournamentView>().participantGymView = gym;

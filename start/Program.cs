@@ -110,8 +110,13 @@ public static class BootScene
 
 		ui.dialog = Dialog(root, "dialogs/Dialog").gameObject;
 		View(root, "dialogs/PlacementDialog").AddComponent<PlacementDialog>();
-		foreach (string v in new[] { "main/TutorGotoFight", "dialogs/QuickSkipDialog", "dialogs/RateDialog", "SponsoredBy" })
+		foreach (string v in new[] { "dialogs/QuickSkipDialog", "dialogs/RateDialog", "SponsoredBy" })
 			View(root, v);
+		GameObject gotoFight = View(root, "main/TutorGotoFight");
+		gotoFight.AddComponent<BoxCollider>();
+		gotoFight.AddComponent<TutorActionDialog>();
+		Label(gotoFight, "baloon/txt_message");
+		Arrows(root, "FightArrow");
 		ActionDialog(root, "dialogs/QuickActionDialog");
 		Child(root, "TopBar");
 
@@ -140,7 +145,7 @@ public static class BootScene
 		TrainingScene.Build(root, main);
 
 		ui.menuBar = Child(root, "MenuBar").AddComponent<MenuBar>();
-		foreach (var tab in new[] { ("tab_fight", View(root, "main/Tournaments")), ("tab_boxers", main.boxers), ("tab_market", main.market), ("tab_missions", main.missions), ("tab_friends", main.friends) }) {
+		foreach (var tab in new[] { ("tab_fight", main.mainPage), ("tab_boxers", main.boxers), ("tab_market", main.market), ("tab_missions", main.missions), ("tab_friends", main.friends) }) {
 			GameObject t = Child(ui.menuBar.gameObject, tab.Item1);
 			t.AddComponent<UIImageButtonEx>();
 			ActivateScreen a = t.AddComponent<ActivateScreen>();
@@ -148,7 +153,8 @@ public static class BootScene
 			a.screenType = UIManager.OpenMode.Panel;
 		}
 
-		// The main page's ways into the options and the ranking (the career is the fight tab's).
+		// The main page's ways into the career (the hub's external entry point), the options and the ranking.
+		Button(main.mainPage, "ibtn_career").AddComponent<ButtonSendMessageUpward>().messageName = "ShowTournamentList";
 		foreach (var entry in new[] { ("ibtn_options", "main/Options"), ("ibtn_ranking", "main/Ranking") }) {
 			ActivateScreen a = Button(main.mainPage, entry.Item1).AddComponent<ActivateScreen>();
 			a.target = View(root, entry.Item2);

@@ -27,7 +27,7 @@ public static class TournamentScene
 		Child(config.btnSelect, "text");
 		config.note = Child(item, "note");
 
-		GameObject list = View(root, "main/Tournaments");
+		GameObject list = View(root, "main/TournamentsList");
 		TournamentSelection selection = list.AddComponent<TournamentSelection>();
 		selection.prefab = item;
 		GameObject scroll = Scroll(list, "scroll");

@@ -95,8 +95,9 @@ public class ChallengesTests : GameTest
 	/// </summary>
 	static void OpenCareer()
 	{
-		GameObject list = Screen("main/Tournaments");
-		UIManager.ShowView(list, UIManager.OpenMode.Panel);
+		GameObject list = Screen("main/TournamentsList");
+		TestGame.Click(Screen("MenuBar/tab_fight"), 1);
+		TestGame.Click(Screen("main/MainPage/ibtn_career"));
 		Assert.True(TestGame.RunUntil(() => list.GetComponent<TournamentSelection>().grid.gameObject.activeSelf));
 		Headless.RunFrames(2);
 		list.SendMessage("OnTournamentSelected");

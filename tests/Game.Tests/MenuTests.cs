@@ -23,15 +23,12 @@ public class MenuTests : GameTest
 	public void TheCareerOptionsAndRankingOpenFromTheirButtons()
 	{
 		TestGame.BootPlayer(dataPath);
-		Click("MenuBar/tab_fight");
-		Assert.Equal("Tournaments", UIManager.Instance.CurrentPanel);
-		MainMenu.GetInstance().GoToMainPage();
-		foreach (string screen in new[] { "Options", "Ranking" }) {
-			Click("main/MainPage/ibtn_" + screen.ToLower());
-			Assert.Equal(screen, UIManager.Instance.CurrentPanel);
-			UIManager.Instance.Back();
-			Headless.RunFrames(2);
+		foreach (var (button, screen) in new[] { ("career", "TournamentsList"), ("options", "Options"), ("ranking", "Ranking") }) {
+			Click("MenuBar/tab_market");
+			Click("MenuBar/tab_fight");
 			Assert.True(BootScene.FirstScreenShown);
+			Click("main/MainPage/ibtn_" + button);
+			Assert.Equal(screen, UIManager.Instance.CurrentPanel);
 		}
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
@@ -57,7 +54,8 @@ public class MenuTests : GameTest
 			player.Gems = 0;
 		Assert.True(TestGame.Send(PlayerData.Instance.Syncronize()));
 		Click("MenuBar/tab_fight");
-		UIManager.Find("main/Tournaments").SendMessage("OnTournamentSelected");
+		Click("main/MainPage/ibtn_career");
+		UIManager.Find("main/TournamentsList").SendMessage("OnTournamentSelected");
 		Headless.RunFrames(2);
 		GameObject matches = UIManager.Find("main/ChallengeMatchList");
 		Assert.Equal(matches.name, UIManager.Instance.CurrentPanel);

@@ -44,7 +44,7 @@ public class TournamentTests : GameTest
 	public void TheTournamentListJoinsTheFirstTier()
 	{
 		Hire();
-		GameObject screen = Screen("main/Tournaments");
+		GameObject screen = Screen("main/TournamentsList");
 		UIManager.ShowView(screen, UIManager.OpenMode.Panel);
 		Transform grid = screen.GetComponent<TournamentSelection>().grid.transform;
 		TournamentItem first = grid.GetChild(0).GetComponent<TournamentItem>(), second = grid.GetChild(1).GetComponent<TournamentItem>();

@@ -8,7 +8,6 @@ using Xunit;
 /// The main tutorial of a new player against the stand-in server, by taps through the scenes the start builds: the
 /// hire in the market, the roster's tutor popup that starts the tutorial challenge, its fight with the combat tutorial,
 /// the match and challenge results in the career screens; and the tutorial picked up there in a later session.
-/// The career is opened as the main page's way in does (TournamentChallengesController.ShowTournamentList).
 /// </summary>
 [Collection("Headless")]
 public class TutorialTests : GameTest
@@ -58,37 +57,15 @@ public class TutorialTests : GameTest
 		Assert.True(TestGame.RunUntil(() => sim == null && BootScene.FirstScreenShown));
 	}
 
-	/// <summary>The career as the main page's way in opens it: the tournament list, then its current tier's select button.</summary>
+	/// <summary>The career from the main page (the fight tab): the tournament list, then its current tier's select button.</summary>
 	static void OpenCareer()
 	{
-		UIManager.Find("main").GetComponent<TournamentChallengesController>().ShowTournamentList();
+		TestGame.Click(Screen("MenuBar/tab_fight"), 1);
+		TestGame.Click(Screen("main/MainPage/ibtn_career"));
 		GameObject tier = null;
-		Assert.True(TestGame.RunUntil(() => (tier = Screen("main/Tournaments").GetComponentInChildren<UICenterOnChild>()?.centeredObject) != null));
+		Assert.True(TestGame.RunUntil(() => (tier = Screen("main/TournamentsList").GetComponentInChildren<UICenterOnChild>()?.centeredObject) != null));
 		Headless.RunFrames(2);
 		TestGame.Tap(tier.GetComponent<TournamentItem>().btnSelect);
-	}
-
-	/// <summary>
-	/// The HUD's strategy bar (four buttons, each with its energy) as the fight HUD's own job builds it in the scene;
-	/// made here only while the scene has none.
-	/// </summary>
-	static HUDStrategyBar StrategyBar(BoxingSimulation sim)
-	{
-		HUDStrategyBar bar = sim.hud.strategyBar.GetComponentsInChildren<HUDStrategyBar>(true).FirstOrDefault();
-		if (bar != null)
-			return bar;
-		bar = sim.hud.strategyBar.AddComponent<HUDStrategyBar>();
-		bar.sim = sim;
-		HUD_StrategyButton[] b = new[] { "attack", "superAttack", "defense", "superDefense" }.Select(n => {
-			GameObject button = BootScene.Child(sim.hud.strategyBar, n);
-			HUDStrategyEnergy e = button.AddComponent<HUDStrategyEnergy>();
-			e.energy = BootScene.Child(button, "energy").AddComponent<UISpriteSlice>();
-			e.damage = BootScene.Child(button, "damage").AddComponent<UISpriteSlice>();
-			button.AddComponent<BoxCollider>();
-			return button.AddComponent<HUD_StrategyButton>();
-		}).ToArray();
-		(bar.attack, bar.superAttack, bar.defense, bar.superDefense) = (b[0], b[1], b[2], b[3]);
-		return bar;
 	}
 
 	[Fact]
@@ -107,7 +84,7 @@ public class TutorialTests : GameTest
 
 		// The combat tutorial: each step's text closed with a press on it, the move it waits for held until the step
 		// changes (a missed guard shows the step again); the round clock stands still until the last step.
-		HUDStrategyBar bar = StrategyBar(sim);
+		HUDStrategyBar bar = sim.hud.GetStrategyBar();
 		CombatTutorial combat = sim.boxingTutorial;
 		HUD_StrategyButton[] moves = { null, null, null, bar.attack, bar.attack, null, bar.defense, bar.defense, bar.defense, null };
 		List<string> texts = new List<string>();
@@ -180,8 +157,8 @@ public class TutorialTests : GameTest
 		Assert.True(IsPhase(TutorialPhase.CHOOSE_STAGE));
 		OpenCareer();
 		Assert.True(TestGame.RunUntil(() => UIManager.Instance.CurrentPanel == "TournamentView"));
-		// The standings' play button (its listener is the career buttons' job).
-		Screen("main/TournamentView").SendMessage("OnPlayMatch", (GameObject)null);
+		Headless.RunFrames(2);
+		TestGame.Tap(Screen("main/TournamentView").GetComponent<TournamentView>().playMatch.gameObject);
 		ChallengeListItem row = null;
 		Assert.True(TestGame.RunUntil(() => (row = Screen("main/ChallengeList").GetComponentsInChildren<ChallengeListItem>().FirstOrDefault())?.Descriptor != null));
 		int coins = server.Coins;
@@ -197,6 +174,28 @@ public class TutorialTests : GameTest
 		Assert.True(IsPhase(TutorialPhase.Step14_StartMatch));
 		Assert.True(TestGame.RunUntil(() => sim.boxingTutorial.tutorialDlg.activeSelf));
 		Assert.Equal(1, sim.boxingTutorial.GetCurrentStep());
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	/// <summary>
+	/// Past the main tutorial, the fight tutorial's popup (started as the help's hint threshold starts it) points at the
+	/// fight tab with its arrow; from there the career's button opens the tournament list, which closes the popup and its arrow.
+	/// </summary>
+	[Fact]
+	public void TheFightTutorialLeadsToTheFightTab()
+	{
+		Player server = TestGame.BootPlayer(dataPath);
+		server.Tutorial = 15;
+		TestGame.HireBoxer();
+		TestGame.BootPlayer(dataPath);
+		Tutorial.Instance.SecondTutorial.GotoFight();
+		GameObject popup = Screen("main/TutorGotoFight"), arrow = Screen("TutorPanel/FightArrow/arrow");
+		Assert.True(TestGame.RunUntil(() => popup.activeSelf && arrow.activeSelf));
+		Assert.Equal(TextManager.GetText("TUTOR_FIGHT_STEP_1"), popup.GetComponentInChildren<UILabel>().text);
+		TestGame.Click(Screen("MenuBar/tab_fight"), 1);
+		TestGame.Click(Screen("main/MainPage/ibtn_career"), 2);
+		Assert.Equal("TournamentsList", UIManager.Instance.CurrentPanel);
+		Assert.False(popup.activeSelf || arrow.activeSelf);
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 }
