@@ -51,7 +51,7 @@ public class ActivitySelectionController : MonoBehaviour
 	void QuickComplete(TrainingTask task)
 	{
 		DateTime now = ChallengeClient.Now;
-		int percent = Mathf.Clamp(Mathf.CeilToInt(100f * task.RemainingSeconds / task.subActivity.duration), 0, 100);
+		int percent = MathUtils.PercentLeft(task.RemainingSeconds, task.subActivity.duration);
 		VirtualCurrency.Credits cost = new VirtualCurrency.Credits(0, MathUtils.CeilIntDiv(task.subActivity.QuickCost.gems * percent, 100));
 		string text = TextManager.GetFormattedText("TXT_training_quick_complete", TextManager.GetText(task.subActivity.activity_id));
 		completeDialog.GetComponent<CompleteActivityDialog>().SetPopupData(text, cost, () => GameActivities.BeginPurchase(cost, () =>

@@ -49,11 +49,7 @@ public class BettingData : JsonParsable
 	/// <summary>Share of the wait still left, in percent rounded up: 1 hour left of 4 gives 25.</summary>
 	public int GetRemainingTimePercent()
 	{
-		float total = DateTimeUtils.DeltaSeconds(unlockDate, completed);
-		if (total <= 0f) {
-			return 100;
-		}
-		return Mathf.Clamp(Mathf.CeilToInt(100f * DateTimeUtils.DeltaSeconds(unlockDate, ChallengeClient.Now) / total), 0, 100);
+		return MathUtils.PercentLeft(DateTimeUtils.DeltaSeconds(unlockDate, ChallengeClient.Now), DateTimeUtils.DeltaSeconds(unlockDate, completed));
 	}
 
 	/// <summary>Moves the whole wait earlier, like Challenge.ReduceLockTime.</summary>

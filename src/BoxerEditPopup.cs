@@ -61,9 +61,7 @@ public class BoxerEditPopup : MonoBehaviour
 		boxer.career.belts.ParseFromJSON(null);
 		boxer.GetLevel().SetXpTable(Singleton<GameDatabase>.Instance.XpChart.GetChart(boxer.Weight));
 		boxer.GetLevel().SetCurrentXp(product.levelXp);
-		foreach (XpBasedAttribute stat in boxer.GetStats().Values)
-			stat.SetCurrentXp(product.GetStat(stat.name).baseXp);
-		boxer.ComputeTrainingLevel();
+		boxer.CopyStatsXp(product);
 		boxer.energy.Restore(100);
 		boxer.SetVisual(new CustomConfigurationCode(boxer.customization).DecodeVisualConfiguration(boxer.Weight), Singleton<PlayerData>.Instance.Inventory);
 		boxer.UpdateStats();

@@ -1,3 +1,4 @@
+using UnityEngine;
 public static class MathUtils {
 
 	/// <summary>
@@ -13,5 +14,12 @@ public static class MathUtils {
 	public static int CeilIntDiv(int a, int b, int min) {
 		int q = CeilIntDiv(a, b);
 		return q < min ? min : q;
+	}
+
+	/// <summary>
+	/// The share of a wait still left, in percent rounded up (0 to 100): 1 hour left of 4 gives 25; 100 with no total.
+	/// </summary>
+	public static int PercentLeft(float left, float total) {
+		return total > 0f ? Mathf.Clamp(Mathf.CeilToInt(100f * left / total), 0, 100) : 100;
 	}
 }

@@ -22,8 +22,7 @@ public class QuickSkipTraining : MonoBehaviour, QuickSkipDelegate
 		onUnlocked = onSuccess;
 		unlockTime = ChallengeClient.Now;
 		// Share of the cooldown left, rounded up: 30 minutes left of 2 hours gives 25.
-		float total = info.miniParams.recovery_time;
-		completePercent = total > 0f ? Mathf.Clamp(Mathf.CeilToInt(100f * DateTimeUtils.DeltaSeconds(status.nextAvailableDate, unlockTime) / total), 0, 100) : 100;
+		completePercent = MathUtils.PercentLeft(DateTimeUtils.DeltaSeconds(status.nextAvailableDate, unlockTime), info.miniParams.recovery_time);
 		unlockCost.coins = 0;
 		unlockCost.gems = MathUtils.CeilIntDiv(info.QuickCost.gems * completePercent, 100);
 

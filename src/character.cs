@@ -243,7 +243,7 @@ public class Character : AbstractCharacter
     /// Every stat of this boxer must also exist on the other boxer. Only base XP is copied, and the
     /// training level is rebuilt from the new total.
     /// </summary>
-    public void CopyStatsXp(Character other)
+    public void CopyStatsXp(AbstractCharacter other)
     {
         foreach (XpBasedAttribute xpBasedAttribute in this._stats.Values)
         {
