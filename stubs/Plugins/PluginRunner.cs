@@ -1,5 +1,6 @@
 // Shared driver of the plug-in stand-ins (no vendor counterpart): one hidden persistent GameObject whose
-// Update runs the SDK answers deferred to the next frame and advances the DOTween stand-in's tweens.
+// Update runs the SDK answers deferred to the next frame and advances the DOTween stand-in's tweens;
+// its end (a reset) drops the SDKs' state.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -34,5 +35,7 @@ internal class PluginRunner : MonoBehaviour
 	{
 		later.Clear();
 		DG.Tweening.DOTween.live.Clear();
+		FuseSDK.Reset();
+		TapjoyUnity.Tapjoy.Reset();
 	}
 }

@@ -20,5 +20,4 @@ namespace UnityEngine
 	public enum ForceMode { Impulse }
 	public enum AudioDataLoadState { Loaded }
 	public enum TextAlignment { Left }
-	public enum CollisionFlags { None }
 }

@@ -37,7 +37,7 @@ namespace UnityEngine
 
 	public class CharacterController : Collider
 	{
-		public CollisionFlags Move(Vector3 motion) { transform.position += motion; return CollisionFlags.None; }
+		public void Move(Vector3 motion) { transform.position += motion; }
 	}
 
 	public class Rigidbody : Component

@@ -42,8 +42,10 @@ public class FuseSDK : MonoBehaviour
 	static bool showing;
 	static string rewardedUserId;
 
-	/// <summary>A new SDK object is a new session: the listeners and the ad of an earlier one are dropped.</summary>
-	void Awake()
+	void Awake() { PluginRunner.Later(() => { if (SessionStartReceived != null) SessionStartReceived(); }); }
+
+	/// <summary>A reset ends the process's session: its listeners and its ad go.</summary>
+	internal static void Reset()
 	{
 		SessionStartReceived = AdWillClose = AdFailedToDisplay = null;
 		SessionLoginError = null;
@@ -51,7 +53,6 @@ public class FuseSDK : MonoBehaviour
 		AdDidShow = null;
 		RewardedAdCompletedWithObject = null;
 		showing = false;
-		PluginRunner.Later(() => { if (SessionStartReceived != null) SessionStartReceived(); });
 	}
 
 	public static bool IsAdAvailableForZoneID(string zoneId) { return !showing; }

@@ -1,14 +1,12 @@
 // Stands in for NGUI 2.x tweens: UITweener and TweenColor, TweenAlpha, TweenScale.
 // An enabled tweener plays in its Update on Time.deltaTime, applies its from→to value and, when a
-// one-shot play ends, disables itself and calls onFinished.
+// play ends, disables itself and calls onFinished.
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Style { Once, Loop, PingPong }
 	public delegate void OnFinished(UITweener tween);
 
-	public Style style = Style.Once;
 	public float duration = 1f;
 	public int tweenGroup;
 	public OnFinished onFinished;
@@ -19,13 +17,7 @@ public abstract class UITweener : MonoBehaviour
 	void Update()
 	{
 		factor += direction * (duration > 0f ? Time.deltaTime / duration : 1f);
-		if (style == Style.Loop && factor > 1f) factor -= Mathf.Floor(factor);
-		else if (style == Style.PingPong && (factor > 1f || factor < 0f))
-		{
-			factor = factor > 1f ? 2f - factor : -factor;
-			direction = -direction;
-		}
-		if (style == Style.Once && (direction > 0f ? factor >= 1f : factor <= 0f))
+		if (direction > 0f ? factor >= 1f : factor <= 0f)
 		{
 			factor = Mathf.Clamp01(factor);
 			Sample(factor, true);

@@ -11,6 +11,9 @@ namespace TapjoyUnity
 
 		public static bool IsConnected { get; private set; }
 
+		/// <summary>A reset ends the process's connection and drops its listeners.</summary>
+		internal static void Reset() { OnConnectSuccess = null; IsConnected = false; TJPlacement.Reset(); }
+
 		public static void Connect()
 		{
 			PluginRunner.Later(() => {
@@ -34,6 +37,8 @@ namespace TapjoyUnity
 		bool ready;
 
 		TJPlacement(string name) { this.name = name; }
+
+		internal static void Reset() { OnContentShow = OnContentDismiss = OnContentReady = null; OnRequestFailure = null; }
 
 		public static TJPlacement CreatePlacement(string name) { return new TJPlacement(name); }
 
