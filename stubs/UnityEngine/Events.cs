@@ -14,4 +14,4 @@ namespace UnityEngine.Events
 }
 
 // A namespace exists in another assembly only through a type: this one is imported and never used.
-namespace UnityEngine.SocialPlatforms { internal static class Namespace { } }
+namespace UnityEngine.SocialPlatforms { class Imported { } }

@@ -83,15 +83,18 @@ public static class FB
 			string path = Path.Combine(Application.persistentDataPath, "facebook.txt");
 			if (device == null || path != devicePath) {
 				devicePath = path;
-				string[] lines = File.Exists(path) ? File.ReadAllLines(path) : new[] { System.Random.Shared.NextInt64(100000000000000, 999999999999999).ToString() };
+				bool made = !File.Exists(path);
+				string[] lines = made ? new[] { NewId() } : File.ReadAllLines(path);
 				if (!known.TryGetValue(lines[0], out device))
 					known[lines[0]] = device = new Identity { id = lines[0], name = "User " + lines[0] };
 				device.token = lines.Length < 3 ? null : new AccessToken { UserId = device.id, TokenString = lines[1], Permissions = lines[2].Split(',') };
-				Save();
+				if (made) Save();
 			}
 			return device;
 		}
 	}
+
+	static string NewId() { return System.Random.Shared.NextInt64(100000000000000, 999999999999999).ToString(); }
 
 	static void Save()
 	{
@@ -116,7 +119,7 @@ public static class FB
 		Identity me = Device;
 		me.token = new AccessToken { UserId = me.id, TokenString = Guid.NewGuid().ToString("N"), Permissions = (me.token == null ? permissions : me.token.Permissions.Union(permissions)).ToList() };
 		Save();
-		Answer(callback, new Result { ResultDictionary = new Dictionary<string, object> { ["user_id"] = me.id, ["access_token"] = me.token.TokenString } });
+		Answer(callback, new Result());
 	}
 
 	public static void LogOut()
@@ -146,17 +149,17 @@ public static class FB
 	/// <summary>The app was not opened from a link.</summary>
 	public static void GetAppLink(FacebookDelegate<IAppLinkResult> callback) { Answer(callback, new Result()); }
 
-	/// <summary>The request dialog sent: one request per recipient (id "<request>_<recipient>"), answered as the SDK does.</summary>
+	/// <summary>The request dialog sent: one request per recipient (id "<request>_<recipient>"), answered as not cancelled.</summary>
 	public static void AppRequest(string message, string[] to, object filters, string[] excludeIds, int? maxRecipients, string data, string title, FacebookDelegate<FBResult> callback)
 	{
 		Identity me = Device;
-		string request = System.Random.Shared.NextInt64(100000000000000, 999999999999999).ToString();
+		string request = NewId();
 		foreach (string id in to)
 			requests.Add(new Dictionary<string, object> {
 				["id"] = request + "_" + id, ["from"] = User(me), ["to"] = new Dictionary<string, object> { ["id"] = id },
-				["message"] = message, ["data"] = data, ["created_time"] = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssK"),
+				["data"] = data, ["created_time"] = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssK"),
 			});
-		Answer(callback, new FBResult { Text = System.Text.Json.JsonSerializer.Serialize(new Dictionary<string, object> { ["request"] = request, ["to"] = to }) });
+		Answer(callback, new FBResult { Text = "{}" });
 	}
 
 	public static class Mobile

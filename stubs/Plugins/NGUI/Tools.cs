@@ -63,10 +63,9 @@ public static class NGUIMath
 		bool any = false;
 		foreach (UIWidget w in root.GetComponentsInChildren<UIWidget>())
 		{
-			Vector2 o = w.pivotOffset, s = w.relativeSize;
 			for (int i = 0; i < 4; i++)
 			{
-				Vector3 c = w.transform.TransformPoint(new Vector3((o.x + (i & 1)) * s.x, (o.y - (i >> 1)) * s.y, 0f));
+				Vector3 c = w.Corner(i);
 				if (space != null) c = space.InverseTransformPoint(c);
 				if (!any) min = max = c;
 				min = new Vector3(Mathf.Min(min.x, c.x), Mathf.Min(min.y, c.y), Mathf.Min(min.z, c.z));

@@ -20,6 +20,13 @@ public class UIWidget : MonoBehaviour
 	/// <summary>Offset of the widget's top-left corner from its pivot, in relativeSize units (y grows upwards).</summary>
 	public Vector2 pivotOffset { get { return new Vector2(pivot == Pivot.Right ? -1f : pivot == Pivot.Left ? 0f : -0.5f, 0.5f); } }
 
+	/// <summary>Corner i of the widget's rectangle (0 top-left, 1 top-right, 2 bottom-left, 3 bottom-right), in world space.</summary>
+	internal Vector3 Corner(int i)
+	{
+		Vector2 o = pivotOffset, s = relativeSize;
+		return transform.TransformPoint(new Vector3((o.x + (i & 1)) * s.x, (o.y - (i >> 1)) * s.y, 0f));
+	}
+
 	/// <summary>1 while the widget's rectangle overlaps the clip rectangle of its panel (or it has no clipped panel), else 0.</summary>
 	public int visibleFlag
 	{
@@ -27,9 +34,7 @@ public class UIWidget : MonoBehaviour
 		{
 			UIPanel p = NGUITools.FindInParents<UIPanel>(gameObject);
 			if (p == null || p.clipRange.z <= 0f || p.clipRange.w <= 0f) return 1;
-			Vector2 o = pivotOffset, s = relativeSize;
-			Vector3 a = p.transform.InverseTransformPoint(transform.TransformPoint(new Vector3(o.x * s.x, o.y * s.y, 0f)));
-			Vector3 b = p.transform.InverseTransformPoint(transform.TransformPoint(new Vector3((o.x + 1f) * s.x, (o.y - 1f) * s.y, 0f)));
+			Vector3 a = p.transform.InverseTransformPoint(Corner(0)), b = p.transform.InverseTransformPoint(Corner(3));
 			Vector4 r = p.clipRange;
 			return Mathf.Max(a.x, b.x) >= r.x - r.z * 0.5f && Mathf.Min(a.x, b.x) <= r.x + r.z * 0.5f
 				&& Mathf.Max(a.y, b.y) >= r.y - r.w * 0.5f && Mathf.Min(a.y, b.y) <= r.y + r.w * 0.5f ? 1 : 0;
