@@ -1,4 +1,4 @@
-// Stand-in for the game's server: account requests (register, login, Facebook link/bind, nickname).
+// Stand-in for the game's server: account requests (register, login, Facebook bind, nickname).
 namespace GameServer
 {
 	static class Account
@@ -6,19 +6,13 @@ namespace GameServer
 		public static void Map(WebApplication app)
 		{
 			app.Post("/account/register/guest", r => Login(r, Store.Create(), true), false);
-			app.Post("/account/register/facebook", r =>
-			{
-				Player p = ByFacebook(r["fbUserId"]);
-				return Login(r, p ?? Store.Create(), p == null);
-			}, false);
 			// A user id this server doesn't know (its memory is gone) gets a fresh player under that id.
 			app.Post("/account/login/guest", r => Login(r, ById(r["user_id"]), false), false);
 			app.Post("/account/login/facebook", r => Login(r, ByFacebook(r["fbUserId"]) ?? Store.Create(), false), false);
-			app.Post("/account/link/facebook", r => Login(r, ById(r["user_id"]), false), false);
 			app.Post("/account/bind/facebook", r =>
 			{
 				Link(r, r.P);
-				return new J { ["new_platform"] = false, ["multi_device"] = false };
+				return new J { ["new_platform"] = NewPlatform(r, r.P), ["multi_device"] = false };
 			});
 			app.Post("/account/nickname", r =>
 			{
@@ -44,6 +38,14 @@ namespace GameServer
 			p.FriendId = p.FriendId ?? r["friend_id"];
 		}
 
+		/// <summary>Whether the player comes from another platform (X-Platform header) than he last did; keeps this one.</summary>
+		static bool NewPlatform(Req r, Player p)
+		{
+			string last = p.Platform;
+			p.Platform = r.Http.Request.Headers["X-Platform"];
+			return last != null && last != p.Platform;
+		}
+
 		/// <summary>Opens a session (token in the X-SESSION-TOKEN header); answers the profile and the login flags.</summary>
 		static J Login(Req r, Player p, bool newUser)
 		{
@@ -52,7 +54,7 @@ namespace GameServer
 			J a = p.Profile();
 			a["first_login"] = p.LastLogin.Date != now.Date;
 			a["new_user"] = newUser;
-			a["new_platform"] = false;
+			a["new_platform"] = NewPlatform(r, p);
 			a["multi_device"] = p.Uuid != null && p.Uuid != r["uuid"];
 			a["gp"] = p.GymPower;
 			a["stats"] = p.Stats;

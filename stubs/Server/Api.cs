@@ -40,6 +40,19 @@ namespace GameServer
 			return int.TryParse(this[key], NumberStyles.Integer, CultureInfo.InvariantCulture, out v) ? v : 0;
 		}
 
+		/// <summary>The player's boxer named by the arg key; a failure of the given status when he has none such.</summary>
+		public J Boxer(int status = 500, string key = "character_id")
+		{
+			return P.Boxer(this[key]) ?? throw new Fail(status);
+		}
+
+		/// <summary>A rewarded video: moves the dates at keys (those present) earlier by reduce_time seconds.</summary>
+		public void Reduce(J j, params string[] keys)
+		{
+			foreach (string k in keys.Where(j.ContainsKey))
+				j[k] = Store.Time(Store.Date(j[k]).AddSeconds(-Int("reduce_time")));
+		}
+
 		/// <summary>
 		/// Charges cost.coins / cost.gems and the boxer's energy (regained first at ENERGYRATE seconds a point up to
 		/// ENERGYMAX, as the client does): error 91 without the energy, 90 without the currency.

@@ -56,7 +56,7 @@ namespace GameServer
 				p.Bet = null;
 				Matches(p).First(x => Equals(x["match_id"], b["match_id"]))["played"] = true;
 				int done = Matches(p).Count(x => (bool)x["played"]);
-				if (done == SetSize)
+				if (Matches(p).All(x => (bool)x["played"]))
 				{
 					p.Betting["completed"] = Store.Time(DateTime.UtcNow);
 					p.Betting["unlock_date"] = Store.Time(DateTime.UtcNow.AddHours(WaitHours));
@@ -80,8 +80,7 @@ namespace GameServer
 			});
 			app.Post("/betting/reduce", r =>
 			{
-				foreach (string k in new[] { "completed", "unlock_date" })
-					r.P.Betting[k] = Store.Time(Store.Date(r.P.Betting[k]).AddSeconds(-r.Int("reduce_time")));
+				r.Reduce(r.P.Betting, "completed", "unlock_date");
 				return null;
 			});
 		}

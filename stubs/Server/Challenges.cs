@@ -13,17 +13,15 @@ namespace GameServer
 	{
 		const int ACTIVE = 0x1, PROGRESS = 0x2, LOST = 0x4, WON = 0x10, NEW = 0x20;
 		const string TUTORIAL = "TUTORIAL";
-		static readonly Random rng = new Random();
 
 		public static void Map(WebApplication app)
 		{
 			// One set per boxer of the gym (an empty one for a boxer without): the career screens read each boxer's list.
-			app.Get("/challenges/matches/running", r => r.P.Boxers.Select(b => r.P.Challenges.FirstOrDefault(s => (string)s["boxer_id"] == (string)b["id"])
-				?? new J { ["boxer_id"] = b["id"], ["challenges"] = new List<J>(), ["current"] = "" }).ToList());
+			app.Get("/challenges/matches/running", r => r.P.Boxers.Select(b => r.P.Challenges.FirstOrDefault(s => (string)s["boxer_id"] == (string)b["id"]) ?? Empty(b["id"])).ToList());
 			// The boxer's set is made anew when it holds none of the asked category (a new boxer or a level up).
 			app.Get("/challenges/matches/new", r =>
 			{
-				J set = Set(r), boxer = Boxer(r);
+				J set = Set(r), boxer = r.Boxer(1);
 				string cat = r["container_id"];
 				if (!List(set).Any(c => (string)Data(c)["category"] == cat))
 				{
@@ -34,15 +32,15 @@ namespace GameServer
 			});
 			app.Post("/challenges/arena/tutorial", r =>
 			{
-				J set = Set(r), c = Make(r.P, Boxer(r), Store.Table("Challenges").First(t => t["id"] == r["challenge_id"]), TUTORIAL, 0);
+				J set = Set(r), c = Make(r.P, r.Boxer(1), Store.Table("Challenges").First(t => t["id"] == r["challenge_id"]), TUTORIAL, 0);
 				set["challenges"] = new List<J> { c };
 				Start(set, c);
-				Status(c)["match_seed"] = (long)rng.Next();
+				Status(c)["match_seed"] = (long)Random.Shared.Next();
 				return c;
 			});
 			app.Post("/challenges/arena/start", r =>
 			{
-				J set = Set(r), c = Challenge(r), boxer = Boxer(r);
+				J set = Set(r), c = Challenge(r), boxer = r.Boxer(1);
 				if (c.ContainsKey("unlock_date") && Store.Date(c["unlock_date"]) > DateTime.UtcNow)
 					throw new Fail(1);
 				r.Pay(boxer, (int)((J)Data(c)["cost"])["energy"]);
@@ -53,7 +51,7 @@ namespace GameServer
 			{
 				J c = Running(r);
 				c["bits"] = ACTIVE | PROGRESS;
-				return new J { ["match_seed"] = Status(c)["match_seed"] = (long)rng.Next() };
+				return new J { ["match_seed"] = Status(c)["match_seed"] = (long)Random.Shared.Next() };
 			});
 			app.Post("/challenges/match/results", r =>
 			{
@@ -64,7 +62,7 @@ namespace GameServer
 			// ends the challenge, winning the last one wins it.
 			app.Post("/challenges/match/completed", r =>
 			{
-				J c = Running(r), career = (J)Boxer(r)["career"];
+				J c = Running(r), career = (J)r.Boxer(1)["career"];
 				JsonElement m = SetResults(c, r);
 				int next = r.Int("match_id") + 1, rounds = m.GetProperty("roundResults").GetArrayLength();
 				bool won = m.GetProperty("winner").GetInt32() == 0, ko = m.GetProperty("ko").GetBoolean(), last = won && next == (int)Data(c)["num_matches"];
@@ -81,18 +79,23 @@ namespace GameServer
 				c["bits"] = ACTIVE | (won ? 0 : LOST) | (last ? WON : 0);
 				return new J { ["challenge_lost"] = !won, ["challenge_won"] = last, ["next_match"] = next };
 			});
-			// XP: a tenth of the base score of the matches fought, capped at the top level's XP. A belt when the
+			// XP: a tenth of the base score of the matches fought, capped at the top level's XP; each level it reaches
+			// raises the gym power by the score table's increment (the client's GymPower.UpdatePower). A belt when the
 			// boxer's wins reach the next one's victories for its weight. The prize when won. The challenge then
 			// comes back with new opponents (but a rematch), locked for its recovery time.
 			app.Post("/challenges/arena/completed", r =>
 			{
 				Player p = r.P;
-				J set = Set(r), c = Running(r), boxer = Boxer(r), career = (J)boxer["career"], d = Data(c);
+				J set = Set(r), c = Running(r), boxer = r.Boxer(1), career = (J)boxer["career"], d = Data(c);
 				string weight = (string)boxer["weight"];
 				List<JsonElement> results = ((List<object>)c["results"]).Cast<JsonElement>().ToList();
-				int[] levels = Store.Table("BoxerLevels").Select(t => Store.Int(t, weight)).ToArray();
+				int[] levels = Levels(weight);
 				int xp = Convert.ToInt32(boxer["level.xp"]), earned = Math.Min(results.Sum(m => m.GetProperty("matchScoreBase").GetInt32()) / 10, levels[^1] - xp);
 				boxer["level.xp"] = xp + earned;
+				// The client's level: the levels whose XP it reaches, the top one's XP giving the level before.
+				Func<int, int> level = x => Math.Min(levels.Count(l => l <= x), levels.Length - 1);
+				for (int l = level(xp) + 1; l <= level(xp + earned); l++)
+					p.GymPower += Store.GymPower(weight, l);
 				List<object> belts = ((IEnumerable<object>)career.GetValueOrDefault("belts") ?? new object[0]).ToList();
 				Row belt = Store.Table("ChallengeBelts").ElementAtOrDefault(belts.Count);
 				List<string> earnedBelts = new List<string>();
@@ -135,7 +138,7 @@ namespace GameServer
 				return new J
 				{
 					["scores"] = new J { ["GLOBAL"] = p.Scores["GLOBAL"], [weight] = p.Scores[weight] }, ["earn_belts"] = earnedBelts,
-					["earnedXp"] = earned, ["next_challenge"] = c, ["new_challenge_set"] = false,
+					["earnedXp"] = earned, ["next_challenge"] = c,
 				};
 			});
 			app.Post("/challenges/arena/change_match", r =>
@@ -144,7 +147,7 @@ namespace GameServer
 				int i = r.Int("match_id");
 				r.Pay();
 				((bool[])Status(c)["rematch"])[i] = false;
-				return new J { ["data"] = ((List<string>)c["fights"])[i] = Opponent(c, Boxer(r), i) };
+				return new J { ["data"] = ((List<string>)c["fights"])[i] = Opponent(c, r.Boxer(1), i) };
 			});
 			app.Post("/challenges/arena/quick_unlock", r =>
 			{
@@ -157,10 +160,7 @@ namespace GameServer
 			// A rewarded video moves the lock's start and end earlier by reduce_time seconds.
 			app.Post("/challenges/arena/quick_reduce", r =>
 			{
-				J c = Challenge(r);
-				foreach (string k in new[] { "unlock_date", "unlock_start" })
-					if (c.ContainsKey(k))
-						c[k] = Store.Time(Store.Date(c[k]).AddSeconds(-r.Int("reduce_time")));
+				r.Reduce(Challenge(r), "unlock_date", "unlock_start");
 				return null;
 			});
 		}
@@ -168,16 +168,22 @@ namespace GameServer
 		/// <summary>The boxer's entry of the running list, made on its first use.</summary>
 		static J Set(Req r)
 		{
-			string id = (string)Boxer(r)["id"];
+			string id = (string)r.Boxer(1)["id"];
 			J set = r.P.Challenges.FirstOrDefault(s => (string)s["boxer_id"] == id);
 			if (set == null)
-				r.P.Challenges.Add(set = new J { ["boxer_id"] = id, ["challenges"] = new List<J>(), ["current"] = "" });
+				r.P.Challenges.Add(set = Empty(id));
 			return set;
 		}
 
-		static J Boxer(Req r)
+		static J Empty(object boxerId)
 		{
-			return r.P.Boxer(r["character_id"]) ?? throw new Fail(1);
+			return new J { ["boxer_id"] = boxerId, ["challenges"] = new List<J>(), ["current"] = "" };
+		}
+
+		/// <summary>The XP of each level for the weight (BoxerLevels: level 1 at the first).</summary>
+		static int[] Levels(string weight)
+		{
+			return Store.Table("BoxerLevels").Select(t => Store.Int(t, weight)).ToArray();
 		}
 
 		static List<J> List(J set) { return (List<J>)set["challenges"]; }
@@ -207,7 +213,7 @@ namespace GameServer
 			c.Remove("unlock_start");
 			J status = Status(c);
 			status["next_match"] = 0;
-			status["challenge_seed"] = (long)rng.Next();
+			status["challenge_seed"] = (long)Random.Shared.Next();
 			set["current"] = Data(c)["challenge_id"];
 		}
 
@@ -274,11 +280,11 @@ namespace GameServer
 			bool tutorial = (string)d["category"] == TUTORIAL;
 			string weight = (string)boxer["weight"];
 			List<Row> pool = Store.Table("CharacterShop").Where(t => t["weight"] == weight && (t["flag"] == TUTORIAL) == tutorial).ToList();
-			Row t = pool[tutorial ? i % pool.Count : rng.Next(pool.Count)];
-			int[] levels = Store.Table("BoxerLevels").Select(l => Store.Int(l, weight)).ToArray();
+			Row t = pool[tutorial ? i % pool.Count : Random.Shared.Next(pool.Count)];
+			int[] levels = Levels(weight);
 			int level = Math.Clamp((int)d["limit_level"] + (int)d["stars"] - 2 + i, 1, 10), from = Math.Max(1, levels.Count(x => x <= Store.Int(t, "level")));
 			J o = Gym.Boxer(t, t["id"], "#" + (i + 1));
-			o["nation"] = Store.Table("Nations")[rng.Next(Store.Table("Nations").Count)]["id"];
+			o["nation"] = Store.Table("Nations")[Random.Shared.Next(Store.Table("Nations").Count)]["id"];
 			o["level.xp"] = levels[level - 1];
 			o["stats.xp"] = ((List<int>)o["stats.xp"]).Select(x => x * level / from).ToList();
 			return JsonSerializer.Serialize(o);

@@ -31,13 +31,10 @@ namespace GameServer
 					throw new Fail(2003);
 				r.Pay();
 				p.Market.Remove(offer);
-				J boxer = Boxer(t, r["name"], r["alias"]);
+				J boxer = p.Own(Boxer(t, r["name"], r["alias"]));
 				boxer["nation"] = r["nation"];
 				boxer["genCode"] = r["custom"];
-				boxer["user"] = p.Id.ToString();
-				boxer["user_name"] = p.Name;
-				p.Boxers.Add(boxer);
-				return new J { ["character"] = boxer["id"], ["stocks"] = new J() };
+				return new J { ["character"] = boxer["id"] };
 			});
 			app.Post("/me/gym/slots", r =>
 			{
@@ -50,7 +47,7 @@ namespace GameServer
 			// The look (customisation code, which carries the visual items) of one boxer.
 			app.Post("/me/gym/visual", r =>
 			{
-				Boxer(r)["genCode"] = r["code"];
+				r.Boxer()["genCode"] = r["code"];
 				return null;
 			});
 			app.Post("/me/upgrade_item", r =>
@@ -63,7 +60,7 @@ namespace GameServer
 			});
 			app.Post("/me/character/heal/now", r =>
 			{
-				J boxer = Boxer(r);
+				J boxer = r.Boxer();
 				if (!boxer.ContainsKey("injury"))
 					throw new Fail(500);
 				r.Pay();
@@ -73,9 +70,7 @@ namespace GameServer
 			// A rewarded video moves the injury's start and end earlier by reduce_time seconds.
 			app.Post("/me/character/heal/reduce", r =>
 			{
-				J injury = (J)Boxer(r).GetValueOrDefault("injury") ?? throw new Fail(500);
-				foreach (string k in new[] { "start", "end" })
-					injury[k] = Store.Time(Store.Date(injury[k]).AddSeconds(-r.Int("reduce_time")));
+				r.Reduce((J)r.Boxer().GetValueOrDefault("injury") ?? throw new Fail(500), "start", "end");
 				return null;
 			});
 			app.Get("/users/gym", r =>
@@ -96,26 +91,23 @@ namespace GameServer
 			return b;
 		}
 
+		/// <summary>The boxers' stats, as the client names them.</summary>
+		public static readonly string[] Stats = { "agility", "attack", "defense", "stamina", "strength" };
+
 		/// <summary>A boxer of a CharacterShop template as the client's Character.FromJSON reads it: the template's stats, no training xp, no career.</summary>
 		public static J Template(Row t, string id, string name, string alias)
 		{
-			string[] stats = { "agility", "attack", "defense", "stamina", "strength" };
 			return new J
 			{
 				["id"] = id, ["name"] = name, ["alias"] = alias, ["weight"] = t["weight"], ["nation"] = Store.Table("Nations")[0]["id"],
 				["genCode"] = t["code"], ["max_items_slot"] = 1, ["level.xp"] = Store.Int(t, "level"), ["training.xp"] = 0,
-				["stats.name"] = stats.ToList(), ["stats.xp"] = stats.Select(s => Store.Int(t, "stats." + s)).ToList(),
+				["stats.name"] = Stats.ToList(), ["stats.xp"] = Stats.Select(s => Store.Int(t, "stats." + s)).ToList(),
 				["career"] = new J
 				{
 					["totalWins"] = 0, ["totalLosses"] = 0, ["totalWinsKO"] = 0, ["totalLossesKO"] = 0, ["totalRounds"] = 0,
 					["totalCoins"] = 0, ["totalGems"] = 0, ["tournamentWins"] = 0, ["belts"] = new List<object>(),
 				},
 			};
-		}
-
-		static J Boxer(Req r)
-		{
-			return r.P.Boxer(r["character_id"]) ?? throw new Fail(500);
 		}
 	}
 }

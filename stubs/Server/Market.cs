@@ -57,7 +57,7 @@ namespace GameServer
 					.Select(s => new J
 					{
 						["id"] = s["id"], ["coins"] = s["coins"], ["gems"] = s["gems"], ["startDate"] = s["startDate"], ["endDate"] = s["endDate"],
-						["promoCode"] = s["promoCode"], ["sellerID"] = p.Id.ToString(), ["sold"] = false, ["hired"] = false,
+						["promoCode"] = s["promoCode"], ["sellerID"] = p.Id.ToString(),
 						["character"] = p.Boxer(s["character_id"]),
 					}))
 					.Where(s => (string)((J)s["character"])["weight"] == r["category"])
@@ -85,12 +85,9 @@ namespace GameServer
 					throw new Fail(2004);
 				r.Pay();
 				sale["sold"] = true;
-				J boxer = new J(seller.Boxer(sale["character_id"]));
+				J boxer = r.P.Own(new J(seller.Boxer(sale["character_id"])));
 				boxer["id"] = sale["id"] + "_" + r.P.Id;
 				boxer["on_sale"] = false;
-				boxer["user"] = r.P.Id.ToString();
-				boxer["user_name"] = r.P.Name;
-				r.P.Boxers.Add(boxer);
 				return boxer;
 			});
 			app.Get("/me/friends/gym", r =>

@@ -1,5 +1,4 @@
 // Stand-in for the game's server: start-up, in its own process or inside another (tests, the start program).
-using System.IO;
 using System.Net;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -13,11 +12,11 @@ namespace GameServer
 	{
 		/// <summary>
 		/// Starts listening on 127.0.0.1 at the port of url (0 = a free port; app.Urls tells which) and returns.
-		/// dataDir: the game's Data tables (default: Resources/Data beside the binaries).
+		/// The game's Data tables are read from Resources/Data beside the binaries.
 		/// </summary>
-		public static WebApplication Start(string url, string dataDir = null)
+		public static WebApplication Start(string url)
 		{
-			Store.Load(dataDir ?? Path.Combine(AppContext.BaseDirectory, "Resources", "Data"));
+			Store.Load();
 			WebApplicationBuilder b = WebApplication.CreateSlimBuilder();
 			b.Logging.ClearProviders();
 			b.WebHost.ConfigureKestrel(o => o.Listen(IPAddress.Loopback, new Uri(url).Port));
@@ -54,11 +53,11 @@ namespace GameServer
 
 	public static class Program
 	{
-		/// <summary>Url from the first argument, else GAME_SERVER_URL, else http://127.0.0.1:5080; tables from GAME_DATA_DIR.</summary>
+		/// <summary>Url from the first argument, else GAME_SERVER_URL, else http://127.0.0.1:5080.</summary>
 		public static void Main(string[] args)
 		{
 			string url = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://127.0.0.1:5080";
-			WebApplication app = ServerHost.Start(url, Environment.GetEnvironmentVariable("GAME_DATA_DIR"));
+			WebApplication app = ServerHost.Start(url);
 			Console.WriteLine("server: listening on " + string.Join(" ", app.Urls));
 			app.WaitForShutdown();
 		}

@@ -23,7 +23,6 @@ namespace GameServer
 				List<Row> days = Store.Table("DailyBonus"), friends = Store.Table("FriendsBonus");
 				int level = p.DailyDate == today.AddDays(-1) ? (p.DailyLevel + 1) % days.Count : 0;
 				p.Daily = p.DailyDate == today ? null : Reward("daily", days[level], level, "");
-				p.Install = Install(p);
 				p.FriendBonusAdded = Store.Players.Values.Count(o => o.FriendId == p.Id.ToString());
 				p.FriendRewards = friends.Select((row, i) => Reward("friend", row, i, ""))
 					.Where(w => (int)w["chainLevel"] > p.FriendBonusLevel && Store.Int(friends[(int)w["chainLevel"]], "num_friends") <= p.FriendBonusAdded).ToList();
@@ -31,7 +30,7 @@ namespace GameServer
 				{
 					["friendBonusLevel"] = p.FriendBonusLevel, ["friendBonusAdded"] = p.FriendBonusAdded,
 					["ads"] = new J { ["coins"] = p.AdsCoins, ["gems"] = p.AdsGems },
-					["daily"] = p.Daily, ["install"] = p.Install, ["friends"] = p.FriendRewards,
+					["daily"] = p.Daily, ["install"] = Install(p), ["friends"] = p.FriendRewards,
 				};
 			});
 			app.Post("/rewards/me/daily", r =>
@@ -49,7 +48,6 @@ namespace GameServer
 				// Due from the link with the friend on, also before /rewards/me was asked again.
 				Redeem(p, r["friend"] == p.FriendId ? Install(p) : null, "FriendsBonus");
 				p.InstallRedeemed = true;
-				p.Install = null;
 				return null;
 			});
 			// The ad coins and gems pending for the player; the POST credits them and clears them, answering what it credited.

@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the item shop, the coin packs and the app-store credits.
+// Stand-in for the game's server: the item shop and the coin packs.
 namespace GameServer
 {
 	static class Shop
@@ -12,7 +12,7 @@ namespace GameServer
 			app.Post("/shop/items/{kind}/{id}", r =>
 			{
 				string id = r["id"], kind = r["kind"];
-				Row item = Store.Table("Items").FirstOrDefault(row => row["weight_category"] + "_" + row["id"] == id);
+				Row item = Store.Table("Items").FirstOrDefault(row => Store.Key(row) == id);
 				J boxer = r.P.Boxer(r["character_id"]);
 				int stock = Store.Stocks.GetValueOrDefault(id, -1);
 				if (item == null || stock == 0 || boxer == null && kind != "visual")
@@ -26,7 +26,7 @@ namespace GameServer
 					J boosts = boxer.GetValueOrDefault("training_boosts") as J ?? new J();
 					J boost = boosts.GetValueOrDefault(r["training_id"]) as J ?? new J();
 					Row action = Store.Table("Actions").First(a => a["id"] == item["action1"]);
-					foreach (string stat in new[] { "agility", "attack", "defense", "stamina", "strength" })
+					foreach (string stat in Gym.Stats)
 						if (Store.Int(action, "stats." + stat) != 0)
 							boost[stat] = Math.Max(Convert.ToInt32(boost.GetValueOrDefault(stat) ?? 0), value);
 					boosts[r["training_id"]] = boost;
@@ -48,8 +48,6 @@ namespace GameServer
 				r.P.Coins += Store.Int(pack, "quantity");
 				return null;
 			});
-			// Gems bought with money need the app store's receipt, and no store answers here: nothing is credited.
-			app.Post("/me/credits/purchase/{sku}", r => throw new Fail(2003));
 		}
 	}
 }

@@ -15,19 +15,21 @@ namespace GameServer
 		/// <summary>Unlocked GameFeature bits: all but BETTING (bit 0) and MARKET (bit 1), as the client's own default.</summary>
 		public int Locks = 0xFFFFFF & ~3;
 		public float GymPower = 1;
+		/// <summary>The platform (X-Platform header) the player last came from.</summary>
+		public string Platform;
 		public ulong Hints, Fte;
 		public Counts Inventory = new Counts(), Scores = new Counts(), Stats = new Counts(), Trophies = new Counts(), Missions = new Counts();
 		public List<string> Offers = new List<string>();
 		/// <summary>Characters, sales, running challenges per boxer, training tasks, minigame status per boxer.</summary>
 		public List<J> Boxers = new List<J>(), Sales = new List<J>(), Challenges = new List<J>(), Trainings = new List<J>(), Minigames = new List<J>();
 		public List<J> Placements = new List<J>(), FriendRewards = new List<J>();
-		public J Betting, Bet, Tournament, Daily, Install;
+		public J Betting, Bet, Tournament, Daily;
 		public int FriendBonusLevel, FriendBonusAdded, AdsCoins, AdsGems;
 
 		/// <summary>The profile fields of the account answers.</summary>
 		public J Profile()
 		{
-			return new J { ["user_id"] = Id, ["nonce"] = Nonce, ["name"] = Name, ["fbUserId"] = FbUserId, ["friend_id"] = FriendId, ["segments"] = new List<string>() };
+			return new J { ["user_id"] = Id, ["nonce"] = Nonce, ["name"] = Name, ["fbUserId"] = FbUserId, ["friend_id"] = FriendId };
 		}
 
 		/// <summary>One of the player's boxers by id; null when he has none such.</summary>
@@ -40,6 +42,15 @@ namespace GameServer
 		public List<J> Gym()
 		{
 			return Boxers.Where(b => !(b.GetValueOrDefault("on_sale") is true)).ToList();
+		}
+
+		/// <summary>Makes the boxer the player's: its owner fields and a place in his gym.</summary>
+		public J Own(J b)
+		{
+			b["user"] = Id.ToString();
+			b["user_name"] = Name;
+			Boxers.Add(b);
+			return b;
 		}
 
 		/// <summary>Takes coins and gems from the balance; error 90 when it is short.</summary>
@@ -67,31 +78,39 @@ namespace GameServer
 		public static readonly Dictionary<ulong, Player> Players = new Dictionary<ulong, Player>();
 		static readonly Dictionary<string, Player> sessions = new Dictionary<string, Player>();
 		static ulong lastId;
-		public static string DataDir;
+		static readonly string dataDir = Path.Combine(AppContext.BaseDirectory, "Resources", "Data");
+		static readonly Dictionary<string, List<Row>> tables = new Dictionary<string, List<Row>>();
+		static string[] config;
+		static List<Row> gymPower;
 		/// <summary>Gym slots a player has for free (BoxerSlots rows that cost nothing).</summary>
 		public static int FreeSlots;
 		/// <summary>Stock left of the limited items (Items limited_stock), by final item id.</summary>
 		public static Counts Stocks;
 
 		/// <summary>Reads the tables once per process; later servers in the same process share the store.</summary>
-		public static void Load(string dataDir)
+		public static void Load()
 		{
 			lock (Sync)
 			{
-				if (DataDir != null)
+				if (Stocks != null)
 					return;
-				DataDir = dataDir;
 				FreeSlots = Table("BoxerSlots").Count(r => Int(r, "coins") == 0 && Int(r, "gems") == 0);
-				Stocks = Table("Items").Where(r => Int(r, "limited_stock") > 0).ToDictionary(r => r["weight_category"] + "_" + r["id"], r => Int(r, "limited_stock"));
+				Stocks = Table("Items").Where(r => Int(r, "limited_stock") > 0).ToDictionary(Key, r => Int(r, "limited_stock"));
 			}
 		}
 
-		/// <summary>Rows of Data/name.txt by column name (the label row under the header is skipped).</summary>
-		public static List<Row> Table(string name)
+		/// <summary>Rows of Data/name.txt by column name, read once (the label row under the header is skipped unless labels is false).</summary>
+		public static List<Row> Table(string name, bool labels = true)
 		{
-			string[] lines = File.ReadAllLines(Path.Combine(DataDir, name + ".txt")).Where(l => l.Trim().Length > 0).ToArray();
+			List<Row> t;
+			return tables.TryGetValue(name, out t) ? t : tables[name] = Rows(File.ReadLines(Path.Combine(dataDir, name + ".txt")), labels);
+		}
+
+		static List<Row> Rows(IEnumerable<string> file, bool labels)
+		{
+			string[] lines = file.Where(l => l.Trim().Length > 0).ToArray();
 			string[] head = lines[0].Split(',');
-			return lines.Skip(2).Select(l =>
+			return lines.Skip(labels ? 2 : 1).Select(l =>
 			{
 				string[] f = l.Split(',');
 				Row row = new Row();
@@ -99,6 +118,12 @@ namespace GameServer
 					row.TryAdd(head[i].Trim(), f[i].Trim());
 				return row;
 			}).ToList();
+		}
+
+		/// <summary>The id by which the client names an Items/Training/Minigames row: weight_id.</summary>
+		public static string Key(Row row)
+		{
+			return row["weight_category"] + "_" + row["id"];
 		}
 
 		public static int Int(Row row, string col)
@@ -110,13 +135,24 @@ namespace GameServer
 		/// <summary>A number of the game's configuration (GameConfiguration rows KEY,VALUE).</summary>
 		public static int Config(string key)
 		{
-			return int.Parse(File.ReadLines(Path.Combine(DataDir, "GameConfiguration.txt")).First(l => l.StartsWith(key + ",")).Split(',')[1]);
+			config ??= File.ReadAllLines(Path.Combine(dataDir, "GameConfiguration.txt"));
+			return int.Parse(config.First(l => l.StartsWith(key + ",")).Split(',')[1]);
+		}
+
+		/// <summary>
+		/// What a boxer of the weight reaching level adds to the gym power: ScoreSystem's GYMPOWER row of that
+		/// level (the last one past the end), as the client's GymPowerTable.
+		/// </summary>
+		public static float GymPower(string weight, int level)
+		{
+			gymPower ??= Rows(File.ReadLines(Path.Combine(dataDir, "ScoreSystem.txt")).SkipWhile(l => l.Trim() != "GYMPOWER").Skip(1), false);
+			return float.Parse(gymPower[Math.Clamp(level, 0, gymPower.Count - 1)][weight], CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>The lines "first;second;alias" of names.txt beside the Data tables.</summary>
 		public static string[] Names()
 		{
-			return File.ReadAllLines(Path.Combine(DataDir, "..", "names.txt")).Where(l => l.Contains(';')).ToArray();
+			return File.ReadAllLines(Path.Combine(dataDir, "..", "names.txt")).Where(l => l.Contains(';')).ToArray();
 		}
 
 		/// <summary>A date as the client writes and reads them (UTC).</summary>

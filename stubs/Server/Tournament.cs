@@ -1,7 +1,6 @@
 // Stand-in for the game's server: tournaments (a group of players of one tier ranked by the GLOBAL
 // score they gain until the end; the final group pays, promotes or drops).
 using System.Globalization;
-using System.IO;
 
 namespace GameServer
 {
@@ -25,7 +24,6 @@ namespace GameServer
 		{
 			("TNM_GROUP_PROMOTED", 1, 3, true, false, 1000, 10), ("TNM_GROUP_SAME", 4, 7, false, false, 300, 0), ("TNM_GROUP_DROPPED", 8, 10, false, true, 0, 0),
 		};
-		static readonly Random random = new Random();
 
 		public static void Map(WebApplication app)
 		{
@@ -52,7 +50,7 @@ namespace GameServer
 		/// <summary>The tiers in order (TournamentTiers has no label row).</summary>
 		static List<string> Tiers()
 		{
-			return File.ReadLines(Path.Combine(Store.DataDir, "TournamentTiers.txt")).Skip(1).Where(l => l.Trim().Length > 0).Select(l => l.Split(',')[0].Trim()).ToList();
+			return Store.Table("TournamentTiers", false).Select(t => t["ID"]).ToList();
 		}
 
 		/// <summary>The players with a score in tab, best first.</summary>
@@ -76,13 +74,13 @@ namespace GameServer
 			List<Row> boxers = Store.Table("CharacterShop").Where(b => b["flag"] == "").ToList();
 			while (p.Rivals.Count < Size - 1)
 			{
-				string[] n = names[random.Next(names.Length)].Split(';');
+				string[] n = names[Random.Shared.Next(names.Length)].Split(';');
 				Player bot = Store.Create();
 				bot.Bot = true;
 				bot.Tier = p.Tier;
 				bot.Name = n[0] + " " + n[2].Trim();
-				bot.Scores["GLOBAL"] = random.Next(50, 500) * 10 * (tiers.IndexOf(p.Tier) + 1);
-				bot.Boxers.Add(Boxer(bot, boxers[random.Next(boxers.Count)], n[0], n[2].Trim()));
+				bot.Scores["GLOBAL"] = Random.Shared.Next(50, 500) * 10 * (tiers.IndexOf(p.Tier) + 1);
+				Boxer(bot, boxers[Random.Shared.Next(boxers.Count)], n[0], n[2].Trim());
 				p.Rivals.Add((bot, 0));
 			}
 			p.Rivals.Add((p, p.Scores.GetValueOrDefault("GLOBAL")));
@@ -104,13 +102,9 @@ namespace GameServer
 		}
 
 		/// <summary>A computer-made player's boxer, from a catalogue template.</summary>
-		static J Boxer(Player bot, Row t, string name, string alias)
+		static void Boxer(Player bot, Row t, string name, string alias)
 		{
-			J b = Gym.Template(t, "B" + bot.Id, name, alias);
-			b["user"] = bot.Id.ToString();
-			b["user_name"] = bot.Name;
-			b["created"] = Store.Time(DateTime.UtcNow);
-			return b;
+			bot.Own(Gym.Template(t, "B" + bot.Id, name, alias))["created"] = Store.Time(DateTime.UtcNow);
 		}
 
 		/// <summary>The player's tournament with its standings; at the end it is completed (bits 2) and the standings stay.</summary>
@@ -148,12 +142,13 @@ namespace GameServer
 			J t = Refresh(p);
 			if (t == null || (int)t["bits"] != 2)
 				throw new Fail(500);
-			J g = ((List<J>)t["groups"])[FinalGroup(p)];
+			int group = FinalGroup(p);
+			J g = ((List<J>)t["groups"])[group];
 			List<string> tiers = Tiers();
 			int coins = (int)g["AwardedCoins"], gems = (int)g["AwardedBucks"], tier = tiers.IndexOf(p.Tier);
 			p.Coins += coins;
 			p.Gems += gems;
-			if (FinalGroup(p) == 0)
+			if (group == 0)
 				p.Count(p.Tier, 1, p.Trophies);
 			p.TierCondition = (bool)g["PromoteNext"] ? 0 : (bool)g["DegradePrev"] ? 1 : 2;
 			p.Tier = tiers[tier + (p.TierCondition == 0 ? 1 : p.TierCondition == 1 ? -1 : 0)];

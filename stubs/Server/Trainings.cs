@@ -15,8 +15,8 @@ namespace GameServer
 			app.Post("/trainings/{trainingId}/{characterId}/start", r =>
 			{
 				string id = r["trainingId"];
-				J boxer = r.P.Boxer(r["characterId"]) ?? throw new Fail(500);
-				Row row = Store.Table("Training").First(t => t["weight_category"] + "_" + t["id"] == id);
+				J boxer = r.Boxer(500, "characterId");
+				Row row = Store.Table("Training").First(t => Store.Key(t) == id);
 				Row mult = Multipliers(boxer);
 				r.Pay(boxer, Math.Min(Store.Int(row, "costs.energy") * Store.Int(mult, boxer["weight"] + ".energy") / 100, Store.Config("CAP_COST_ENERGY_CHALLENGE")));
 				List<string> stats = row.Keys.Where(k => k.StartsWith("gains.") && row[k] != "").Select(k => k.Substring(6)).ToList();
@@ -46,17 +46,17 @@ namespace GameServer
 				J task = Task(r);
 				if (Store.Date(task["endDate"]) > DateTime.UtcNow)
 					throw new Fail(500);
-				J boxer = r.P.Boxer(r["characterId"]) ?? throw new Fail(500);
+				J boxer = r.Boxer(500, "characterId");
 				List<string> stats = (List<string>)task["stats"];
 				for (int i = 0; i < stats.Count; i++)
-					EarnXp(boxer, stats[i], ((List<int>)task["gains"])[i] * (100 + ((List<int>)task["boosts"])[i]) / 100);
+					EarnXp(boxer, stats[i], Boosted(((List<int>)task["gains"])[i], ((List<int>)task["boosts"])[i]));
 				r.P.Trainings.Remove(task);
 				return null;
 			});
 
 			app.Post("/minigames/{trainingId}/start", r =>
 			{
-				J boxer = r.P.Boxer(r["character"]) ?? throw new Fail(500);
+				J boxer = r.Boxer(500, "character");
 				J mini = Mini(r);
 				if (Store.Date(mini["nextAvailableDate"]) > DateTime.UtcNow)
 					throw new Fail(500);
@@ -67,11 +67,11 @@ namespace GameServer
 			// stats: "stat,xp,stat,xp..." earned by the play, before the boxer's boost for the minigame (used up here).
 			app.Post("/minigames/{trainingId}/completed", r =>
 			{
-				J boxer = r.P.Boxer(r["character"]) ?? throw new Fail(500);
+				J boxer = r.Boxer(500, "character");
 				J boost = TakeBoost(boxer, r["trainingId"]);
 				string[] f = r["stats"].Split(',', StringSplitOptions.RemoveEmptyEntries);
 				for (int i = 0; i + 1 < f.Length; i += 2)
-					EarnXp(boxer, f[i], int.Parse(f[i + 1]) * (100 + Convert.ToInt32(boost.GetValueOrDefault(f[i], 0))) / 100);
+					EarnXp(boxer, f[i], Boosted(int.Parse(f[i + 1]), Convert.ToInt32(boost.GetValueOrDefault(f[i], 0))));
 				Played(r);
 				return null;
 			});
@@ -91,8 +91,7 @@ namespace GameServer
 			// A rewarded video shortens the wait by reduce_time seconds.
 			app.Post("/minigames/{trainingId}/reduce", r =>
 			{
-				J mini = Mini(r);
-				mini["nextAvailableDate"] = Store.Time(Store.Date(mini["nextAvailableDate"]).AddSeconds(-r.Int("reduce_time")));
+				r.Reduce(Mini(r), "nextAvailableDate");
 				return null;
 			});
 		}
@@ -119,6 +118,12 @@ namespace GameServer
 			J b = boosts?.GetValueOrDefault(trainingId) as J ?? new J();
 			boosts?.Remove(trainingId);
 			return b;
+		}
+
+		/// <summary>A gain raised by a boost's percent (the client's TrainingActivity.GetGainValue).</summary>
+		static int Boosted(int xp, int boost)
+		{
+			return xp * (100 + boost) / 100;
 		}
 
 		/// <summary>
@@ -153,7 +158,7 @@ namespace GameServer
 		static void Played(Req r)
 		{
 			J mini = Mini(r);
-			Row row = Store.Table("Minigames").First(t => t["weight_category"] + "_" + t["id"] == r["trainingId"]);
+			Row row = Store.Table("Minigames").First(t => Store.Key(t) == r["trainingId"]);
 			DateTime now = DateTime.UtcNow;
 			int counter = (int)mini["counter"], limit = Store.Int(row, "limit_counter");
 			if (counter >= limit && Store.Date(mini["nextAvailableDate"]) <= now)
