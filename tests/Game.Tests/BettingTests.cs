@@ -233,8 +233,8 @@ public class BettingTests : GameTest
 	{
 		foreach (J m in ServerMatches)
 			m["played"] = true;
-		server.Betting["completed"] = completed.ToString("yyyy/M/d HH:mm:ss");
-		server.Betting["unlock_date"] = completed.AddHours(4).ToString("yyyy/M/d HH:mm:ss");
+		server.Betting["completed"] = Store.Time(completed);
+		server.Betting["unlock_date"] = Store.Time(completed.AddHours(4));
 		Assert.True(TestGame.Boot(dataPath));
 	}
 

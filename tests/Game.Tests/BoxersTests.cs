@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using GameServer;
 using UnityEngine;
@@ -193,7 +192,7 @@ public class BoxersTests : GameTest
 		Hire(OpenMarket(), b => b.tutorial);
 		Assert.True(TestGame.RunUntil(() => CharacterManager.Instance.Characters.Count == 1));
 		// A lost fight leaves a minor injury of ten hours, ten minutes of it gone; the next run syncs it.
-		Func<double, string> time = m => DateTime.UtcNow.AddMinutes(m).ToString("yyyy/M/d HH:mm:ss", CultureInfo.InvariantCulture);
+		Func<double, string> time = m => Store.Time(DateTime.UtcNow.AddMinutes(m));
 		J injury = new J { ["severity"] = "minor", ["start"] = time(-10), ["end"] = time(590) };
 		DateTime ends = Store.Date(injury["end"]);
 		p.Boxers[0]["injury"] = injury;

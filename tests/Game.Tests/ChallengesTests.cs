@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using GameServer;
@@ -84,25 +83,20 @@ public class ChallengesTests : GameTest
 		Assert.True(TestGame.RunUntil(() => completed == 1));
 	}
 
-	static GameObject Screen(string path)
-	{
-		return UIManager.Instance.transform.Find(path).gameObject;
-	}
-
 	/// <summary>
 	/// The way in to the career from the main page: the tournament list, its current tier's select, then
 	/// (with no challenge running) the standings' play button. TournamentChallengesController picks the screen.
 	/// </summary>
 	static void OpenCareer()
 	{
-		GameObject list = Screen("main/TournamentsList");
-		TestGame.Click(Screen("MenuBar/tab_fight"), 1);
-		TestGame.Click(Screen("main/MainPage/ibtn_career"));
+		GameObject list = UIManager.Find("main/TournamentsList");
+		TestGame.Click(UIManager.Find("MenuBar/tab_fight"), 1);
+		TestGame.Click(UIManager.Find("main/MainPage/ibtn_career"));
 		Assert.True(TestGame.RunUntil(() => list.GetComponent<TournamentSelection>().grid.gameObject.activeSelf));
 		Headless.RunFrames(2);
 		list.SendMessage("OnTournamentSelected");
 		if (UIManager.Instance.CurrentPanel == "TournamentView")
-			TestGame.Tap(Screen("main/TournamentView").GetComponent<TournamentView>().playMatch.gameObject);
+			TestGame.Tap(UIManager.Find("main/TournamentView").GetComponent<TournamentView>().playMatch.gameObject);
 	}
 
 	/// <summary>
@@ -112,8 +106,8 @@ public class ChallengesTests : GameTest
 	static BoxingSimulation Fight(Challenge ch)
 	{
 		Headless.RunFrames(2);
-		TestGame.Tap(Screen("main/ChallengeMatchList").GetComponentsInChildren<ChallengeMatchListItem>().First(m => m.btnFight.activeSelf).btnFight);
-		GameObject tutor = Screen("main/TutorPopup");
+		TestGame.Tap(UIManager.Find("main/ChallengeMatchList").GetComponentsInChildren<ChallengeMatchListItem>().First(m => m.btnFight.activeSelf).btnFight);
+		GameObject tutor = UIManager.Find("main/TutorPopup");
 		BoxingSimulation sim = null;
 		Assert.True(TestGame.RunUntil(() => {
 			if (tutor != null && tutor.activeSelf)
@@ -138,7 +132,7 @@ public class ChallengesTests : GameTest
 		Assert.Equal("ChallengeLoading", UIManager.Instance.CurrentPanel);
 		Assert.True(TestGame.RunUntil(() => UIManager.Instance.CurrentPanel == "ChallengeList"));
 		ChallengeListItem[] rows = null;
-		Assert.True(TestGame.RunUntil(() => (rows = Screen("main/ChallengeList").GetComponentsInChildren<ChallengeListItem>()).Length == 3 && rows.All(r => r.Descriptor != null)));
+		Assert.True(TestGame.RunUntil(() => (rows = UIManager.Find("main/ChallengeList").GetComponentsInChildren<ChallengeListItem>()).Length == 3 && rows.All(r => r.Descriptor != null)));
 		ChallengeListItem row = rows.First(r => r.Descriptor.NumMatches == 2);
 		Challenge ch = row.Descriptor;
 		TestGame.Tap(row.btnPlay);
@@ -162,7 +156,7 @@ public class ChallengesTests : GameTest
 			Assert.True(ch.NeedShowResults);
 			OpenCareer();
 			Assert.Equal("ChallengeMatchResults", UIManager.Instance.CurrentPanel);
-			TestGame.Tap(Screen("main/ChallengeMatchResults").GetComponent<ChallengeMatchResultsController>().btnProceed);
+			TestGame.Tap(UIManager.Find("main/ChallengeMatchResults").GetComponent<ChallengeMatchResultsController>().btnProceed);
 			Assert.True(TestGame.RunUntil(() => UIManager.Instance.CurrentPanel == (ch.WasLastMatch() ? "ChallengeResults" : "ChallengeMatchList")));
 		}
 		bool won = ch.is_won;
@@ -173,7 +167,7 @@ public class ChallengesTests : GameTest
 		Assert.Equal(ch.NumResults, PlayerData.Instance.Stats[PlayerStats.Field.totalMatchArena]);
 
 		Headless.RunFrames(2);
-		TestGame.Tap(Screen("main/ChallengeResults").GetComponent<ChallengeResultsController>().btnRedeem);
+		TestGame.Tap(UIManager.Find("main/ChallengeResults").GetComponent<ChallengeResultsController>().btnRedeem);
 		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetRunningChallenge(boxer) == null));
 		Assert.Equal(coins - ch.Cost.coins + (won ? prize : 0), PlayerData.Instance.Credits.Coins);
 		Assert.Equal(player.Coins, PlayerData.Instance.Credits.Coins);
@@ -186,7 +180,7 @@ public class ChallengesTests : GameTest
 		Assert.True(TestGame.RunUntil(() => UIManager.Instance.CurrentPanel != "ChallengeResults"));
 		if (UIManager.Instance.CurrentPanel == "BoxerLevelUp") {
 			Headless.RunFrames(2);
-			TestGame.Tap(Screen("main/BoxerLevelUp").GetComponent<BoxerLevelUp>().ibtnRedeem.gameObject);
+			TestGame.Tap(UIManager.Find("main/BoxerLevelUp").GetComponent<BoxerLevelUp>().ibtnRedeem.gameObject);
 		}
 		Assert.Equal("Boxers", UIManager.Instance.CurrentPanel);
 		Assert.Equal(0, Headless.ExceptionCount);
@@ -325,14 +319,14 @@ public class ChallengesTests : GameTest
 	{
 		Character boxer = Boot(600);
 		Start(boxer, 2);
-		UIManager.ShowView(Screen("main/ChallengeMatchList"), UIManager.OpenMode.Panel);
+		UIManager.ShowView(UIManager.Find("main/ChallengeMatchList"), UIManager.OpenMode.Panel);
 		ChallengeMatchListItem match = null;
-		Assert.True(TestGame.RunUntil(() => (match = Screen("main/ChallengeMatchList").GetComponentsInChildren<ChallengeMatchListItem>().FirstOrDefault(m => m.btnFight.activeSelf)) != null));
+		Assert.True(TestGame.RunUntil(() => (match = UIManager.Find("main/ChallengeMatchList").GetComponentsInChildren<ChallengeMatchListItem>().FirstOrDefault(m => m.btnFight.activeSelf)) != null));
 		TestGame.Click(match.playerItems.transform.Find("buttons").gameObject, 2);
-		ShopCategoryItem category = Screen("main/ShopCategories").GetComponentsInChildren<ShopCategoryItem>().First(c => c.category.id == "ICC_KO");
+		ShopCategoryItem category = UIManager.Find("main/ShopCategories").GetComponentsInChildren<ShopCategoryItem>().First(c => c.category.id == "ICC_KO");
 		TestGame.Tap(category.btnSelect);
 		ShopBaseItem item = null;
-		Assert.True(TestGame.RunUntil(() => (item = Screen("main/ShopProducts").GetComponentsInChildren<ShopBaseItem>().FirstOrDefault(i => i.product.ID == "LIGHT_C_KORESTORE")) != null));
+		Assert.True(TestGame.RunUntil(() => (item = UIManager.Find("main/ShopProducts").GetComponentsInChildren<ShopBaseItem>().FirstOrDefault(i => i.product.ID == "LIGHT_C_KORESTORE")) != null));
 		Headless.Step();
 		int coins = player.Coins, price = item.product.price.coins;
 		TestGame.Tap(item.btnBuy);
@@ -371,7 +365,7 @@ public class ChallengesTests : GameTest
 		Assert.True(ch.IsRematch(0));
 
 		OpenCareer();
-		GameObject list = Screen("main/ChallengeMatchList"), tutor = Screen("main/TutorPopup");
+		GameObject list = UIManager.Find("main/ChallengeMatchList"), tutor = UIManager.Find("main/TutorPopup");
 		GameObject change = null;
 		Assert.True(TestGame.RunUntil(() => {
 			if (tutor.activeSelf)
@@ -381,8 +375,8 @@ public class ChallengesTests : GameTest
 		Character old = ch.NextOpponent;
 		int gems = player.Gems;
 		TestGame.Click(change, 1);
-		Assert.True(Screen("dialogs/QuickActionDialog").activeSelf);
-		TestGame.Tap(Screen("dialogs/QuickActionDialog").GetComponent<CompleteActivityDialog>().btnAction);
+		Assert.True(UIManager.Find("dialogs/QuickActionDialog").activeSelf);
+		TestGame.Tap(UIManager.Find("dialogs/QuickActionDialog").GetComponent<CompleteActivityDialog>().btnAction);
 		Assert.True(TestGame.RunUntil(() => ch.NextOpponent != old));
 		Assert.True(ch.QuickChangeCost.gems > 0);
 		Assert.Equal(gems - ch.QuickChangeCost.gems, player.Gems);
@@ -403,8 +397,8 @@ public class ChallengesTests : GameTest
 		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetChallengesArray(boxer)?.Count > 0));
 		lock (Store.Sync) {
 			J c = ((List<J>)player.Challenges[0]["challenges"])[0];
-			c["unlock_start"] = DateTime.UtcNow.AddHours(-1).ToString("yyyy/M/d HH:mm:ss", CultureInfo.InvariantCulture);
-			c["unlock_date"] = DateTime.UtcNow.AddHours(1).ToString("yyyy/M/d HH:mm:ss", CultureInfo.InvariantCulture);
+			c["unlock_start"] = Store.Time(DateTime.UtcNow.AddHours(-1));
+			c["unlock_date"] = Store.Time(DateTime.UtcNow.AddHours(1));
 		}
 		ChallengeManager.Instance.ResetState();
 		ChallengeManager.Instance.Syncronize().Send();

@@ -140,7 +140,7 @@ public class MarketTests : GameTest
 		int errors = Debug.ErrorCount;
 		Player p = Boot(dataPath, 2);
 		Sell(GameDatabase.Instance.Promotions.Count - 1);
-		p.Sales[0]["endDate"] = DateTime.UtcNow.AddMinutes(-1).ToString("yyyy/M/d HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+		p.Sales[0]["endDate"] = Store.Time(DateTime.UtcNow.AddMinutes(-1));
 		CharacterOnSale sale = Characters.Sales.GetAtIndex(0);
 		sale.timer.ExpireNow(ChallengeClient.Now);
 		Assert.True(TestGame.RunUntil(() => !sale.IsActive));

@@ -24,11 +24,6 @@ public class TournamentTests : GameTest
 
 	static UserTournament T { get { return TournamentManager.Instance.activeTournament; } }
 
-	static GameObject Screen(string path)
-	{
-		return UIManager.Instance.transform.Find(path).gameObject;
-	}
-
 	static void Run(Action<Action> command)
 	{
 		bool done = false;
@@ -44,7 +39,7 @@ public class TournamentTests : GameTest
 	public void TheTournamentListJoinsTheFirstTier()
 	{
 		Hire();
-		GameObject screen = Screen("main/TournamentsList");
+		GameObject screen = UIManager.Find("main/TournamentsList");
 		UIManager.ShowView(screen, UIManager.OpenMode.Panel);
 		Transform grid = screen.GetComponent<TournamentSelection>().grid.transform;
 		TournamentItem first = grid.GetChild(0).GetComponent<TournamentItem>(), second = grid.GetChild(1).GetComponent<TournamentItem>();
@@ -73,7 +68,7 @@ public class TournamentTests : GameTest
 		Player rival = Store.Players[T.mParticipants.Last(p => !p.isPlayer).userId];
 		rival.Scores["GLOBAL"] = rival.Scores.GetValueOrDefault("GLOBAL") + 100000;
 		Win(500);
-		GameObject screen = Screen("main/TournamentView");
+		GameObject screen = UIManager.Find("main/TournamentView");
 		UIManager.ShowView(screen, UIManager.OpenMode.Panel);
 		TestGame.RunUntil(() => screen.GetComponentsInChildren<PartecipantRow>().Any(r => r.userName.text != ""));
 		PartecipantRow[] rows = screen.GetComponentsInChildren<PartecipantRow>();
@@ -105,7 +100,7 @@ public class TournamentTests : GameTest
 		Run(TournamentManager.Instance.Status);
 		Assert.True(TournamentManager.Instance.IsTournamentOver());
 
-		GameObject dlg = Screen("dialogs/TournamentCompleteDlg");
+		GameObject dlg = UIManager.Find("dialogs/TournamentCompleteDlg");
 		TournamentCompleteDlg result = dlg.GetComponent<TournamentCompleteDlg>();
 		GameEventsTrigger.CheckForEvents();
 		Assert.True(TestGame.RunUntil(() => dlg.activeSelf && result.positionText.text != ""));
@@ -160,7 +155,7 @@ public class TournamentTests : GameTest
 		Win(1);
 		Player rival = Store.Players[T.mParticipants.First(p => !p.isPlayer).userId];
 		rival.Scores["LIGHT"] = 1000000;
-		GameObject screen = Screen("main/Ranking");
+		GameObject screen = UIManager.Find("main/Ranking");
 		Ranking ranking = screen.GetComponent<Ranking>();
 		ranking.numRankings = 3;
 		UIManager.ShowView(screen, UIManager.OpenMode.Panel);

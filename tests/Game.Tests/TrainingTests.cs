@@ -33,16 +33,11 @@ public class TrainingTests : GameTest
 	{
 		stored.Trainings.Add(new J
 		{
-			["subActivity"] = training, ["cid"] = boxer.id, ["startDate"] = Time(end.AddSeconds(-300)), ["endDate"] = Time(end),
+			["subActivity"] = training, ["cid"] = boxer.id, ["startDate"] = Store.Time(end.AddSeconds(-300)), ["endDate"] = Store.Time(end),
 			["stats"] = new List<string> { "agility", "stamina" }, ["gains"] = new List<int> { 36, 36 }, ["boosts"] = new List<int> { 0, 0 },
 		});
 		Assert.True(TestGame.Send(TrainingManager.Instance.Syncronize()));
 		Headless.Step();
-	}
-
-	static string Time(DateTime t)
-	{
-		return t.ToString(DateTimeUtils.TimeFormat, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	/// <summary>The roster's training button: the category list of the current boxer.</summary>
@@ -85,7 +80,7 @@ public class TrainingTests : GameTest
 		Assert.Equal(boxer.energy.value, ServerBoxer["energy"]);
 		TrainingTask running = TrainingManager.Instance.GetRunningTask(boxer, TrainingManager.Instance.FindActivity("CAT_TR_GYM"));
 		Assert.Equal(new List<int>(running.gains.Values), task["gains"]);
-		Assert.Equal(Time(running.EndTime), task["endDate"]);
+		Assert.Equal(Store.Time(running.EndTime), task["endDate"]);
 		Assert.Equal("BoxerTraining", UIManager.Instance.CurrentPanel);
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
@@ -127,7 +122,7 @@ public class TrainingTests : GameTest
 		// Under half the time left: half the quick price of 2 gems.
 		Assert.Equal(gems - 1, stored.Gems);
 		Assert.Equal(stored.Gems, PlayerData.Instance.Credits.Gems);
-		Assert.True(DateTime.ParseExact((string)stored.Trainings.Single()["endDate"], DateTimeUtils.TimeFormat, null) <= DateTime.UtcNow);
+		Assert.True(Store.Date(stored.Trainings.Single()["endDate"]) <= DateTime.UtcNow);
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 
@@ -216,7 +211,7 @@ public class TrainingTests : GameTest
 		TrainingActivity info = game.Config.gameInfo;
 		Assert.Equal(energy - info.GetEnergyCost(boxer), boxer.energy.value);
 		Assert.Equal(boxer.energy.value, ServerBoxer["energy"]);
-		Assert.NotEqual(Time(DateTime.MinValue), ServerMini(info.id)["started"]);
+		Assert.NotEqual(Store.Time(DateTime.MinValue), ServerMini(info.id)["started"]);
 
 		// Every target is touched as it shows, until the time is over and the menu shows the results.
 		GameObject results = null;
@@ -313,7 +308,7 @@ public class TrainingTests : GameTest
 		}
 
 		Assert.True(MiniGameManager.Instance.GetMiniStatus("LIGHT_MINI_HEAVYBAG").IsLocked());
-		DateTime next = DateTime.ParseExact((string)ServerMini("LIGHT_MINI_HEAVYBAG")["nextAvailableDate"], DateTimeUtils.TimeFormat, null);
+		DateTime next = Store.Date(ServerMini("LIGHT_MINI_HEAVYBAG")["nextAvailableDate"]);
 		Assert.InRange((next - DateTime.UtcNow).TotalSeconds, 3590, 3600);
 		// The fourth start asks to skip the wait instead.
 		TestGame.Click(Activity("CAT_TR_MINI", "LIGHT_MINI_HEAVYBAG").btnStart);
@@ -325,7 +320,7 @@ public class TrainingTests : GameTest
 	public void UnlocksALockedMinigameForGems()
 	{
 		BootWithBoxer();
-		stored.Minigames.Add(new J { ["cid"] = boxer.id, ["LIGHT_MINI_TARGETS"] = new J { ["counter"] = 3, ["nextAvailableDate"] = Time(DateTime.UtcNow.AddMinutes(29)), ["started"] = Time(DateTime.UtcNow) } });
+		stored.Minigames.Add(new J { ["cid"] = boxer.id, ["LIGHT_MINI_TARGETS"] = new J { ["counter"] = 3, ["nextAvailableDate"] = Store.Time(DateTime.UtcNow.AddMinutes(29)), ["started"] = Store.Time(DateTime.UtcNow) } });
 		Assert.True(TestGame.Send(MiniGameManager.Instance.Synchronize()));
 		Headless.Step();
 		int gems = stored.Gems;

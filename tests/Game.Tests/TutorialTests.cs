@@ -12,11 +12,6 @@ using Xunit;
 [Collection("Headless")]
 public class TutorialTests : GameTest
 {
-	static GameObject Screen(string path)
-	{
-		return UIManager.Find(path);
-	}
-
 	static bool IsPhase(TutorialPhase phase)
 	{
 		return PlayerData.Instance.Tutorial.mainTutorial.IsPhase(phase);
@@ -25,7 +20,7 @@ public class TutorialTests : GameTest
 	/// <summary>The market's tab, the tutorial's offer and the edit popup's confirm: the first boxer hired.</summary>
 	static void Hire()
 	{
-		TestGame.Click(Screen("MenuBar/tab_market"), 10);
+		TestGame.Click(UIManager.Find("MenuBar/tab_market"), 10);
 		LocalMarket market = MainMenu.GetInstance().market.GetComponent<LocalMarket>();
 		CharacterBaseShopItem offer = null;
 		Assert.True(TestGame.RunUntil(() => (offer = market.scrollView.GetComponentsInChildren<CharacterBaseShopItem>().FirstOrDefault(i => i.product != null && i.product.tutorial)) != null));
@@ -60,10 +55,10 @@ public class TutorialTests : GameTest
 	/// <summary>The career from the main page (the fight tab): the tournament list, then its current tier's select button.</summary>
 	static void OpenCareer()
 	{
-		TestGame.Click(Screen("MenuBar/tab_fight"), 1);
-		TestGame.Click(Screen("main/MainPage/ibtn_career"));
+		TestGame.Click(UIManager.Find("MenuBar/tab_fight"), 1);
+		TestGame.Click(UIManager.Find("main/MainPage/ibtn_career"));
 		GameObject tier = null;
-		Assert.True(TestGame.RunUntil(() => (tier = Screen("main/TournamentsList").GetComponentInChildren<UICenterOnChild>()?.centeredObject) != null));
+		Assert.True(TestGame.RunUntil(() => (tier = UIManager.Find("main/TournamentsList").GetComponentInChildren<UICenterOnChild>()?.centeredObject) != null));
 		Headless.RunFrames(2);
 		TestGame.Tap(tier.GetComponent<TournamentItem>().btnSelect);
 	}
@@ -72,10 +67,10 @@ public class TutorialTests : GameTest
 	public void ANewPlayerGoesFromTheHireThroughTheTutorialChallenge()
 	{
 		Player server = TestGame.BootPlayer(dataPath);
-		Assert.DoesNotContain(Screen("TutorPanel").GetComponentsInChildren<TutorialArrow>(), a => a.transform.GetChild(0).gameObject.activeSelf);
+		Assert.DoesNotContain(UIManager.Find("TutorPanel").GetComponentsInChildren<TutorialArrow>(), a => a.transform.GetChild(0).gameObject.activeSelf);
 		Hire();
 		// The roster's tutor popup starts the tutorial challenge and loads its first match.
-		GameObject tutor = Screen("main/TutorPopup");
+		GameObject tutor = UIManager.Find("main/TutorPopup");
 		Assert.True(TestGame.RunUntil(() => tutor.activeSelf));
 		TestGame.Click(tutor);
 		BoxingSimulation sim = Fight();
@@ -111,26 +106,26 @@ public class TutorialTests : GameTest
 		OpenCareer();
 		Assert.Equal("ChallengeMatchResults", UIManager.Instance.CurrentPanel);
 		Assert.True(IsPhase(TutorialPhase.Step15_MatchResult));
-		TestGame.Tap(Screen("main/ChallengeMatchResults").GetComponent<ChallengeMatchResultsController>().btnProceed);
+		TestGame.Tap(UIManager.Find("main/ChallengeMatchResults").GetComponent<ChallengeMatchResultsController>().btnProceed);
 		Assert.True(TestGame.RunUntil(() => UIManager.Instance.CurrentPanel == "ChallengeMatchList"));
 		Headless.RunFrames(2);
-		TestGame.Tap(Screen("main/ChallengeMatchList").GetComponentsInChildren<ChallengeMatchListItem>().First(m => m.btnFight.activeSelf).btnFight);
+		TestGame.Tap(UIManager.Find("main/ChallengeMatchList").GetComponentsInChildren<ChallengeMatchListItem>().First(m => m.btnFight.activeSelf).btnFight);
 		sim = Fight();
 		Assert.False(sim.Logic.tutorialMode);
 		Skip(sim);
 		OpenCareer();
-		TestGame.Tap(Screen("main/ChallengeMatchResults").GetComponent<ChallengeMatchResultsController>().btnProceed);
+		TestGame.Tap(UIManager.Find("main/ChallengeMatchResults").GetComponent<ChallengeMatchResultsController>().btnProceed);
 		Assert.True(TestGame.RunUntil(() => UIManager.Instance.CurrentPanel == "ChallengeResults" && IsPhase(TutorialPhase.Step16_Reward)));
 
 		// The reward redeemed: the tutorial's last step, back on the main page; from the next session on it is over.
 		int coins = server.Coins;
 		Challenge ch = ChallengeManager.Instance.GetRunningChallenge(CharacterManager.CurrentCharacter());
 		Headless.RunFrames(2);
-		TestGame.Tap(Screen("main/ChallengeResults").GetComponent<ChallengeResultsController>().btnRedeem);
+		TestGame.Tap(UIManager.Find("main/ChallengeResults").GetComponent<ChallengeResultsController>().btnRedeem);
 		Assert.True(TestGame.RunUntil(() => UIManager.Instance.CurrentPanel == "MainPage" || UIManager.Instance.CurrentPanel == "BoxerLevelUp"));
 		if (UIManager.Instance.CurrentPanel == "BoxerLevelUp") {
 			Headless.RunFrames(2);
-			TestGame.Tap(Screen("main/BoxerLevelUp").GetComponent<BoxerLevelUp>().ibtnRedeem.gameObject);
+			TestGame.Tap(UIManager.Find("main/BoxerLevelUp").GetComponent<BoxerLevelUp>().ibtnRedeem.gameObject);
 			Assert.True(TestGame.RunUntil(() => UIManager.Instance.CurrentPanel == "MainPage"));
 		}
 		Assert.Equal("", server.Challenges[0]["current"]);
@@ -158,9 +153,9 @@ public class TutorialTests : GameTest
 		OpenCareer();
 		Assert.True(TestGame.RunUntil(() => UIManager.Instance.CurrentPanel == "TournamentView"));
 		Headless.RunFrames(2);
-		TestGame.Tap(Screen("main/TournamentView").GetComponent<TournamentView>().playMatch.gameObject);
+		TestGame.Tap(UIManager.Find("main/TournamentView").GetComponent<TournamentView>().playMatch.gameObject);
 		ChallengeListItem row = null;
-		Assert.True(TestGame.RunUntil(() => (row = Screen("main/ChallengeList").GetComponentsInChildren<ChallengeListItem>().FirstOrDefault())?.Descriptor != null));
+		Assert.True(TestGame.RunUntil(() => (row = UIManager.Find("main/ChallengeList").GetComponentsInChildren<ChallengeListItem>().FirstOrDefault())?.Descriptor != null));
 		int coins = server.Coins;
 		TestGame.Tap(row.btnPlay);
 		Assert.True(TestGame.RunUntil(() => UIManager.Instance.CurrentPanel == "ChallengeMatchList"));
@@ -168,7 +163,7 @@ public class TutorialTests : GameTest
 		Assert.Equal(row.Descriptor.ChallengeId, server.Challenges[0]["current"]);
 		Assert.Equal(coins - row.Descriptor.Cost.coins, server.Coins);
 		Headless.RunFrames(2);
-		TestGame.Tap(Screen("main/ChallengeMatchList").GetComponentsInChildren<ChallengeMatchListItem>().First(m => m.btnFight.activeSelf).btnFight);
+		TestGame.Tap(UIManager.Find("main/ChallengeMatchList").GetComponentsInChildren<ChallengeMatchListItem>().First(m => m.btnFight.activeSelf).btnFight);
 		BoxingSimulation sim = Fight();
 		Assert.True(sim.Logic.tutorialMode);
 		Assert.True(IsPhase(TutorialPhase.Step14_StartMatch));
@@ -189,11 +184,11 @@ public class TutorialTests : GameTest
 		TestGame.HireBoxer();
 		TestGame.BootPlayer(dataPath);
 		Tutorial.Instance.SecondTutorial.GotoFight();
-		GameObject popup = Screen("main/TutorGotoFight"), arrow = Screen("TutorPanel/FightArrow/arrow");
+		GameObject popup = UIManager.Find("main/TutorGotoFight"), arrow = UIManager.Find("TutorPanel/FightArrow/arrow");
 		Assert.True(TestGame.RunUntil(() => popup.activeSelf && arrow.activeSelf));
 		Assert.Equal(TextManager.GetText("TUTOR_FIGHT_STEP_1"), popup.GetComponentInChildren<UILabel>().text);
-		TestGame.Click(Screen("MenuBar/tab_fight"), 1);
-		TestGame.Click(Screen("main/MainPage/ibtn_career"), 2);
+		TestGame.Click(UIManager.Find("MenuBar/tab_fight"), 1);
+		TestGame.Click(UIManager.Find("main/MainPage/ibtn_career"), 2);
 		Assert.Equal("TournamentsList", UIManager.Instance.CurrentPanel);
 		Assert.False(popup.activeSelf || arrow.activeSelf);
 		Assert.Equal(0, Headless.ExceptionCount);
