@@ -51,8 +51,8 @@ public class BettingTests : GameTest
 		server.Stats["totalArenaWins"] = server.Stats["totalMatchArena"] = wins;
 		server.Tutorial = 3;
 		server.Locks |= 1 << (int)GameFeature.MARKET;
-		PlayerData.Instance.Syncronize().Send();
-		Assert.True(TestGame.RunUntil(() => PlayerData.Instance.Stats.GetTotalArenaWins() == wins));
+		Assert.True(TestGame.Send(PlayerData.Instance.Syncronize()));
+		Assert.Equal(wins, PlayerData.Instance.Stats.GetTotalArenaWins());
 		PlayerData.Instance.CheckFeatureUnlocked();
 		GameObject popup = UIManager.Find("dialogs/BettingUnlocked");
 		((GameEventsTrigger)UnityEngine.Object.FindObjectOfType(typeof(GameEventsTrigger))).tutorBettingUnlocked = popup;

@@ -47,17 +47,6 @@ public class ChallengesTests : GameTest
 		return ((List<J>)player.Challenges[0]["challenges"]).First(c => (string)((J)c["data"])["challenge_id"] == ch.ChallengeId);
 	}
 
-	/// <summary>ChallengeListController: the list loaded, then a challenge of `matches` matches bought and started.</summary>
-	Challenge Start(Character boxer, int matches)
-	{
-		ChallengeManager.Instance.LoadMatches(boxer);
-		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetChallengesArray(boxer)?.Count > 0));
-		Challenge ch = ChallengeManager.Instance.GetChallengesArray(boxer).First(c => c.NumMatches == matches);
-		GameActivities.BeginPurchase(ch.Cost, () => ChallengeManager.Instance.StartChallenge(ch));
-		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetRunningChallenge(boxer) == ch));
-		return ch;
-	}
-
 	/// <summary>
 	/// ChallengeMatchListController.OnMatchSelected, the fight skipped to its end, then the match results'
 	/// Proceed (ChallengeManager.CompleteMatch). To lose it, the player's boxer starts with 1 HP.
@@ -195,7 +184,7 @@ public class ChallengesTests : GameTest
 	public void FightWithTheStrategyBarItemsAndKoRecovery()
 	{
 		Character boxer = Boot(1400, 0, 15, 0, "LIGHT_C_KORESTORE", "LIGHT_C_KORESTORE");
-		Challenge ch = Start(boxer, 1);
+		Challenge ch = TestGame.StartChallenge(boxer, c => c.NumMatches == 1);
 		OpenCareer();
 		BoxingSimulation sim = Fight(ch);
 		Assert.Equal(new[] { "c_korestore_small", "c_korestore_small" }, sim.hud.items[0].GetComponentsInChildren<ChallengeEquipIcon>(true).Where(i => i.gameObject.activeSelf).Select(i => i.icon.GetComponent<UISprite>().spriteName));
@@ -234,7 +223,7 @@ public class ChallengesTests : GameTest
 	public void AVideoGivesTheFreeKoRestore()
 	{
 		Character boxer = Boot(1400);
-		Challenge ch = Start(boxer, 1);
+		Challenge ch = TestGame.StartChallenge(boxer, c => c.NumMatches == 1);
 		OpenCareer();
 		BoxingSimulation sim = Fight(ch);
 		TestGame.Tap(sim.hud.skipBtn);
@@ -266,7 +255,7 @@ public class ChallengesTests : GameTest
 	{
 		Character boxer = Boot(0, 3200);
 		int coins = PlayerData.Instance.Credits.Coins;
-		Challenge ch = Start(boxer, 3);
+		Challenge ch = TestGame.StartChallenge(boxer, c => c.NumMatches == 3);
 		while (!ch.WasLastMatch())
 			PlayMatch(ch, true);
 		Assert.True(ch.is_lost && !ch.is_won);
@@ -284,7 +273,7 @@ public class ChallengesTests : GameTest
 	public void WinsReachingTheBeltsVictoriesEarnIt()
 	{
 		Character boxer = Boot(1400, 0, 15, 3);
-		Challenge ch = Start(boxer, 1);
+		Challenge ch = TestGame.StartChallenge(boxer, c => c.NumMatches == 1);
 		PlayMatch(ch);
 		ChallengeManager.Instance.CompleteChallenge(ch);
 		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetRunningChallenge(boxer) == null));
@@ -318,7 +307,7 @@ public class ChallengesTests : GameTest
 	public void BuysAFightItemFromTheMatchList()
 	{
 		Character boxer = Boot(600);
-		Start(boxer, 2);
+		TestGame.StartChallenge(boxer, c => c.NumMatches == 2);
 		UIManager.ShowView(UIManager.Find("main/ChallengeMatchList"), UIManager.OpenMode.Panel);
 		ChallengeMatchListItem match = null;
 		Assert.True(TestGame.RunUntil(() => (match = UIManager.Find("main/ChallengeMatchList").GetComponentsInChildren<ChallengeMatchListItem>().FirstOrDefault(m => m.btnFight.activeSelf)) != null));
@@ -351,7 +340,7 @@ public class ChallengesTests : GameTest
 	public void ChangeOpponentReplacesARematch()
 	{
 		Character boxer = Boot(0, 3200);
-		Challenge ch = Start(boxer, 1);
+		Challenge ch = TestGame.StartChallenge(boxer, c => c.NumMatches == 1);
 		string winner = ((List<string>)ServerChallenge(ch)["fights"])[0];
 		PlayMatch(ch, true);
 		Assert.True(ch.is_lost);
@@ -401,8 +390,8 @@ public class ChallengesTests : GameTest
 			c["unlock_date"] = Store.Time(DateTime.UtcNow.AddHours(1));
 		}
 		ChallengeManager.Instance.ResetState();
-		ChallengeManager.Instance.Syncronize().Send();
-		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetChallengesArray(boxer)?.Count > 0));
+		Assert.True(TestGame.Send(ChallengeManager.Instance.Syncronize()));
+		Assert.True(ChallengeManager.Instance.GetChallengesArray(boxer)?.Count > 0);
 		Challenge ch = ChallengeManager.Instance.GetChallengesArray(boxer)[0];
 		Assert.True(ch.IsLocked(ChallengeClient.Now));
 		int gems = player.Gems;

@@ -40,19 +40,9 @@ public class MenuTests : GameTest
 	[Fact]
 	public void WithoutGemsTheChangeOfOpponentGoesToTheCreditsShop()
 	{
-		Player player = TestGame.BootPlayer(dataPath);
-		player.Tutorial = 15;
-		TestGame.HireBoxer();
-		Assert.True(TestGame.Boot(dataPath));
-		Character boxer = CharacterManager.CurrentCharacter();
-		ChallengeManager.Instance.LoadMatches(boxer);
-		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetChallengesArray(boxer)?.Count > 0));
-		Challenge ch = ChallengeManager.Instance.GetChallengesArray(boxer).First(c => c.QuickChangeCost.gems > 0);
-		GameActivities.BeginPurchase(ch.Cost, () => ChallengeManager.Instance.StartChallenge(ch));
-		Assert.True(TestGame.RunUntil(() => ChallengeManager.Instance.GetRunningChallenge(boxer) == ch));
-		lock (Store.Sync)
-			player.Gems = 0;
-		Assert.True(TestGame.Send(PlayerData.Instance.Syncronize()));
+		Player player = TestGame.BootPastTutorial(dataPath);
+		Challenge ch = TestGame.StartChallenge(CharacterManager.CurrentCharacter(), c => c.QuickChangeCost.gems > 0);
+		TestGame.Sync(() => player.Gems = 0);
 		Click("MenuBar/tab_fight");
 		Click("main/MainPage/ibtn_career");
 		UIManager.Find("main/TournamentsList").SendMessage("OnTournamentSelected");
@@ -80,11 +70,7 @@ public class MenuTests : GameTest
 	[Fact]
 	public void AFullGymOffersToBuyASlot()
 	{
-		Player player = TestGame.BootPlayer(dataPath);
-		player.Tutorial = 15;
-		player.GymSlots = 1;
-		TestGame.HireBoxer();
-		TestGame.BootPlayer(dataPath);
+		TestGame.BootPastTutorial(dataPath, p => p.GymSlots = 1);
 		MainMenu.GetInstance().GoToMarket();
 		LocalMarket market = MainMenu.GetInstance().market.GetComponent<LocalMarket>();
 		CharacterBaseShopItem row = null;

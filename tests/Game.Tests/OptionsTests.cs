@@ -20,14 +20,7 @@ public class OptionsTests : GameTest
 	{
 		player = TestGame.BootPlayer(dataPath);
 		if (edit != null)
-			Sync(edit);
-	}
-
-	void Sync(Action<Player> edit)
-	{
-		lock (Store.Sync)
-			edit(player);
-		Assert.True(TestGame.Send(PlayerData.Instance.Syncronize()));
+			TestGame.Sync(() => edit(player));
 	}
 
 	static GameObject ShowOptions()
@@ -223,7 +216,7 @@ public class OptionsTests : GameTest
 		Assert.False(dialog.activeSelf);
 		Assert.Equal(1, PlayerData.Instance.LocalData.GetInt("RateUs_Rated"));
 
-		Sync(p => p.Stats["totalWins"] = 3);
+		TestGame.Sync(() => player.Stats["totalWins"] = 3);
 		for (int i = 0; i < 6; i++) {
 			EventPublisher.Instance.notifyEvent(GameEvent.CHALLENGE_MATCH_WON);
 			RateUs.Instance.ShowRateApp();

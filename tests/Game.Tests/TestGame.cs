@@ -108,6 +108,35 @@ static class TestGame
 		return CharacterManager.Instance.Characters.Get(0);
 	}
 
+	/// <summary>A player past the tutorial (edit run on the server's state first) with the hired boxer, booted again.</summary>
+	public static Player BootPastTutorial(string dataPath, Action<Player> edit = null)
+	{
+		Player player = BootPlayer(dataPath);
+		player.Tutorial = 15;
+		edit?.Invoke(player);
+		HireBoxer();
+		return BootPlayer(dataPath);
+	}
+
+	/// <summary>ChallengeListController: the list loaded, then the first challenge that matches bought and started.</summary>
+	public static Challenge StartChallenge(Character boxer, Func<Challenge, bool> which)
+	{
+		ChallengeManager.Instance.LoadMatches(boxer);
+		Assert.True(RunUntil(() => ChallengeManager.Instance.GetChallengesArray(boxer)?.Count > 0));
+		Challenge ch = ChallengeManager.Instance.GetChallengesArray(boxer).First(which);
+		GameActivities.BeginPurchase(ch.Cost, () => ChallengeManager.Instance.StartChallenge(ch));
+		Assert.True(RunUntil(() => ChallengeManager.Instance.GetRunningChallenge(boxer) == ch));
+		return ch;
+	}
+
+	/// <summary>The edit run on the server's state, then /me/data synced.</summary>
+	public static void Sync(Action edit)
+	{
+		lock (Store.Sync)
+			edit();
+		Assert.True(Send(PlayerData.Instance.Syncronize()));
+	}
+
 	/// <summary>
 	/// The fight scene's BoxingSimulation, its boxers in place before it wakes, and its BattleLogic set up on the
 	/// battle as Play sets it up (the CombatRules tables); with crowd, the crowd's sound and effects as well.

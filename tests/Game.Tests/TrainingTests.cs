@@ -17,11 +17,11 @@ public class TrainingTests : GameTest
 	Player stored;
 	Character boxer;
 
-	/// <summary>Boots, hires the tutorial's first boxer and picks the current one as the boot does.</summary>
-	void BootWithBoxer()
+	/// <summary>Boots, hires the tutorial's first boxer (edit run on the server's state) and picks the current one as the boot does.</summary>
+	void BootWithBoxer(Action edit = null)
 	{
 		stored = TestGame.BootPlayer(dataPath);
-		TestGame.HireBoxer();
+		TestGame.HireBoxer(edit);
 		CharacterManager.Instance.LoadSelection();
 		boxer = CharacterManager.CurrentCharacter();
 	}
@@ -168,10 +168,7 @@ public class TrainingTests : GameTest
 	[Fact]
 	public void TooLittleEnergyShowsTheNotEnoughEnergyDialog()
 	{
-		stored = TestGame.BootPlayer(dataPath);
-		TestGame.HireBoxer(() => stored.Boxers[0]["energy"] = 0);
-		CharacterManager.Instance.LoadSelection();
-		boxer = CharacterManager.CurrentCharacter();
+		BootWithBoxer(() => stored.Boxers[0]["energy"] = 0);
 		TestGame.Click(Activity("CAT_TR_GYM", "LIGHT_ROPE").btnStart, 2);
 
 		UIDialog dialog = UIManager.Find("dialogs/EnergyHint").GetComponent<UIDialog>();

@@ -179,10 +179,7 @@ public class TutorialTests : GameTest
 	[Fact]
 	public void TheFightTutorialLeadsToTheFightTab()
 	{
-		Player server = TestGame.BootPlayer(dataPath);
-		server.Tutorial = 15;
-		TestGame.HireBoxer();
-		TestGame.BootPlayer(dataPath);
+		TestGame.BootPastTutorial(dataPath);
 		Tutorial.Instance.SecondTutorial.GotoFight();
 		GameObject popup = UIManager.Find("main/TutorGotoFight"), arrow = UIManager.Find("TutorPanel/FightArrow/arrow");
 		Assert.True(TestGame.RunUntil(() => popup.activeSelf && arrow.activeSelf));
