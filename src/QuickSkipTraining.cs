@@ -48,7 +48,7 @@ public class QuickSkipTraining : MonoBehaviour, QuickSkipDelegate
 
 	public void OnReduce()
 	{
-		AdsManager.ShowTag("606106bf", null);
+		AdsManager.ShowTag(AdsManager.TAG_QUICKSKIP, null);
 		SingletonMonobehavior<AdsManager>.Instance.onAdClosed += AdsClosed;
 	}
 
@@ -70,7 +70,7 @@ public class QuickSkipTraining : MonoBehaviour, QuickSkipDelegate
 			cmd.SetArg("character", CharacterManager.CurrentCharacter().id);
 			cmd.SetArg("reduce_time", toUnlock.QuickSkipAds);
 			cmd.Send();
-			AdsManager.Prefetch("606106bf");
+			AdsManager.Prefetch(AdsManager.TAG_QUICKSKIP);
 		}
 		SingletonMonobehavior<AdsManager>.Instance.onAdClosed -= AdsClosed;
 	}

@@ -11,17 +11,11 @@ using Debug = UnityEngine.Debug;
 [Collection("Headless")]
 public class BootTests : GameTest
 {
-
-	bool Boot()
-	{
-		return TestGame.Boot(dataPath);
-	}
-
 	[Fact]
 	public void RegistersOnFirstRunThenLogsInWithTheStoredUser()
 	{
 		int errors = Debug.ErrorCount;
-		Assert.True(Boot());
+		Assert.True(TestGame.Boot(dataPath));
 		UserProfile user = PlayerData.Instance.Player;
 		Assert.True(user.IsValid);
 		Assert.True(ChallengeClient.Instance.LoggedIn);
@@ -45,7 +39,7 @@ public class BootTests : GameTest
 		// The second run signs in with the stored user, and syncs what the server now holds.
 		stored.Coins = 1234;
 		stored.GymSlots++;
-		Assert.True(Boot());
+		Assert.True(TestGame.Boot(dataPath));
 		Assert.Equal(stored.Id, PlayerData.Instance.Player.userID);
 		Assert.Single(Store.Players.Values, p => p.Uuid == GameManager.GetDeviceID());
 		Assert.Equal(1234, PlayerData.Instance.Credits.Coins);

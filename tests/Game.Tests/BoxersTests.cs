@@ -16,6 +16,15 @@ using J = System.Collections.Generic.Dictionary<string, object>;
 [Collection("Headless")]
 public class BoxersTests : GameTest
 {
+	/// <summary>The roster (the boxers screen) opened; its first row whose boxer matches.</summary>
+	static CharacterSelectionItem Roster(Func<BoxerData, bool> which)
+	{
+		MainMenu.GetInstance().GoToBoxers();
+		CharacterSelectionItem item = null;
+		Assert.True(TestGame.RunUntil(() => (item = MainMenu.GetInstance().boxers.GetComponentsInChildren<CharacterSelectionItem>().FirstOrDefault(i => i.data != null && which(i.data))) != null));
+		return item;
+	}
+
 	static LocalMarket OpenMarket()
 	{
 		MainMenu.GetInstance().GoToMarket();
@@ -134,9 +143,7 @@ public class BoxersTests : GameTest
 		Character second = CharacterManager.Instance.Characters.Get(1);
 		Assert.NotSame(second, CharacterManager.CurrentCharacter());
 
-		MainMenu.GetInstance().GoToBoxers();
-		CharacterSelectionItem item = null;
-		Assert.True(TestGame.RunUntil(() => (item = MainMenu.GetInstance().boxers.GetComponentsInChildren<CharacterSelectionItem>().FirstOrDefault(i => i.data != null && i.data.character == second)) != null));
+		CharacterSelectionItem item = Roster(d => d.character == second);
 		TestGame.Tap(item.fullSlot.Find("ibtn_equip").gameObject);
 
 		Assert.Same(second, CharacterManager.CurrentCharacter());
@@ -172,9 +179,7 @@ public class BoxersTests : GameTest
 		p.Locks |= 1 << (int)GameFeature.MARKET;
 		TestGame.BootPlayer(dataPath);
 		int slots = p.GymSlots, coins = p.Coins;
-		MainMenu.GetInstance().GoToBoxers();
-		CharacterSelectionItem next = null;
-		Assert.True(TestGame.RunUntil(() => (next = MainMenu.GetInstance().boxers.GetComponentsInChildren<CharacterSelectionItem>().FirstOrDefault(i => i.data != null && i.data.nextToUnlock)) != null));
+		CharacterSelectionItem next = Roster(d => d.nextToUnlock);
 		TestGame.Tap(next.emptySlot.Find("ibtn_action").gameObject);
 		Assert.True(TestGame.RunUntil(() => PlayerData.Instance.GymSlotCount == slots + 1));
 
@@ -203,9 +208,7 @@ public class BoxersTests : GameTest
 		int gems = p.Gems, reduce = GameDatabase.Instance.Injuries.GetQuickSkip(boxer.Weight, boxer.InjurySeverity);
 
 		// The roster's heal button opens the quick-skip dialog; Reduce plays the ad, then the injury ends sooner.
-		MainMenu.GetInstance().GoToBoxers();
-		CharacterSelectionItem item = null;
-		Assert.True(TestGame.RunUntil(() => (item = MainMenu.GetInstance().boxers.GetComponentsInChildren<CharacterSelectionItem>().FirstOrDefault(i => i.data != null && i.data.current)) != null));
+		CharacterSelectionItem item = Roster(d => d.current);
 		QuickSkipDialog dialog = UIManager.Find("dialogs/QuickSkipDialog").GetComponent<QuickSkipDialog>();
 		TestGame.Tap(item.fullSlot.Find("ibtn_equip").gameObject);
 		Headless.Step();
@@ -256,9 +259,7 @@ public class BoxersTests : GameTest
 		p.Inventory[glove] = 0;
 		p.Tutorial = 15;
 		TestGame.BootPlayer(dataPath);
-		MainMenu.GetInstance().GoToBoxers();
-		CharacterSelectionItem item = null;
-		Assert.True(TestGame.RunUntil(() => (item = MainMenu.GetInstance().boxers.GetComponentsInChildren<CharacterSelectionItem>().FirstOrDefault(i => i.data != null && i.data.current)) != null));
+		CharacterSelectionItem item = Roster(d => d.current);
 		TestGame.Tap(item.fullSlot.Find("ibtn_equip").gameObject);
 		CharacterEquipController equip = UIManager.Find("main/BoxerEquip").GetComponent<CharacterEquipController>();
 		Assert.True(equip.gameObject.activeSelf);
