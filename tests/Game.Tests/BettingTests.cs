@@ -51,8 +51,8 @@ public class BettingTests : GameTest
 		server.Stats["totalArenaWins"] = server.Stats["totalMatchArena"] = wins;
 		server.Tutorial = 3;
 		server.Locks |= 1 << (int)GameFeature.MARKET;
-		PlayerData.Instance.Syncronize().Send();
-		Assert.True(TestGame.RunUntil(() => PlayerData.Instance.Stats.GetTotalArenaWins() == wins));
+		Assert.True(TestGame.Send(PlayerData.Instance.Syncronize()));
+		Assert.Equal(wins, PlayerData.Instance.Stats.GetTotalArenaWins());
 		PlayerData.Instance.CheckFeatureUnlocked();
 		GameObject popup = UIManager.Find("dialogs/BettingUnlocked");
 		((GameEventsTrigger)UnityEngine.Object.FindObjectOfType(typeof(GameEventsTrigger))).tutorBettingUnlocked = popup;
@@ -233,8 +233,8 @@ public class BettingTests : GameTest
 	{
 		foreach (J m in ServerMatches)
 			m["played"] = true;
-		server.Betting["completed"] = completed.ToString("yyyy/M/d HH:mm:ss");
-		server.Betting["unlock_date"] = completed.AddHours(4).ToString("yyyy/M/d HH:mm:ss");
+		server.Betting["completed"] = Store.Time(completed);
+		server.Betting["unlock_date"] = Store.Time(completed.AddHours(4));
 		Assert.True(TestGame.Boot(dataPath));
 	}
 
