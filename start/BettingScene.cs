@@ -1,8 +1,7 @@
 // The menu scene's betting, built in code with the game's classes: the list of the set's matches
 // (BettingList), the details screen that takes the bet and loads the match (BettingDetails with its
 // gauge popup and MatchLoader), the results screen (BettingResults), the main page's betting button
-// (BettingScreenSelector, locked until GameFeature.BETTING), the unlock popup, the quick-skip dialog and the tutorial's
-// arrows and tutor popup the screens use.
+// (BettingScreenSelector, locked until GameFeature.BETTING) and the quick-skip dialog.
 using UnityEngine;
 using static BootScene;
 
@@ -69,10 +68,6 @@ public static class BettingScene
 		r.txtPageTitle = Label(resultsView, "txt_pageTitle").gameObject;
 		r.txtTitle = Label(resultsView, "txt_title").gameObject;
 		r.txtResult = Label(resultsView, "txt_result").gameObject;
-		// The results play the win or lose jingle on the boot scene's JukeBox: its (inert) clips.
-		JukeBox jukeBox = JukeBox.Get();
-		jukeBox.winJingle = jukeBox.winJingle ?? new AudioClip();
-		jukeBox.loseJingle = jukeBox.loseJingle ?? new AudioClip();
 		PlayBonusAnimation bonus = resultsView.AddComponent<PlayBonusAnimation>();
 		bonus.spawnPosition = r.wonCoins.transform;
 		bonus.endPosition = Child(root, "TopBar/CashPanel/coins").transform;
@@ -88,25 +83,17 @@ public static class BettingScene
 		lockCondition.feature = GameFeature.BETTING;
 		lockCondition.imgLock = Child(button, "img_lock").AddComponent<UISprite>();
 
-		// The tutorial's arrows over the first bet button and the popup's fight button.
-		Arrows(root, "BetArrow", "SmallRightArrow");
-		// The popup that tells betting is unlocked (GameEventsTrigger.tutorBettingUnlocked).
-		Unlocked(root, "dialogs/BettingUnlocked", GameFeature.BETTING);
-
 		// The quick-skip dialog that offers a new set before the wait is over.
 		GameObject skip = Child(root, "dialogs/QuickSkipDialog");
-		if (skip.GetComponent<QuickSkipDialog>() == null) {
-			QuickSkipDialog q = skip.AddComponent<QuickSkipDialog>();
-			q.btnSkip = Button(skip, "Skip");
-			q.btnReduce = Button(skip, "Reduce");
-			q.btnCancel = Button(skip, "ibtn_cancel");
-			q.text = Label(skip, "txt_message");
-			q.time = Label(skip, "txt_time");
-			q.cost = Label(skip, "Skip/txt_cost");
-			q.skipText = Label(skip, "Skip/txt_skip");
-			q.reductionText = Label(skip, "Reduce/txt_reduce");
-		}
-		TutorPopup(root);
+		QuickSkipDialog quick = skip.AddComponent<QuickSkipDialog>();
+		quick.btnSkip = Button(skip, "Skip");
+		quick.btnReduce = Button(skip, "Reduce");
+		quick.btnCancel = Button(skip, "ibtn_cancel");
+		quick.text = Label(skip, "txt_message");
+		quick.time = Label(skip, "txt_time");
+		quick.cost = Label(skip, "Skip/txt_cost");
+		quick.skipText = Label(skip, "Skip/txt_skip");
+		quick.reductionText = Label(skip, "Reduce/txt_reduce");
 	}
 
 	/// <summary>A boxer's panel: name, nickname, quote, level bar and head picture.</summary>

@@ -1,8 +1,8 @@
 // The boxers' part of the menu scene, built in code with the game's classes: the roster
 // (BoxerSelection with one item per gym slot, and the MatchLoader of the tutorial's fight), another
 // user's gym (ParticipantGym), the catalogue market
-// (LocalMarket with its offer list, weight tabs, 3D stage, tutorial arrow and the edit popup that
-// hires the boxer), the tutor popup of its help screen, the looks screen (CharacterEquipController with
+// (LocalMarket with its offer list, weight tabs, 3D stage and the edit popup that
+// hires the boxer), the looks screen (CharacterEquipController with
 // the visual and upgrade shops) and the boxer details view (CharacterView).
 using System.Linq;
 using UnityEngine;
@@ -41,10 +41,6 @@ public static class BoxersScene
 		local.tabs = tabs;
 		local.btnClose = Child(market, "ibtn_close");
 		local.boxerEditPopup = EditPopup(root);
-		// The tutorial's arrow over the weight tabs.
-		Arrows(root, "TabsArrow");
-		// The tutor popup that shows the market's help screen once the tutorial is over.
-		TutorPopup(root);
 	}
 
 	/// <summary>

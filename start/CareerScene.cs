@@ -21,8 +21,6 @@ public static class CareerScene
 		Child(main, "Ranking").GetComponent<Ranking>().playerDetailsView = gym;
 		// The fight tutorial's end takes the event filter off the menu's camera.
 		Child(root, "Camera").layer = LayerMask.NameToLayer("UI_Main");
-		TutorPopup(root);
-		Arrows(root, "BetArrow", "SmallRightArrow", "ItemArrow", "BoostHintArrow");
 
 		GameObject view = View(main, "ChallengePresentation");
 		ChallengeNewChallengeLevel presentation = view.AddComponent<ChallengeNewChallengeLevel>();

@@ -9,7 +9,7 @@ using static BootScene;
 
 public static class OptionsScene
 {
-	public static void Build(GameObject root, MainMenu main)
+	public static void Build(GameObject root, MainMenu main, GameEventsTrigger trigger)
 	{
 		GameObject options = View(root, "main/Options");
 		ChangeUsername nick = options.AddComponent<ChangeUsername>();
@@ -70,7 +70,6 @@ public static class OptionsScene
 		Badge<MissionBubbleCount>(root, "MenuBar/tab_missions/badge");
 		Badge<SoldCharactersAdvertise>(root, "MenuBar/tab_market/badge");
 
-		GameEventsTrigger trigger = (GameEventsTrigger)Object.FindObjectOfType(typeof(GameEventsTrigger));
 		trigger.tutorMarketUnlocked = Unlocked(root, "dialogs/TutorMarketUnlocked", GameFeature.MARKET);
 		trigger.tutorBettingUnlocked = Unlocked(root, "dialogs/TutorBettingUnlocked", GameFeature.BETTING);
 		Missions(main);
@@ -160,7 +159,6 @@ public static class OptionsScene
 			item.checkOn = Child(row, "check_on");
 			item.checkOn.AddComponent<UISprite>();
 		});
-		TutorPopup(root);
 		return view;
 	}
 

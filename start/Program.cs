@@ -58,7 +58,10 @@ public static class BootScene
 		GameObject client = new GameObject("ChallengeClient");
 		client.AddComponent<ChallengeClient>();
 		client.AddComponent<RemoteClock>();
-		new GameObject("JukeBox").AddComponent<JukeBox>();
+		// The match results (career and betting) play the win or lose jingle: its (inert) clips.
+		JukeBox jukeBox = new GameObject("JukeBox").AddComponent<JukeBox>();
+		jukeBox.winJingle = new AudioClip();
+		jukeBox.loseJingle = new AudioClip();
 
 		AdsManager ads = new GameObject("AdsManager").AddComponent<AdsManager>();
 		// The prefab under an inactive holder: only the copy the game makes wakes (and starts the session).
@@ -116,7 +119,8 @@ public static class BootScene
 		gotoFight.AddComponent<BoxCollider>();
 		gotoFight.AddComponent<TutorActionDialog>();
 		Label(gotoFight, "baloon/txt_message");
-		Arrows(root, "FightArrow");
+		// The tutorial's arrows (the hub's fight, market tabs, bet and list buttons), found by name when used.
+		Arrows(root, "FightArrow", "TabsArrow", "BetArrow", "SmallRightArrow", "ItemArrow", "SmallLeftArrow", "BoostHintArrow");
 		ActionDialog(root, "dialogs/QuickActionDialog");
 		Child(root, "TopBar");
 
@@ -161,12 +165,12 @@ public static class BootScene
 			a.screenType = UIManager.OpenMode.SubPanel;
 		}
 
-		new GameObject("GameEventsTrigger").AddComponent<GameEventsTrigger>();
+		GameEventsTrigger trigger = new GameObject("GameEventsTrigger").AddComponent<GameEventsTrigger>();
 		Tutorial tutorial = new GameObject("Tutorial").AddComponent<Tutorial>();
-		tutorial.tutorPopup = View(root, "main/TutorPopup");
+		tutorial.tutorPopup = TutorPopup(root);
 		tutorial.tutorPanel = Child(root, "TutorPanel").transform;
-		OptionsScene.Build(root, main);
-		TournamentScene.Build(root);
+		OptionsScene.Build(root, main, trigger);
+		TournamentScene.Build(root, trigger);
 		CareerScene.Build(root);
 	}
 
@@ -244,21 +248,19 @@ public static class BootScene
 		return dialog;
 	}
 
-	/// <summary>The tutor popup (inactive) with its text, made once.</summary>
-	internal static void TutorPopup(GameObject root)
+	/// <summary>The tutor popup (inactive) with its text.</summary>
+	static GameObject TutorPopup(GameObject root)
 	{
 		GameObject tutor = View(root, "main/TutorPopup");
-		if (tutor.GetComponent<TutorialPopupScreen>() == null)
-			tutor.AddComponent<TutorialPopupScreen>().tutorialText = Label(tutor, "txt_tutor");
+		tutor.AddComponent<TutorialPopupScreen>().tutorialText = Label(tutor, "txt_tutor");
+		return tutor;
 	}
 
-	/// <summary>The tutorial's arrows (their graphic is the first child), idle until activated; each made once.</summary>
-	internal static void Arrows(GameObject root, params string[] names)
+	/// <summary>The tutorial's arrows (their graphic is the first child), idle until activated.</summary>
+	static void Arrows(GameObject root, params string[] names)
 	{
 		foreach (string name in names) {
 			GameObject arrow = Child(root, "TutorPanel/" + name);
-			if (arrow.GetComponent<TutorialArrow>() != null)
-				continue;
 			arrow.AddComponent<TutorialArrow>().enabled = false;
 			arrow.AddComponent<Animation>();
 			Child(arrow, "arrow").SetActive(false);

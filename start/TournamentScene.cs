@@ -2,16 +2,15 @@
 // (TournamentSelection, one TournamentItem per tier), the standings (TournamentView with its pools of
 // group headers and participant rows), the tournament-over dialog that the game's event
 // trigger shows (TournamentCompleteDlg), the ranking screen (Ranking with its GLOBAL and weight tabs,
-// its list's rows with their show button, and the player's own row) and the tutorial's arrows over
-// the list's item and the play button.
+// its list's rows with their show button, and the player's own row).
 using System.Linq;
 using UnityEngine;
 using static BootScene;
 
 public static class TournamentScene
 {
-	/// <summary>After the event trigger and the tutorial are made.</summary>
-	public static void Build(GameObject root)
+	/// <summary>trigger: the game's event trigger, which shows the tournament-over dialog.</summary>
+	public static void Build(GameObject root, GameEventsTrigger trigger)
 	{
 		GameObject prefabs = new GameObject("TournamentPrefabs");
 		prefabs.SetActive(false);
@@ -76,7 +75,7 @@ public static class TournamentScene
 		Child(result.rewards, "img_ico_coins");
 		Child(result.rewards, "img_ico_dollars");
 		Child(dlg, "waiting");
-		((GameEventsTrigger)Object.FindObjectOfType(typeof(GameEventsTrigger))).tournamentCompletedDlg = dlg;
+		trigger.tournamentCompletedDlg = dlg;
 
 		GameObject ranking = View(root, "main/Ranking");
 		Ranking r = ranking.AddComponent<Ranking>();
@@ -92,8 +91,6 @@ public static class TournamentScene
 		}
 		rows.AddComponent<UIArrayListWrapped>();
 		r.playerRow = RankRow(Child(ranking, "me")).gameObject;
-
-		Arrows(root, "ItemArrow", "SmallLeftArrow");
 	}
 
 	/// <summary>A ranking row: the user's name, rank, points, picture and the row's shade.</summary>

@@ -54,8 +54,7 @@ public class BettingTests : GameTest
 		PlayerData.Instance.Syncronize().Send();
 		Assert.True(TestGame.RunUntil(() => PlayerData.Instance.Stats.GetTotalArenaWins() == wins));
 		PlayerData.Instance.CheckFeatureUnlocked();
-		GameObject popup = UIManager.Find("dialogs/BettingUnlocked");
-		((GameEventsTrigger)UnityEngine.Object.FindObjectOfType(typeof(GameEventsTrigger))).tutorBettingUnlocked = popup;
+		GameObject popup = ((GameEventsTrigger)UnityEngine.Object.FindObjectOfType(typeof(GameEventsTrigger))).tutorBettingUnlocked;
 		MainMenu.GetInstance().CheckNextHint();
 		Assert.True(TestGame.RunUntil(() => popup.activeSelf));
 		TestGame.Click(popup, 10);
