@@ -91,22 +91,7 @@ public static class BoxersScene
 		equip.itemCateogories.tabDefault = ShopItemsConstants.GlovesCategory;
 		GameObject bar = View(view, "StatusBar");
 		equip.statusBar = bar.AddComponent<StatusBar>();
-		equip.statusBar.statsPanel = Child(view, "stats");
-		equip.statusBar.statsPanel.AddComponent<StatsPanel>();
-		GameObject popup = Label(View(bar, "prefabs"), "statPopup").gameObject;
-		popup.AddComponent<PopupText>();
-		foreach (string s in new[] { "agility", "attack", "defense", "stamina", "strength" }) {
-			StatBarAnimation stat = Child(equip.statusBar.statsPanel, s).AddComponent<StatBarAnimation>();
-			stat.imgIcon = Child(stat.gameObject, "img_ico_" + s).AddComponent<UISprite>();
-			stat.textValue = Label(stat.gameObject, "txt_value");
-			stat.whiteBG = Child(stat.gameObject, "white").AddComponent<UISprite>();
-			stat.particles = Child(stat.gameObject, "fx").AddComponent<ParticleSystem>();
-			stat.spawner = Child(stat.gameObject, "popups").AddComponent<PopupSpawner>();
-			stat.spawner.popupPrefab = popup;
-			XpBaseAttributeBar xp = stat.gameObject.AddComponent<XpBaseAttributeBar>();
-			xp.xpFill = Child(stat.gameObject, "fill").AddComponent<UIFilledSprite>();
-			xp.levelBar = Child(stat.gameObject, "level").AddComponent<UIFilledSprite>();
-		}
+		equip.statusBar.statsPanel = StatsBar(view, Popup(View(bar, "prefabs"), "statPopup"));
 		GameObject shop = View(root, "main/VisualShop");
 		VisualShop visual = shop.AddComponent<VisualShop>();
 		visual.listView = Scroll(shop, "list");

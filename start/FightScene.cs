@@ -11,7 +11,6 @@ using static BootScene;
 
 public static class FightScene
 {
-	static readonly string[] Stats = { "agility", "attack", "defense", "stamina", "strength" };
 	static readonly string[] Punches = { "jab", "cross", "cross_b", "l_hook", "r_hook", "l_upper", "r_upper", "l_hook_b", "r_hook_b", "l_upper_b", "r_upper_b" };
 
 	public static void Build()
@@ -218,7 +217,7 @@ public static class FightScene
 
 			GameObject stats = hud.statsbar[i] = Child(h, "stats" + i);
 			stats.AddComponent<HUDStats>();
-			foreach (string s in Stats) {
+			foreach (string s in CharacterAttributes.stats) {
 				HUD_StatBar stat = Child(stats, s).AddComponent<HUD_StatBar>();
 				stat.levelBar = Child(stat.gameObject, "img_orangeBG").AddComponent<UIFilledSprite>();
 				stat.value = Label(stat.gameObject, "txt_" + s + "Value");
@@ -261,8 +260,7 @@ public static class FightScene
 		hud.events = Child(h, "Events").AddComponent<HUDBoxerEvents>();
 		hud.events.sim = sim;
 		hud.events.anchors = new[] { Child(hud.events.gameObject, "left").transform, Child(hud.events.gameObject, "right").transform };
-		hud.events.popupPrefab = Label(View(h, "prefabs"), "popup").gameObject;
-		hud.events.popupPrefab.AddComponent<PopupText>();
+		hud.events.popupPrefab = Popup(View(h, "prefabs"), "popup");
 	}
 
 	/// <summary>The strategy bar: its four buttons (attack, super attack, defense, super defense), each with its energy.</summary>

@@ -44,8 +44,7 @@ public static class MinigameScene
 		Targets target = spawner.targetPrefab.AddComponent<Targets>();
 		target.fillSprite = Child(spawner.targetPrefab, "fill").AddComponent<UIFilledSprite>();
 		target.baseSprite = Child(spawner.targetPrefab, "base").AddComponent<UISprite>();
-		c.gameHud.AddComponent<PopupSpawner>().popupPrefab = Label(prefabs, "popup").gameObject;
-		c.gameHud.GetComponent<PopupSpawner>().popupPrefab.AddComponent<PopupText>();
+		c.gameHud.AddComponent<PopupSpawner>().popupPrefab = Popup(prefabs, "popup");
 		Mini_HUD hud = c.gameHud.AddComponent<Mini_HUD>();
 		hud.timer = Label(c.gameHud, "txt_timer");
 		hud.btnClose = Child(c.gameHud, "ibtn_close");

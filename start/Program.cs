@@ -267,6 +267,35 @@ public static class BootScene
 		}
 	}
 
+	/// <summary>A popup's template (a label with its PopupText) under the (inactive) holder.</summary>
+	internal static GameObject Popup(GameObject prefabs, string name)
+	{
+		GameObject popup = Label(prefabs, name).gameObject;
+		popup.AddComponent<PopupText>();
+		return popup;
+	}
+
+	/// <summary>A boxer's stats bar (StatsPanel): an animated bar per stat, whose gains pop up from popup.</summary>
+	internal static GameObject StatsBar(GameObject parent, GameObject popup, float animTime = 0)
+	{
+		GameObject panel = Child(parent, "stats");
+		panel.AddComponent<StatsPanel>();
+		foreach (string s in CharacterAttributes.stats) {
+			StatBarAnimation stat = Child(panel, s).AddComponent<StatBarAnimation>();
+			stat.imgIcon = Child(stat.gameObject, "img_ico_" + s).AddComponent<UISprite>();
+			stat.textValue = Label(stat.gameObject, "txt_value");
+			stat.whiteBG = Child(stat.gameObject, "white").AddComponent<UISprite>();
+			stat.particles = Child(stat.gameObject, "fx").AddComponent<ParticleSystem>();
+			stat.spawner = Child(stat.gameObject, "popups").AddComponent<PopupSpawner>();
+			stat.spawner.popupPrefab = popup;
+			stat.animTime = animTime;
+			XpBaseAttributeBar xp = stat.gameObject.AddComponent<XpBaseAttributeBar>();
+			xp.xpFill = Child(stat.gameObject, "fill").AddComponent<UIFilledSprite>();
+			xp.levelBar = Child(stat.gameObject, "level").AddComponent<UIFilledSprite>();
+		}
+		return panel;
+	}
+
 	/// <summary>The popup (inactive) that tells a feature is unlocked.</summary>
 	internal static GameObject Unlocked(GameObject root, string path, GameFeature feature)
 	{

@@ -26,9 +26,7 @@ public static class ShopScene
 		cash.coinsFx = Fx(Child(cash.coinsBtn, "img_ico_coins"));
 		cash.gemsFx = Fx(Child(cash.bucksBtn, "img_ico_dollars"));
 		cash.spawner = Child(cash.gameObject, "popups").AddComponent<PopupSpawner>();
-		cash.spawner.popupPrefab = Child(prefabs, "popup");
-		cash.spawner.popupPrefab.AddComponent<UILabel>();
-		cash.spawner.popupPrefab.AddComponent<PopupText>();
+		cash.spawner.popupPrefab = Popup(prefabs, "popup");
 
 		BonusAnimations anims = Child(root, "BonusAnimations").AddComponent<BonusAnimations>();
 		anims.panel = anims.gameObject.AddComponent<UIPanel>();

@@ -10,7 +10,6 @@ using static BootScene;
 public static class TrainingScene
 {
 	public const string RESULTS = "main/MinigameResults";
-	static readonly string[] Stats = { "agility", "attack", "defense", "stamina", "strength" };
 
 	public static void Build(GameObject root, MainMenu main)
 	{
@@ -72,24 +71,7 @@ public static class TrainingScene
 		Child(view, "description/img_icon_large").AddComponent<UISprite>();
 		Gains(view, "gains");
 		BonusAnimations anims = Child(root, "BonusAnimations").GetComponent<BonusAnimations>();
-		anims.statsBar = Child(view, "stats").transform;
-		anims.statsBar.gameObject.AddComponent<StatsPanel>();
-		GameObject prefabs = View(root, "prefabs");
-		GameObject popup = Label(prefabs, "statPopup").gameObject;
-		popup.AddComponent<PopupText>();
-		foreach (string s in Stats) {
-			StatBarAnimation bar = Child(anims.statsBar.gameObject, s).AddComponent<StatBarAnimation>();
-			bar.imgIcon = Child(bar.gameObject, "img_ico_" + s).AddComponent<UISprite>();
-			bar.textValue = Label(bar.gameObject, "txt_value");
-			bar.whiteBG = Child(bar.gameObject, "white").AddComponent<UISprite>();
-			bar.particles = Child(bar.gameObject, "fx").AddComponent<ParticleSystem>();
-			bar.spawner = Child(bar.gameObject, "popups").AddComponent<PopupSpawner>();
-			bar.spawner.popupPrefab = popup;
-			bar.animTime = 0.5f;
-			XpBaseAttributeBar xp = bar.gameObject.AddComponent<XpBaseAttributeBar>();
-			xp.xpFill = Child(bar.gameObject, "fill").AddComponent<UIFilledSprite>();
-			xp.levelBar = Child(bar.gameObject, "level").AddComponent<UIFilledSprite>();
-		}
+		anims.statsBar = StatsBar(view, Popup(View(root, "prefabs"), "statPopup"), 0.5f).transform;
 	}
 
 	/// <summary>A screen (inactive until shown) with a list whose items are made from a template.</summary>
@@ -107,7 +89,7 @@ public static class TrainingScene
 	static GameObject Gains(GameObject parent, string path)
 	{
 		GameObject gains = Child(parent, path);
-		foreach (string s in Stats) {
+		foreach (string s in CharacterAttributes.stats) {
 			Child(gains, s + "/img_icon").AddComponent<UISprite>();
 			Label(gains, s + "/txt_pointsValue");
 			Label(gains, s + "/txt_valuePercent");
