@@ -27,10 +27,10 @@ public static class BettingScene
 		gauge.btnUp = Button(gauge.gameObject, "ibtn_up");
 		gauge.btnDown = Button(gauge.gameObject, "ibtn_down");
 		// The popup's fight button confirms the bet; the running bet's one loads its match.
-		UIEventListener.Get(Button(d.betPopup, "ibtn_fight")).onClick = go => details.SendMessage("OnConfirmBet", go);
+		OnClick(details, Button(d.betPopup, "ibtn_fight"), "OnConfirmBet");
 		d.currentBet = Child(details, "CurrentBet");
 		Label(d.currentBet, "txt_quotaValue");
-		UIEventListener.Get(Button(d.currentBet, "ibtn_fight")).onClick = go => details.SendMessage("OnFight", go);
+		OnClick(details, Button(d.currentBet, "ibtn_fight"), "OnFight");
 		d.btnClose = Button(details, "ANCHOR_R/ibtn_close");
 		d.boxerView = View(root, "main/BettingBoxerView");
 		foreach (string q in new[] { "txt_quota1", "txt_quota2" })
@@ -111,8 +111,7 @@ public static class BettingScene
 	static GameObject Head(GameObject parent, string path)
 	{
 		GameObject head = Child(parent, path);
-		Child(head, "texture").AddComponent<UITexture>();
-		Child(head, "texture").AddComponent<BoxerSnapTexture>();
+		BootScene.Head(head, "texture");
 		Child(head, "winner");
 		return head;
 	}

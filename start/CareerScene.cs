@@ -65,7 +65,7 @@ public static class CareerScene
 				Label(row, l);
 			row.AddComponent<TextRelativeLayout>().labels = new[] { Label(row, "txt_gym"), Label(row, "txt_gym_name") };
 			Head(row, "tex_head");
-			Level(row, "level");
+			Level(row);
 			row.AddComponent<ChallengeLoadingRow>();
 		}
 		return view;
@@ -99,7 +99,7 @@ public static class CareerScene
 				GameObject head = item.boxerHeads[h] = Child(row, "head" + h);
 				Head(head, "texture");
 				Label(head, "txt_boxer_name");
-				Level(head, "level");
+				Level(head);
 			}
 			item.txtStatus = Child(row, "txt_status");
 			item.imageBar = Child(row, "img_bar").AddComponent<UISprite>();
@@ -131,8 +131,8 @@ public static class CareerScene
 		item.opponenWin = Child(row, "img_opponent_win");
 		item.playerTexture = Head(row, "player/texture").transform.parent.gameObject;
 		item.opponentTexture = Head(row, "opponent/texture").transform.parent.gameObject;
-		item.playerItems = ItemBar(row, "player_items");
-		item.opponentItems = ItemBar(row, "opponent_items");
+		item.playerItems = EquipIcons(row, "player_items/items").transform.parent.gameObject;
+		item.opponentItems = EquipIcons(row, "opponent_items/items").transform.parent.gameObject;
 		GameObject buttons = Child(item.playerItems, "buttons");
 		buttons.AddComponent<BoxCollider>();
 		ButtonSendMessageUpward buy = buttons.AddComponent<ButtonSendMessageUpward>();
@@ -152,19 +152,6 @@ public static class CareerScene
 		matches.listView = list;
 		matches.opponentView = UIManager.Find("main/BoxerDetails");
 		return view;
-	}
-
-	/// <summary>A boxer's equipped items: four icons.</summary>
-	static GameObject ItemBar(GameObject row, string path)
-	{
-		GameObject bar = Child(row, path);
-		for (int i = 0; i < 4; i++) {
-			GameObject icon = Child(bar, "items/item" + i);
-			icon.AddComponent<ChallengeEquipIcon>().icon = Child(icon, "icon");
-			Child(icon, "icon").AddComponent<UISprite>();
-			Child(icon, "consum_bar_small").AddComponent<ConsumableBar>();
-		}
-		return bar;
 	}
 
 	/// <summary>The results of the match just fought: its rounds, the winner and the score.</summary>
@@ -249,25 +236,5 @@ public static class CareerScene
 		label.font = label.gameObject.AddComponent<UIFont>();
 		title.pageTitle = label.gameObject;
 		title.pageTitle2 = Label(view, "txt_title2").gameObject;
-	}
-
-	/// <summary>A boxer's head picture.</summary>
-	static GameObject Head(GameObject parent, string path)
-	{
-		GameObject head = Child(parent, path);
-		head.AddComponent<UITexture>();
-		head.AddComponent<BoxerSnapTexture>();
-		return head;
-	}
-
-	static void Level(GameObject parent, string path)
-	{
-		Child(parent, path).AddComponent<LevelBar>().value = Label(parent, path + "/value");
-	}
-
-	/// <summary>The button's click sends the message to its screen.</summary>
-	static void OnClick(GameObject view, GameObject button, string message)
-	{
-		UIEventListener.Get(button).onClick = go => view.SendMessage(message, go);
 	}
 }

@@ -207,8 +207,7 @@ public static class FightScene
 			GameObject bar = hud.energybar[i] = Child(h, "energy" + i);
 			Label(bar, "txt_name");
 			Child(bar, "img_focus");
-			Child(bar, "face").AddComponent<UITexture>();
-			bar.transform.Find("face").gameObject.AddComponent<BoxerSnapTexture>();
+			Head(bar, "face");
 			HUDEnergyBar ko = Child(bar, "boxer_ko").AddComponent<HUDEnergyBar>();
 			ko.hitSlider = Child(ko.gameObject, "slider").AddComponent<UIFilledSprite>();
 			ko.damageSprite = Child(ko.gameObject, "damage").AddComponent<UISlicedSprite>();
@@ -223,13 +222,7 @@ public static class FightScene
 				stat.value = Label(stat.gameObject, "txt_" + s + "Value");
 				Child(stat.gameObject, "white").AddComponent<TweenAlpha>().enabled = false;
 			}
-			hud.items[i] = Child(h, "items" + i);
-			for (int k = 0; k < 4; k++) {
-				GameObject item = Child(hud.items[i], "item" + k);
-				item.AddComponent<ChallengeEquipIcon>().icon = Child(item, "icon");
-				Child(item, "icon").AddComponent<UISprite>();
-				Child(item, "consum_bar_small").AddComponent<ConsumableBar>();
-			}
+			hud.items[i] = EquipIcons(h, "items" + i);
 		}
 		hud.flyersGroup = Child(h, "Flyers");
 		foreach (string f in new[] { "knockdown", "round", "knockout" }) {

@@ -37,7 +37,7 @@ public static class MarketScene
 		options.coinsGauge.label = Label(options.coinsGauge.gameObject, "txt_value");
 		options.coinsGauge.btnUp = Child(options.coinsGauge.gameObject, "ibtn_up");
 		options.coinsGauge.btnDown = Child(options.coinsGauge.gameObject, "ibtn_down");
-		UIEventListener.Get(Button(sell.sellOptionsView, "ibtn_confirm")).onClick = go => options.SendMessage("OnConfirm", go);
+		OnClick(sell.sellOptionsView, Button(sell.sellOptionsView, "ibtn_confirm"), "OnConfirm");
 		options.promoGroup = Child(sell.sellOptionsView, "promos");
 		// One child per promotion, in their order; the last (no promotion) is ticked.
 		int promos = GameDatabase.Instance.Promotions.Count;
@@ -73,9 +73,7 @@ public static class MarketScene
 		CharacterMarketplaceItem item = row.AddComponent<CharacterMarketplaceItem>();
 		item.btnBuy = Child(row, "ibtn_buy");
 		item.btnInfo = Child(row, "ibtn_info");
-		item.imgHead = Child(row, "img_head");
-		item.imgHead.AddComponent<UITexture>();
-		item.imgHead.AddComponent<BoxerSnapTexture>();
+		item.imgHead = Head(row, "img_head");
 		item.txtBoxerName = Label(row, "txt_name").gameObject;
 		item.txtNick = Label(row, "txt_nick").gameObject;
 		item.expired = Label(row, "expired").gameObject;

@@ -49,14 +49,14 @@ public static class OptionsScene
 		GameObject placement = UIManager.Find("dialogs/PlacementDialog");
 		Label(placement, "txt_text");
 		Label(placement, "btn_link/text");
-		UIEventListener.Get(Button(placement, "btn_link")).onClick = go => placement.SendMessage("OnLink");
-		UIEventListener.Get(Button(placement, "ibtn_close")).onClick = go => placement.SendMessage("OnClosed");
+		OnClick(placement, Button(placement, "btn_link"), "OnLink");
+		OnClick(placement, Button(placement, "ibtn_close"), "OnClosed");
 		GameObject rate = UIManager.Find("dialogs/RateDialog");
 		rate.AddComponent<RatingDialog>();
 		Label(rate, "txt_title");
 		Label(rate, "txt_body");
-		UIEventListener.Get(Button(rate, "ibtn_rate")).onClick = go => rate.SendMessage("OnRateApp", go);
-		UIEventListener.Get(Button(rate, "ibtn_decline")).onClick = go => rate.SendMessage("OnDeclineRate", go);
+		OnClick(rate, Button(rate, "ibtn_rate"), "OnRateApp");
+		OnClick(rate, Button(rate, "ibtn_decline"), "OnDeclineRate");
 
 		UIToast toast = Child(root, "UIToast").AddComponent<UIToast>();
 		toast.anchor = toast.transform;
@@ -65,7 +65,7 @@ public static class OptionsScene
 		toast.toastView.AddComponent<BoxCollider>();
 		Label(toast.toastView, "txt_title");
 		Label(toast.toastView, "txt_message");
-		UIEventListener.Get(toast.toastView).onClick = go => toast.SendMessage("OnToastImpression");
+		OnClick(toast.gameObject, toast.toastView, "OnToastImpression");
 
 		Badge<MissionBubbleCount>(root, "MenuBar/tab_missions/badge");
 		Badge<SoldCharactersAdvertise>(root, "MenuBar/tab_market/badge");

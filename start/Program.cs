@@ -320,11 +320,39 @@ public static class BootScene
 	}
 
 	/// <summary>A level bar with its value.</summary>
-	internal static GameObject Level(GameObject parent)
+	internal static GameObject Level(GameObject parent, string path = "level")
 	{
-		GameObject level = Child(parent, "level");
+		GameObject level = Child(parent, path);
 		level.AddComponent<LevelBar>().value = Label(level, "value");
 		return level;
+	}
+
+	/// <summary>A boxer's head picture.</summary>
+	internal static GameObject Head(GameObject parent, string path)
+	{
+		GameObject head = Child(parent, path);
+		head.AddComponent<UITexture>();
+		head.AddComponent<BoxerSnapTexture>();
+		return head;
+	}
+
+	/// <summary>A boxer's equipped items: four icons.</summary>
+	internal static GameObject EquipIcons(GameObject parent, string path)
+	{
+		GameObject icons = Child(parent, path);
+		for (int i = 0; i < 4; i++) {
+			GameObject icon = Child(icons, "item" + i);
+			icon.AddComponent<ChallengeEquipIcon>().icon = Child(icon, "icon");
+			Child(icon, "icon").AddComponent<UISprite>();
+			Child(icon, "consum_bar_small").AddComponent<ConsumableBar>();
+		}
+		return icons;
+	}
+
+	/// <summary>The button's click sends the message to its screen.</summary>
+	internal static void OnClick(GameObject view, GameObject button, string message)
+	{
+		UIEventListener.Get(button).onClick = go => view.SendMessage(message, go);
 	}
 
 	internal static void Belts(GameObject parent)

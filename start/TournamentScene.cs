@@ -38,7 +38,7 @@ public static class TournamentScene
 		TournamentView view = standings.AddComponent<TournamentView>();
 		view.pageTitle = Label(standings, "txt_title");
 		view.playMatch = Button(standings, "ibtn_play").GetComponent<UIImageButtonEx>();
-		UIEventListener.Get(view.playMatch.gameObject).onClick = go => standings.SendMessage("OnPlayMatch", go);
+		OnClick(standings, view.playMatch.gameObject, "OnPlayMatch");
 		Child(standings, "ANCHOR_R/ibtn_close").AddComponent<UIImageButtonEx>();
 		scroll = Scroll(standings, "scroll_view");
 		view.grid = Child(scroll, "grid").transform;
