@@ -2,7 +2,6 @@
 // (WorldMarket: weight tabs and a list of other players' sales), the sell screen (CharacterSell: the
 // gym's boxers and sales, 3D stage), its options panel (CharacterSellOptions) and the market screen's
 // buttons that open the two screens.
-using System;
 using UnityEngine;
 using static BootScene;
 
@@ -13,8 +12,9 @@ public static class MarketScene
 		GameObject world = View(root, "main/MarketBuyWorld");
 		// Components start in the order they are added: the tabs and the list before the screen.
 		TabBar tabs = WeightTabs(world);
-		GameObject worldList = List(world, WorldRow);
-		NoBoxers(world);
+		GameObject worldList = Scroll(world, "ScrollView");
+		Rows<UIGrid>(worldList, "Grid", 4, WorldRow);
+		Baloon(world, "no_boxers");
 		world.AddComponent<ListView>();
 		world.AddComponent<BoxerSlotCheck>();
 		WorldMarket market = world.AddComponent<WorldMarket>();
@@ -23,12 +23,13 @@ public static class MarketScene
 		market.detailsView = Child(root, "main/BoxerDetails");
 
 		GameObject sellView = View(root, "main/MarketSell");
-		GameObject sellList = List(sellView, SellRow);
+		GameObject sellList = Scroll(sellView, "ScrollView");
+		Rows<UIGrid>(sellList, "Grid", 4, SellRow);
 		BoxerTexture(sellView, "BoxerTexture");
 		sellView.AddComponent<ListView>();
 		CharacterSell sell = sellView.AddComponent<CharacterSell>();
 		sell.scrollView = sellList;
-		sell.no_boxers = NoBoxers(sellView);
+		sell.no_boxers = Baloon(sellView, "no_boxers");
 		sell.stage = BoxersScene.Stage(sellView, sell.cameraName);
 		sell.sellOptionsView = View(root, "main/MarketSellOptions");
 		CharacterSellOptions options = sell.sellOptionsView.AddComponent<CharacterSellOptions>();
@@ -53,19 +54,6 @@ public static class MarketScene
 			a.target = button.Item2;
 			a.screenType = UIManager.OpenMode.Panel;
 		}
-	}
-
-	/// <summary>
-	/// A scroll view (panel, draggable panel) with a grid of four rows made by row.
-	/// </summary>
-	static GameObject List(GameObject parent, Action<GameObject> row)
-	{
-		GameObject scroll = Scroll(parent, "ScrollView");
-		GameObject grid = Child(scroll, "Grid");
-		grid.AddComponent<UIGrid>();
-		for (int i = 0; i < 4; i++)
-			row(Child(grid, "Item" + i));
-		return scroll;
 	}
 
 	static void WorldRow(GameObject row)
@@ -103,25 +91,5 @@ public static class MarketScene
 		Child(row, "stats").AddComponent<StatsPanel>();
 		Belts(row);
 		Level(row);
-	}
-
-	static GameObject NoBoxers(GameObject parent)
-	{
-		GameObject noBoxers = Child(parent, "no_boxers");
-		TextBaloon baloon = noBoxers.AddComponent<TextBaloon>();
-		baloon.label = Label(noBoxers, "txt");
-		baloon.label.font = baloon.label.gameObject.AddComponent<UIFont>();
-		baloon.slicedBg = Child(noBoxers, "bg").AddComponent<UISlicedSprite>();
-		return noBoxers;
-	}
-
-	static GameObject Price(GameObject parent)
-	{
-		GameObject price = Child(parent, "price");
-		Label(price, "coins");
-		Label(price, "gems");
-		Child(price, "img_ico_coins");
-		Child(price, "img_ico_dollars");
-		return price;
 	}
 }

@@ -38,10 +38,9 @@ public static class OptionsScene
 		main.friends.AddComponent<FriendsMenu>();
 		foreach (string b in new[] { "friendsList", "friendsInvite" }) {
 			Child(main.friends, b).AddComponent<GrayWidgets>();
-			Child(main.friends, b + "/button").AddComponent<BoxCollider>();
-			Child(main.friends, b + "/button").AddComponent<UIImageButtonEx>();
-			Child(main.friends, b + "/button/img").AddComponent<UISprite>();
-			ActivateScreen open = Child(main.friends, b + "/button").AddComponent<ActivateScreen>();
+			GameObject button = Button(main.friends, b + "/button");
+			Child(button, "img").AddComponent<UISprite>();
+			ActivateScreen open = button.AddComponent<ActivateScreen>();
 			open.target = b == "friendsList" ? FriendsList(root) : FriendsInvite(root);
 			open.screenType = UIManager.OpenMode.SubPanel;
 		}
@@ -87,11 +86,7 @@ public static class OptionsScene
 		ActivateScreen close = missions.btnClose.AddComponent<ActivateScreen>();
 		close.target = main.mainPage;
 		close.screenType = UIManager.OpenMode.Panel;
-		missions.noMissions = Child(view, "no_missions");
-		TextBaloon baloon = missions.noMissions.AddComponent<TextBaloon>();
-		baloon.label = Label(missions.noMissions, "txt");
-		baloon.label.font = baloon.label.gameObject.AddComponent<UIFont>();
-		baloon.slicedBg = Child(missions.noMissions, "bg").AddComponent<UISlicedSprite>();
+		missions.noMissions = Baloon(view, "no_missions");
 		missions.scrollView = Scroll(view, "scroll");
 		GameObject grid = Child(missions.scrollView, "grid");
 		grid.AddComponent<UIGrid>();
@@ -102,11 +97,7 @@ public static class OptionsScene
 			UIEventListener.Get(item.btnRedeem.gameObject);
 			item.txtMission = Label(row, "txt_mission");
 			item.txtDesc = Label(row, "txt_desc");
-			item.reward = Child(row, "reward");
-			Label(item.reward, "coins");
-			Label(item.reward, "gems");
-			Child(item.reward, "img_ico_coins");
-			Child(item.reward, "img_ico_dollars");
+			item.reward = Price(row, "reward");
 			Child(row, "img_icon").AddComponent<UISprite>();
 		}
 	}
@@ -120,7 +111,8 @@ public static class OptionsScene
 		GameObject view = View(root, "main/FriendsList");
 		FriendListController list = view.AddComponent<FriendListController>();
 		list.noFriends = Child(view, "no_friends");
-		list.friendsPicker = Rows(list.scrollView = Scroll(view, "ScrollView").GetComponent<UIDraggablePanel>(), row => {
+		list.scrollView = Scroll(view, "ScrollView").GetComponent<UIDraggablePanel>();
+		list.friendsPicker = Rows<MultiColWrapped>(list.scrollView.gameObject, "list", 4, row => {
 			FriendListItem item = row.AddComponent<FriendListItem>();
 			item.fbName = Label(row, "txt_name");
 			item.gymName = Label(row, "txt_gym");
@@ -128,6 +120,7 @@ public static class OptionsScene
 			item.picture = Picture(row);
 			item.btnDetails = Button(row, "ibtn_details");
 		});
+		list.friendsPicker.numColPerRow = 1;
 
 		GameObject gym = list.charactersView = View(root, "main/FriendGym");
 		FriendCharactersList boxers = gym.AddComponent<FriendCharactersList>();
@@ -151,7 +144,7 @@ public static class OptionsScene
 		invite.btnInvite = Button(view, "ibtn_invite").GetComponent<UIImageButtonEx>();
 		invite.btnClear = Button(view, "ibtn_clear").GetComponent<UIImageButtonEx>();
 		Child(view, "no_friends");
-		invite.friendsPicker = Rows(Scroll(view, "ScrollView").GetComponent<UIDraggablePanel>(), row => {
+		invite.friendsPicker = Rows<MultiColWrapped>(Scroll(view, "ScrollView"), "list", 4, row => {
 			FriendsListInviteItemFb item = row.AddComponent<FriendsListInviteItemFb>();
 			item.fbName = Label(row, "txt_name");
 			item.picture = Picture(row);
@@ -159,18 +152,8 @@ public static class OptionsScene
 			item.checkOn = Child(row, "check_on");
 			item.checkOn.AddComponent<UISprite>();
 		});
+		invite.friendsPicker.numColPerRow = 1;
 		return view;
-	}
-
-	/// <summary>A list of one item a row (MultiColWrapped) in the scrolled panel, its rows made by item.</summary>
-	static MultiColWrapped Rows(UIDraggablePanel scroll, System.Action<GameObject> item)
-	{
-		GameObject list = Child(scroll.gameObject, "list");
-		for (int i = 0; i < 4; i++)
-			item(Child(list, "Item" + i));
-		MultiColWrapped rows = list.AddComponent<MultiColWrapped>();
-		rows.numColPerRow = 1;
-		return rows;
 	}
 
 	/// <summary>A counter on a tab: its bubble sprite and number.</summary>

@@ -224,6 +224,15 @@ public static class BootScene
 		return scroll;
 	}
 
+	/// <summary>A scrolled list: its container at path in the scroll, count rows made by row, then the list's component.</summary>
+	internal static T Rows<T>(GameObject scroll, string path, int count, Action<GameObject> row) where T : Component
+	{
+		GameObject list = Child(scroll, path);
+		for (int i = 0; i < count; i++)
+			row(Child(list, "Item" + i));
+		return list.AddComponent<T>();
+	}
+
 	/// <summary>An option dialog (inactive): its message, option and cancel buttons and backdrop.</summary>
 	internal static UIDialog Dialog(GameObject root, string path)
 	{
@@ -361,6 +370,28 @@ public static class BootScene
 		belts.AddComponent<BeltsList>();
 		for (int i = 0; i < 3; i++)
 			Child(belts, "belt" + i).AddComponent<UISprite>();
+	}
+
+	/// <summary>A text baloon (its label measured with its font, on a sliced background).</summary>
+	internal static GameObject Baloon(GameObject parent, string path)
+	{
+		GameObject baloon = Child(parent, path);
+		TextBaloon b = baloon.AddComponent<TextBaloon>();
+		b.label = Label(baloon, "txt");
+		b.label.font = b.label.gameObject.AddComponent<UIFont>();
+		b.slicedBg = Child(baloon, "bg").AddComponent<UISlicedSprite>();
+		return baloon;
+	}
+
+	/// <summary>A price or reward: coins and gems with their icons.</summary>
+	internal static GameObject Price(GameObject parent, string path = "price")
+	{
+		GameObject price = Child(parent, path);
+		Label(price, "coins");
+		Label(price, "gems");
+		Child(price, "img_ico_coins");
+		Child(price, "img_ico_dollars");
+		return price;
 	}
 
 	/// <summary>A user's picture (its texture on itself).</summary>

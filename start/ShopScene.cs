@@ -43,7 +43,7 @@ public static class ShopScene
 		credits.virtualCreditsShop.GetComponent<AdsRewardListener>().adsRewardPopup = AdsReward(root);
 		shop.btnBucks = Tab(shop.gameObject, "tab_bucks");
 		shop.btnCoins = Tab(shop.gameObject, "tab_coins");
-		shop.scrollList = Wrapped(shop.gameObject, 3, Sku);
+		shop.scrollList = Rows<UIArrayListWrapped>(Scroll(shop.gameObject, "list"), "items", 3, Sku);
 		credits.missingCoinsDialog = View(root, "dialogs/MissingCoinsDialog");
 		MissingCoinsDialog missing = credits.missingCoinsDialog.AddComponent<MissingCoinsDialog>();
 		missing.btnConfirm = Child(missing.gameObject, "ibtn_ok");
@@ -56,7 +56,7 @@ public static class ShopScene
 		bars.txtPageTitle = Label(bars.gameObject, "ANCHOR_RIGHT/txt_pageTitle").gameObject;
 		bars.sponsoredBy = Label(bars.gameObject, "sponsoredBy").gameObject;
 		bars.sponsoredBy.SetActive(false);
-		bars.scrollList = Wrapped(bars.gameObject, 3, EnergyRow);
+		bars.scrollList = Rows<UIArrayListWrapped>(Scroll(bars.gameObject, "list"), "items", 3, EnergyRow);
 
 		ShopShortcut shortcut = main.GetComponent<ShopShortcut>();
 		shortcut.shopProductList = View(root, "main/ShopProducts");
@@ -75,7 +75,8 @@ public static class ShopScene
 		ShopCategoryController categories = shortcut.shopCategoryList.AddComponent<ShopCategoryController>();
 		categories.btnBack = Button(categories.gameObject, "ibtn_back");
 		categories.shopItemListView = shortcut.shopProductList;
-		categories.listView = Wrapped(categories.gameObject, 4, CategoryRow).transform.parent.gameObject;
+		categories.listView = Scroll(categories.gameObject, "list");
+		Rows<UIArrayListWrapped>(categories.listView, "items", 4, CategoryRow);
 
 		shortcut.shopTrainingBoost = View(root, "main/BoostShop");
 		BoostShopController boosts = shortcut.shopTrainingBoost.AddComponent<BoostShopController>();
@@ -85,15 +86,6 @@ public static class ShopScene
 		drink.gameObject.AddComponent<GrayWidgets>();
 		drink.stats = Stats(drink.gameObject);
 		boosts.trainingBoost = drink.gameObject;
-	}
-
-	/// <summary>A screen's recycled list: "items" in the scrolled panel "list", with count rows that row builds.</summary>
-	static UIArrayListWrapped Wrapped(GameObject view, int count, System.Action<GameObject> row)
-	{
-		GameObject items = Child(Scroll(view, "list"), "items");
-		for (int i = 0; i < count; i++)
-			row(Child(items, "Item" + i));
-		return items.AddComponent<UIArrayListWrapped>();
 	}
 
 	/// <summary>A screen's list made from templates: "grid" in the scrolled panel "list", with its centring.</summary>
@@ -229,9 +221,7 @@ public static class ShopScene
 		GameObject item = Child(prefabs, typeof(T).Name);
 		item.AddComponent<T>();
 		item.AddComponent<Animation>();
-		GameObject btn = Child(item, "ibtn_redeem");
-		btn.AddComponent<BoxCollider>();
-		btn.AddComponent<UIImageButtonEx>();
+		Button(item, "ibtn_redeem");
 		Child(item, "img_item").AddComponent<UISprite>();
 		Label(item, "txt_inviteDescription");
 		Child(item, "img_check_ok_bg");

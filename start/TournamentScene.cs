@@ -69,11 +69,7 @@ public static class TournamentScene
 		result.footerText = Label(dlg, "info/txt_footer");
 		result.rewardText = Label(dlg, "info/txt_reward");
 		result.positionText = Label(dlg, "info/txt_position");
-		result.rewards = Child(dlg, "info/rewards");
-		foreach (string name in new[] { "coins", "gems" })
-			Label(result.rewards, name);
-		Child(result.rewards, "img_ico_coins");
-		Child(result.rewards, "img_ico_dollars");
+		result.rewards = Price(dlg, "info/rewards");
 		Child(dlg, "waiting");
 		trigger.tournamentCompletedDlg = dlg;
 
