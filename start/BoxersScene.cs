@@ -1,8 +1,8 @@
 // The boxers' part of the menu scene, built in code with the game's classes: the roster
 // (BoxerSelection with one item per gym slot, and the MatchLoader of the tutorial's fight), another
 // user's gym (ParticipantGym), the catalogue market
-// (LocalMarket with its offer list, weight tabs, 3D stage, tutorial arrow and the edit popup that
-// hires the boxer), the tutor popup of its help screen, the looks screen (CharacterEquipController with
+// (LocalMarket with its offer list, weight tabs, 3D stage and the edit popup that
+// hires the boxer), the looks screen (CharacterEquipController with
 // the visual and upgrade shops) and the boxer details view (CharacterView).
 using System.Linq;
 using UnityEngine;
@@ -41,10 +41,6 @@ public static class BoxersScene
 		local.tabs = tabs;
 		local.btnClose = Child(market, "ibtn_close");
 		local.boxerEditPopup = EditPopup(root);
-		// The tutorial's arrow over the weight tabs.
-		Arrows(root, "TabsArrow");
-		// The tutor popup that shows the market's help screen once the tutorial is over.
-		TutorPopup(root);
 	}
 
 	/// <summary>
@@ -95,22 +91,7 @@ public static class BoxersScene
 		equip.itemCateogories.tabDefault = ShopItemsConstants.GlovesCategory;
 		GameObject bar = View(view, "StatusBar");
 		equip.statusBar = bar.AddComponent<StatusBar>();
-		equip.statusBar.statsPanel = Child(view, "stats");
-		equip.statusBar.statsPanel.AddComponent<StatsPanel>();
-		GameObject popup = Label(View(bar, "prefabs"), "statPopup").gameObject;
-		popup.AddComponent<PopupText>();
-		foreach (string s in new[] { "agility", "attack", "defense", "stamina", "strength" }) {
-			StatBarAnimation stat = Child(equip.statusBar.statsPanel, s).AddComponent<StatBarAnimation>();
-			stat.imgIcon = Child(stat.gameObject, "img_ico_" + s).AddComponent<UISprite>();
-			stat.textValue = Label(stat.gameObject, "txt_value");
-			stat.whiteBG = Child(stat.gameObject, "white").AddComponent<UISprite>();
-			stat.particles = Child(stat.gameObject, "fx").AddComponent<ParticleSystem>();
-			stat.spawner = Child(stat.gameObject, "popups").AddComponent<PopupSpawner>();
-			stat.spawner.popupPrefab = popup;
-			XpBaseAttributeBar xp = stat.gameObject.AddComponent<XpBaseAttributeBar>();
-			xp.xpFill = Child(stat.gameObject, "fill").AddComponent<UIFilledSprite>();
-			xp.levelBar = Child(stat.gameObject, "level").AddComponent<UIFilledSprite>();
-		}
+		equip.statusBar.statsPanel = StatsBar(view, Popup(View(bar, "prefabs"), "statPopup"));
 		GameObject shop = View(root, "main/VisualShop");
 		VisualShop visual = shop.AddComponent<VisualShop>();
 		visual.listView = Scroll(shop, "list");

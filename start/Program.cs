@@ -58,7 +58,10 @@ public static class BootScene
 		GameObject client = new GameObject("ChallengeClient");
 		client.AddComponent<ChallengeClient>();
 		client.AddComponent<RemoteClock>();
-		new GameObject("JukeBox").AddComponent<JukeBox>();
+		// The match results (career and betting) play the win or lose jingle: its (inert) clips.
+		JukeBox jukeBox = new GameObject("JukeBox").AddComponent<JukeBox>();
+		jukeBox.winJingle = new AudioClip();
+		jukeBox.loseJingle = new AudioClip();
 
 		AdsManager ads = new GameObject("AdsManager").AddComponent<AdsManager>();
 		// The prefab under an inactive holder: only the copy the game makes wakes (and starts the session).
@@ -116,7 +119,8 @@ public static class BootScene
 		gotoFight.AddComponent<BoxCollider>();
 		gotoFight.AddComponent<TutorActionDialog>();
 		Label(gotoFight, "baloon/txt_message");
-		Arrows(root, "FightArrow");
+		// The tutorial's arrows (the hub's fight, market tabs, bet and list buttons), found by name when used.
+		Arrows(root, "FightArrow", "TabsArrow", "BetArrow", "SmallRightArrow", "ItemArrow", "SmallLeftArrow", "BoostHintArrow");
 		ActionDialog(root, "dialogs/QuickActionDialog");
 		Child(root, "TopBar");
 
@@ -161,12 +165,12 @@ public static class BootScene
 			a.screenType = UIManager.OpenMode.SubPanel;
 		}
 
-		new GameObject("GameEventsTrigger").AddComponent<GameEventsTrigger>();
+		GameEventsTrigger trigger = new GameObject("GameEventsTrigger").AddComponent<GameEventsTrigger>();
 		Tutorial tutorial = new GameObject("Tutorial").AddComponent<Tutorial>();
-		tutorial.tutorPopup = View(root, "main/TutorPopup");
+		tutorial.tutorPopup = TutorPopup(root);
 		tutorial.tutorPanel = Child(root, "TutorPanel").transform;
-		OptionsScene.Build(root, main);
-		TournamentScene.Build(root);
+		OptionsScene.Build(root, main, trigger);
+		TournamentScene.Build(root, trigger);
 		CareerScene.Build(root);
 	}
 
@@ -220,6 +224,15 @@ public static class BootScene
 		return scroll;
 	}
 
+	/// <summary>A scrolled list: its container at path in the scroll, count rows made by row, then the list's component.</summary>
+	internal static T Rows<T>(GameObject scroll, string path, int count, Action<GameObject> row) where T : Component
+	{
+		GameObject list = Child(scroll, path);
+		for (int i = 0; i < count; i++)
+			row(Child(list, "Item" + i));
+		return list.AddComponent<T>();
+	}
+
 	/// <summary>An option dialog (inactive): its message, option and cancel buttons and backdrop.</summary>
 	internal static UIDialog Dialog(GameObject root, string path)
 	{
@@ -244,25 +257,52 @@ public static class BootScene
 		return dialog;
 	}
 
-	/// <summary>The tutor popup (inactive) with its text, made once.</summary>
-	internal static void TutorPopup(GameObject root)
+	/// <summary>The tutor popup (inactive) with its text.</summary>
+	static GameObject TutorPopup(GameObject root)
 	{
 		GameObject tutor = View(root, "main/TutorPopup");
-		if (tutor.GetComponent<TutorialPopupScreen>() == null)
-			tutor.AddComponent<TutorialPopupScreen>().tutorialText = Label(tutor, "txt_tutor");
+		tutor.AddComponent<TutorialPopupScreen>().tutorialText = Label(tutor, "txt_tutor");
+		return tutor;
 	}
 
-	/// <summary>The tutorial's arrows (their graphic is the first child), idle until activated; each made once.</summary>
-	internal static void Arrows(GameObject root, params string[] names)
+	/// <summary>The tutorial's arrows (their graphic is the first child), idle until activated.</summary>
+	static void Arrows(GameObject root, params string[] names)
 	{
 		foreach (string name in names) {
 			GameObject arrow = Child(root, "TutorPanel/" + name);
-			if (arrow.GetComponent<TutorialArrow>() != null)
-				continue;
 			arrow.AddComponent<TutorialArrow>().enabled = false;
 			arrow.AddComponent<Animation>();
 			Child(arrow, "arrow").SetActive(false);
 		}
+	}
+
+	/// <summary>A popup's template (a label with its PopupText) under the (inactive) holder.</summary>
+	internal static GameObject Popup(GameObject prefabs, string name)
+	{
+		GameObject popup = Label(prefabs, name).gameObject;
+		popup.AddComponent<PopupText>();
+		return popup;
+	}
+
+	/// <summary>A boxer's stats bar (StatsPanel): an animated bar per stat, whose gains pop up from popup.</summary>
+	internal static GameObject StatsBar(GameObject parent, GameObject popup, float animTime = 0)
+	{
+		GameObject panel = Child(parent, "stats");
+		panel.AddComponent<StatsPanel>();
+		foreach (string s in CharacterAttributes.stats) {
+			StatBarAnimation stat = Child(panel, s).AddComponent<StatBarAnimation>();
+			stat.imgIcon = Child(stat.gameObject, "img_ico_" + s).AddComponent<UISprite>();
+			stat.textValue = Label(stat.gameObject, "txt_value");
+			stat.whiteBG = Child(stat.gameObject, "white").AddComponent<UISprite>();
+			stat.particles = Child(stat.gameObject, "fx").AddComponent<ParticleSystem>();
+			stat.spawner = Child(stat.gameObject, "popups").AddComponent<PopupSpawner>();
+			stat.spawner.popupPrefab = popup;
+			stat.animTime = animTime;
+			XpBaseAttributeBar xp = stat.gameObject.AddComponent<XpBaseAttributeBar>();
+			xp.xpFill = Child(stat.gameObject, "fill").AddComponent<UIFilledSprite>();
+			xp.levelBar = Child(stat.gameObject, "level").AddComponent<UIFilledSprite>();
+		}
+		return panel;
 	}
 
 	/// <summary>The popup (inactive) that tells a feature is unlocked.</summary>
@@ -289,11 +329,39 @@ public static class BootScene
 	}
 
 	/// <summary>A level bar with its value.</summary>
-	internal static GameObject Level(GameObject parent)
+	internal static GameObject Level(GameObject parent, string path = "level")
 	{
-		GameObject level = Child(parent, "level");
+		GameObject level = Child(parent, path);
 		level.AddComponent<LevelBar>().value = Label(level, "value");
 		return level;
+	}
+
+	/// <summary>A boxer's head picture.</summary>
+	internal static GameObject Head(GameObject parent, string path)
+	{
+		GameObject head = Child(parent, path);
+		head.AddComponent<UITexture>();
+		head.AddComponent<BoxerSnapTexture>();
+		return head;
+	}
+
+	/// <summary>A boxer's equipped items: four icons.</summary>
+	internal static GameObject EquipIcons(GameObject parent, string path)
+	{
+		GameObject icons = Child(parent, path);
+		for (int i = 0; i < 4; i++) {
+			GameObject icon = Child(icons, "item" + i);
+			icon.AddComponent<ChallengeEquipIcon>().icon = Child(icon, "icon");
+			Child(icon, "icon").AddComponent<UISprite>();
+			Child(icon, "consum_bar_small").AddComponent<ConsumableBar>();
+		}
+		return icons;
+	}
+
+	/// <summary>The button's click sends the message to its screen.</summary>
+	internal static void OnClick(GameObject view, GameObject button, string message)
+	{
+		UIEventListener.Get(button).onClick = go => view.SendMessage(message, go);
 	}
 
 	internal static void Belts(GameObject parent)
@@ -302,6 +370,28 @@ public static class BootScene
 		belts.AddComponent<BeltsList>();
 		for (int i = 0; i < 3; i++)
 			Child(belts, "belt" + i).AddComponent<UISprite>();
+	}
+
+	/// <summary>A text baloon (its label measured with its font, on a sliced background).</summary>
+	internal static GameObject Baloon(GameObject parent, string path)
+	{
+		GameObject baloon = Child(parent, path);
+		TextBaloon b = baloon.AddComponent<TextBaloon>();
+		b.label = Label(baloon, "txt");
+		b.label.font = b.label.gameObject.AddComponent<UIFont>();
+		b.slicedBg = Child(baloon, "bg").AddComponent<UISlicedSprite>();
+		return baloon;
+	}
+
+	/// <summary>A price or reward: coins and gems with their icons.</summary>
+	internal static GameObject Price(GameObject parent, string path = "price")
+	{
+		GameObject price = Child(parent, path);
+		Label(price, "coins");
+		Label(price, "gems");
+		Child(price, "img_ico_coins");
+		Child(price, "img_ico_dollars");
+		return price;
 	}
 
 	/// <summary>A user's picture (its texture on itself).</summary>

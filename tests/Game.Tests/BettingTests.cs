@@ -54,8 +54,7 @@ public class BettingTests : GameTest
 		Assert.True(TestGame.Send(PlayerData.Instance.Syncronize()));
 		Assert.Equal(wins, PlayerData.Instance.Stats.GetTotalArenaWins());
 		PlayerData.Instance.CheckFeatureUnlocked();
-		GameObject popup = UIManager.Find("dialogs/BettingUnlocked");
-		((GameEventsTrigger)UnityEngine.Object.FindObjectOfType(typeof(GameEventsTrigger))).tutorBettingUnlocked = popup;
+		GameObject popup = ((GameEventsTrigger)UnityEngine.Object.FindObjectOfType(typeof(GameEventsTrigger))).tutorBettingUnlocked;
 		MainMenu.GetInstance().CheckNextHint();
 		Assert.True(TestGame.RunUntil(() => popup.activeSelf));
 		TestGame.Click(popup, 10);
