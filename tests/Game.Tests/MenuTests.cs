@@ -26,9 +26,9 @@ public class MenuTests : GameTest
 		foreach (var (button, screen) in new[] { ("career", "TournamentsList"), ("options", "Options"), ("ranking", "Ranking") }) {
 			Click("MenuBar/tab_market");
 			Click("MenuBar/tab_fight");
-			Assert.True(BootScene.FirstScreenShown);
+			Assert.True(TestGame.RunUntil(() => BootScene.FirstScreenShown));
 			Click("main/MainPage/ibtn_" + button);
-			Assert.Equal(screen, UIManager.Instance.CurrentPanel);
+			Assert.True(TestGame.RunUntil(() => UIManager.Instance.CurrentPanel == screen));
 		}
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
