@@ -33,9 +33,7 @@ public class StatusBar : MonoBehaviour, EventPublisher.Listener
             return;
         }
 
-        // CHARACTER_SELECTION_CHANGED is not tested by name here, so a selection change reaches
-        // RefreshCharacter only if it arrives as NONE.
-        if (eventMask == GameEvent.NONE)
+        if (eventMask == GameEvent.NONE || eventMask == GameEvent.CHARACTER_SELECTION_CHANGED)
             RefreshCharacter();
         else if (eventMask == GameEvent.CHARACTER_STATS_CHANGED)
         {

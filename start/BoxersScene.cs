@@ -89,9 +89,7 @@ public static class BoxersScene
 		equip.btnShop = Button(view, "ibtn_shop");
 		equip.itemCateogories = Categories(view);
 		equip.itemCateogories.tabDefault = ShopItemsConstants.GlovesCategory;
-		GameObject bar = View(view, "StatusBar");
-		equip.statusBar = bar.AddComponent<StatusBar>();
-		equip.statusBar.statsPanel = StatsBar(view, Popup(View(bar, "prefabs"), "statPopup"));
+		equip.statusBar = Child(root, "TopBar/StatusBar").GetComponent<StatusBar>();
 		GameObject shop = View(root, "main/VisualShop");
 		VisualShop visual = shop.AddComponent<VisualShop>();
 		visual.listView = Scroll(shop, "list");
@@ -222,7 +220,7 @@ public static class BoxersScene
 		Child(panel, "info/img_country/image").AddComponent<UISprite>();
 		Level(panel);
 		Belts(panel);
-		Child(panel, "stats").AddComponent<StatsPanel>();
+		StatsBar(panel);
 		GameObject career = Child(panel, "statistics");
 		career.AddComponent<CharacterCareerPanel>();
 		foreach (string l in new[] { "wins", "winsKO", "losses", "lossesKO", "rounds", "coins", "gems" })

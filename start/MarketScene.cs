@@ -88,7 +88,7 @@ public static class MarketScene
 		item.price = Price(row);
 		foreach (string text in new[] { "txt_name", "txt_nickname", "txt_category", "txt_country" })
 			Label(row, text);
-		Child(row, "stats").AddComponent<StatsPanel>();
+		StatsBar(row);
 		Belts(row);
 		Level(row);
 	}

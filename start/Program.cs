@@ -122,7 +122,7 @@ public static class BootScene
 		// The tutorial's arrows (the hub's fight, market tabs, bet and list buttons), found by name when used.
 		Arrows(root, "FightArrow", "TabsArrow", "BetArrow", "SmallRightArrow", "ItemArrow", "SmallLeftArrow", "BoostHintArrow");
 		ActionDialog(root, "dialogs/QuickActionDialog");
-		Child(root, "TopBar");
+		StatusBar(root);
 
 		GameObject menu = new GameObject("MainMenu");
 		menu.tag = "MainMenu";
@@ -172,6 +172,11 @@ public static class BootScene
 		OptionsScene.Build(root, main, trigger);
 		TournamentScene.Build(root, trigger);
 		CareerScene.Build(root);
+		// Each screen shows the top bar's boxer bar (those that act on the current boxer) or its gym bar.
+		string[] boxerScreens = { "Boxers", "BoxerTraining", "TrainingActivities", "MinigameResults", "BoxerEquip", "VisualShop", "UpgradeShop" };
+		foreach (Transform screen in Child(root, "main").transform)
+			if (!screen.name.StartsWith("Tutor") && screen.name != "QuotaMarkers")
+				screen.gameObject.AddComponent<StatusBarChooser>().statusType = boxerScreens.Contains(screen.name) ? StatusBarChooser.StatusType.Character : StatusBarChooser.StatusType.Gym;
 	}
 
 	// The helpers the scenes share (the *Scene files use them through "using static BootScene").
@@ -284,25 +289,70 @@ public static class BootScene
 		return popup;
 	}
 
-	/// <summary>A boxer's stats bar (StatsPanel): an animated bar per stat, whose gains pop up from popup.</summary>
-	internal static GameObject StatsBar(GameObject parent, GameObject popup, float animTime = 0)
+	/// <summary>
+	/// A boxer's stats bar (StatsPanel): a CharacterStat per stat, named by the stat, with its fill, level,
+	/// value and lock; with a popup, each bar animates its gains, which pop up from popup.
+	/// </summary>
+	internal static GameObject StatsBar(GameObject parent, GameObject popup = null, float animTime = 0)
 	{
 		GameObject panel = Child(parent, "stats");
 		panel.AddComponent<StatsPanel>();
 		foreach (string s in CharacterAttributes.stats) {
-			StatBarAnimation stat = Child(panel, s).AddComponent<StatBarAnimation>();
-			stat.imgIcon = Child(stat.gameObject, "img_ico_" + s).AddComponent<UISprite>();
-			stat.textValue = Label(stat.gameObject, "txt_value");
-			stat.whiteBG = Child(stat.gameObject, "white").AddComponent<UISprite>();
-			stat.particles = Child(stat.gameObject, "fx").AddComponent<ParticleSystem>();
-			stat.spawner = Child(stat.gameObject, "popups").AddComponent<PopupSpawner>();
-			stat.spawner.popupPrefab = popup;
-			stat.animTime = animTime;
-			XpBaseAttributeBar xp = stat.gameObject.AddComponent<XpBaseAttributeBar>();
-			xp.xpFill = Child(stat.gameObject, "fill").AddComponent<UIFilledSprite>();
-			xp.levelBar = Child(stat.gameObject, "level").AddComponent<UIFilledSprite>();
+			CharacterStat stat = Child(panel, s).AddComponent<CharacterStat>();
+			stat.xpFill = Child(stat.gameObject, "pgsb_" + s).AddComponent<UIFilledSprite>();
+			stat.levelBar = Child(stat.gameObject, "img_orangeBG").AddComponent<UIFilledSprite>();
+			stat.value = Label(stat.gameObject, "txt_" + s + "Value");
+			Child(stat.gameObject, "slc_locked");
+			if (popup != null)
+				Animated(stat, "img_ico_" + s, popup, animTime);
 		}
 		return panel;
+	}
+
+	/// <summary>The bar counts its gains up (StatBarAnimation): its icon, flash, particles and the popups of popup.</summary>
+	static void Animated(XpBaseAttributeBar bar, string icon, GameObject popup, float animTime)
+	{
+		StatBarAnimation anim = bar.gameObject.AddComponent<StatBarAnimation>();
+		anim.imgIcon = Child(bar.gameObject, icon).AddComponent<UISprite>();
+		anim.textValue = bar.value;
+		anim.whiteBG = Child(bar.gameObject, "white").AddComponent<UISprite>();
+		anim.particles = Child(bar.gameObject, "fx").AddComponent<ParticleSystem>();
+		anim.spawner = Child(bar.gameObject, "popups").AddComponent<PopupSpawner>();
+		anim.spawner.popupPrefab = popup;
+		anim.animTime = animTime;
+	}
+
+	/// <summary>
+	/// The top bar's boxer bar (StatusBar, inactive until a screen's StatusBarChooser shows it): the current
+	/// boxer's name, weight, head, belts, stats, energy (its plus button opens the energy shop) and level.
+	/// </summary>
+	static void StatusBar(GameObject root)
+	{
+		GameObject view = View(root, "TopBar/StatusBar");
+		StatusBar bar = view.AddComponent<StatusBar>();
+		GameObject popup = Popup(View(view, "prefabs"), "statPopup");
+		bar.txtBoxerName = Label(view, "txt_name").gameObject;
+		bar.txtBoxerCategory = Label(view, "txt_category").gameObject;
+		bar.boxerTexture = Head(view, "head");
+		bar.belts = Belts(view);
+		bar.statsPanel = StatsBar(view, popup, 0.5f);
+		EnergyBar energy = Child(view, "EnergyBar").AddComponent<EnergyBar>();
+		energy.imgIcon = Child(energy.gameObject, "img_icon").AddComponent<UISprite>();
+		energy.imgIcon.gameObject.AddComponent<TweenColor>().enabled = false;
+		energy.levelBar = Child(energy.gameObject, "pgsb_energybar").AddComponent<UIFilledSprite>();
+		energy.textValue = Label(energy.gameObject, "txt_boxer_energy");
+		energy.timer = Label(energy.gameObject, "timer").gameObject;
+		energy.deltaEnergy = Child(energy.gameObject, "delta").AddComponent<UISpriteSlice>();
+		energy.deltaEffectTime = 1;
+		energy.spawner = Child(energy.gameObject, "popups").AddComponent<PopupSpawner>();
+		energy.spawner.popupPrefab = popup;
+		UIEventListener.Get(Button(energy.gameObject, "btn_plus"));
+		bar.energyBar = energy.gameObject;
+		bar.levelBar = Level(view);
+		LevelBar level = bar.levelBar.GetComponent<LevelBar>();
+		level.xpFill = Child(bar.levelBar, "fill").AddComponent<UIFilledSprite>();
+		level.levelBar = Child(bar.levelBar, "level").AddComponent<UIFilledSprite>();
+		Animated(level, "img_icon", popup, 0.5f);
 	}
 
 	/// <summary>The popup (inactive) that tells a feature is unlocked.</summary>
@@ -364,12 +414,15 @@ public static class BootScene
 		UIEventListener.Get(button).onClick = go => view.SendMessage(message, go);
 	}
 
-	internal static void Belts(GameObject parent)
+	/// <summary>A boxer's belts: three icons (a new one is played in with its tween).</summary>
+	internal static BeltsList Belts(GameObject parent)
 	{
 		GameObject belts = Child(parent, "belts");
-		belts.AddComponent<BeltsList>();
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < 3; i++) {
 			Child(belts, "belt" + i).AddComponent<UISprite>();
+			Child(belts, "belt" + i).AddComponent<TweenScale>().enabled = false;
+		}
+		return belts.AddComponent<BeltsList>();
 	}
 
 	/// <summary>A text baloon (its label measured with its font, on a sliced background).</summary>

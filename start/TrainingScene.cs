@@ -2,7 +2,7 @@
 // training button opens (ActivitySelectionController in BoxerSelection's trainingView, with the popup that
 // finishes a running training for gems), the list of a category's activities and minigames
 // (SubActivitySelectionController), and the minigame results screen that GameManager shows back from a
-// minigame (MinigameResults), with the stats bar its gains fly to; and the option dialog of the training
+// minigame (MinigameResults), whose gains fly to the top bar's stats bar; and the option dialog of the training
 // hint (TrainingShortcut) shown before a challenge the boxer is not trained for.
 using UnityEngine;
 using static BootScene;
@@ -59,7 +59,7 @@ public static class TrainingScene
 		return view;
 	}
 
-	/// <summary>The results of a minigame, and the stats bar (of BonusAnimations) its gains fly to.</summary>
+	/// <summary>The results of a minigame; its gains fly (BonusAnimations) to the top bar's stats bar.</summary>
 	static void Results(GameObject root)
 	{
 		GameObject view = View(root, RESULTS);
@@ -70,8 +70,7 @@ public static class TrainingScene
 			Label(view, l);
 		Child(view, "description/img_icon_large").AddComponent<UISprite>();
 		Gains(view, "gains");
-		BonusAnimations anims = Child(root, "BonusAnimations").GetComponent<BonusAnimations>();
-		anims.statsBar = StatsBar(view, Popup(View(root, "prefabs"), "statPopup"), 0.5f).transform;
+		Child(root, "BonusAnimations").GetComponent<BonusAnimations>().statsBar = Child(root, "TopBar/StatusBar/stats").transform;
 	}
 
 	/// <summary>A screen (inactive until shown) with a list whose items are made from a template.</summary>

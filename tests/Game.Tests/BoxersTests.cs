@@ -147,8 +147,36 @@ public class BoxersTests : GameTest
 		TestGame.Tap(item.fullSlot.Find("ibtn_equip").gameObject);
 
 		Assert.Same(second, CharacterManager.CurrentCharacter());
+		Assert.StartsWith(second.Name, UIManager.Find("TopBar/StatusBar/txt_name").GetComponent<UILabel>().text);
 		Assert.True(item.data.current);
 		Assert.Equal(second.id, PlayerData.Instance.LocalData.GetString("CurrentBoxer"));
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	/// <summary>
+	/// The top bar: the Boxers tab shows the current boxer's bar (name, energy, level, stats), the fight tab the gym's;
+	/// the roster's row shows the boxer's stats.
+	/// </summary>
+	[Fact]
+	public void TheBoxersTabShowsTheCurrentBoxersBarAndItsDetailsTheirStats()
+	{
+		TestGame.BootPastTutorial(dataPath);
+		Character boxer = CharacterManager.CurrentCharacter();
+		Transform bar = UIManager.Find("TopBar/StatusBar").transform, gym = UIManager.Find("TopBar/GymBar").transform;
+		TestGame.Click(UIManager.Find("MenuBar/tab_boxers"), 3);
+		Assert.True(bar.gameObject.activeSelf && !gym.gameObject.activeSelf);
+		Assert.Equal("Sam Stone \"Rock\"", bar.Find("txt_name").GetComponent<UILabel>().text);
+		Assert.Equal(boxer.energy.value.ToString(), bar.Find("EnergyBar/txt_boxer_energy").GetComponent<UILabel>().text);
+		Assert.Equal(boxer.GetLevel().value.ToString(), bar.Find("level/value").GetComponent<UILabel>().text);
+		var (shown, held) = TestGame.Stats(bar, boxer);
+		Assert.Equal(held, shown);
+
+		CharacterSelectionItem row = Roster(d => d.current);
+		TestGame.Tap(row.fullSlot.Find("ibtn_stat").gameObject);
+		(shown, held) = TestGame.Stats(row.fullSlot.Find("boxer_info"), boxer);
+		Assert.Equal(held, shown);
+		TestGame.Click(UIManager.Find("MenuBar/tab_fight"), 3);
+		Assert.True(gym.gameObject.activeSelf && !bar.gameObject.activeSelf);
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 
@@ -280,6 +308,9 @@ public class BoxersTests : GameTest
 		CharacterEquipItem row = equip.scrollList.GetComponentsInChildren<CharacterEquipItem>().Single(i => i.equipData != null && i.equipData.visual == visual);
 		TestGame.Click(row.gameObject);
 		Assert.True(row.equipData.equipped);
+		Headless.RunFrames(30);
+		var (shown, held) = TestGame.Stats(UIManager.Find("TopBar/StatusBar").transform, boxer);
+		Assert.Equal(held, shown);
 		TestGame.Tap(equip.btnBack);
 		Assert.True(TestGame.RunUntil(() => !equip.gameObject.activeSelf));
 
@@ -349,6 +380,8 @@ public class BoxersTests : GameTest
 
 		Assert.Same(boxer, view.GetComponentInChildren<CharacterSelectionDetails>().boxer);
 		Assert.Equal(boxer.Name, view.transform.Find("details/info/txt_name").GetComponent<UILabel>().text);
+		var (shown, held) = TestGame.Stats(view.transform.Find("details"), boxer);
+		Assert.Equal(held, shown);
 		TestGame.Tap(view.GetComponent<CharacterView>().btnBack);
 		Assert.True(TestGame.RunUntil(() => !view.activeSelf));
 		Assert.Equal(0, Headless.ExceptionCount);

@@ -73,7 +73,10 @@ public class MarketTests : GameTest
 	{
 		int count = Characters.Characters.Count;
 		Character boxer = Characters.Characters.Get(1);
-		SellRow(s => s.character == boxer).btnSell.SendMessage("OnClick");
+		CharacterSaleItem row = SellRow(s => s.character == boxer);
+		var (shown, held) = TestGame.Stats(row.transform, boxer);
+		Assert.Equal(held, shown);
+		row.btnSell.SendMessage("OnClick");
 		GameObject options = UIManager.Find("main/MarketSellOptions");
 		Headless.RunFrames(2);
 		UICheckbox check = options.GetComponentsInChildren<UICheckbox>()[promotion];

@@ -78,6 +78,7 @@ public class TrainingTests : GameTest
 		Assert.Equal(stored.Coins, PlayerData.Instance.Credits.Coins);
 		Assert.Equal(energy - rope.subActivity.GetEnergyCost(boxer), boxer.energy.value);
 		Assert.Equal(boxer.energy.value, ServerBoxer["energy"]);
+		Assert.Equal(boxer.energy.value.ToString(), UIManager.Find("TopBar/StatusBar/EnergyBar/txt_boxer_energy").GetComponent<UILabel>().text);
 		TrainingTask running = TrainingManager.Instance.GetRunningTask(boxer, TrainingManager.Instance.FindActivity("CAT_TR_GYM"));
 		Assert.Equal(new List<int>(running.gains.Values), task["gains"]);
 		Assert.Equal(Store.Time(running.EndTime), task["endDate"]);
@@ -271,8 +272,10 @@ public class TrainingTests : GameTest
 		Headless.Step();
 		TestGame.Click(results.GetComponent<MinigameResults>().collectButton);
 		Assert.True(TestGame.RunUntil(() => MiniGameManager.Instance.GetMiniStatus("LIGHT_MINI_SPEEDBAG") != null));
-		// The gains fly to the results' stat bars, which count up to the new values.
+		// The gains fly to the top bar's stat bars, which count up to the new values.
 		Headless.RunFrames(90);
+		var (shown, held) = TestGame.Stats(UIManager.Find("TopBar/StatusBar").transform, boxer);
+		Assert.Equal(held, shown);
 
 		Assert.True(boxer.GetStat("agility").baseXp > agility && boxer.GetStat("defense").baseXp > defense);
 		Assert.Equal(new[] { "agility", "attack", "defense", "stamina", "strength" }.Select(s => boxer.GetStat(s).baseXp), (List<int>)ServerBoxer["stats.xp"]);
