@@ -60,13 +60,16 @@ public class ActivitySelectionController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The gains (with the boost kept at the start) go to the boxer's stats, as MinigameResults does.
-	/// The manager drops the task after this call, so the list is refreshed on the next frame.
+	/// The gains (with the boost kept at the start) go to the boxer's stats and fly to its stats bar, as
+	/// MinigameResults does. The manager drops the task after this call, so the list is refreshed on the next frame.
 	/// </summary>
 	void OnConsumed(TrainingTask task)
 	{
 		SortedList<string, int> gains;
 		GameActivities.ApplyActivityGains(task.gains, task.boosts, task.character, out gains);
+		foreach (KeyValuePair<string, int> pair in gains)
+			if (pair.Key != "training_level")
+				BonusAnimations.Instance.SpawnStatsBonus(pair.Key, pair.Value, transform.position, true);
 		Singleton<PlayerData>.Instance.Stats.IncrementTrainings(task.subActivity.category);
 		Singleton<EventPublisher>.Instance.notifyEvent(GameEvent.TRAINING_CONSUMED, task.subActivity.category);
 		GameManager.Instance.ExecuteLate(RefreshContents);

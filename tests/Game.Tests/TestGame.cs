@@ -172,11 +172,11 @@ static class TestGame
 		Headless.RunFrames(frames);
 	}
 
-	/// <summary>The stat values that the stats panel under parent shows, and those the boxer holds.</summary>
+	/// <summary>The stats (level and share of the next) that the stats panel under parent shows, and those the boxer holds.</summary>
 	public static (string[], string[]) Stats(Transform parent, AbstractCharacter boxer)
 	{
-		return (CharacterAttributes.stats.Select(s => parent.Find("stats/" + s + "/txt_" + s + "Value").GetComponent<UILabel>().text).ToArray(),
-			CharacterAttributes.stats.Select(s => boxer.GetStat(s).value.ToString()).ToArray());
+		return (CharacterAttributes.stats.Select(s => parent.Find("stats/" + s)).Select(s => s.GetComponent<CharacterStat>().value.text + " " + s.GetComponent<CharacterStat>().xpFill.fillAmount.ToString("0.00")).ToArray(),
+			CharacterAttributes.stats.Select(s => boxer.GetStat(s).value + " " + boxer.GetStat(s).GetXpResidual().ToString("0.00")).ToArray());
 	}
 
 	/// <summary>A tap on the first option of the standard dialog (its contents are set up once it has started).</summary>

@@ -103,7 +103,10 @@ public class TrainingTests : GameTest
 		Assert.Equal(new[] { "agility", "attack", "defense", "stamina", "strength" }.Select(s => boxer.GetStat(s).baseXp), (List<int>)ServerBoxer["stats.xp"]);
 		Assert.Equal(boxer.GetTrainingLevel().baseXp, ServerBoxer["training.xp"]);
 		Assert.Equal(1, PlayerData.Instance.Stats["CAT_TR_GYM"]);
-		Headless.Step();
+		// The gains fly to the top bar's stat bars.
+		Headless.RunFrames(90);
+		var (shown, held) = TestGame.Stats(UIManager.Find("TopBar/StatusBar").transform, boxer);
+		Assert.Equal(held, shown);
 		Assert.False(Row<TrainingActivityItem>(UIManager.Find("main/BoxerTraining").GetComponentInChildren<BasicList>(), i => i.activity.id == "CAT_TR_GYM").IsCompleted);
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
