@@ -59,10 +59,11 @@ namespace GameServer
 				return null;
 			});
 			// The boxer's career and the player's stats count the match as the client counts them; a lost match
-			// ends the challenge, winning the last one wins it.
+			// ends the challenge, winning the last one wins it. The boxer's fight items are used up, as the client clears them.
 			app.Post("/challenges/match/completed", r =>
 			{
-				J c = Running(r), career = (J)r.Boxer(1)["career"];
+				J c = Running(r), boxer = r.Boxer(1), career = (J)boxer["career"];
+				boxer["fight_items"] = new List<object>();
 				JsonElement m = SetResults(c, r);
 				int next = r.Int("match_id") + 1, rounds = m.GetProperty("roundResults").GetArrayLength();
 				bool won = m.GetProperty("winner").GetInt32() == 0, ko = m.GetProperty("ko").GetBoolean(), last = won && next == (int)Data(c)["num_matches"];

@@ -285,6 +285,17 @@ public class ChallengesTests : GameTest
 		Assert.Equal(1, player.Stats["totalBelts"]);
 	}
 
+	/// <summary>A fight item serves one match: gone after it, on the server too (the next boot syncs the boxer without it).</summary>
+	[Fact]
+	public void AFightItemIsGoneAfterItsMatch()
+	{
+		Character boxer = Boot(1400, 0, 15, 0, "LIGHT_C_KORESTORE");
+		PlayMatch(TestGame.StartChallenge(boxer, c => c.NumMatches == 2));
+		Assert.Empty(boxer.items);
+		Assert.True(TestGame.Boot(dataPath));
+		Assert.Empty(CharacterManager.CurrentCharacter().items);
+	}
+
 	/// <summary>BoxerSelection.TutorGotoFight: the tutorial challenge, free, its first match under way.</summary>
 	[Fact]
 	public void TutorialChallengeStartsItsFirstMatch()
