@@ -8,11 +8,19 @@ namespace GameServer
 			app.Post("/account/register/guest", r => Login(r, Store.Create(), true), false);
 			// A user id this server doesn't know (its memory is gone) gets a fresh player under that id.
 			app.Post("/account/login/guest", r => Login(r, ById(r["user_id"]), false), false);
-			app.Post("/account/login/facebook", r => Login(r, ByFacebook(r["fbUserId"]) ?? Store.Create(), false), false);
+			// A Facebook id that no player holds gets a new player.
+			app.Post("/account/login/facebook", r =>
+			{
+				Player p = ByFacebook(r["fbUserId"]);
+				return Login(r, p ?? Store.Create(), p == null);
+			}, false);
+			// Multi-device when the player who held the Facebook id last signed in on another device than this one.
 			app.Post("/account/bind/facebook", r =>
 			{
+				Player held = ByFacebook(r["fbUserId"]);
+				bool multi = held != null && held.Uuid != null && held.Uuid != r.P.Uuid;
 				Link(r, r.P);
-				return new J { ["new_platform"] = NewPlatform(r, r.P), ["multi_device"] = false };
+				return new J { ["new_platform"] = NewPlatform(r, r.P), ["multi_device"] = multi };
 			});
 			app.Post("/account/nickname", r =>
 			{

@@ -139,6 +139,19 @@ public class OptionsTests : GameTest
 		Assert.Equal(errors, Debug.ErrorCount);
 	}
 
+	/// <summary>A device signed in to a Facebook identity that no player holds: its first boot logs in with it and gets a new, named player.</summary>
+	[Fact]
+	public void AnUnknownFacebookIdentityGetsANamedPlayer()
+	{
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
+		FB.LogInWithReadPermissions(new[] { "public_profile" }, null);
+		Player p = TestGame.BootPlayer(dataPath);
+		Assert.Equal(FacebookWrapper.CurrentUser, p.FbUserId);
+		Assert.False(string.IsNullOrEmpty(p.Name));
+		Assert.Equal(p.Name, PlayerData.Instance.Player.playerName);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
 	[Fact]
 	public void LoggedOutTheFriendsTabOffersNeitherListNorInvites()
 	{
