@@ -1,5 +1,6 @@
 // Shared driver of the plug-in stand-ins (no vendor counterpart): one hidden persistent GameObject whose
 // Update runs the SDK answers deferred to the next frame and advances the DOTween stand-in's tweens;
+// its start (the SDKs' first use at the app's start) connects Tapjoy as the SDK's auto-connect does;
 // its end (a reset) drops the SDKs' state.
 using System;
 using System.Collections.Generic;
@@ -21,6 +22,8 @@ internal class PluginRunner : MonoBehaviour
 
 	/// <summary>Runs the action on the next frame, as an SDK callback arrives after the call returns.</summary>
 	internal static void Later(Action action) { Ensure(); later.Add(action); }
+
+	void Start() { TapjoyUnity.Tapjoy.Connect(); }
 
 	void Update()
 	{

@@ -169,11 +169,13 @@ public class ShopTests : GameTest
 		Assert.Equal(errors, Debug.ErrorCount);
 	}
 
+	/// <summary>The first time the credits shop opens its gems list holds the free pack (Tapjoy's offer wall); a paid pack can't be bought.</summary>
 	[Fact]
 	public void GemsCantBeBoughtWithMoney()
 	{
 		BuyPack("tab_bucks", "GEMS_PACK_1");
 		Headless.RunFrames(10);
+		Assert.Contains(UIManager.Find("main/CreditsShop").GetComponentsInChildren<VirtualCreditsSku>(), s => s.sku.isFree);
 
 		Assert.True(BalanceIs(Store.StartCoins, Store.StartGems));
 		Assert.Equal(Store.StartGems, player.Gems);

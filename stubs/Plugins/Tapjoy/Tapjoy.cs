@@ -1,4 +1,5 @@
-// Stands in for the Tapjoy SDK (TapjoyUnity): Connect connects (OnConnectSuccess on the next frame); a
+// Stands in for the Tapjoy SDK (TapjoyUnity): it connects by itself at the app's start (the auto-connect,
+// done by the plug-in runner's start) and on Connect (OnConnectSuccess on the next frame); a
 // placement's content is ready on the frame after it is requested while connected, and shown content
 // is dismissed on the next frame. No offer is ever completed, so nothing is credited through it.
 using System;
