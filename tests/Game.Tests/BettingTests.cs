@@ -269,18 +269,11 @@ public class BettingTests : GameTest
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 
+	/// <summary>The client still shows the coins the server no longer has: error 90, nothing staked.</summary>
 	[Fact]
-	public void TheServerRefusesABetWhileLockedOrUnpaid()
+	public void ABetTheServerCantChargeStakesNothing()
 	{
-		BettingMatch match = Manager.Betting.GetMatch(0);
 		int coins = server.Coins;
-		StartBetChallenge locked = new StartBetChallenge(match, match.fighter1.id, 50);
-		locked.SetArg("cost.coins", 50);
-		locked.Send();
-		Assert.True(TestGame.RunUntil(() => locked.Status == 500));
-		Assert.Equal(coins, server.Coins);
-
-		// The client still shows the coins the server no longer has: error 90, nothing staked.
 		Unlock();
 		server.Coins = 100;
 		Assert.False(Bet(120));

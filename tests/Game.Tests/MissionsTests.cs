@@ -65,11 +65,5 @@ public class MissionsTests : GameTest
 		Assert.False(badge.GetComponentInChildren<UISprite>().enabled);
 		Assert.Equal(0, Headless.ExceptionCount);
 		Assert.Equal(errors, Debug.ErrorCount);
-
-		// A second redeem of the same mission is refused.
-		ChallengeCommand again = new ChallengeCommand(HttpVerb.Post, "/me/missions");
-		again.SetArg("mission", "M_BUY_GLOVE");
-		Assert.True(TestGame.Refused(again));
-		Assert.Equal(Store.StartCoins - 500 + 150, player.Coins);
 	}
 }

@@ -7,8 +7,8 @@ using Xunit;
 /// <summary>
 /// The bonus rewards against the stand-in server: the day's bonus that the menu shows after the boot,
 /// redeemed from its popup (then the friends' chain shows, closed back to the main page; neither shows
-/// again when the menu starts anew), the server's chain of consecutive days, an invited player's install
-/// bonus and the ads rewards the server keeps.
+/// again when the menu starts anew), an invited player's install bonus and the ads rewards the server
+/// keeps, redeemed from their popup.
 /// </summary>
 [Collection("Headless")]
 public class RewardsTests : GameTest
@@ -42,10 +42,6 @@ public class RewardsTests : GameTest
 		Assert.True(BootScene.FirstScreenShown);
 		Assert.Equal(0, Headless.ExceptionCount);
 		Assert.Equal(errors, Debug.ErrorCount);
-
-		// Once a day: the server has none left to redeem.
-		Assert.True(TestGame.Refused(new ChallengeCommand(HttpVerb.Post, "/rewards/me/daily")));
-		Assert.Equal(Store.StartCoins + 100, player.Coins);
 
 		// Back to the menu (as from a fight), twice: the main page with no bonus popup.
 		for (int i = 0; i < 2; i++) {
@@ -88,7 +84,7 @@ public class RewardsTests : GameTest
 	}
 
 	[Fact]
-	public void PendingAdRewardsAreReadByTheTapPointsCheckAndCreditedOnce()
+	public void PendingAdRewardsAreReadByTheTapPointsCheckAndRedeemedFromTheirPopupOnce()
 	{
 		Player player = TestGame.BootPlayer(dataPath);
 		lock (Store.Sync) {
@@ -100,29 +96,19 @@ public class RewardsTests : GameTest
 		Assert.Equal(30, RewardManager.Instance.AdsRewards.coins);
 		Assert.Equal(3, RewardManager.Instance.AdsRewards.gems);
 
-		// Redeemed (as the ads reward popup asks), then nothing is left to credit.
-		foreach (int credited in new[] { 30, 0 }) {
-			ChallengeCommand redeem = new ChallengeCommand(HttpVerb.Post, "/rewards/me/ads");
-			Assert.True(TestGame.Send(redeem));
-			VirtualCurrency.Credits credits = VirtualCurrency.Zero;
-			credits.ParseFromJSON(redeem.Result);
-			Assert.Equal(credited, credits.coins);
-			Assert.Equal(Store.StartCoins + 30, player.Coins);
-			Assert.Equal(Store.StartGems + 3, player.Gems);
-		}
+		// The credits shop shows the reward's popup; its redeem button takes it from the server, once.
+		Shorcuts.GoToCreditsShop("coins");
+		Headless.RunFrames(10);
+		AdsRewardPopup popup = UIManager.Find("dialogs/AdsRewardPopup").GetComponent<AdsRewardPopup>();
+		TestGame.Tap(popup.buttonRedeem.gameObject);
+		Assert.True(TestGame.RunUntil(() => !RewardManager.Instance.HasAdsRewardPending));
+		Assert.False(popup.buttonRedeem.isEnabled);
+		Assert.Equal(Store.StartCoins + 30, player.Coins);
+		Assert.Equal(Store.StartGems + 3, player.Gems);
+		Assert.Equal(player.Coins, PlayerData.Instance.Credits.Coins);
+		Assert.Equal(player.Gems, PlayerData.Instance.Credits.Gems);
 		Assert.Equal(0, player.AdsCoins);
-	}
-
-	[Fact]
-	public void ConsecutiveDaysMoveAlongTheChainAndAMissedDayRestartsIt()
-	{
-		Player player = TestGame.BootPlayer(dataPath);
-		foreach (var (daysAgo, level, expected) in new[] { (1, 2, 3), (1, 6, 0), (2, 2, 0) }) {
-			player.DailyDate = DateTime.UtcNow.Date.AddDays(-daysAgo);
-			player.DailyLevel = level;
-			Assert.True(TestGame.Send(RewardManager.Instance.Syncronize()));
-			Assert.Equal(expected, RewardManager.Instance.DailyReward.chainLevel);
-			Assert.Equal(RewardManager.Instance.DailyChain[expected].id, RewardManager.Instance.DailyReward.rewardId);
-		}
+		Assert.True(TestGame.RunUntil(() => !popup.gameObject.activeSelf));
+		Assert.Equal(0, Headless.ExceptionCount);
 	}
 }

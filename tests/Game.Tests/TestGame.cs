@@ -76,15 +76,6 @@ static class TestGame
 		return RunUntil(() => done);
 	}
 
-	/// <summary>Sends the request; true once the server refused it.</summary>
-	public static bool Refused(AsyncCommand cmd)
-	{
-		bool refused = false;
-		cmd.OnFailure += c => refused = true;
-		cmd.Send();
-		return RunUntil(() => refused);
-	}
-
 	/// <summary>The gym synced from the server (/me/characters), as the boot syncs it, until it holds that many boxers.</summary>
 	public static void SyncBoxers(int count)
 	{
