@@ -37,7 +37,8 @@ namespace BC_Json
 			if (TryGetValue(key, out v))
 				return v;
 			int dot = key.IndexOf('.');
-			return (dot > 0 ? Find(key.Substring(0, dot)) as JsonObject : null)?.Find(key.Substring(dot + 1));
+			JsonObject parent = dot > 0 ? Find(key.Substring(0, dot)) as JsonObject : null;
+			return parent == null ? null : parent.Find(key.Substring(dot + 1));
 		}
 
 		object Get(string key) { return Find(key) ?? this[key]; }
@@ -63,13 +64,21 @@ namespace BC_Json
 		public JsonObject GetObject(string key) { return Find(key) as JsonObject; }
 		public IList<object> GetList(string key) { return Find(key) as IList<object>; }
 
-		T[] ParseArray<T>(string key, Func<object, T> parse) { return GetList(key)?.Select(parse).ToArray(); }
+		T[] ParseArray<T>(string key, Func<object, T> parse)
+		{
+			IList<object> list = GetList(key);
+			return list == null ? null : list.Select(parse).ToArray();
+		}
 
 		public string[] ParseStringArray(string key) { return ParseArray(key, utils.ParseString); }
 		public int[] ParseIntArray(string key) { return ParseArray(key, v => utils.ParseInt(v, 0)); }
 		public bool[] ParseBoolArray(string key) { return ParseArray(key, v => utils.ParseBool(v)); }
 
-		public List<string> ParseStringList(string key) { return ParseStringArray(key)?.ToList(); }
+		public List<string> ParseStringList(string key)
+		{
+			string[] list = ParseStringArray(key);
+			return list == null ? null : list.ToList();
+		}
 
 		public void ParseDict(string key, Dictionary<string, int> target)
 		{
@@ -89,7 +98,11 @@ namespace BC_Json
 
 		public List<T> ParseListFromJSON<T>(string key) where T : JsonParsable, new() { return utils.ParseListFromJSON<T>(GetList(key)); }
 
-		public T[] ParseArrayFromJSON<T>(string key) where T : JsonParsable, new() { return ParseListFromJSON<T>(key)?.ToArray(); }
+		public T[] ParseArrayFromJSON<T>(string key) where T : JsonParsable, new()
+		{
+			List<T> list = ParseListFromJSON<T>(key);
+			return list == null ? null : list.ToArray();
+		}
 	}
 
 	public class JsonList : List<object>
@@ -128,7 +141,7 @@ namespace BC_Json
 
 		public static List<T> ParseListFromJSON<T>(IList<object> list) where T : JsonParsable, new()
 		{
-			return list?.Select(ParseFromJSON<T>).ToList();
+			return list == null ? null : list.Select(ParseFromJSON<T>).ToList();
 		}
 	}
 

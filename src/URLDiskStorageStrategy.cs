@@ -128,6 +128,11 @@ public class URLDiskStorageStrategy: URLStorageProvider {
 	}
 		
 	
+	public void storeRequestForURL(string key, string URL, object requestData, int size, DateTime cacheExpire)
+	{
+		storeRequestForURL(key, URL, requestData is byte[] ? (byte[])requestData : System.Text.Encoding.UTF8.GetBytes((string)requestData), cacheExpire);
+	}
+
 	public void storeRequestForURL(string key, string URL, byte[] requestData, DateTime cacheExpire)
 	{
 		// Each write gets a fresh cache-buffer file. Unfinished ones are deleted by initialize on

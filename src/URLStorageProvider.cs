@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 
 /// <summary>
 /// Persistent storage behind URLCache, keyed by the hash of the URL.
@@ -9,5 +8,5 @@ public interface URLStorageProvider {
 	URLCacheMemoryInfo getCachedRequest(string key, string URL);
 	void storeRequestForURL(string key, string URL, byte[] requestData, DateTime cacheExpire);
 	/// <summary>URLCache's form: the data is a byte[] or a string (stored as UTF-8); size is not needed.</summary>
-	void storeRequestForURL(string key, string URL, object requestData, int size, DateTime cacheExpire) => storeRequestForURL(key, URL, requestData as byte[] ?? Encoding.UTF8.GetBytes((string)requestData), cacheExpire);
+	void storeRequestForURL(string key, string URL, object requestData, int size, DateTime cacheExpire);
 }
