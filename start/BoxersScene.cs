@@ -100,6 +100,7 @@ public static class BoxersScene
 		Child(visual.listView, "items").AddComponent<UIArrayListWrapped>();
 		visual.tabs = Categories(shop);
 		Label(shop, "ANCHOR_RIGHT/txt_pageTitle");
+		UIEventListener.Get(Button(shop, "ibtn_back")).onClick = go => UIManager.Instance.Back();
 		equip.visualShop = shop;
 		GameObject upgrade = View(root, "main/UpgradeShop");
 		UpgradeShop up = upgrade.AddComponent<UpgradeShop>();
@@ -109,6 +110,7 @@ public static class BoxersScene
 			UpgradeRow(Child(items, "Item" + i));
 		items.AddComponent<UIArrayListWrapped>();
 		up.tabs = Categories(upgrade);
+		UIEventListener.Get(Button(upgrade, "ibtn_back")).onClick = go => UIManager.Instance.Back();
 		equip.upgradeShop = upgrade;
 		return view;
 	}
@@ -250,6 +252,7 @@ public static class BoxersScene
 		gym.listView = grid.AddComponent<UIGrid>();
 		gym.stage = Stage(view, "CameraLarge");
 		gym.userDetails = user;
+		UIEventListener.Get(Button(view, "ibtn_back")).onClick = go => UIManager.Instance.Back();
 		GameObject item = View(root, "Prefabs/BoxerDetails");
 		BoxerInfo(item);
 		Child(item, "ibtn_stat");

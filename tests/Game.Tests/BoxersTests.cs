@@ -247,6 +247,8 @@ public class BoxersTests : GameTest
 
 		Assert.Equal(other.Boxers.Single()["id"], items.Single().boxer.id);
 		Assert.Equal(other.Boxers.Single()["name"], items.Single().boxer.Name);
+		TestGame.Tap(view.transform.Find("ibtn_back").gameObject);
+		Assert.True(BootScene.FirstScreenShown);
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 
@@ -307,11 +309,13 @@ public class BoxersTests : GameTest
 		Assert.Equal(1, p.Inventory[glove]);
 		Assert.Equal(coins - price, p.Coins);
 		Assert.Equal(p.Coins, PlayerData.Instance.Credits.Coins);
+		TestGame.Tap(equip.upgradeShop.transform.Find("ibtn_back").gameObject);
+		Assert.Equal("BoxerEquip", UIManager.Instance.CurrentPanel);
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 
 	[Fact]
-	public void BuyingAVisualItemInTheLooksShopChargesIt()
+	public void AVisualItemBoughtInTheLooksShopIsChargedAndKeptOnceBackedOut()
 	{
 		Player p = TestGame.BootPlayer(dataPath);
 		CharacterEquipController equip = OpenEquip(p, out string glove);
@@ -330,7 +334,14 @@ public class BoxersTests : GameTest
 		Assert.Equal(p.Coins, PlayerData.Instance.Credits.Coins);
 		Assert.Equal(p.Gems, PlayerData.Instance.Credits.Gems);
 		Assert.Contains(PlayerData.Instance.Inventory.FilterVisual(product.Details.category, product.Details.weight_category), v => v.proxy == product);
+		// Worn at once; backed out of the shop and the looks screen, the look is saved for the next session.
+		TestGame.Tap(equip.visualShop.transform.Find("ibtn_back").gameObject);
+		TestGame.Tap(equip.btnBack);
+		Assert.True(TestGame.RunUntil(() => !equip.gameObject.activeSelf));
+		Assert.Equal(CharacterManager.CurrentCharacter().customization, p.Boxers[0]["genCode"]);
 		Assert.Equal(0, Headless.ExceptionCount);
+		TestGame.BootPlayer(dataPath);
+		Assert.Equal(product.ID, CharacterManager.CurrentCharacter().visualItems[product.Details.itemClass].proxy.ID);
 	}
 
 	[Fact]
