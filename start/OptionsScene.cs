@@ -151,6 +151,7 @@ public static class OptionsScene
 			item.checkOff = Child(row, "check_off");
 			item.checkOn = Child(row, "check_on");
 			item.checkOn.AddComponent<UISprite>();
+			OnClick(row, Button(row, "ibtn_check"), "OnCheckPressed");
 		});
 		invite.friendsPicker.numColPerRow = 1;
 		return view;

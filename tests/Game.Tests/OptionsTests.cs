@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using GameServer;
 using J = System.Collections.Generic.Dictionary<string, object>;
@@ -104,17 +105,26 @@ public class OptionsTests : GameTest
 	public void ADeviceInvitesAnotherThatLinksWithTheInviterAndBothSeeEachOther()
 	{
 		int errors = Debug.ErrorCount;
-		// The other device has run once (its Facebook identity exists); this one signs in and invites it.
+		// The other device (its Facebook identity first by name) and a third have run once; this one signs in and ticks
+		// the other's row only.
+		string id = "100000000000000";
+		Directory.CreateDirectory(otherPath);
+		File.WriteAllText(Path.Combine(otherPath, "facebook.txt"), id);
 		Player invited = TestGame.BootPlayer(otherPath);
 		invited.Tutorial = 15;
+		TestGame.BootPlayer(thirdPath);
 		Player inviter = SignIn(dataPath);
 		Assert.Equal(FacebookWrapper.CurrentUser, inviter.FbUserId);
 		Assert.Null(inviter.FriendId);
 		GameObject invite = OpenFriends("friendsInvite");
 		FacebookFriendsInviteController controller = invite.GetComponent<FacebookFriendsInviteController>();
-		Assert.True(TestGame.RunUntil(() => invite.GetComponentInChildren<FriendsListInviteItemFb>() != null));
+		FriendsListInviteItemFb row = null;
+		Assert.True(TestGame.RunUntil(() => (row = invite.GetComponentsInChildren<FriendsListInviteItemFb>().FirstOrDefault(r => r.multiSelectObject?.info.fbUserId == id)) != null));
+		TestGame.Tap(controller.btnClear.gameObject);
+		TestGame.Tap(row.transform.Find("ibtn_check").gameObject);
 		TestGame.Tap(controller.btnInvite.gameObject);
-		Assert.True(TestGame.RunUntil(() => FacebookWrapper.FriendsCache.fbFriendsWithoutGame[0].inviteSent && !invite.activeSelf));
+		Assert.True(TestGame.RunUntil(() => !invite.activeSelf));
+		Assert.Equal(new[] { id }, FacebookWrapper.FriendsCache.fbFriendsWithoutGame.Where(f => f.inviteSent).Select(f => f.fbUserId));
 
 		// The invited device signs in: it reads the invitation, links with the inviter's user id and is due the install bonus.
 		int coins = invited.Coins;

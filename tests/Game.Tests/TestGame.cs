@@ -183,13 +183,13 @@ static class TestGame
 /// <summary>A test with devices of its own (data folders); at its end the engine is reset and the folders go.</summary>
 public abstract class GameTest : IDisposable
 {
-	protected readonly string dataPath = TestGame.NewDataPath(), otherPath = TestGame.NewDataPath();
+	protected readonly string dataPath = TestGame.NewDataPath(), otherPath = TestGame.NewDataPath(), thirdPath = TestGame.NewDataPath();
 
 	public void Dispose()
 	{
 		Headless.ResetAll();
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-		foreach (string path in new[] { dataPath, otherPath })
+		foreach (string path in new[] { dataPath, otherPath, thirdPath })
 			if (Directory.Exists(path))
 				Directory.Delete(path, true);
 	}
