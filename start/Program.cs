@@ -272,6 +272,7 @@ public static class BootScene
 			GameObject arrow = Child(root, "TutorPanel/" + name);
 			arrow.AddComponent<TutorialArrow>().enabled = false;
 			arrow.AddComponent<Animation>();
+			arrow.AddComponent<AttachToObject>();
 			Child(arrow, "arrow").SetActive(false);
 		}
 	}

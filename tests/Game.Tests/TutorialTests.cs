@@ -172,6 +172,26 @@ public class TutorialTests : GameTest
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 
+	/// <summary>A player who has fought and has a mission done but none redeemed: the missions tab's tutor popup, then the arrow on the redeem button.</summary>
+	[Fact]
+	public void TheMissionsStepPutsItsArrowOnTheRedeemButton()
+	{
+		Player server = TestGame.BootPlayer(dataPath);
+		server.Stats["totalRounds"] = 1;
+		server.Missions["M_FIRST_WIN"] = 0;
+		TestGame.HireBoxer();
+		TestGame.BootPlayer(dataPath);
+		Assert.True(IsPhase(TutorialPhase.FIRST_MISSION));
+		TestGame.Click(UIManager.Find("MenuBar/tab_missions"), 2);
+		GameObject tutor = UIManager.Find("main/TutorPopup"), arrow = UIManager.Find("TutorPanel/BetArrow");
+		Assert.True(TestGame.RunUntil(() => tutor.activeSelf));
+		TestGame.Click(tutor);
+		Assert.True(TestGame.RunUntil(() => arrow.transform.Find("arrow").gameObject.activeSelf));
+		Transform redeem = MainMenu.GetInstance().missions.GetComponent<MissionListView>().GetTopRedeemButton().transform;
+		Assert.Equal(redeem.position, arrow.transform.position);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
 	/// <summary>
 	/// Past the main tutorial, the fight tutorial's popup (started as the help's hint threshold starts it) points at the
 	/// fight tab with its arrow; from there the career's button opens the tournament list, which closes the popup and its arrow.
