@@ -150,8 +150,7 @@ public static class BootScene
 
 		ui.menuBar = Child(root, "MenuBar").AddComponent<MenuBar>();
 		foreach (var tab in new[] { ("tab_fight", main.mainPage), ("tab_boxers", main.boxers), ("tab_market", main.market), ("tab_missions", main.missions), ("tab_friends", main.friends) }) {
-			GameObject t = Child(ui.menuBar.gameObject, tab.Item1);
-			t.AddComponent<UIImageButtonEx>();
+			GameObject t = Button(ui.menuBar.gameObject, tab.Item1);
 			ActivateScreen a = t.AddComponent<ActivateScreen>();
 			a.target = tab.Item2;
 			a.screenType = UIManager.OpenMode.Panel;
@@ -239,9 +238,9 @@ public static class BootScene
 		GameObject dialog = View(root, path);
 		UIDialog d = dialog.AddComponent<UIDialog>();
 		d.text = Label(dialog, "txt_message");
-		d.btnCancel = Child(dialog, "ibtn_cancel");
-		d.btn1 = Label(dialog, "ibtn_opt1").gameObject;
-		d.btn2 = Label(dialog, "ibtn_opt2").gameObject;
+		d.btnCancel = Button(dialog, "ibtn_cancel");
+		d.btn1 = Button(dialog, "ibtn_opt1").AddComponent<UILabel>().gameObject;
+		d.btn2 = Button(dialog, "ibtn_opt2").AddComponent<UILabel>().gameObject;
 		Child(dialog, "black_bg");
 		return d;
 	}
@@ -251,8 +250,8 @@ public static class BootScene
 	{
 		GameObject dialog = View(root, path);
 		CompleteActivityDialog d = dialog.AddComponent<CompleteActivityDialog>();
-		d.btnAction = Label(dialog, "ibtn_ok").gameObject;
-		d.btnCancel = Child(dialog, "ibtn_cancel");
+		d.btnAction = Button(dialog, "ibtn_ok").AddComponent<UILabel>().gameObject;
+		d.btnCancel = Button(dialog, "ibtn_cancel");
 		d.dialogText = Label(dialog, "txt_message").gameObject;
 		return dialog;
 	}

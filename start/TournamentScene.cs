@@ -21,8 +21,7 @@ public static class TournamentScene
 		config.timerText = Label(item, "txt_timer").gameObject.AddComponent<TournamentTimer>();
 		config.icoLocked = Child(item, "img_locked").AddComponent<UISprite>();
 		config.icoBelt = Child(item, "img_belt").AddComponent<UISprite>();
-		config.btnSelect = Child(item, "ibtn_select");
-		config.btnSelect.AddComponent<UIImageButtonEx>();
+		config.btnSelect = Button(item, "ibtn_select");
 		Child(config.btnSelect, "text");
 		config.note = Child(item, "note");
 
@@ -51,8 +50,7 @@ public static class TournamentScene
 		participant.points = Label(view.rowPrefab, "txt_points");
 		participant.rank = Label(view.rowPrefab, "txt_rank");
 		participant.picture = Picture(view.rowPrefab);
-		participant.btnShow = Child(view.rowPrefab, "ibtn_show");
-		participant.btnShow.AddComponent<UIImageButtonEx>();
+		participant.btnShow = Button(view.rowPrefab, "ibtn_show");
 		participant.btnShow.AddComponent<UIEventListener>();
 		view.rowPrefab.AddComponent<AlternateRow>().bg = Child(view.rowPrefab, "bg").AddComponent<UISprite>();
 		view.groupPrefab = Child(prefabs, "TournamentGroupRow");
@@ -64,6 +62,7 @@ public static class TournamentScene
 		group.bucks = Label(view.groupPrefab, "center/bucks").transform;
 
 		GameObject dlg = View(root, "dialogs/TournamentCompleteDlg");
+		dlg.AddComponent<BoxCollider>();
 		TournamentCompleteDlg result = dlg.AddComponent<TournamentCompleteDlg>();
 		result.titleText = Label(dlg, "info/txt_title");
 		result.footerText = Label(dlg, "info/txt_footer");
@@ -76,7 +75,7 @@ public static class TournamentScene
 		GameObject ranking = View(root, "main/Ranking");
 		Ranking r = ranking.AddComponent<Ranking>();
 		r.tabs = Child(ranking, "tabs").AddComponent<TabBar>();
-		r.tabs.tabs = new[] { "GLOBAL" }.Concat(CharacterAttributes.categories).Select(t => Child(r.tabs.gameObject, t)).ToArray();
+		r.tabs.tabs = new[] { "GLOBAL" }.Concat(CharacterAttributes.categories).Select(t => Button(r.tabs.gameObject, t)).ToArray();
 		Child(r.tabs.gameObject, "gamecenter");
 		r.scrollView = Scroll(ranking, "scroll");
 		GameObject rows = Child(r.scrollView, "list");
