@@ -51,6 +51,7 @@ public class OptionsTests : GameTest
 		nick.inputField.text = "abc";
 		TestGame.Tap(nick.btnConfirm.gameObject);
 		Assert.True(nick.txtError.gameObject.activeSelf);
+		Assert.Equal("The name needs more than 3 characters.", nick.txtError.text);
 		nick.inputField.text = "Iron Gym";
 		TestGame.Tap(nick.btnConfirm.gameObject);
 		Assert.True(TestGame.RunUntil(() => !options.activeSelf));
