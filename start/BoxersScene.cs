@@ -25,7 +25,7 @@ public static class BoxersScene
 		for (int i = 0; i < 3; i++) {
 			GameObject row = Child(list, "Item" + i);
 			CharacterBaseShopItem item = row.AddComponent<CharacterBaseShopItem>();
-			item.btnBuy = Child(row, "ibtn_buy");
+			item.btnBuy = Button(row, "ibtn_buy");
 			item.price = Child(row, "price");
 			Label(item.price, "coins");
 			Label(item.price, "gems");
@@ -39,7 +39,7 @@ public static class BoxersScene
 		local.stage = Stage(market, local.cameraName);
 		local.scrollView = scroll;
 		local.tabs = tabs;
-		local.btnClose = Child(market, "ibtn_close");
+		local.btnClose = Button(market, "ibtn_close");
 		local.boxerEditPopup = EditPopup(root);
 	}
 
@@ -116,6 +116,7 @@ public static class BoxersScene
 	/// <summary>An item of the looks list (two a row): its icon in a frame, stat boosts, level bar, tap hint and equipped mark.</summary>
 	static void EquipItem(GameObject go)
 	{
+		go.AddComponent<BoxCollider>();
 		CharacterEquipItem item = go.AddComponent<CharacterEquipItem>();
 		item.icon = Child(go, "frame/img_icon").AddComponent<UISprite>();
 		item.statBoost = Child(go, "statBoost");
@@ -160,7 +161,7 @@ public static class BoxersScene
 	{
 		TabBar tabs = Child(parent, "Categories").AddComponent<TabBar>();
 		tabs.tabs = new[] { ShopItemsConstants.GlovesCategory, ShopItemsConstants.ShortsCategory, ShopItemsConstants.ShoesCategory,
-			ShopItemsConstants.TattooArmCategory, ShopItemsConstants.TattooChestCategory, ShopItemsConstants.TattooBackCategory }.Select(c => Child(tabs.gameObject, c)).ToArray();
+			ShopItemsConstants.TattooArmCategory, ShopItemsConstants.TattooChestCategory, ShopItemsConstants.TattooBackCategory }.Select(c => Button(tabs.gameObject, c)).ToArray();
 		return tabs;
 	}
 
@@ -177,7 +178,7 @@ public static class BoxersScene
 		details.btnBack = Button(view, "ibtn_back");
 		details.details = Child(view, "details");
 		BoxerInfo(details.details);
-		Child(details.details, "ibtn_stat");
+		Button(details.details, "ibtn_stat");
 		details.details.AddComponent<CharacterSelectionDetails>();
 	}
 
@@ -192,7 +193,7 @@ public static class BoxersScene
 		slot.fullSlot = full.transform;
 		slot.emptySlot = empty.transform;
 		foreach (string b in new[] { "ibtn_equip", "ibtn_stat", "ibtn_train" }) {
-			Child(full, b).AddComponent<UIImageButtonEx>();
+			Button(full, b);
 			Label(full, b + "/text");
 		}
 		BoxerInfo(Child(full, "boxer_info"));
@@ -201,7 +202,7 @@ public static class BoxersScene
 			Label(full, b + "/count");
 			Child(full, b + "/count").AddComponent<UISprite>();
 		}
-		Child(empty, "ibtn_action").AddComponent<UIImageButtonEx>();
+		Button(empty, "ibtn_action");
 		Label(empty, "ibtn_action/text");
 		Label(empty, "price/coins");
 		Label(empty, "price/gems");
@@ -253,7 +254,7 @@ public static class BoxersScene
 		UIEventListener.Get(Button(view, "ibtn_back")).onClick = go => UIManager.Instance.Back();
 		GameObject item = View(root, "Prefabs/BoxerDetails");
 		BoxerInfo(item);
-		Child(item, "ibtn_stat");
+		Button(item, "ibtn_stat");
 		item.AddComponent<CharacterSelectionDetails>();
 		gym.itemPrefab = item;
 	}
@@ -288,10 +289,12 @@ public static class BoxersScene
 		edit.nameInput = Child(popup, "input_name").AddComponent<ChangeNameInputField>();
 		edit.aliasInput = Child(popup, "input_alias").AddComponent<ChangeNameInputField>();
 		GameObject nations = Child(popup, "nation");
+		nations.AddComponent<BoxCollider>();
 		edit.nationPicker = nations.AddComponent<NationPicker>();
 		// The picker's popup, built closed: a vertical scroll of nation rows (flag and name).
 		edit.nationPicker.popup = Scroll(nations, "popup");
 		edit.nationPicker.popup.SetActive(false);
+		edit.nationPicker.popup.AddComponent<BoxCollider>();
 		edit.nationPicker.popup.GetComponent<UIDraggablePanel>().scale = new Vector3(0f, 1f, 0f);
 		GameObject nationList = Child(edit.nationPicker.popup, "list");
 		for (int i = 0; i < 4; i++) {
@@ -303,7 +306,7 @@ public static class BoxersScene
 		nationList.AddComponent<UIArrayListWrapped>();
 		edit.nationPicker.label = Label(nations, "label");
 		edit.nationPicker.listView = nationList.transform;
-		edit.btnConfirm = Child(popup, "ibtn_confirm");
+		edit.btnConfirm = Button(popup, "ibtn_confirm");
 		return popup;
 	}
 }

@@ -210,7 +210,7 @@ public static class CareerScene
 		r.youWin = Label(view, "txt_win").gameObject;
 		r.youLose = Label(view, "txt_lose").gameObject;
 		r.pageCity = Child(view, "txt_city");
-		r.btnRedeem = Child(view, "ibtn_redeem");
+		r.btnRedeem = Button(view, "ibtn_redeem");
 		r.btnRedeem.AddComponent<UIImageButtonSkinned>();
 		r.btnRedeem.AddComponent<BoxCollider>();
 		Label(r.btnRedeem, "text");

@@ -36,8 +36,8 @@ public static class MarketScene
 		options.boxerName = Label(sell.sellOptionsView, "txt_name");
 		options.coinsGauge = Child(sell.sellOptionsView, "gauge").AddComponent<IntegerGauge>();
 		options.coinsGauge.label = Label(options.coinsGauge.gameObject, "txt_value");
-		options.coinsGauge.btnUp = Child(options.coinsGauge.gameObject, "ibtn_up");
-		options.coinsGauge.btnDown = Child(options.coinsGauge.gameObject, "ibtn_down");
+		options.coinsGauge.btnUp = Button(options.coinsGauge.gameObject, "ibtn_up");
+		options.coinsGauge.btnDown = Button(options.coinsGauge.gameObject, "ibtn_down");
 		OnClick(sell.sellOptionsView, Button(sell.sellOptionsView, "ibtn_confirm"), "OnConfirm");
 		options.promoGroup = Child(sell.sellOptionsView, "promos");
 		// One child per promotion, in their order; the last (no promotion) is ticked.
@@ -47,10 +47,11 @@ public static class MarketScene
 			foreach (string label in new[] { "coins", "gems", "txt_promo" })
 				Label(promo, label);
 			Child(promo, "check").AddComponent<UICheckbox>().isChecked = i == promos - 1;
+			Child(promo, "check").AddComponent<BoxCollider>();
 		}
 
 		foreach (var button in new[] { ("ibtn_world", world), ("ibtn_sell", sellView) }) {
-			ActivateScreen a = Child(main.market, button.Item1).AddComponent<ActivateScreen>();
+			ActivateScreen a = Button(main.market, button.Item1).AddComponent<ActivateScreen>();
 			a.target = button.Item2;
 			a.screenType = UIManager.OpenMode.Panel;
 		}
@@ -59,8 +60,8 @@ public static class MarketScene
 	static void WorldRow(GameObject row)
 	{
 		CharacterMarketplaceItem item = row.AddComponent<CharacterMarketplaceItem>();
-		item.btnBuy = Child(row, "ibtn_buy");
-		item.btnInfo = Child(row, "ibtn_info");
+		item.btnBuy = Button(row, "ibtn_buy");
+		item.btnInfo = Button(row, "ibtn_info");
 		item.imgHead = Head(row, "img_head");
 		item.txtBoxerName = Label(row, "txt_name").gameObject;
 		item.txtNick = Label(row, "txt_nick").gameObject;
@@ -81,6 +82,7 @@ public static class MarketScene
 		CharacterSaleItem item = row.AddComponent<CharacterSaleItem>();
 		item.btnSell = Label(row, "ibtn_sell").gameObject;
 		item.btnSell.AddComponent<UIImageButtonSkinned>();
+		item.btnSell.AddComponent<BoxCollider>();
 		item.status = Label(row, "status").gameObject;
 		item.saleStatus = Child(row, "sale_status");
 		item.txtPromoLabel = Label(row, "txt_promo").gameObject;

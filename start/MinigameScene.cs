@@ -47,7 +47,7 @@ public static class MinigameScene
 		c.gameHud.AddComponent<PopupSpawner>().popupPrefab = Popup(prefabs, "popup");
 		Mini_HUD hud = c.gameHud.AddComponent<Mini_HUD>();
 		hud.timer = Label(c.gameHud, "txt_timer");
-		hud.btnClose = Child(c.gameHud, "ibtn_close");
+		hud.btnClose = Button(c.gameHud, "ibtn_close");
 		hud.rankingBar = Child(c.gameHud, "RankingBar").AddComponent<HudRankingBar>();
 		hud.rankingBar.sprite = Child(hud.rankingBar.gameObject, "bar").AddComponent<UISlicedSprite>();
 		hud.rankingBar.rankLabel = Label(hud.rankingBar.gameObject, "txt_rank");

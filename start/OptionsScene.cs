@@ -14,11 +14,12 @@ public static class OptionsScene
 		GameObject options = View(root, "main/Options");
 		ChangeUsername nick = options.AddComponent<ChangeUsername>();
 		options.AddComponent<OptionsController>().userName = nick;
-		nick.btnConfirm = Child(options, "ibtn_confirm").AddComponent<UIImageButtonEx>();
+		nick.btnConfirm = Button(options, "ibtn_confirm").GetComponent<UIImageButtonEx>();
 		nick.txtError = Label(options, "txt_error");
 		nick.inputField = Child(options, "input").AddComponent<UIInput>();
 		nick.inputField.label = Label(options, "input/txt");
 		FbLoginButton fb = Child(options, "btn_facebook").AddComponent<FbLoginButton>();
+		fb.gameObject.AddComponent<BoxCollider>();
 		fb.label = Label(fb.gameObject, "txt");
 		GameObject version = Child(options, "VersionPanel");
 		Label(version, "version");

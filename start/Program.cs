@@ -237,10 +237,11 @@ public static class BootScene
 		return list.AddComponent<T>();
 	}
 
-	/// <summary>An option dialog (inactive): its message, option and cancel buttons and backdrop.</summary>
+	/// <summary>An option dialog (inactive): its message, option and cancel buttons and backdrop; without options, a tap on it answers.</summary>
 	internal static UIDialog Dialog(GameObject root, string path)
 	{
 		GameObject dialog = View(root, path);
+		dialog.AddComponent<BoxCollider>();
 		UIDialog d = dialog.AddComponent<UIDialog>();
 		d.text = Label(dialog, "txt_message");
 		d.btnCancel = Button(dialog, "ibtn_cancel");
@@ -265,6 +266,7 @@ public static class BootScene
 	static GameObject TutorPopup(GameObject root)
 	{
 		GameObject tutor = View(root, "main/TutorPopup");
+		tutor.AddComponent<BoxCollider>();
 		tutor.AddComponent<TutorialPopupScreen>().tutorialText = Label(tutor, "txt_tutor");
 		return tutor;
 	}
@@ -359,6 +361,7 @@ public static class BootScene
 	internal static GameObject Unlocked(GameObject root, string path, GameFeature feature)
 	{
 		GameObject dlg = View(root, path);
+		dlg.AddComponent<BoxCollider>();
 		dlg.AddComponent<FeatureUnlockedDialog>().feature = feature;
 		return dlg;
 	}
@@ -367,7 +370,7 @@ public static class BootScene
 	internal static TabBar WeightTabs(GameObject parent)
 	{
 		TabBar tabs = Child(parent, "Tabs").AddComponent<TabBar>();
-		tabs.tabs = CharacterAttributes.categories.Select(c => Child(tabs.gameObject, c)).ToArray();
+		tabs.tabs = CharacterAttributes.categories.Select(c => Button(tabs.gameObject, c)).ToArray();
 		return tabs;
 	}
 

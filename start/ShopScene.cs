@@ -16,13 +16,15 @@ public static class ShopScene
 		main.dailyBonus.GetComponent<DailyBonusController>().scrollList = List(main.dailyBonus, Item<DailyBonusItem>(prefabs));
 		FriendBonusController friends = main.friendBonus.GetComponent<FriendBonusController>();
 		friends.scrollList = List(main.friendBonus, Item<FriendBonusItem>(prefabs));
-		friends.btnClose = Child(main.friendBonus, "ibtn_close");
-		friends.btnInvite = Child(main.friendBonus, "ibtn_invite");
+		friends.btnClose = Button(main.friendBonus, "ibtn_close");
+		friends.btnInvite = Button(main.friendBonus, "ibtn_invite");
 		main.installBonus.GetComponent<FirstInstallBonusController>().itemRedeem = Item<FirstInstallBonusItem>(main.installBonus);
 
 		CashPanel cash = Child(root, "TopBar/CashPanel").AddComponent<CashPanel>();
 		cash.coinsBtn = Child(cash.gameObject, "coins");
+		cash.coinsBtn.AddComponent<BoxCollider>();
 		cash.bucksBtn = Child(cash.gameObject, "dollars");
+		cash.bucksBtn.AddComponent<BoxCollider>();
 		cash.coinsFx = Fx(Child(cash.coinsBtn, "img_ico_coins"));
 		cash.gemsFx = Fx(Child(cash.bucksBtn, "img_ico_dollars"));
 		cash.spawner = Child(cash.gameObject, "popups").AddComponent<PopupSpawner>();
@@ -46,8 +48,8 @@ public static class ShopScene
 		shop.scrollList = Rows<UIArrayListWrapped>(Scroll(shop.gameObject, "list"), "items", 3, Sku);
 		credits.missingCoinsDialog = View(root, "dialogs/MissingCoinsDialog");
 		MissingCoinsDialog missing = credits.missingCoinsDialog.AddComponent<MissingCoinsDialog>();
-		missing.btnConfirm = Child(missing.gameObject, "ibtn_ok");
-		missing.btnCancel = Child(missing.gameObject, "ibtn_cancel");
+		missing.btnConfirm = Button(missing.gameObject, "ibtn_ok");
+		missing.btnCancel = Button(missing.gameObject, "ibtn_cancel");
 		missing.txtMessage = Label(missing.gameObject, "txt_message");
 
 		NotEnoughEnergy energy = main.GetComponent<NotEnoughEnergy>();

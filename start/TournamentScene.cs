@@ -38,7 +38,7 @@ public static class TournamentScene
 		view.pageTitle = Label(standings, "txt_title");
 		view.playMatch = Button(standings, "ibtn_play").GetComponent<UIImageButtonEx>();
 		OnClick(standings, view.playMatch.gameObject, "OnPlayMatch");
-		Child(standings, "ANCHOR_R/ibtn_close").AddComponent<UIImageButtonEx>();
+		Button(standings, "ANCHOR_R/ibtn_close");
 		scroll = Scroll(standings, "scroll_view");
 		view.grid = Child(scroll, "grid").transform;
 		view.grid.gameObject.AddComponent<UICenterOnChild>();

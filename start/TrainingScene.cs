@@ -25,9 +25,9 @@ public static class TrainingScene
 		Label(item, "txt_inviteDescription");
 		row.imgBig = Child(item, "img").AddComponent<UISprite>();
 		row.timer = Label(item, "timer").gameObject;
-		row.btnStart = Label(item, "ibtn_start").gameObject;
-		row.btnHelp = Child(item, "ibtn_help");
-		row.btnComplete = Child(item, "ibtn_complete");
+		row.btnStart = Button(item, "ibtn_start").AddComponent<UILabel>().gameObject;
+		row.btnHelp = Button(item, "ibtn_help");
+		row.btnComplete = Button(item, "ibtn_complete");
 		row.gains = Gains(item, "gains");
 		Results(root);
 	}
@@ -46,10 +46,8 @@ public static class TrainingScene
 			"price/coins", "price/gems", "ibtn_start/label", "ibtn_boost/label", "timer", "minigains/txt_pointsMax", "minigains/txt_pointsMin", "minigains/txt_valuePercent" })
 			Label(item, l);
 		Child(item, "description/img_icon_large").AddComponent<UISprite>();
-		row.btnStart = Child(item, "ibtn_start");
-		row.btnStart.AddComponent<UIImageButtonEx>();
-		row.btnBoost = Child(item, "ibtn_boost");
-		row.btnBoost.AddComponent<UIImageButtonEx>();
+		row.btnStart = Button(item, "ibtn_start");
+		row.btnBoost = Button(item, "ibtn_boost");
 		row.boxerEnergy = Child(item, "energy");
 		row.boxerLvl = Child(item, "lvl");
 		row.price = Child(item, "price");

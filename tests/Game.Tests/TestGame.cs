@@ -150,15 +150,17 @@ static class TestGame
 		return sim;
 	}
 
-	/// <summary>A tap on the button (its UIEventListener).</summary>
+	/// <summary>A tap on the button (its UIEventListener); as UICamera, only on a collider.</summary>
 	public static void Tap(GameObject go)
 	{
+		Assert.True(go.GetComponent<Collider>() != null, go.name + " has no collider");
 		UIEventListener.Get(go).onClick(go);
 	}
 
-	/// <summary>The button's OnClick message, then that many frames.</summary>
+	/// <summary>The button's OnClick message (as UICamera sends it, only to a collider), then that many frames.</summary>
 	public static void Click(GameObject go, int frames = 0)
 	{
+		Assert.True(go.GetComponent<Collider>() != null, go.name + " has no collider");
 		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 		Headless.RunFrames(frames);
 	}
