@@ -42,7 +42,7 @@ public static class Program
 
 /// <summary>
 /// The scenes the game loads, built in code with the game's classes: the boot scene, the menu scene
-/// (the UI root with its UIManager and the first screen's views, MainMenu, the game-event trigger
+/// (the UI root with its UIManager, top bar and the first screen's views, MainMenu, the game-event trigger
 /// and the tutorial) and the ReloadLevel scene.
 /// </summary>
 public static class BootScene
