@@ -65,7 +65,7 @@ public class ActionList {
                 // An action's first update only starts it; OnUpdate runs from the next frame on.
                 if (!action.isStarted && action.startTime <= 0)
                     action.Start();
-                else action.OnUpdate(dt);
+                else if (action.isStarted) action.OnUpdate(dt);
 
                 // Non-blocking actions are never removed here, even after they complete; only
                 // RemoveAction takes them out.
