@@ -386,9 +386,10 @@ public class AdsManager : SingletonMonobehavior<AdsManager> {
 			AdsTag t = GetTag(currentTag);
 			t.consume();
 			
-			// Closing any ad counts as completion here, so callers see IsVideoCompleted true even
-			// if no reward callback arrived.
-			lastVideoCompleted = true;
+			// Closing a non-rewarded ad counts as completion; rewarded ads rely on the reward callback.
+			if(!t.rewarded) {
+				lastVideoCompleted = true;
+			}
 			lastAdFailed = false;
 
 			if(onAdClosed != null) {
@@ -536,7 +537,7 @@ class RechargableTag : AdsTag {
 	public override bool canShow() {
 		Conf c = GetConf(Singleton<PlayerData>.Instance.gymPower.current);
 		// Cap reached and recharge time passed
-		if(count == c.cap && refreshTime <= ChallengeClient.Now) {
+		if(count >= c.cap && refreshTime <= ChallengeClient.Now) {
 			count = 0;
 		}
 	
