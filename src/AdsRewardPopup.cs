@@ -32,6 +32,10 @@ public class AdsRewardPopup : MonoBehaviour
 	// Event handler for the redeem button
 	private void OnRedeem(GameObject go)
 	{
+		if (!buttonRedeem.isEnabled)
+			return;
+		buttonRedeem.isEnabled = false;
+
 		// Sends the request first and attaches the handler afterwards; a completion before that
 		// point would not reach the handler.
 		ChallengeCommand cmd = new ChallengeCommand(HttpVerb.Post, "/rewards/me/ads");
