@@ -129,7 +129,7 @@ public abstract class AsyncCommand
 			return;
 		}
 		
-		if( _status == 0 ) { 
+		if( IsSuccess ) { 
 			dispatchSuccessEvent();
 		} else {
 			dispatchErrorEvent();
