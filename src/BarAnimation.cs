@@ -70,6 +70,8 @@ public class BarAnimation : MonoBehaviour
 				// Counts the remaining delta down; the fill is clamped to the 0 to 1 range in case
 				// it overshoots.
 				deltaEnergy -= energyVelocity * Time.deltaTime;
+				if ( deltaEnergy * energyVelocity < 0.0f )
+					deltaEnergy = 0.0f;
 
 				float newEnergy = newValue - deltaEnergy;
 				if ( newEnergy < 0.0f )
