@@ -19,6 +19,7 @@ public class BasicList : UIGrid, IDynamicList
     protected int size;
     protected bool resetPanelPos;
     protected GameObject centerTarget;
+    private bool centerPending;
 
     private void Awake()
     {
@@ -32,6 +33,7 @@ public class BasicList : UIGrid, IDynamicList
             Clear();
         }
         centerTarget = null;
+        centerPending = false;
     }
 
     /// <summary>
@@ -228,7 +230,7 @@ public class BasicList : UIGrid, IDynamicList
 
     /// <summary>
     /// Both indices are inclusive; walking backwards keeps lower indices valid while size is
-    /// decremented once per item.
+    /// decremented once per live item.
     /// </summary>
     public void RemoveRange(int startIndex, int lastIndex)
     {
@@ -237,7 +239,7 @@ public class BasicList : UIGrid, IDynamicList
             GameObject go = items[i];
             UnityEngine.Object.Destroy(go);
             items[i] = null;
-            --size;
+            if (i < size) --size;
         }
         if (lastIndex >= startIndex)
         {
@@ -261,7 +263,7 @@ public class BasicList : UIGrid, IDynamicList
 
     public void DisableRange(int startIndex)
     {
-        DisableRange(startIndex, items.Count);
+        DisableRange(startIndex, size);
     }
 
     public int FindItemIndex(GameObject go)
@@ -313,7 +315,7 @@ public class BasicList : UIGrid, IDynamicList
             panel.ResetPosition();
         }
 
-        if (centerTarget != null)
+        if (centerTarget != null || centerPending)
         {
             CenterPanel();
         }
@@ -342,6 +344,7 @@ public class BasicList : UIGrid, IDynamicList
     public void CenterNearest(GameObject objectToCenter = null)
     {
         centerTarget = objectToCenter;
+        centerPending = true;
     }
 
     private void CenterPanel()
@@ -392,6 +395,7 @@ public class BasicList : UIGrid, IDynamicList
 
         // Centering is one-shot; the target is cleared so Update does not keep pulling the panel.
         centerTarget = null;
+        centerPending = false;
     }
 
     /// <summary>
