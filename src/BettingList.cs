@@ -95,6 +95,7 @@ public class BettingList : MonoBehaviour, EventPublisher.Listener
                 // The grid needs at least MatchCount prebuilt children; items are reused by index
                 // and never created here.
                 var listItem = list.transform.GetChild(i);
+                listItem.gameObject.SetActive(true);
                 listItem.GetComponent<BettingListItem>().RefreshData(bettingMatch);
                 UIEventListener.Get(listItem.GetComponent<BettingListItem>().btnBet).onClick = OnBet;
                 if (currentMatch != null && currentMatch == bettingMatch)
@@ -102,9 +103,9 @@ public class BettingList : MonoBehaviour, EventPublisher.Listener
             }
             list.Reposition();
             // With MatchCount - 2 as the cap, centering never goes past the second-to-last item.
-            // E.g. 5 matches with the last selected centers index 3. With one match the index
-            // would be -1.
-            int indexToShow = Mathf.Min(currentIndex, bettingData.MatchCount - 2);
+            // E.g. 5 matches with the last selected centers index 3. With one match the cap is -1,
+            // so index 0 is centered.
+            int indexToShow = Mathf.Max(0, Mathf.Min(currentIndex, bettingData.MatchCount - 2));
             GameObject item = list.transform.GetChild( indexToShow ).gameObject;
             list.gameObject.GetComponent<UICenterOnChild>().Recenter(item, true);
         } 
