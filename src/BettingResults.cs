@@ -12,6 +12,7 @@ public class BettingResults : MonoBehaviour
     public GameObject txtPageTitle;
     public GameObject txtTitle;
     public GameObject txtResult;
+    private bool proceeding;
     void Start()
     {
         btnProceed.AddComponent<UIEventListener>().onClick = (a) => OnProceed();
@@ -22,13 +23,13 @@ public class BettingResults : MonoBehaviour
     private void RefreshContents()
     {
         BetActivity bet = Singleton<BettingManager>.Instance.Activity;
+        proceeding = false;
         UITools.SetLocalizedText(txtTitle, "TXT_betting_results");
         UITools.SetCharacterName2Row(figher1.transform, "txt_name", bet.fighter1.Name, bet.fighter1.Alias);
         UITools.SetCharacterName2Row(figher2.transform, "txt_name", bet.fighter2.Name, bet.fighter2.Alias);
-        // fighter1 is marked winner only when the winner is the fighter that was bet on; otherwise
-        // fighter2 is marked. This is not based on which corner actually won.
-        UITools.SetActive(figher1Head.transform, "winner", bet.winner == bet.fighter);
-        UITools.SetActive(figher2Head.transform, "winner", bet.winner != bet.fighter);
+        // Each fighter is marked winner according to which corner actually won.
+        UITools.SetActive(figher1Head.transform, "winner", bet.winner == bet.fighter1.id);
+        UITools.SetActive(figher2Head.transform, "winner", bet.winner == bet.fighter2.id);
         figher1Head.GetComponentInChildren<BoxerSnapTexture>().SetBoxer(bet.fighter1.customization);
         figher2Head.GetComponentInChildren<BoxerSnapTexture>().SetBoxer(bet.fighter2.customization);
         // Any positive gain counts as a win and shows redeem in place of proceed.
@@ -53,6 +54,9 @@ public class BettingResults : MonoBehaviour
     // Go back to the bettings screen and update data
     private void OnProceed()
     {
+        if (proceeding)
+            return;
+        proceeding = true;
         var bettingActivity = Singleton<BettingManager>.Instance.Activity;
         // Stats are updated before the total check, so a total of 1 means this was the first bet
         // and the tutorial has ended.
