@@ -68,10 +68,11 @@ public class BoxerAnimator {
         /// </summary>
         public void InterruptSource(BoxerAnimator animator, GraphState newDest, float time) {
             source.Exit(animator);
-            // The old dest becomes the new source, so the fade keeps its weight and runs on from
-            // the pose that was already blending in.
+            // The old dest becomes the new source, so the weight is inverted and the fade runs
+            // back from the pose that was already blending in.
             source = dest;
             dest = newDest;
+            weight = 1 - weight;
             // Dest is entered and blended at once only when the fade has already advanced; at
             // weight zero, Update enters it on the next frame instead, so it is never entered
             // twice.
