@@ -36,12 +36,12 @@ public class BoxerSnapTexture : MonoBehaviour {
 
 		// if the customization hasn't changed, don't flush and remake our custom texture
 		// this allows several places to call this on bouts
-		if (oldCustomization != customization) {
+		if (oldCustomization != customization || boxerSnap == null) {
 			// The old snapshot is released only when the key differs, so repeated calls with the
 			// same customization keep the cached picture.
 			ReleaseTexture();
+			RefreshCustomTexture();
 		}
-		RefreshCustomTexture();
 	}
 
 	/// <summary>
