@@ -616,10 +616,6 @@ public class BoxingSimulation : MonoBehaviour {
 			}
 		} else {
 			NotifyMissed(attackController.fighterModel);
-			// The rules roll the knockdown on a missed punch too: its fall is played, as the round waits for it.
-			if(_battleLogic.koHit) {
-				defenseController.HitReaction (attack.type, damage, true);
-			}
 		}
 	}
 

@@ -556,9 +556,9 @@ namespace BoxingRules
                 CheckInjuries(defenseFighter, damage);
             }
 
-            // A dodge skips the KO check and the stats update, so a dodged punch never counts as a
-            // hit, a KO, or reduced damage.
-            if (!defenseData.dodge.dodged)
+            // A dodge or a miss skips the KO check and the stats update, so such a punch never
+            // counts as a hit, a KO, or reduced damage.
+            if (!defenseData.dodge.dodged && !attackData.missed)
             {
                 KOCheck(defenseFighter, defenseData, attackData, damage);
                 UpdateStats(attackData.totalAttackBonus, damage, defenseFighter.index);
@@ -971,8 +971,8 @@ namespace BoxingRules
         /// <summary>
         /// The KO roll is made only when the defender's HP percentage is below the KoHpThreshold.
         /// In the tutorial it is also made once the attacker has thrown TUTORIAL_ATT_BEFORE_CRIT
-        /// attacks. The method returns the koHit field, which only this branch updates, so if no
-        /// roll is made the field keeps whatever value it already had.
+        /// attacks. The method returns the koHit field, which is set to false when no roll is
+        /// made.
         /// </summary>
         bool CheckCriticalHit(AttackData attackData, Fighter defenseFighter)
         {
@@ -1014,6 +1014,10 @@ namespace BoxingRules
                     attackData.critical.energyCostMult = 100;
                     koHit = false;
                 }
+            }
+            else
+            {
+                koHit = false;
             }
 
             return koHit;
