@@ -60,7 +60,7 @@ namespace BoxingRules
 			while(reader.ReadNextRecord())
 			{
 			    for(int i=0; i<3; ++i)
-				    mFormulas[i].AddValue(float.Parse(reader.Fields[i+1])) ;
+				    mFormulas[i].AddValue(float.Parse(reader.Fields[i+1], System.Globalization.CultureInfo.InvariantCulture)) ;
 			
 			}
 			
