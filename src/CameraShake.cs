@@ -29,12 +29,14 @@ public class CameraShake:MonoBehaviour {
 	/// shakes follow different paths.
 	/// </summary>
 	void StartShaking() {
+		// This is the base position: every frame offsets from it, and it is restored at the end,
+		// so the camera never drifts.
+		if( !mShaking ){
+			cameraPos = transform.localPosition;
+		}
 		mShaking = true;
 		elapsed = 0f;
 		mRandomStart = Random.Range(-1000f, 1000f);
-		// This is the base position: every frame offsets from it, and it is restored at the end,
-		// so the camera never drifts.
-		cameraPos = transform.localPosition;
 	}
 	
 	public void StopShaking()
