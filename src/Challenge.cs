@@ -372,6 +372,7 @@ public class Challenge {
       var jsonData = status.next_challenge;
       _bits = jsonData.ParseInt("bits", 0);
       _descriptor.ParseFromJSON(jsonData.GetObject("data"));
+      _challengeId = jsonData.GetObject("data").ParseString("challenge_id", null);
       _status.ParseFromJSON(jsonData.GetObject("status"));
       _unlockDate = jsonData.ParseTime("unlock_date");
       _matchResults.Clear();
