@@ -103,7 +103,10 @@ public class ChallengeClient : MonoBehaviour
 		// still not awaken
 		if( !_instance )
 		{
-			_instance = GameObject.Find("ChallengeClient").GetComponent<ChallengeClient>();
+			GameObject clientObject = GameObject.Find("ChallengeClient");
+			if( clientObject ) {
+				_instance = clientObject.GetComponent<ChallengeClient>();
+			}
 		}
 
 		if( _instance )
