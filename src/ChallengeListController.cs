@@ -17,6 +17,7 @@ public class ChallengeListController : MonoBehaviour
     private GameObject selectedChallenge;
     private bool rebuildContainer;
     private QuickSkipChallenge quickSkip;
+    private Vector3? savedDragScale;
 
     void Start()
     {
@@ -83,12 +84,15 @@ public class ChallengeListController : MonoBehaviour
 		if( SingletonMonobehavior<Tutorial>.Instance.TutorialInProgress)
 			{
 			// Zero scale stops dragging the list while the tutorial is running.
-			scrollView.GetComponentInParent<UIDraggablePanel>().scale =  Vector3.zero;
+			UIDraggablePanel dragPanel = scrollView.GetComponentInParent<UIDraggablePanel>();
+			if (savedDragScale == null) savedDragScale = dragPanel.scale;
+			dragPanel.scale =  Vector3.zero;
 			EnableCloseButton (false);
 		}
 		else
 			{
 			EnableCloseButton (true);
+			if (savedDragScale.HasValue) { scrollView.GetComponentInParent<UIDraggablePanel>().scale = savedDragScale.Value; savedDragScale = null; }
 			Singleton<RateUs>.Instance.ShowRateApp();
 		}
 			
