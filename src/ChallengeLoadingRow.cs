@@ -36,8 +36,8 @@ public class ChallengeLoadingRow : MonoBehaviour
     {
         UITools.SetLocalizedFormattedText(transform, "txt_match", "TXT_match_num", match + 1);
         UITools.SetCharacterName1Row(transform, "txt_name", empty_details, empty_details);
-        // The label used here is "gym_name", while SetGymDetails writes to "txt_gym_name".
-        UITools.SetLabelText(transform, "gym_name", empty_details, false);
+        // The label used here is "txt_gym_name", the same one SetGymDetails writes to.
+        UITools.SetLabelText(transform, "txt_gym_name", empty_details, false);
         transform.FindChild("tex_head").GetComponent<BoxerSnapTexture>().SetPlaceholder();
         transform.FindChild("level").GetComponent<LevelBar>().ResetBar();
     }
