@@ -108,14 +108,14 @@ public class ChallengeMatchListItem : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Flashes every slot the current character has, counting items beyond the slot count too.
+	/// Flashes every slot button the bar holds for the current character, counting items beyond the slot count too.
 	/// </summary>
 	public void FlashItemBar(float flashDuration)
 	{
 		Character character = CharacterManager.CurrentCharacter();
 		Transform transform = this.playerItems.transform.FindChild("buttons");
 		// Taking the larger of slots and items covers a character holding more items than slots.
-		int num = Mathf.Max(character.ItemSlots, character.items.Count);
+		int num = Mathf.Min(Mathf.Max(character.ItemSlots, character.items.Count), transform.childCount);
 		for (int i = 0; i < num; i++)
 		{
 			(transform.GetChild(i) as Component).GetComponentInChildren<TweenColor>().Play(true);
@@ -126,7 +126,7 @@ public class ChallengeMatchListItem : MonoBehaviour
 	{
 		Character character = CharacterManager.CurrentCharacter();
 		Transform transform = this.playerItems.transform.FindChild("buttons");
-		int num = Mathf.Max(character.ItemSlots, character.items.Count);
+		int num = Mathf.Min(Mathf.Max(character.ItemSlots, character.items.Count), transform.childCount);
 		for (int i = 0; i < num; i++)
 		{
 			(transform.GetChild(i) as Component).GetComponentInChildren<TweenColor>().enabled = false;
@@ -136,7 +136,7 @@ public class ChallengeMatchListItem : MonoBehaviour
 		// slot in full colour.
 		if (character.items.Count < character.ItemSlots)
 		{
-			for (int j = character.items.Count + 1; j < character.ItemSlots; j++)
+			for (int j = character.items.Count + 1; j < num; j++)
 			{
 				(transform.GetChild(j) as Component).GetComponent<GrayWidgets>().SetGray();
 			}
