@@ -17,7 +17,7 @@ public class ChallengePageTitle : MonoBehaviour
 		{
 			string text = TextManager.GetText(challenge.CategoryId);
 			string text2 = TextManager.GetText(challenge.Description.id);
-			this.SetTitle(text2, text);
+			this.SetTitle(text, text2);
 		}
 		else
 		{
