@@ -83,6 +83,7 @@ public class ChallengeResultsController : MonoBehaviour
 			UITools.SetLocalizedText(this.btnRedeem, "TXT_redeem", TextAlignment.Left);
 			this.btnRedeem.GetComponent<UIImageButtonSkinned>().SetCurrentSkin(1);
 			this.youLose.SetActive(false);
+			this.youWin.SetActive(true);
 			UITools.SetLocalizedText(this.youWin, "TXT_win", TextAlignment.Left);
 		}
 		else
