@@ -23,8 +23,13 @@ public class CharacterBaseMarketplace
 		{
 			return Singleton<GameDatabase>.Instance.BaseCharacters.GetCharactersForTutorial(cat);
 		}
-		// This throws if the last parse produced no offers in that category.
-		return _charactersByCategory[cat];
+		// An empty list is returned if the last parse produced no offers in that category.
+		List<CharacterBase> value;
+		if (!_charactersByCategory.TryGetValue(cat, out value))
+		{
+			value = new List<CharacterBase>();
+		}
+		return value;
 	}
 
 	public void ParseFromJSON(object data)
