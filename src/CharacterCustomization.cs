@@ -538,15 +538,15 @@ public class CharacterCustomization : MonoBehaviour
 
     private void ToggleHeadChild(string oldChild, string newChild)
     {
-        // Head children are looked up by bare name here. ActivateHeadChild adds the head prefix.
+        // Head children are looked up with the head prefix, as in ActivateHeadChild.
         if (_currentHead)
         {
-            Transform old = _currentHead.transform.FindChild(oldChild);
+            Transform old = _currentHead.transform.FindChild(HeadPrefix() + oldChild);
             if (old != null)
             {
                 old.gameObject.SetActive(false);
             }
-            Transform t = _currentHead.transform.FindChild(newChild);
+            Transform t = _currentHead.transform.FindChild(HeadPrefix() + newChild);
             if (t != null)
             {
                 t.gameObject.SetActive(true);
