@@ -36,6 +36,7 @@ public class CharacterEquipController : MonoBehaviour  {
   private MultiColWrapped listView;
   private bool started = false;
   private VisualItemChanger visualChanger;
+  private bool saving = false;
 
   private void Start () {
 
@@ -89,6 +90,7 @@ public class CharacterEquipController : MonoBehaviour  {
 
   private void RefreshContents() {
     if (this.started) {
+      this.saving = false;
       // BeginEdit is ignored while a session is open, so returning from a sub-panel keeps unsaved
       // picks.
       this.visualChanger.BeginEdit(CharacterManager.CurrentCharacter(), this.statusBar);
@@ -171,8 +173,8 @@ public class CharacterEquipController : MonoBehaviour  {
 
   private void OnBack() {
 
-    // Ignores back presses while the screen is hidden or disabled, so a save is not sent twice.
-    if (!gameObject.activeSelf || !enabled) {
+    // Ignores back presses while the screen is hidden or disabled, or while a save is pending, so a save is not sent twice.
+    if (!gameObject.activeSelf || !enabled || saving) {
       return;
     }
 
@@ -188,8 +190,13 @@ public class CharacterEquipController : MonoBehaviour  {
       // Navigation waits until the request completes; Back runs from OnComplete and nothing else
       // here inspects the result.
       command.OnComplete += delegate(AsyncCommand cmd) {
+        saving = false;
         UIManager.Instance.Back();
       };
+      command.OnFailure += delegate(AsyncCommand cmd) {
+        saving = false;
+      };
+      saving = true;
       command.Send();
     }
     else {
