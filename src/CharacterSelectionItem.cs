@@ -176,6 +176,7 @@ public class CharacterSelectionItem : MonoBehaviour
             if (data.nextToUnlock)
             {
                 unlockPrice.SetActive(true);
+                btnEmptyAction.SetActive(true);
                 btnEmptyAction.GetComponent<UIImageButtonEx>().SetNormal();
                 // No child path is given here, unlike the market branch, which targets "text".
                 UITools.SetLocalizedText(btnEmptyAction, "TXT_buy");
@@ -197,6 +198,7 @@ public class CharacterSelectionItem : MonoBehaviour
 
             unlockPrice.SetActive(false);
             UITools.SetActive(emptySlot, "img_lock", false);
+            btnEmptyAction.SetActive(true);
             UITools.SetLocalizedText(btnEmptyAction, "text", "TXT_goto_market");
             UITools.SetLocalizedText(emptySlot, "txt_empty", "TXT_empty_slot");
 
