@@ -254,8 +254,8 @@ public class CharacterSell : MonoBehaviour
 
 	private void HandleSellCompleteOnComplete(AsyncCommand command)
 	{
-		// The index is taken first because both the gain animation and the delayed removal use the
-		// row at this position.
+		// The index is taken first because both the gain animation and the delayed removal start
+		// from the row at this position.
 		int num = listAdapter.IndexOf(lastItem);
 		Singleton<CharacterManager>.Instance.Sold(lastItem);
 		GameActivities.ApplyCreditsGains(lastItem.options.coins, lastItem.options.gems, "Market", lastItem.category);
@@ -275,12 +275,13 @@ public class CharacterSell : MonoBehaviour
 	private System.Collections.IEnumerator WaitAndRemove(int itemIndex)
 	{
 		GameObject obj = listView.GetObject(itemIndex);
+		CharacterOnSale item = listAdapter[itemIndex];
 		obj.GetComponent<CharacterSaleItem>().btnSell.SetActive(false);
 		while (BonusAnimations.Instance.HasActiveAnimations)
 		{
 			yield return null;
 		}
-		listAdapter.RemoveAt(itemIndex);
+		listAdapter.RemoveAt(listAdapter.IndexOf(item));
 		CheckCanSellBoxers();
 	}
 }
