@@ -129,7 +129,9 @@ public class CharacterSnapshotManager : MonoBehaviour
         }
         else
         {
-            cached.Remove(snapshot.Value.customization);
+            LinkedListNode<SnapshotData> mapped;
+            if (cached.TryGetValue(snapshot.Value.customization, out mapped) && mapped == snapshot)
+                cached.Remove(snapshot.Value.customization);
             MoveLast(snapshot); // move to last as Most Used Recently
         }
 
