@@ -106,7 +106,10 @@ public class CombatTutorial : MonoBehaviour
                 sim.StartTutorialMatch();
             }
             else
+            {
                 currentAction = 1;
+                sim.hud.GetStrategyBar().EnableButtons(false, false, false, false);
+            }
         else if (currentAction == 0 )
         {
             currentAction = 1;
