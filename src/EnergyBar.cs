@@ -128,11 +128,13 @@ public class EnergyBar : MonoBehaviour
 		if(energy.restoring)
 		{
 			restoring = true;			
+			timer.SetActive(true);
 			timerHelper.SetTime(energy.rate - energy.restoreTime);
 			timerHelper.FormatTime(timer);
 		}
 		else
 		{
+			restoring = false;
 			timerHelper.SetTime(-1);
 			timer.SetActive(false);
 		}
