@@ -59,6 +59,7 @@ public class FBPictureCache
 				for(IPictureLoader item=_pending.next;item!=_pending;item=item.next) {
 					if( item.myURL == imageURL ) {
 						RemoveFromList(item);
+						_loaders.Remove(imageURL);
 						break;
 					}
 				}
