@@ -87,9 +87,9 @@ public class FacebookFriendsInviteController: MonoBehaviour {
 			numSelected = 0;
 			friendList = new List<MultiFbSelectObject> (FacebookWrapper.FriendsCache.fbFriendsWithoutGame.Count);
 			foreach (FbUserInfo info in FacebookWrapper.FriendsCache.fbFriendsWithoutGame) {
-				// Every friend starts selected, but the count includes only those not yet invited,
-				// so it can differ from the number of selected items.
-				friendList.Add (new MultiFbSelectObject (info, true));
+				// Only friends not yet invited start selected, so the count matches the number of
+				// selected items.
+				friendList.Add (new MultiFbSelectObject (info, !info.inviteSent));
 				if(info.inviteSent == false){
 					numSelected++;
 				}
