@@ -93,6 +93,7 @@ public class FbConnect: MonoBehaviour {
 		if (result == 0) {
 			Singleton<RewardManager>.Instance.GenerateInstallReward(Singleton<PlayerData>.Instance.Player.invitedByUser);
 			Singleton<FacebookWrapper>.Instance.DeletePendingRequests();
+			ChangeState(ConnectionState.CHECK_EVENTS);
 		}
 		else {
 			
