@@ -151,9 +151,9 @@ public class FightCamera : TVCamera {
 		
 		
 		// Calculate correction due the angle simulated in the aspect ratio
-		float newAngle = Mathf.Tan(Mathf.Deg2Rad * GetComponent<Camera>().fieldOfView);
+		float newAngle = Mathf.Tan(Mathf.Deg2Rad * targetCamera.fieldOfView);
 		
-		// Distance is divided by tan(fov) of the Camera on this object: fov 45 leaves it
+		// Distance is divided by tan(fov) of targetCamera: fov 45 leaves it
 		// unchanged, fov 30 multiplies it by about 1.73.
 		finalDist /= newAngle;
 		
