@@ -14,10 +14,11 @@ public class FollowObject : MonoBehaviour {
 	}
 	
 	void GetCameras() {
-		// Cameras are looked up by tag only when neither is assigned. If only one is assigned, the
-		// other stays null.
-		if (!worldCamera && !uiCamera) {
+		// Each camera is looked up by tag when it is not assigned.
+		if (!worldCamera) {
 			worldCamera = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Camera>();
+		}
+		if (!uiCamera) {
 			uiCamera    = GameObject.FindGameObjectWithTag("HudCamera").GetComponent<Camera>();
 		}
 	}
