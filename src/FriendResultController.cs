@@ -119,7 +119,7 @@ public class FriendResultController : MonoBehaviour {
 		for (int i = 0 ; i < challenge.NumResults ; i++)
 		{
 			var row									= matches.transform.GetChild(i);
-			
+			row.gameObject.SetActive(true);
 			 
 			var opp									= challenge.GetMatch(i);
 			var winner								= challenge.GetMatchResults(i).winner == CombatResults.Winner.PLAYER;
