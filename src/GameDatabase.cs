@@ -162,9 +162,10 @@ public class GameDatabase : Singleton<GameDatabase>
 			{
 				byte[] data = new byte[entry.Size];
 				using (Stream s = dbFile.GetInputStream(entry)) {
-					// A single Read call is used and its count is ignored, so the buffer depends
-					// on the stream filling it in one call.
-					s.Read(data, 0, (int)entry.Size);
+					// Read is repeated until the buffer is filled or the stream ends.
+					int total = 0, n;
+					while (total < data.Length && (n = s.Read(data, total, data.Length - total)) > 0)
+						total += n;
               	}
 
               	return Encoding.UTF8.GetString(data);
