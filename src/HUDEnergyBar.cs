@@ -111,7 +111,8 @@ public class HUDEnergyBar : MonoBehaviour
 	
 	void HideDamage()
 	{
-		damageSprite.gameObject.SetActive(false);
+		if (damageSprite != null)
+			damageSprite.gameObject.SetActive(false);
 	}
 	
 	void UpdateDamage()
