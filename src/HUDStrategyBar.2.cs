@@ -83,7 +83,7 @@ public class HUDStrategyBar : MonoBehaviour
 	{
 		controller.attack = pressed;
 
-		if((disableMaskAfterPress & 1) != 0)
+		if(!pressed && (disableMaskAfterPress & 1) != 0)
 		{
 			SetMask(0, false);
 			attack.enabled = false;
