@@ -614,11 +614,14 @@ static string ReadTextData(Stream responseStream)
 	StringBuilder sb = new StringBuilder();
 	
 	byte [] buffer = new byte[1024];
+	Decoder decoder = Encoding.UTF8.GetDecoder();
+	char[] chars = new char[Encoding.UTF8.GetMaxCharCount(1024)];
     int read = responseStream.Read(buffer, 0, 1024);
     
     while (read > 0) 
     {
-        sb.Append(Encoding.UTF8.GetString(buffer, 0, read));
+        int charCount = decoder.GetChars(buffer, 0, read, chars, 0);
+        sb.Append(chars, 0, charCount);
         read = responseStream.Read(buffer, 0, 1024);
     }
     
@@ -668,7 +671,8 @@ static void AsyncWriteCallback(IAsyncResult ar)
 	        command._body = null;
         }
         
-        command._webRequest.BeginGetResponse(AsyncResponseCallback, command);
+        IAsyncResult responseResult = command._webRequest.BeginGetResponse(AsyncResponseCallback, command);
+        ThreadPool.RegisterWaitForSingleObject(responseResult.AsyncWaitHandle, TimeoutCallback, command, ((int)command._timeout) * 1000, true);
 	}
 	catch (WebException ex)
 	{
@@ -752,8 +756,16 @@ static void AsyncResponseCallback(IAsyncResult ar)
 		}
         else
 		{
-			DbgUtil.Error("WebException: {0}", ex.Message);
-        	command.WebStatusToErrorCode(ex.Response as HttpWebResponse);
+			HttpWebResponse errResponse = ex.Response as HttpWebResponse;
+			if (errResponse != null && errResponse.StatusCode == HttpStatusCode.NotModified)
+			{
+				command._webResponse = errResponse;
+			}
+			else
+			{
+				DbgUtil.Error("WebException: {0}", ex.Message);
+				command.WebStatusToErrorCode(errResponse);
+			}
         }
 	    
 	}
