@@ -123,13 +123,14 @@ public class ParallelCompositeActions: AbstractCompositeAction
             if (a.isCompleted == false)
             {
                 a.OnUpdate(dt);
+                q = a.isCompleted;
+                if (q)
+                    a.OnEnd();
                 retVal =  retVal && q;
             }
             else
             {
-				a.OnEnd();
-				// After a single action comletes return false
-				retVal = false;
+				// A completed action has already ended and stays complete
             }
         }
         mCompleted = retVal;
