@@ -145,7 +145,7 @@ public class JukeBox : MonoBehaviour {
         music.SetScheduledStartTime(0.1f);
         if (fadeIn) {
             music.volume = 0.0f;
-            effect.Fadein(music, 0, musicVolume, musicFadeoutSec);
+            effect.Fadein(music, 0, musicVolume * globalVolume, musicFadeoutSec);
         } else {
             music.volume = musicVolume * globalVolume;
         }
@@ -181,7 +181,7 @@ public class JukeBox : MonoBehaviour {
         if (!this.enabled)
             return;
 
-        effect.Fadein(music, music.volume, 1.0f, musicFadeoutSec);
+        effect.Fadein(music, music.volume, musicVolume * globalVolume, musicFadeoutSec);
     }
         
 
