@@ -77,7 +77,11 @@ public class LRUCache<T> where T : IDisposable, LRUCacheAdapter, new()
 
             if (candidate != null)
             {
-                cached.Remove(candidate.Value.url);
+                LinkedListNode<T> existing;
+                if (cached.TryGetValue(candidate.Value.url, out existing) && existing == candidate)
+                {
+                    cached.Remove(candidate.Value.url);
+                }
                 lruCache.Remove(candidate);
                 candidate.Value.PrepareForReuse();
                 node = candidate;
