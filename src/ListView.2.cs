@@ -166,15 +166,16 @@ public class ListView : MonoBehaviour, IDynamicList
         float smallestSqrDist = System.Single.MaxValue;
         for (int i=0; i < activeChildrens.Count; i++)
         {
-            var sqrDist = Vector3.SqrMagnitude(activeChildrens[i].localPosition - gPos);
+            var sqrDist = Vector3.SqrMagnitude(activeChildrens[i].localPosition + gPos);
             if (sqrDist < smallestSqrDist)
             {
                 smallestSqrDist = sqrDist;
                 nearestIdx = i;
             }
         }
-        centeredItem = nearestIdx;
-        MoveView(activeChildrens[nearestIdx].localPosition,nearestIdx, now);
+        int nearestListIdx = GetListItemIndex(activeChildrens[nearestIdx]);
+        centeredItem = nearestListIdx;
+        MoveView(-activeChildrens[nearestIdx].localPosition,nearestListIdx, now);
     }
     public GameObject GetObject(int listIndex)
     {
@@ -604,9 +605,9 @@ public class ListView : MonoBehaviour, IDynamicList
                 activeChildrens.Add(allChildrens[i]);
             }
         }
-        for (int i = 0; i < activeChildrens.Count; i++)
+        for (int i = 0; i < allChildrens.Count; i++)
         {
-            activeChildrens[i].gameObject.SetActive(true);
+            allChildrens[i].gameObject.SetActive(i < activeChildrens.Count);
         }
         RepositionChildrens();
         UpdateItemData();
@@ -624,6 +625,10 @@ public class ListView : MonoBehaviour, IDynamicList
     {
         if (adapter.Count < activeChildrens.Count)
         {
+            for (int i = adapter.Count; i < activeChildrens.Count; i++)
+            {
+                activeChildrens[i].gameObject.SetActive(false);
+            }
             activeChildrens.RemoveRange(adapter.Count, activeChildrens.Count - adapter.Count);
             RepositionChildrens();
         }
@@ -646,7 +651,7 @@ public class ListView : MonoBehaviour, IDynamicList
             {
                 activeChildrens[i].gameObject.SetActive(true);
             }
-            adapter.getView(i, activeChildrens[i].gameObject);
+            adapter.getView(GetListItemIndex(activeChildrens[i]), activeChildrens[i].gameObject);
         }
     }
     /// <summary>
