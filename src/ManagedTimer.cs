@@ -207,6 +207,7 @@ class TimerManager: Singleton<TimerManager>
 			return;
 		
 		DateTime utcNow = ChallengeClient.Now;
+		List<ManagedTimer> completed = new List<ManagedTimer>();
 		
 		// update all timers
 		LinkedListNode<ManagedTimer> current = mTimers.First;
@@ -230,14 +231,17 @@ class TimerManager: Singleton<TimerManager>
 				
 				if(timer.Completed)
 				{
-					// The timer is removed before its callback runs, so the callback may add or
-					// remove timers without breaking this walk, which already saved next.
+					// The timer is removed here and its callback runs after this walk, so the
+					// callback may add or remove timers without breaking the walk.
 					mTimers.Remove(current);
-					timer.NotifyCompleted();
+					completed.Add(timer);
 				}
 			}
 			
 			current = next;
 		}
+		
+		foreach(ManagedTimer done in completed)
+			done.NotifyCompleted();
 	}
 }
