@@ -206,7 +206,7 @@ public class MiniGameScore
 
 		results.perfectShots = targetPerfectHit;
 		results.goodShots = targetGoodHit;
-		results.poorShots = targetMiss;
+		results.poorShots = targetPoorHit;
 		results.hits = targetHit;
 		results.misses = targetMiss;
 
