@@ -7,6 +7,7 @@ public class MinigameResults : MonoBehaviour
 {
     MinigameConfiguration currentMiniConfig;
     public GameObject collectButton;
+    bool collecting;
 
     /// <summary>
     /// The configuration is copied before the manager resets it, so this screen keeps its own
@@ -83,15 +84,18 @@ public class MinigameResults : MonoBehaviour
 
     void OnCollect(GameObject btn)
     {
+        if (collecting) return;
+        collecting = true;
         // Send complation
         MiniGameCompleted query = new MiniGameCompleted(currentMiniConfig.gameInfo, currentMiniConfig.results, currentMiniConfig.boxer);
         query.OnComplete += OnCompletedSuccess;
+        query.OnFailure += (cmd) => collecting = false;
         query.Send();
     }
 
     /// <summary>
-    /// Progress is recorded only on server success. With no failure handler, the collect button
-    /// stays enabled and can be pressed again.
+    /// Progress is recorded only on server success. After a failure the collect button can be
+    /// pressed again.
     /// </summary>
     void OnCompletedSuccess(AsyncCommand command)
     {
