@@ -17,6 +17,7 @@ public class MockupObject : Dictionary<string, string>, ISerializationCallbackRe
     public void OnAfterDeserialize()
     {
         // This is called after Unity deserializes this object.
+        Clear();
         if (_keys != null && _values != null)
         {
             for (int i = 0; i < _keys.Length; i++)
