@@ -46,8 +46,8 @@ public class MultiColWrapped : UIWrapContents {
 	}
 
 	public void SetContents(IList data, bool forceRefresh = true) {
-		// When contents is null, this comparison evaluates contents.Count before data is checked.
-		if (contents != data || contents.Count != data.Count || forceRefresh) {
+		// Count is only compared when contents has been set.
+		if (contents != data || (contents != null && contents.Count != data.Count) || forceRefresh) {
 			contents = data;
 			if (started) {
 				Reset();
