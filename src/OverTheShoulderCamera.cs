@@ -85,7 +85,7 @@ public class OverTheShoulderCamera : TVCamera
             // maxCameraDist/curDist is the fraction of the way from the far point to the close
             // point. A span of 2 with maxCameraDist 1 puts the camera halfway, and once it catches
             // up the camera sits at the close offset.
-            transform.position =  farCameraPos + vecDist * maxCameraDist / curDist;
+            transform.position = curDist > 0.0f ? farCameraPos + vecDist * maxCameraDist / curDist : farCameraPos;
             // The camera faces where the target faces rather than looking at the target.
             transform.localRotation = Quaternion.LookRotation(target.transform.forward);
         }
