@@ -188,7 +188,7 @@ public class PagedListAdapter : ArrayListAdapter<WorldMarketData>
     {
         items.Reverse();
         array.InsertRange(0, items);
-        page.pageIndex = pages[0].pageIndex - 1;
+        page.pageIndex = pages.Count > 0 ? pages[0].pageIndex - 1 : 0;
         pages.Insert(0, page);
         if (array.Count > cacheCapacity)
         {
