@@ -64,5 +64,10 @@ public class PlacementDialog : MonoBehaviour {
 	private void OnLink() {
 		CloseDialog();
 		_placement.manager.OnActionLink(_placement);
+		if (_placement.onClosedCallback != null) {
+			_placement.onClosedCallback();
+			// Cleared so that reusing the same Placement does not call the callback again.
+			_placement.onClosedCallback = null;
+		}
 	}
 }
