@@ -144,8 +144,8 @@ public class PopupSpawner : MonoBehaviour {
 
 	public void Spawn(GameObject hitTarget2d, float val, int precision)
 	{
-		// precision must be 0 to 3; every entry gives two decimals.
-		string[] precisionFormats = { "0.00", "0.00", "0.00", "0.00" };
+		// precision must be 0 to 3; it gives that many decimals.
+		string[] precisionFormats = { "0", "0.0", "0.00", "0.000" };
 		Spawn(hitTarget2d, val.ToString(precisionFormats[precision]));
 	}
 
@@ -156,7 +156,7 @@ public class PopupSpawner : MonoBehaviour {
 
 	public void Spawn(Vector3 pos, float val, int precision)
 	{
-		string[] precisionFormats = { "0.00", "0.00", "0.00", "0.00" };
+		string[] precisionFormats = { "0", "0.0", "0.00", "0.000" };
 		Spawn(pos, val.ToString(precisionFormats[precision]));
 	}
 
