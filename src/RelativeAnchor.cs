@@ -18,10 +18,10 @@ public static class RelativeAnchorUtils {
 		// Retrieve figures
 		var anc = new Anchoring();
 
-		var H1 = widgetPos - widgetSize/2;
-		var H2 = widgetPos + widgetSize/2;
-		var V2 = widgetPos + widgetSize/2;
-		var V1 = widgetPos - widgetSize/2;
+		var H1 = p != null ? p.TransformPoint(widgetPos - widgetSize/2) : widgetPos - widgetSize/2;
+		var H2 = p != null ? p.TransformPoint(widgetPos + widgetSize/2) : widgetPos + widgetSize/2;
+		var V2 = p != null ? p.TransformPoint(widgetPos + widgetSize/2) : widgetPos + widgetSize/2;
+		var V1 = p != null ? p.TransformPoint(widgetPos - widgetSize/2) : widgetPos - widgetSize/2;
 
 		// Compute positions
 		if(l != null)
@@ -70,8 +70,8 @@ public static class RelativeAnchorUtils {
 			H2 = r.TransformPoint(an.r);
 			H2 = w.cachedTransform.InverseTransformPoint(H2);
 		} else {
-			// Unlike the other fallbacks this starts from zero, not from the widget position.
-			H2 = Vector3.zero;
+			// Like the other fallbacks this starts from the widget position.
+			H2 = widgetPos;
 			H2.x += widgetSize.x/2;
 		}
 
