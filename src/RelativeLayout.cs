@@ -41,14 +41,14 @@ public class RelativeLayout : MonoBehaviour
 			var	pos = (Vector2) widgets[0].cachedTransform.localPosition;
 			for(int i = 1; i<widgets.Length; i++)
 			{
-				// Each step uses the previous widget's pivot offset times size, scaled by its
+				// Each step uses the previous widget's full size, scaled by its
 				// local scale, plus spacing.
 				var widget = widgets[i-1];
 				var t = widget.transform;
 				var size = widget.relativeSize;
 				var pivot = widget.pivotOffset;
-				var sizeX = (pivot.x * size.x);
-				var sizeY = (pivot.y * size.y);
+				var sizeX = size.x;
+				var sizeY = size.y;
 				
 				sizeX*= t.localScale.x;
 				sizeY*= t.localScale.y;
