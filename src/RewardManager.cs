@@ -64,8 +64,8 @@ public class UserBonusData : JsonParsable
         dailyReward = json.ParseFromJSON<UserReward>("daily");
         firstInstallReward = json.ParseFromJSON<UserReward>("install");
 
-        // Friend rewards are appended, never replaced, so every parse after the first adds to
-        // whatever the list still holds.
+        // Friend rewards are replaced on every parse with the list the server sent.
+        friendsReward.Clear();
         IList<object> friendData = json.GetList("friends");
         if (friendData != null)
         {
