@@ -24,7 +24,7 @@ public class SceneFader : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
-		EnterScene(0.0f, 1.0f);
+		EnterScene(0.0f, 0.0f);
 	}
 
 	/// <summary>
