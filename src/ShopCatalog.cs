@@ -49,9 +49,14 @@ public class ShopCatalog
     {
         if (_productMap.ContainsKey(weight))
         {
-            // Throws if the weight class exists but the default for that class was not found,
-            // since GetDefaultVisuals can return null or an item with no shop item.
-            return _productMap[weight].GetDefaultVisuals(itemClass).item.id;
+            // Returns null if the default for that class was not found, since GetDefaultVisuals
+            // can return null or an item with no shop item.
+            VisualItem visual = _productMap[weight].GetDefaultVisuals(itemClass);
+            if (visual == null || visual.item == null)
+            {
+                return null;
+            }
+            return visual.item.id;
         }
         return null;
     }
@@ -82,8 +87,8 @@ public class ShopCatalog
     {
         if (_productMap.ContainsKey(weight))
         {
-            // Throws KeyNotFoundException if the weight class has no products in that category;
-            // only a missing weight class gives an empty list.
+            // Gives an empty list if the weight class has no products in that category, as for a
+            // missing weight class.
             return _productMap[weight].Get(categoryId);
         }
         return new List<ShopProductProxy>();
@@ -343,8 +348,13 @@ public class ShopCatalog
 
         public List<ShopProductProxy> Get(string key)
         {
-            // Throws for a category with no products in this weight class.
-            return mProductMap[key];
+            // Gives an empty list for a category with no products in this weight class.
+            List<ShopProductProxy> list;
+            if (mProductMap.TryGetValue(key, out list))
+            {
+                return list;
+            }
+            return new List<ShopProductProxy>();
         }
 
         public List<ShopItem> GetCollectables()
