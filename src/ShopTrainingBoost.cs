@@ -26,8 +26,8 @@ public class ShopTrainingBoost : ShopBaseItem {
 					int boost = trainingBoost.GetBoost( CharacterAttributes.stats[i] );					
 					newValue |= action.updgradeValues[0] > boost;
 				}
-				// Stops early once an action improves nothing, so later actions are not checked.
-				if(!newValue) {
+				// Stops once an action improves a stat, so later actions need not be checked.
+				if(newValue) {
 					break;
 				}
 			}			
