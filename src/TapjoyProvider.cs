@@ -30,7 +30,7 @@ public class TapjoyProvider
         // Set up event handler callbacks
 
         queryingForRewad = false;
-        needCheckRewardOnResume = false;
+        needCheckRewardOnResume = true;
         
         Tapjoy.OnConnectSuccess += HandleTapjoyConnectSuccess;
         // If already connected, the connect event may not fire again, so the placement is set up
@@ -183,6 +183,7 @@ public class TapjoyProvider
     IEnumerator RewardQueryCoro()
     {
         queryingForRewad = true;
+        tapPoints = new VirtualCurrency.Credits(0, 0);
         float queryTimer = START_QUERY_INTERVAL;
         int numRetry = MAX_RETRY;
         // Cannot show spinner, for when sending query, the game is still in waiting state from the Tapjoy popup
@@ -200,7 +201,7 @@ public class TapjoyProvider
                 yield return null;
             }
             // A failed request ends polling at once. The result is then judged on whatever
-            // tapPoints already held.
+            // tapPoints held from this run's earlier answers.
             if (!cmd.IsSuccess)
             {
                 break;
