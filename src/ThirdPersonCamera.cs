@@ -56,7 +56,7 @@ public class ThirdPersonCamera : MonoBehaviour {
 			// The camera sits beyond closePos along the close-to-far direction, scaled by the
 			// eased distance. A targetDist of 0, which happens when both offsets are equal,
 			// divides by zero.
-			transform.localPosition = (closePos) + closeDir * maxCameraDist / targetDist;
+			transform.localPosition = (closePos) - closeDir * maxCameraDist / targetDist;
 			
 			transform.localRotation = Quaternion.LookRotation(target.forward);
 		}
