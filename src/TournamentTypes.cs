@@ -210,13 +210,13 @@ public class UserTournament
 	{
 		if(mParticipants == null)
 		{
-			// The list is sized only on the first call, so later calls need the same number of
-			// participants or fewer.
+			// The list is created on the first call and grows when later calls list more
+			// participants.
 			mParticipants = new List<TournamentPartecipant>( 30 );
-
-			for( int n = 0; n < partecipants.Count; ++n )
-				mParticipants.Add( new TournamentPartecipant() );
 		}
+
+		while( mParticipants.Count < partecipants.Count )
+			mParticipants.Add( new TournamentPartecipant() );
 		
 		for( int n = 0; n < partecipants.Count; ++n )
 		{
