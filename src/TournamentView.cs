@@ -379,6 +379,7 @@ public class TournamentView : MonoBehaviour
 		TournamentGroupRow config = go.GetComponent<TournamentGroupRow>();
 		
 		if (group.promoteToNextCategory){
+			config.cup.gameObject.SetActive(true);
 			UITools.ChangeSpriteAtPath(config.cup, "scaled/img_cup", category.icon);
 		}else{
 			config.cup.gameObject.SetActive(false);
@@ -390,16 +391,20 @@ public class TournamentView : MonoBehaviour
 		// hides both.
 		if (group.reward.coins > 0 && group.reward.gems >0)
 		{
+			config.coins.gameObject.SetActive(true);
+			config.bucks.gameObject.SetActive(true);
 			UITools.SetLabelIncrement(config.coins, group.reward.coins );
 			UITools.SetLabelIncrement(config.bucks, group.reward.gems );
 		}
 		else if (group.reward.coins > 0)
 		{
+			config.coins.gameObject.SetActive(true);
 			UITools.SetLabelIncrement(config.coins, group.reward.coins );
 			config.bucks.gameObject.SetActive(false);
 		}
 		else if (group.reward.gems > 0)
 		{
+			config.bucks.gameObject.SetActive(true);
 			UITools.SetLabelIncrement(config.bucks, group.reward.gems );
 			config.coins.gameObject.SetActive(false);
 		}
