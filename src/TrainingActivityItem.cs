@@ -165,6 +165,7 @@ public class TrainingActivityItem : MonoBehaviour {
 			if(gain.Key != "training_level" && gain.Value > 0)
 			{
 				GameObject go = gains.transform.GetChild(i).gameObject;
+				go.SetActive(true);
 				UITools.ChangeSpriteAtPath(go, "img_icon", CharacterAttributes.stats_icons[gain.Key], false);
 				int boost = task.boosts == null ? 0 : task.boosts.GetBoost(gain.Key);
 				
