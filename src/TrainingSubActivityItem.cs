@@ -195,6 +195,7 @@ public class TrainingSubActivityItem : MonoBehaviour
 			GameObject tr = gains.transform.GetChild( currChildren ).gameObject;
 			if ( gain.Key != "training_level" )
 			{
+				tr.SetActive( true );
 				UITools.ChangeSpriteAtPath( tr, "img_icon", CharacterAttributes.stats_icons[ gain.Key ] );
 				int boost = boosts == null ? 0 : boosts.GetBoost( gain.Key );
 				
