@@ -161,8 +161,11 @@ public class UIArrayListWrapped : UIWrapContents, IDynamicList {
 		if (contents == null || contents.Count == 0) {
 			return 0;
 		}
-		// centeredObject can be null before any recentre, and the next line throws then.
-		GameObject centered = mCenterOnChild.centeredObject;
+		// centeredObject can be null before any recentre, and index 0 is returned then.
+		GameObject centered = mCenterOnChild != null ? mCenterOnChild.centeredObject : null;
+		if (centered == null) {
+			return 0;
+		}
 		return CalcItemIndex(centered.transform);
 	}
 
