@@ -51,7 +51,7 @@ public class UIToast : MonoBehaviour, EventPublisher.Listener
         }
 
         EventPublisher.Register(this, GameEvent.TRAINING_COMPLETED,
-            GameEvent.MISSION_COMPLETED);
+            GameEvent.MISSION_COMPLETED, GameEvent.CHARACTER_HEALED);
 
         if (Singleton<GameDatabase>.Instance != null)
         {
@@ -126,8 +126,11 @@ public class UIToast : MonoBehaviour, EventPublisher.Listener
 
     public void EnqueueMessage(string title, string text, string link, float duration = 0f)
     {
-        _instance.EnqueueMessage(_instance.CreateEvent(link, null,
-            new ToastMessage(title, text, link, duration)));
+        var ev = _instance.CreateEvent(link, null,
+            new ToastMessage(title, text, link, duration));
+        ev.localizedTittle = title;
+        ev.localizedMessage = text;
+        _instance.EnqueueMessage(ev);
     }
 
     public void EnqueueMessage(UIToastEvent ev)
