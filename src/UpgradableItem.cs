@@ -121,10 +121,8 @@ public class UpgradableItem : MonoBehaviour {
                 for (int j = 0; j < 5; ++j) {
                     if (action.descriptor.IsStatSet(j)) {
                         var current = currentStats.transform.GetChild(boxIdx);
-                        // Picks the upgraded box by parity: with one action the first stat goes to
-                        // child 1, with two to child 0, so upgraded boxes are filled in a
-                        // different order than current ones.
-                        var upgraded = upgradedStats.transform.GetChild((itemActions.Count + boxIdx) & 1);
+                        // Upgraded boxes are filled in the same order as current ones.
+                        var upgraded = upgradedStats.transform.GetChild(boxIdx);
 
                         current.gameObject.SetActive(true);
                         upgraded.gameObject.SetActive(true);
@@ -144,7 +142,7 @@ public class UpgradableItem : MonoBehaviour {
             // Hides the unused boxes left over when fewer than two stats are set.
             for (; boxIdx < 2; ++boxIdx) {
                 currentStats.transform.GetChild(boxIdx).gameObject.SetActive(false);
-                upgradedStats.transform.GetChild((itemActions.Count + boxIdx) & 1).gameObject.SetActive(false);
+                upgradedStats.transform.GetChild(boxIdx).gameObject.SetActive(false);
             }
         }
         else {
