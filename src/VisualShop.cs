@@ -14,6 +14,8 @@ public class VisualShop : MonoBehaviour {
 
     UIArrayListWrapped arrayList;
     ShopBaseItem currentItem;
+    ShopProductProxy boughtProduct;
+    ShopBaseItem boughtRow;
     string currentWeightCategory;
     bool started = false;
 
@@ -150,7 +152,9 @@ public class VisualShop : MonoBehaviour {
     /// </summary>
     void OnBuyConfirm()
     {
-        ChallengeCommand cmd = new ShopItemBuy(currentItem.GetComponent<ShopBaseItem>().product);
+        ShopBaseItem row = currentItem.GetComponent<ShopBaseItem>();
+        ShopProductProxy product = row.product;
+        ChallengeCommand cmd = new ShopItemBuy(product);
 
         if (Singleton<CharacterManager>.Instance.VisualChanger.IsEditing)
         {
@@ -160,14 +164,14 @@ public class VisualShop : MonoBehaviour {
         cmd.SetArg("cost.coins", GameActivities.LastPrice.coins);
         cmd.SetArg("cost.gems", GameActivities.LastPrice.gems);
 
-        cmd.OnComplete += HandleBuySuccess;
+        cmd.OnComplete += delegate(AsyncCommand c) { boughtProduct = product; boughtRow = row; HandleBuySuccess(c); };
 
         cmd.Send();
     }
 
     void HandleBuySuccess(AsyncCommand command)
     {
-        ShopProductProxy product = currentItem.GetComponent<ShopBaseItem>().product;
+        ShopProductProxy product = boughtProduct;
         BC_Json.JsonObject jsonRoot = command.GetJsonObject();
 
         // Update stock
@@ -176,7 +180,8 @@ public class VisualShop : MonoBehaviour {
         // state.
         product.Bought = true;
 
-        currentItem.GetComponent<ShopBaseItem>().PlayBoughtAnimation();
+        if (boughtRow != null && boughtRow.product == product)
+            boughtRow.PlayBoughtAnimation();
 
         GameActivities.ApplyPriceCost("VisualItem", product.Details.weight_category + product.Details.category);
 
