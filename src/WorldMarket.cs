@@ -158,9 +158,9 @@ public class WorldMarket : MonoBehaviour
 
     private void HandleBuyCommandNotifyFailure(AsyncCommand command)
     {
-        // This handler reads CharacterMarketplaceItem on the selected object itself, while
-        // OnMarketBuy searches its children.
-        CharacterMarketplaceItem cmp_item = lastSelection.GetComponent<CharacterMarketplaceItem>();
+        // This handler reads CharacterMarketplaceItem from the selected object or its children,
+        // as OnMarketBuy does.
+        CharacterMarketplaceItem cmp_item = lastSelection.GetComponentInChildren<CharacterMarketplaceItem>();
         switch (command.Status)
         {
             // These statuses mean the offer is no longer available: the item is marked sold and
@@ -185,7 +185,7 @@ public class WorldMarket : MonoBehaviour
     /// </summary>
     private void HandleBuyCommandNotifySuccess(AsyncCommand command)
     {
-        CharacterMarketplaceItem cmp_item = lastSelection.GetComponent<CharacterMarketplaceItem>();
+        CharacterMarketplaceItem cmp_item = lastSelection.GetComponentInChildren<CharacterMarketplaceItem>();
         cmp_item.item.hired = true;
         cmp_item.Refresh();
 
