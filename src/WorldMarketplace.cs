@@ -8,6 +8,7 @@ public class WorldMarketplace : ArrayListAdapter<WorldMarketData>
     List<WorldMarketData> middleBoxers;
     List<WorldMarketData> heavyBoxers;
     Action onLoaded;
+    AsyncCommand pendingQuery;
 
     public WorldMarketplace() : base()
     {
@@ -35,6 +36,7 @@ public class WorldMarketplace : ArrayListAdapter<WorldMarketData>
         NotifyDataInvalidated();
         CharacterShopQuery query = new CharacterShopQuery(cat);
         query.OnComplete += HandleFetchSuccess;
+        pendingQuery = query;
         query.Send();
     }
     
@@ -44,6 +46,10 @@ public class WorldMarketplace : ArrayListAdapter<WorldMarketData>
     /// </summary>
     void HandleFetchSuccess(AsyncCommand cmd)
     {
+        if (cmd != pendingQuery)
+        {
+            return;
+        }
         HttpCommand query = cmd as HttpCommand;
         if (array.Count == 0 || !query.IsFromCache)
         {
