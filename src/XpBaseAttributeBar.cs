@@ -48,7 +48,10 @@ public class XpBaseAttributeBar : MonoBehaviour
                 levelBar.fillAmount = attribute.valuePercent();
             }
 
-            value.text = attribute.value.ToString();
+            if (value)
+            {
+                value.text = attribute.value.ToString();
+            }
             if (showXpDetails)
             {
                 // The residual is used directly as the fill amount, so it is expected in the 0 to
