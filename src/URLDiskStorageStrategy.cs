@@ -206,6 +206,7 @@ public class URLDiskStorageStrategy: URLStorageProvider {
 								info.lastAccessTime = now;
 								info.rawData = new byte[dataLength];
 								info.realURL = URL;				
+								info.size = dataLength;
 								br.Read((byte[])info.rawData, 0, dataLength);
 								
 							} else

@@ -66,6 +66,8 @@ public class URLCache
         // maximum number of entries cache in memory
         _memoryCache = new Dictionary<string, URLCacheMemoryInfo>(1024);
         _lruMemoryCache = new PriorityQueue<URLCacheMemoryInfo>(1024);
+        // least recently accessed at the front, the first to be trimmed
+        _lruMemoryCache.compareFun = (a, b) => b.CompareTo(a);
 
         _installed = true;
 
@@ -99,13 +101,13 @@ public class URLCache
         string key = GetKey(URL);
         
         URLCacheMemoryInfo ret = GetCachedDataFromMemory(key, URL);
-        // A hit in storage is copied into memory, but its size is not added to _memoryCacheSize.
+        // A hit in storage is copied into memory and its size is added to _memoryCacheSize.
         if ( ret == null && _storageStrategy != null )
         {
              ret = _storageStrategy.getCachedRequest(key, URL);
             if( ret != null )
             {
-                _memoryCache[key] = ret;
+                CacheResponseInMemory(key, URL, ret.rawData, ret.size, ret.expires);
                 TrimMemoryUsage();
             }
         }
@@ -255,10 +257,10 @@ public class URLCache
             }
 
             // other caching headers => Check the EXPIRES=<http date> from HTTP response header 
-            cacheControlHeader = responseHeader.Get("CACHE-EXPIRES");
+            cacheControlHeader = responseHeader.Get("EXPIRES");
             if (!string.IsNullOrEmpty(cacheControlHeader)) 
             {
-                // Gated on CACHE-EXPIRES but parses the EXPIRES value; an unparsable date gives
+                // Parses the EXPIRES value; an unparsable date gives
                 // MinValue and nothing is cached.
                 return ParseHTTPDate(responseHeader["EXPIRES"]);                    
             }
@@ -281,10 +283,14 @@ public class URLCache
                 var entry = _lruMemoryCache.Dequeue();
 
                 // remove from cache                
+                string entryKey = GetKey(entry.realURL);
+                URLCacheMemoryInfo current;
+                if( _memoryCache.TryGetValue(entryKey, out current) && current == entry )
+                    _memoryCache.Remove(entryKey);
                 _memoryCacheSize -= entry.size;
             }
 
-            // Storage hits never add to the size, so subtracting can go below zero; it is clamped
+            // The size is clamped
             // at zero.
             if( _memoryCacheSize < 0 ) _memoryCacheSize = 0;
         }
@@ -303,6 +309,7 @@ public class URLCache
             entry.expires = cacheExpire;
 
             _memoryCache.Add(key, entry);
+            _lruMemoryCache.Queue(entry);
 
             _memoryCacheSize += size;
         }
