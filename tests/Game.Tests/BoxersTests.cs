@@ -219,6 +219,24 @@ public class BoxersTests : GameTest
 	}
 
 	[Fact]
+	public void OnceASlotIsBoughtTheFollowingOneIsForSale()
+	{
+		Player p = TestGame.BootPlayer(dataPath);
+		p.Locks |= 1 << (int)GameFeature.MARKET;
+		TestGame.BootPlayer(dataPath);
+		int slots = p.GymSlots;
+		TestGame.Tap(Roster(d => d.nextToUnlock).emptySlot.Find("ibtn_action").gameObject);
+		Assert.True(TestGame.RunUntil(() => PlayerData.Instance.GymSlotCount == slots + 1));
+		// The slot after it had no buy button; now the next to unlock, it shows one that buys it.
+		GameObject buy = Roster(d => d.nextToUnlock).emptySlot.Find("ibtn_action").gameObject;
+		Assert.True(buy.activeInHierarchy);
+		TestGame.Tap(buy);
+		Assert.True(TestGame.RunUntil(() => PlayerData.Instance.GymSlotCount == slots + 2));
+		Assert.Equal(slots + 2, p.GymSlots);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	[Fact]
 	public void AVideoShortensTheInjuryAndGemsEndIt()
 	{
 		Player p = TestGame.BootPlayer(dataPath);
