@@ -55,8 +55,8 @@ public class ThirdPersonCamera : MonoBehaviour {
 			
 			// The camera sits beyond closePos along the close-to-far direction, scaled by the
 			// eased distance. A targetDist of 0, which happens when both offsets are equal,
-			// divides by zero.
-			transform.localPosition = (closePos) - closeDir * maxCameraDist / targetDist;
+			// leaves it at closePos.
+			transform.localPosition = targetDist > 0.0f ? (closePos) - closeDir * maxCameraDist / targetDist : closePos;
 			
 			transform.localRotation = Quaternion.LookRotation(target.forward);
 		}
