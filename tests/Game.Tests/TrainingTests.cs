@@ -234,6 +234,32 @@ public class TrainingTests : GameTest
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 
+	/// <summary>Collect tapped twice before the server's answer: the minigame's completion is sent and counted once.</summary>
+	[Fact]
+	public void CollectTappedTwiceCountsTheMinigameOnce()
+	{
+		BootWithBoxer();
+		TrainingActivity info = StartMinigame("LIGHT_MINI_TARGETS").Config.gameInfo;
+		GameObject results = null;
+		Assert.True(TestGame.RunUntil(() => {
+			Targets target = (Targets)UnityEngine.Object.FindObjectOfType(typeof(Targets));
+			if (target != null)
+				target.SendMessage("OnPress", true);
+			results = UIManager.Instance != null ? UIManager.Find("main/MinigameResults") : null;
+			return results != null && results.activeInHierarchy;
+		}));
+		Headless.Step();
+		GameObject collect = results.GetComponent<MinigameResults>().collectButton;
+		TestGame.Click(collect);
+		TestGame.Click(collect);
+		// A request sent after both taps is answered after whatever they sent.
+		Assert.True(TestGame.Send(PlayerData.Instance.Syncronize()));
+
+		Assert.Equal(1, MiniGameManager.Instance.GetMiniStatus(info.id).counter);
+		Assert.Equal(1, ServerMini(info.id)["counter"]);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
 	[Fact]
 	public void PlaysTheSpeedBagWithTapsAndHoldsAndCollectsItsResults()
 	{
