@@ -67,6 +67,31 @@ public class FightTests
 		}
 	}
 
+	/// <summary>
+	/// The adversary's punches all miss (as forceMissAttackAI makes them) at a player left with 1 HP: no knockdown,
+	/// and none of them counts as damage the player's defense reduced.
+	/// </summary>
+	[Fact]
+	public void MissedPunchesNeitherKnockDownNorCountAsDefense()
+	{
+		ChallengeBattle battle = new ChallengeBattle();
+		battle.InitTest(Boxer("player", 600), Boxer("adversary", 600), 0, 1, false);
+		BattleLogic logic = TestGame.Simulation(battle).Logic;
+		logic.forceMissAttackAI = true;
+		logic.InitNewRound();
+		Fighter player = logic.GetFighter(0), adversary = logic.GetFighter(1);
+		player.ApplyDamage(player.hp.current - 1);
+		for (int i = 0; i < 20; i++)
+		{
+			logic.SelectRandomAIAttack(adversary, player);
+			logic.StartNewAttack(adversary.attackData, adversary);
+			Assert.Equal(0, logic.DamageAndKo(player, adversary.attackData, player.defenseData));
+			Assert.False(logic.koHit);
+		}
+		logic.EndRound();
+		Assert.Equal(0, battle.results.defenseBonus);
+	}
+
 	[Fact]
 	public void ResultsCarryWhatChallengeSetResultsSends()
 	{
