@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using BC_Json;
 using BoxingRules;
 using Xunit;
@@ -105,5 +106,23 @@ public class DataParsingTests
 		var gym = new GymPowerTable();
 		gym.Load(importer);
 		Assert.Equal(2.5f, gym.GetIncrement("MIDDLE", 0));
+	}
+
+	/// <summary>On a device whose locale writes a decimal comma, the gym power table still reads its dotted values.</summary>
+	[Fact]
+	public void GymPowerTableReadsItsValuesUnderACommaLocale()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			var gym = new GymPowerTable();
+			gym.Load(new CSVImporter("w,RoundScore\nGYMPOWER,,,\nlevel,LIGHT,MIDDLE,HEAVY\n0,0.010,0.012,0.015\n", false, true));
+			Assert.Equal(0.012f, gym.GetIncrement("MIDDLE", 0));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 }
