@@ -87,6 +87,20 @@ public class TrainingTests : GameTest
 	}
 
 	[Fact]
+	public void TheEnergyBarShowsTheRestoreTimerOnceATrainingSpendsEnergy()
+	{
+		BootWithBoxer();
+		Assert.False(boxer.energy.restoring);
+		TestGame.Click(Activity("CAT_TR_GYM", "LIGHT_ROPE").btnStart);
+		Assert.True(TestGame.RunUntil(() => boxer.HasRunningTraining()));
+		Headless.RunFrames(2);
+
+		Assert.True(boxer.energy.restoring);
+		Assert.True(UIManager.Find("TopBar/StatusBar/EnergyBar/timer").activeSelf);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	[Fact]
 	public void CollectsAFinishedTraining()
 	{
 		BootWithBoxer();
