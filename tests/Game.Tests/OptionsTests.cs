@@ -267,6 +267,23 @@ public class OptionsTests : GameTest
 	}
 
 	[Fact]
+	public void ABoxerWhoseInjuryEndsShowsAToast()
+	{
+		player = TestGame.BootPastTutorial(dataPath);
+		lock (Store.Sync)
+			player.Boxers[0]["injury"] = new J { ["severity"] = "minor", ["start"] = Store.Time(DateTime.UtcNow.AddMinutes(-10)), ["end"] = Store.Time(DateTime.UtcNow.AddSeconds(3)) };
+		TestGame.BootPlayer(dataPath);
+		Character boxer = CharacterManager.Instance.Characters.Get(0);
+		Assert.True(boxer.Injured);
+		UIToast toast = GameObject.Find("UIToast").GetComponent<UIToast>();
+		Assert.True(TestGame.RunUntil(() => !boxer.Injured));
+
+		Assert.True(toast.toastView.activeSelf);
+		Assert.Equal(TextManager.GetText("TXT_toast_injury_title"), Text(toast.toastView, "txt_title"));
+		Assert.Equal(TextManager.GetText("TXT_toast_injury_msg"), Text(toast.toastView, "txt_message"));
+	}
+
+	[Fact]
 	public void TheMissionsTabCountsMissionsToRedeemOnlyAfterTheTutorial()
 	{
 		Boot();
