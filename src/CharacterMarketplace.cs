@@ -133,9 +133,7 @@ public class CharacterMarketplace : MonoBehaviour {
 	}
 	
 	private void HandleBuyCommandNotifyFailure(AsyncCommand command) {
-		// Reads the item from _lastSelection itself, while the buy paths read it from a child
-		// component.
-		WorldMarketData item = _lastSelection.GetComponent<CharacterMarketplaceItem>().item;
+		WorldMarketData item = _lastSelection.GetComponentInChildren<CharacterMarketplaceItem>().item;
 		switch (command.Status) {
 		// Codes 2003 and 2004 remove the listing locally and tell the player; any other code shows
 		// the generic server error.
@@ -156,7 +154,7 @@ public class CharacterMarketplace : MonoBehaviour {
 	}
 
 	private void HandleBuyCommandNotifySuccess(AsyncCommand command) {
-		WorldMarketData item = _lastSelection.GetComponent<CharacterMarketplaceItem>().item;
+		WorldMarketData item = _lastSelection.GetComponentInChildren<CharacterMarketplaceItem>().item;
 		Character newCharacter = JsonUtils.ParseCharacter(command.Result, false, true);
 		// Currency is deducted only after the server confirms the purchase.
 		GameActivities.ApplyPriceCost("Market", "WORLD_" + item.category);
