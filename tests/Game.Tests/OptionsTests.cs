@@ -203,6 +203,25 @@ public class OptionsTests : GameTest
 	}
 
 	[Fact]
+	public void APlacementClosedByItsLinkGoesOnWithTheMenu()
+	{
+		Boot();
+		lock (Store.Sync)
+			player.Placements.Add(new J { ["contentId"] = "P1", ["name"] = Placements.MAIN_MENU_PLC, ["text"] = "New season!", ["link"] = "Open", ["active"] = true });
+		Assert.True(TestGame.Send(Placements.Instance.RequestContents()));
+
+		bool closed = false;
+		Assert.True(Placements.ShowMainMenu(() => closed = true));
+		GameObject dialog = UIManager.Find("dialogs/PlacementDialog");
+		Headless.RunFrames(1);
+		Assert.True(dialog.transform.Find("btn_link").gameObject.activeSelf);
+		TestGame.Tap(dialog.transform.Find("btn_link").gameObject);
+		Assert.True(closed);
+		Assert.False(dialog.activeSelf);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	[Fact]
 	public void EnoughWinsUnlockTheMarketThroughItsPopupOnce()
 	{
 		int wins = 0, market = 1 << (int)GameFeature.MARKET;
