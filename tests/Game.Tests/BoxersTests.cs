@@ -364,6 +364,24 @@ public class BoxersTests : GameTest
 	}
 
 	[Fact]
+	public void AnUpgradableItemShowsItsNextLevelBesideItsCurrentStat()
+	{
+		Player p = TestGame.BootPlayer(dataPath);
+		CharacterEquipController equip = OpenEquip(p, out string glove);
+		TestGame.Tap(equip.btnUpgrade);
+		UpgradableItem row = null;
+		Assert.True(TestGame.RunUntil(() => (row = equip.upgradeShop.GetComponentsInChildren<UpgradableItem>().FirstOrDefault(i => i.visual != null)) != null));
+		Headless.Step();
+
+		// The glove raises one stat: its current and next-level values take the first box of each column.
+		Assert.True(row.transform.Find("currentStats/stat0").gameObject.activeSelf);
+		Assert.False(row.transform.Find("currentStats/stat1").gameObject.activeSelf);
+		Assert.True(row.transform.Find("upgradedStats/stat0").gameObject.activeSelf);
+		Assert.False(row.transform.Find("upgradedStats/stat1").gameObject.activeSelf);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	[Fact]
 	public void AVisualItemBoughtInTheLooksShopIsChargedAndKeptOnceBackedOut()
 	{
 		Player p = TestGame.BootPlayer(dataPath);
