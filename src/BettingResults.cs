@@ -36,6 +36,7 @@ public class BettingResults : MonoBehaviour
         if (bet.gain > 0)
         {
             UITools.SetLocalizedText(txtResult, "TXT_bet_won");
+            wonCoins.SetActive(true);
             UITools.SetLabelIncrement(wonCoins, bet.gain);
             btnProceed.SetActive(false);
             btnRedeem.SetActive(true);
