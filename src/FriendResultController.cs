@@ -84,6 +84,7 @@ public class FriendResultController : MonoBehaviour {
 			btnRedeem.GetComponent<UIImageButtonSkinned>().SetCurrentSkin(1);
 			
 			youLose.SetActive						(false);
+			youWin.SetActive						(true);
 			UITools.SetLocalizedText				(youWin, "TXT_win");
 			
 		}
