@@ -227,6 +227,25 @@ public class BettingTests : GameTest
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 
+	/// <summary>A second tap on the results' button before the server answers collects nothing more.</summary>
+	[Fact]
+	public void ATwiceTappedResultIsCollectedOnce()
+	{
+		Unlock();
+		Assert.True(Bet(200));
+		PlayMatch();
+		int gain = Manager.Activity.gain, coins = server.Coins;
+		Click("main/MainPage/ibtn_betting");
+		GameObject button = UIManager.Find("main/BettingResults/" + (gain > 0 ? "ibtn_redeem" : "ibtn_proceed"));
+		TestGame.Tap(button);
+		TestGame.Tap(button);
+		Assert.True(TestGame.RunUntil(() => Manager.Activity == null));
+		Headless.RunFrames(10);
+		Assert.Equal(coins + gain, PlayerData.Instance.Credits.Coins);
+		Assert.Equal(1, PlayerData.Instance.Stats[PlayerStats.Field.totalBetting]);
+		Assert.Equal(1, server.Stats["totalBetting"]);
+	}
+
 	/// <summary>Every match of the server's set played, the last one at the given time.</summary>
 	void AllPlayed(DateTime completed)
 	{
