@@ -84,6 +84,7 @@ public class FriendResultController : MonoBehaviour {
 			btnRedeem.GetComponent<UIImageButtonSkinned>().SetCurrentSkin(1);
 			
 			youLose.SetActive						(false);
+			youWin.SetActive						(true);
 			UITools.SetLocalizedText				(youWin, "TXT_win");
 			
 		}
@@ -119,7 +120,7 @@ public class FriendResultController : MonoBehaviour {
 		for (int i = 0 ; i < challenge.NumResults ; i++)
 		{
 			var row									= matches.transform.GetChild(i);
-			
+			row.gameObject.SetActive(true);
 			 
 			var opp									= challenge.GetMatch(i);
 			var winner								= challenge.GetMatchResults(i).winner == CombatResults.Winner.PLAYER;

@@ -219,6 +219,24 @@ public class BoxersTests : GameTest
 	}
 
 	[Fact]
+	public void OnceASlotIsBoughtTheFollowingOneIsForSale()
+	{
+		Player p = TestGame.BootPlayer(dataPath);
+		p.Locks |= 1 << (int)GameFeature.MARKET;
+		TestGame.BootPlayer(dataPath);
+		int slots = p.GymSlots;
+		TestGame.Tap(Roster(d => d.nextToUnlock).emptySlot.Find("ibtn_action").gameObject);
+		Assert.True(TestGame.RunUntil(() => PlayerData.Instance.GymSlotCount == slots + 1));
+		// The slot after it had no buy button; now the next to unlock, it shows one that buys it.
+		GameObject buy = Roster(d => d.nextToUnlock).emptySlot.Find("ibtn_action").gameObject;
+		Assert.True(buy.activeInHierarchy);
+		TestGame.Tap(buy);
+		Assert.True(TestGame.RunUntil(() => PlayerData.Instance.GymSlotCount == slots + 2));
+		Assert.Equal(slots + 2, p.GymSlots);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	[Fact]
 	public void AVideoShortensTheInjuryAndGemsEndIt()
 	{
 		Player p = TestGame.BootPlayer(dataPath);
@@ -342,6 +360,24 @@ public class BoxersTests : GameTest
 		Assert.Equal(p.Coins, PlayerData.Instance.Credits.Coins);
 		TestGame.Tap(equip.upgradeShop.transform.Find("ibtn_back").gameObject);
 		Assert.Equal("BoxerEquip", UIManager.Instance.CurrentPanel);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	[Fact]
+	public void AnUpgradableItemShowsItsNextLevelBesideItsCurrentStat()
+	{
+		Player p = TestGame.BootPlayer(dataPath);
+		CharacterEquipController equip = OpenEquip(p, out string glove);
+		TestGame.Tap(equip.btnUpgrade);
+		UpgradableItem row = null;
+		Assert.True(TestGame.RunUntil(() => (row = equip.upgradeShop.GetComponentsInChildren<UpgradableItem>().FirstOrDefault(i => i.visual != null)) != null));
+		Headless.Step();
+
+		// The glove raises one stat: its current and next-level values take the first box of each column.
+		Assert.True(row.transform.Find("currentStats/stat0").gameObject.activeSelf);
+		Assert.False(row.transform.Find("currentStats/stat1").gameObject.activeSelf);
+		Assert.True(row.transform.Find("upgradedStats/stat0").gameObject.activeSelf);
+		Assert.False(row.transform.Find("upgradedStats/stat1").gameObject.activeSelf);
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 

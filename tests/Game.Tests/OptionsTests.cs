@@ -203,6 +203,25 @@ public class OptionsTests : GameTest
 	}
 
 	[Fact]
+	public void APlacementClosedByItsLinkGoesOnWithTheMenu()
+	{
+		Boot();
+		lock (Store.Sync)
+			player.Placements.Add(new J { ["contentId"] = "P1", ["name"] = Placements.MAIN_MENU_PLC, ["text"] = "New season!", ["link"] = "Open", ["active"] = true });
+		Assert.True(TestGame.Send(Placements.Instance.RequestContents()));
+
+		bool closed = false;
+		Assert.True(Placements.ShowMainMenu(() => closed = true));
+		GameObject dialog = UIManager.Find("dialogs/PlacementDialog");
+		Headless.RunFrames(1);
+		Assert.True(dialog.transform.Find("btn_link").gameObject.activeSelf);
+		TestGame.Tap(dialog.transform.Find("btn_link").gameObject);
+		Assert.True(closed);
+		Assert.False(dialog.activeSelf);
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
+	[Fact]
 	public void EnoughWinsUnlockTheMarketThroughItsPopupOnce()
 	{
 		int wins = 0, market = 1 << (int)GameFeature.MARKET;
@@ -264,6 +283,23 @@ public class OptionsTests : GameTest
 		TestGame.Tap(toast.toastView);
 		Assert.Equal("Missions", UIManager.Instance.CurrentPanel);
 		Assert.True(TestGame.RunUntil(() => !toast.toastView.activeSelf));
+	}
+
+	[Fact]
+	public void ABoxerWhoseInjuryEndsShowsAToast()
+	{
+		player = TestGame.BootPastTutorial(dataPath);
+		lock (Store.Sync)
+			player.Boxers[0]["injury"] = new J { ["severity"] = "minor", ["start"] = Store.Time(DateTime.UtcNow.AddMinutes(-10)), ["end"] = Store.Time(DateTime.UtcNow.AddSeconds(3)) };
+		TestGame.BootPlayer(dataPath);
+		Character boxer = CharacterManager.Instance.Characters.Get(0);
+		Assert.True(boxer.Injured);
+		UIToast toast = GameObject.Find("UIToast").GetComponent<UIToast>();
+		Assert.True(TestGame.RunUntil(() => !boxer.Injured));
+
+		Assert.True(toast.toastView.activeSelf);
+		Assert.Equal(TextManager.GetText("TXT_toast_injury_title"), Text(toast.toastView, "txt_title"));
+		Assert.Equal(TextManager.GetText("TXT_toast_injury_msg"), Text(toast.toastView, "txt_message"));
 	}
 
 	[Fact]
