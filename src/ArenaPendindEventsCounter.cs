@@ -8,12 +8,12 @@ public class ArenaPendindEventsCounter : MonoBehaviour {
     {
         // categoryType is not used here; the count covers all running challenges of the current
         // character.
-        int num = Singleton<ChallengeManager>.Instance.GetNumRunningChallenge(CharacterManager.CurrentCharacter());
+        int count = Singleton<ChallengeManager>.Instance.GetNumRunningChallenge(CharacterManager.CurrentCharacter());
 
-        var p = num > 0;
-        Show(p);
-        if (p)
-            GetComponentInChildren<UILabel>().text = num.ToString();
+        var anyRunning = count > 0;
+        Show(anyRunning);
+        if (anyRunning)
+            GetComponentInChildren<UILabel>().text = count.ToString();
     }
     /// <summary>
     /// Toggles the children, not this object, so RefreshNote stays callable.

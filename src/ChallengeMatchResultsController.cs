@@ -69,8 +69,8 @@ public class ChallengeMatchResultsController : MonoBehaviour
 		ChallengeMatchResults currentResults = this.currentChallenge.CurrentResults;
 		UITools.SetCharacterName2Row(this.txtPlayerName, this.currentChallenge.Player.Name, this.currentChallenge.Player.Alias);
 		UITools.SetCharacterName2Row(this.txtOpponentName, currentOpponent.Name, currentOpponent.Alias);
-		ChallengePageTitle component = base.GetComponent<ChallengePageTitle>();
-		component.SetTitle(this.currentChallenge);
+		ChallengePageTitle title = base.GetComponent<ChallengePageTitle>();
+		title.SetTitle(this.currentChallenge);
 		UITools.SetLocalizedFormattedText(this.pageMainTitle, "TXT_title_match_result", new object[]
 		{
 			this.currentChallenge.NextMatch + 1
@@ -92,29 +92,29 @@ public class ChallengeMatchResultsController : MonoBehaviour
 				});
 				ChallengeRoundResults challengeRoundResults = currentResults.roundResults[i];
 				// Children 2 and 3 of a round row hold the player and opponent win labels.
-				int index = 2;
-				int index2 = 3;
+				int playerLabelIndex = 2;
+				int opponentLabelIndex = 3;
 				// playerKO means the player was knocked out, so the opponent's label shows the KO
 				// win.
 				if (challengeRoundResults.playerKO)
 				{
-					UITools.SetLocalizedText(child.GetChild(index2), "TXT_winner_ko", TextAlignment.Left);
-					child.GetChild(index).gameObject.SetActive(false);
+					UITools.SetLocalizedText(child.GetChild(opponentLabelIndex), "TXT_winner_ko", TextAlignment.Left);
+					child.GetChild(playerLabelIndex).gameObject.SetActive(false);
 				}
 				else if (challengeRoundResults.adversaryKO)
 				{
-					UITools.SetLocalizedText(child.GetChild(index), "TXT_winner_ko", TextAlignment.Left);
-					child.GetChild(index2).gameObject.SetActive(false);
+					UITools.SetLocalizedText(child.GetChild(playerLabelIndex), "TXT_winner_ko", TextAlignment.Left);
+					child.GetChild(opponentLabelIndex).gameObject.SetActive(false);
 				}
 				else if (challengeRoundResults.winner == 0)
 				{
-					UITools.SetLocalizedText(child.GetChild(index), "TXT_winner", TextAlignment.Left);
-					child.GetChild(index2).gameObject.SetActive(false);
+					UITools.SetLocalizedText(child.GetChild(playerLabelIndex), "TXT_winner", TextAlignment.Left);
+					child.GetChild(opponentLabelIndex).gameObject.SetActive(false);
 				}
 				else
 				{
-					UITools.SetLocalizedText(child.GetChild(index2), "TXT_winner", TextAlignment.Left);
-					child.GetChild(index).gameObject.SetActive(false);
+					UITools.SetLocalizedText(child.GetChild(opponentLabelIndex), "TXT_winner", TextAlignment.Left);
+					child.GetChild(playerLabelIndex).gameObject.SetActive(false);
 				}
 			}
 		}
@@ -166,7 +166,7 @@ public class ChallengeMatchResultsController : MonoBehaviour
 
 	private void ReportAnalytics()
 	{
-		int num = 0;
+		int coinsEarned = 0;
 		Analytics.SendDesignEvent(Analytics.EventArea.GP, "FIGHT_CAREER", new object[]
 		{
 			"MatchEnd"
@@ -185,9 +185,9 @@ public class ChallengeMatchResultsController : MonoBehaviour
 		{
 			// Money is reported only when the final bout ends a won challenge; otherwise zero is
 			// sent.
-			num = VirtualCurrency.ComputeTotalCoins(this.currentChallenge.Reward.coins, this.currentChallenge.Reward.gems);
+			coinsEarned = VirtualCurrency.ComputeTotalCoins(this.currentChallenge.Reward.coins, this.currentChallenge.Reward.gems);
 		}
-		Analytics.SendDesignEvent(Analytics.EventArea.GP, num, "FIGHT_CAREER_Fight", new object[]
+		Analytics.SendDesignEvent(Analytics.EventArea.GP, coinsEarned, "FIGHT_CAREER_Fight", new object[]
 		{
 			Singleton<TournamentManager>.Instance.currentTier,
 			this.currentChallenge.Player.Weight,

@@ -74,21 +74,21 @@ public class CharacterSellOptions : MonoBehaviour
 		int childCount = promoGroup.transform.childCount;
 		// Child i stands for Promotions[i], so there must be at least as many promotions as there
 		// are children.
-		for (int num = 0; num < childCount; num++)
+		for (int i = 0; i < childCount; i++)
 		{
-			SellPromotion sellPromotion = promotions[num];
-			Transform child = promoGroup.transform.GetChild(num);
+			SellPromotion sellPromotion = promotions[i];
+			Transform child = promoGroup.transform.GetChild(i);
 			if (sellPromotion.price.NotZero)
 			{
 				UITools.FillSinglePrice(child.gameObject, sellPromotion.price.coins, sellPromotion.price.gems);
 			}
 			UITools.SetLocalizedText(child, "txt_promo", sellPromotion.id, 0);
-			UICheckbox componentInChildren = child.GetComponentInChildren<UICheckbox>();
+			UICheckbox checkbox = child.GetComponentInChildren<UICheckbox>();
 			// Only the matching box is ticked here. Other boxes keep whatever state they already
 			// had.
 			if (currentOptions.promotion != null && currentOptions.promotion == sellPromotion)
 			{
-				componentInChildren.isChecked = true;
+				checkbox.isChecked = true;
 			}
 		}
 	}
@@ -102,8 +102,8 @@ public class CharacterSellOptions : MonoBehaviour
 		int i = 0;
 		for (int childCount = promoGroup.transform.childCount; i < childCount; i++)
 		{
-			UICheckbox componentInChildren = promoGroup.transform.GetChild(i).GetComponentInChildren<UICheckbox>();
-			if (componentInChildren.isChecked)
+			UICheckbox checkbox = promoGroup.transform.GetChild(i).GetComponentInChildren<UICheckbox>();
+			if (checkbox.isChecked)
 			{
 				return Singleton<GameDatabase>.Instance.Promotions[i];
 			}

@@ -15,36 +15,36 @@ public class FeatureLockCondition : ButtonActiveCondtion
             ((Component)this.imgLock).gameObject.SetActive(false);
             return false;
         }
-        bool flag = Singleton<PlayerData>.Instance.Features.IsUnlocked(this.feature);
-        ((Component)this.imgLock).gameObject.SetActive(!flag);
-        return flag;
+        bool unlocked = Singleton<PlayerData>.Instance.Features.IsUnlocked(this.feature);
+        ((Component)this.imgLock).gameObject.SetActive(!unlocked);
+        return unlocked;
     }
 
     protected override string GetTipMessage()
     {
-        bool flag = Singleton<PlayerData>.Instance.Features.IsUnlocked(this.feature);
+        bool unlocked = Singleton<PlayerData>.Instance.Features.IsUnlocked(this.feature);
         bool tutorialInProgress = SingletonMonobehavior<global::Tutorial>.Instance.TutorialInProgress;
         // No hint during the tutorial or once unlocked; null means no tip.
-        if (tutorialInProgress || flag)
+        if (tutorialInProgress || unlocked)
         {
             return null;
         }
         if (this.feature == GameFeature.BETTING)
         {
             // e.g. 10 required minus 7 arena wins gives 3.
-            int num = Singleton<GameDatabase>.Instance.Configuration.bettingUnlockVictories - Singleton<PlayerData>.Instance.Stats.GetTotalArenaWins();
+            int winsNeeded = Singleton<GameDatabase>.Instance.Configuration.bettingUnlockVictories - Singleton<PlayerData>.Instance.Stats.GetTotalArenaWins();
             string formattedText = TextManager.GetFormattedText("TXT_feature_locked", new object[]
             {
-                num
+                winsNeeded
             });
             return formattedText;
         }
         if (this.feature == GameFeature.MARKET)
         {
-            int num2 = Singleton<GameDatabase>.Instance.Configuration.marketUnlockVictories - Singleton<PlayerData>.Instance.Stats.GetTotalArenaWins();
+            int winsNeeded = Singleton<GameDatabase>.Instance.Configuration.marketUnlockVictories - Singleton<PlayerData>.Instance.Stats.GetTotalArenaWins();
             string formattedText2 = TextManager.GetFormattedText("TXT_feature_locked", new object[]
             {
-                num2
+                winsNeeded
             });
             return formattedText2;
         }

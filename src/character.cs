@@ -79,15 +79,15 @@ public class Character : AbstractCharacter
         this._trainingLevel.SetCurrentXp((characterData.ParseInt("training.xp")));
         // Stat names and XP come as two parallel lists matched by index; the XP list must be at
         // least as long as the name list. Names this boxer has no stat for are skipped.
-        System.Collections.Generic.IList<object> list = characterData.GetList("stats.name");
-        System.Collections.Generic.IList<object> list2 = characterData.GetList("stats.xp");
-        for (int i = 0; i < list.Count; i++)
+        System.Collections.Generic.IList<object> nameList = characterData.GetList("stats.name");
+        System.Collections.Generic.IList<object> xpList = characterData.GetList("stats.xp");
+        for (int i = 0; i < nameList.Count; i++)
         {
-            int xp = System.Convert.ToInt32(list2[i]);
-            string text = System.Convert.ToString(list[i]);
-            if (this.HasStat(text))
+            int xp = System.Convert.ToInt32(xpList[i]);
+            string statName = System.Convert.ToString(nameList[i]);
+            if (this.HasStat(statName))
             {
-                XpBasedAttribute stat = this.GetStat(text);
+                XpBasedAttribute stat = this.GetStat(statName);
                 stat.SetCurrentXp(xp);
             }
         }
@@ -259,12 +259,12 @@ public class Character : AbstractCharacter
     /// </summary>
     public void ComputeTrainingLevel()
     {
-        int num = 0;
+        int totalXp = 0;
         foreach (XpBasedAttribute xpBasedAttribute in this._stats.Values)
         {
-            num += xpBasedAttribute.baseXp;
+            totalXp += xpBasedAttribute.baseXp;
         }
-        this._trainingLevel.SetCurrentXp(num);
+        this._trainingLevel.SetCurrentXp(totalXp);
     }
 
     public System.Collections.Generic.Dictionary<string, XpBasedAttribute> GetStats()
@@ -355,15 +355,15 @@ public class Character : AbstractCharacter
         {
             for (int i = 0; i < 5; i++)
             {
-                int num = 0;
+                int modifierSum = 0;
                 foreach (ItemAction itemAction in item.actions)
                 {
                     if (itemAction.descriptor.IsStatSet(i))
                     {
-                        num += itemAction.updgradeValues[level];
+                        modifierSum += itemAction.updgradeValues[level];
                     }
                 }
-                this._stats[CharacterAttributes.stats[i]].modifier += num;
+                this._stats[CharacterAttributes.stats[i]].modifier += modifierSum;
             }
         }
     }
@@ -467,15 +467,15 @@ public class Character : AbstractCharacter
     /// </summary>
     public float GetActualTrainingLevel()
     {
-        float num = 0f;
+        float total = 0f;
         foreach (System.Collections.Generic.KeyValuePair<string, XpBasedAttribute> keyValuePair in this._stats)
         {
             if (keyValuePair.Key != "level")
             {
-                num += keyValuePair.Value.GetRealValue();
+                total += keyValuePair.Value.GetRealValue();
             }
         }
-        return num;
+        return total;
     }
 
     public int trainingLevel
@@ -492,8 +492,8 @@ public class Character : AbstractCharacter
     /// </summary>
     public override bool HasTrainingLocked()
     {
-        int num = this._trainingLevel.value - this._level.value;
-        return num >= Singleton<GameDatabase>.Instance.Configuration.trainingLockLevelDelta;
+        int levelDelta = this._trainingLevel.value - this._level.value;
+        return levelDelta >= Singleton<GameDatabase>.Instance.Configuration.trainingLockLevelDelta;
     }
 
     public void RestoreEnergy(int percent)

@@ -87,10 +87,10 @@ public class BeltList
         {
             return this._belts[0];
         }
-        int num = this._belts.FindIndex((ChallengeBelt obj) => obj == belt);
-        if (++num < this._belts.Count)
+        int index = this._belts.FindIndex((ChallengeBelt obj) => obj == belt);
+        if (++index < this._belts.Count)
         {
-            return this._belts[num];
+            return this._belts[index];
         }
         return null;
     }
