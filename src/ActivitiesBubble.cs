@@ -15,7 +15,7 @@ public class ActivitiesBubble : MonoBehaviour
         if (activityObject == null)
             activityObject = gameObject;
 
-        bool p;
+        bool hasNotes;
         int numNotes = 0;
 
         ChallengeManager cMan = Singleton<ChallengeManager>.Instance;
@@ -29,13 +29,13 @@ public class ActivitiesBubble : MonoBehaviour
             if (cs > 0)
                 numNotes += cs;
         }
-        p = numNotes>0;
+        hasNotes = numNotes>0;
 
         // Sprite and label show only when the total of completed trainings and running challenges
         // is above zero.
-        activityObject.GetComponentInChildren<UISprite>().enabled = p;
-        activityObject.GetComponentInChildren<UILabel>().enabled = p;
-        if (p)
+        activityObject.GetComponentInChildren<UISprite>().enabled = hasNotes;
+        activityObject.GetComponentInChildren<UILabel>().enabled = hasNotes;
+        if (hasNotes)
             activityObject.GetComponentInChildren<UILabel>().text = numNotes.ToString();
     }
 }

@@ -155,7 +155,7 @@ public class BoxerController : MonoBehaviour
     float actionTime = 0.0f;
 
     BoxerAnim hitReaction;
-    float w1, w2, w3, w4, w5;
+    float idleWeight, leftWeight, rightWeight, fwdWeight, backWeight;
 
     /// <summary>
     /// Gets a value indicating whether this BoxerController
@@ -1031,8 +1031,8 @@ public class BoxerController : MonoBehaviour
             boxerComputer.anim["step_fwd"].enabled = true;
             boxerComputer.anim["step_back"].enabled = true;
 
-            w2 = w3 = w4 = w5 = 0.0f;
-            w1 = 1.0f;
+            leftWeight = rightWeight = fwdWeight = backWeight = 0.0f;
+            idleWeight = 1.0f;
 
             // Moving does not reset the root motion first-frame flag the way idle does, so root
             // tracking continues without a jump.
@@ -1263,7 +1263,7 @@ public class BoxerController : MonoBehaviour
             {
                 boxerComputer.anim["step_left"].normalizedTime = 0.0f;
             }
-            Util.CrossFade(ref w2, ref w3, 0.15f);
+            Util.CrossFade(ref leftWeight, ref rightWeight, 0.15f);
         }
         else if (movX < 0)
         {
@@ -1271,12 +1271,12 @@ public class BoxerController : MonoBehaviour
             {
                 boxerComputer.anim["step_right"].normalizedTime = 0.0f;
             }
-            Util.CrossFade(ref w3, ref w2, 0.15f);
+            Util.CrossFade(ref rightWeight, ref leftWeight, 0.15f);
         }
         else
         {
-            w2 = Util.CrossFadeDown(w2, 0.15f);
-            w3 = Util.CrossFadeDown(w3, 0.15f);
+            leftWeight = Util.CrossFadeDown(leftWeight, 0.15f);
+            rightWeight = Util.CrossFadeDown(rightWeight, 0.15f);
         }
         if (movY > 0)
         {
@@ -1284,7 +1284,7 @@ public class BoxerController : MonoBehaviour
             {
                 boxerComputer.anim["step_fwd"].normalizedTime = 0.0f;
             }
-            Util.CrossFade(ref w4, ref w5, 0.15f);
+            Util.CrossFade(ref fwdWeight, ref backWeight, 0.15f);
         }
         else if (movY < 0)
         {
@@ -1292,26 +1292,26 @@ public class BoxerController : MonoBehaviour
             {
                 boxerComputer.anim["step_back"].normalizedTime = 0.0f;
             }
-            Util.CrossFade(ref w5, ref w4, 0.15f);
+            Util.CrossFade(ref backWeight, ref fwdWeight, 0.15f);
         }
         else
         {
-            w4 = Util.CrossFadeDown(w4, 0.15f);
-            w5 = Util.CrossFadeDown(w5, 0.15f);
+            fwdWeight = Util.CrossFadeDown(fwdWeight, 0.15f);
+            backWeight = Util.CrossFadeDown(backWeight, 0.15f);
         }
         if (movX == 0 && movY == 0)
         {
-            w1 = Util.CrossFadeUp(w1, 0.15f);
+            idleWeight = Util.CrossFadeUp(idleWeight, 0.15f);
         }
         else
         {
-            w1 = Util.CrossFadeDown(w1, 0.15f);
+            idleWeight = Util.CrossFadeDown(idleWeight, 0.15f);
         }
-        boxerComputer.anim["idle"].weight = stateWeight * w1;
-        boxerComputer.anim["step_left"].weight = stateWeight * w2;
-        boxerComputer.anim["step_right"].weight = stateWeight * w3;
-        boxerComputer.anim["step_fwd"].weight = stateWeight * w4;
-        boxerComputer.anim["step_back"].weight = stateWeight * w5;
+        boxerComputer.anim["idle"].weight = stateWeight * idleWeight;
+        boxerComputer.anim["step_left"].weight = stateWeight * leftWeight;
+        boxerComputer.anim["step_right"].weight = stateWeight * rightWeight;
+        boxerComputer.anim["step_fwd"].weight = stateWeight * fwdWeight;
+        boxerComputer.anim["step_back"].weight = stateWeight * backWeight;
     }
 
     /// <summary>

@@ -13,7 +13,7 @@ public class TweenSequence : MonoBehaviour
     /// Sorts by tweenGroup in ascending order. List.Sort is unstable, so tweens sharing a group may
     /// play in any order.
     /// </summary>
-    static System.Comparison<UITweener> rl = (x, y) =>
+    static System.Comparison<UITweener> byTweenGroup = (x, y) =>
     {
         if (x.tweenGroup > y.tweenGroup)
             return 1;
@@ -66,7 +66,7 @@ public class TweenSequence : MonoBehaviour
             t.enabled = false;
             sequence.Add(t);
         }
-        sequence.Sort(rl);
+        sequence.Sort(byTweenGroup);
         current = -1;
     }
 

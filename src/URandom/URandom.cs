@@ -14,8 +14,7 @@ namespace URandom
         /// <param name="u">The value to evaluate</param>
         public static double StdNormalCDF(double u)
         {
-            // The name is misleading; the value is sqrt(2), not sqrt(pi).
-            double sqrpi = 1.41421356237309505;		// Square root of 2
+            double sqrt2 = 1.41421356237309505;		// Square root of 2
             double y, z;
 
             // constants
@@ -71,9 +70,9 @@ namespace URandom
             // Three regimes: a rational erf approximation near zero, an erfc approximation up to
             // |u|=4, and an asymptotic tail beyond. The thresholds are chosen so each
             // approximation stays accurate.
-            if (y <= 0.46875 * sqrpi)
+            if (y <= 0.46875 * sqrt2)
             {
-                // evaluate erf() for |u| <= 0.46875 * sqrpi
+                // evaluate erf() for |u| <= 0.46875 * sqrt2
                 z = y * y;
                 // Here Phi(u)=0.5+u*R(u^2), and the sign of u carries through directly, so no tail
                 // flip is needed.
@@ -81,19 +80,19 @@ namespace URandom
                 return 0.5 + y;
             }
 
-            // evaluate erfc() for |u| > 0.46875 * sqrpi
+            // evaluate erfc() for |u| > 0.46875 * sqrt2
             z = System.Math.Exp(-y * y / 2) / 2;
 
             if (y <= 4.0)
             {
-                y = y / sqrpi;
+                y = y / sqrt2;
                 y = ((((((((c[0] * y + c[1]) * y + c[2]) * y + c[3]) * y + c[4]) * y + c[5]) * y + c[6]) * y + c[7]) * y + c[8]) /
                     ((((((((d[0] * y + d[1]) * y + d[2]) * y + d[3]) * y + d[4]) * y + d[5]) * y + d[6]) * y + d[7]) * y + d[8]);
                 y = z * y;
             }
             else
             {
-                z = z * sqrpi / y;
+                z = z * sqrt2 / y;
                 y = 2 / (y * y);
                 y = y * (((((p[0] * y + p[1]) * y + p[2]) * y + p[3]) * y + p[4]) * y + p[5]) /
                     (((((q[0] * y + q[1]) * y + q[2]) * y + q[3]) * y + q[4]) * y + q[5]);
