@@ -237,8 +237,8 @@ public class BoxerController : MonoBehaviour
         }
 
         //obtain refrences
-        boxerComputer = GetComponent<RootMotionComputer>() as RootMotionComputer;
-        boxerPunching = GetComponent<BoxerPunching>() as BoxerPunching;
+        boxerComputer = GetComponent<RootMotionComputer>();
+        boxerPunching = GetComponent<BoxerPunching>();
 
         //configure the punching object
         boxerPunching.Initialize(boxerComputer.anim.transform, boxerOpponent.transform, animConfig.attackAttributes);

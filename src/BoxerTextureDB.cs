@@ -62,7 +62,7 @@ public class BoxerTextureDB : SingletonMonobehavior<BoxerTextureDB>, ISerializat
         if (textureName == null)
             return null;
         if (loadedResources.ContainsKey(textureName))
-            return (Texture2D)loadedResources[textureName];
+            return loadedResources[textureName];
         return null; // HUGE WARNING - This must not happen during prodction release. We need to be sure that all the textures are always in the texture database. It's an editor responsibility to keep the textureTable updated.
     }
 

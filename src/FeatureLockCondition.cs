@@ -12,11 +12,11 @@ public class FeatureLockCondition : ButtonActiveCondtion
         // the unlock state.
         if (!Singleton<PlayerData>.Instance.Tutorial.Completed)
         {
-            ((Component)this.imgLock).gameObject.SetActive(false);
+            this.imgLock.gameObject.SetActive(false);
             return false;
         }
         bool unlocked = Singleton<PlayerData>.Instance.Features.IsUnlocked(this.feature);
-        ((Component)this.imgLock).gameObject.SetActive(!unlocked);
+        this.imgLock.gameObject.SetActive(!unlocked);
         return unlocked;
     }
 

@@ -43,7 +43,7 @@ public class NationPicker : MonoBehaviour {
 
 	public void SetContents(List<Nation> content) {
 		entries = content;
-		listView.GetComponent<UIArrayListWrapped>().Contents = entries as IList; 
+		listView.GetComponent<UIArrayListWrapped>().Contents = entries; 
 	}
 
 	private void Start() {

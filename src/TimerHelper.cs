@@ -133,7 +133,7 @@ public class TimerHelper
         if (totalHH > 24)
         {
             int hh = 0;
-            int dd = (int)Math.DivRem(totalHH, 24, out hh);
+            int dd = Math.DivRem(totalHH, 24, out hh);
 
             /* XXdays */
             builder.AppendFormat(ddFormat, dd);
@@ -191,13 +191,13 @@ public class TimerHelper
         }
 
         int rem = 0;
-        int totalHH = (int)Math.DivRem(time, 3600, out rem);
+        int totalHH = Math.DivRem(time, 3600, out rem);
         // Above 24 hours both parts are always printed, even a zero hour: 172800 s (48 h) gives 2
         // days 0 hours.
         if(totalHH > 24)
         {
             int hh = 0;
-            int dd = (int)Math.DivRem(totalHH, 24, out hh);
+            int dd = Math.DivRem(totalHH, 24, out hh);
             /* XXdays */
             builder.AppendFormat(ddFormat, dd);
             builder.Append(" ");
@@ -208,7 +208,7 @@ public class TimerHelper
 
         
         
-        int totalMM = (int)Math.DivRem(rem, 60, out rem);
+        int totalMM = Math.DivRem(rem, 60, out rem);
         int ss = rem;
         if (totalHH > 0)
         {
@@ -258,9 +258,9 @@ public class TimerHelper
 
         // Worked example: 93784 s gives 1563 min remainder 4 s, then 26 h 3 min, then 1 day 2 h.
         // Seconds are always printed last, so no trailing space remains.
-        int min = (int)Math.DivRem(time, 60, out ss);
-        int hrs = (int)Math.DivRem(min, 60, out min);
-        dd = (int)Math.DivRem(hrs, 24, out hrs);
+        int min = Math.DivRem(time, 60, out ss);
+        int hrs = Math.DivRem(min, 60, out min);
+        dd = Math.DivRem(hrs, 24, out hrs);
 
 
         if (dd > 0)
