@@ -69,8 +69,7 @@ public class ChallengeMatchResultsController : MonoBehaviour
 		ChallengeMatchResults currentResults = this.currentChallenge.CurrentResults;
 		UITools.SetCharacterName2Row(this.txtPlayerName, this.currentChallenge.Player.Name, this.currentChallenge.Player.Alias);
 		UITools.SetCharacterName2Row(this.txtOpponentName, currentOpponent.Name, currentOpponent.Alias);
-		ChallengePageTitle title = base.GetComponent<ChallengePageTitle>();
-		title.SetTitle(this.currentChallenge);
+		base.GetComponent<ChallengePageTitle>().SetTitle(this.currentChallenge);
 		UITools.SetLocalizedFormattedText(this.pageMainTitle, "TXT_title_match_result", new object[]
 		{
 			this.currentChallenge.NextMatch + 1

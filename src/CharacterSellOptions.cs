@@ -119,8 +119,7 @@ public class CharacterSellOptions : MonoBehaviour
 		// Listing prices are coins only; gems are always reset to 0.
 		currentOptions.gems = 0;
 		currentOptions.promotion = sellPromotion;
-		string text = TextManager.GetFormattedText("TXT_character_sell_confirm", currentSelection.character.Name);
-		UIManager.ShowDialogMessage(text, base.gameObject, "OnConfirmDialogOK");
+		UIManager.ShowDialogMessage(TextManager.GetFormattedText("TXT_character_sell_confirm", currentSelection.character.Name), base.gameObject, "OnConfirmDialogOK");
 		Analytics.SendDesignEvent(Analytics.EventArea.GP, "MARKET_SELL", "Confirm", currentSelection.category);
 	}
 

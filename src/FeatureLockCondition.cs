@@ -33,20 +33,18 @@ public class FeatureLockCondition : ButtonActiveCondtion
         {
             // e.g. 10 required minus 7 arena wins gives 3.
             int winsNeeded = Singleton<GameDatabase>.Instance.Configuration.bettingUnlockVictories - Singleton<PlayerData>.Instance.Stats.GetTotalArenaWins();
-            string formattedText = TextManager.GetFormattedText("TXT_feature_locked", new object[]
+            return TextManager.GetFormattedText("TXT_feature_locked", new object[]
             {
                 winsNeeded
             });
-            return formattedText;
         }
         if (this.feature == GameFeature.MARKET)
         {
             int winsNeeded = Singleton<GameDatabase>.Instance.Configuration.marketUnlockVictories - Singleton<PlayerData>.Instance.Stats.GetTotalArenaWins();
-            string formattedText2 = TextManager.GetFormattedText("TXT_feature_locked", new object[]
+            return TextManager.GetFormattedText("TXT_feature_locked", new object[]
             {
                 winsNeeded
             });
-            return formattedText2;
         }
         // Other features log an error and get an empty hint.
         DbgUtil.Error("Invalid feature unlocked", new object[0]);
