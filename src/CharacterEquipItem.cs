@@ -142,7 +142,7 @@ public class CharacterEquipItem : ListElementBehavior
 		
 		foreach(ItemAction a in equipData.visual.item.actions)
 		{
-			for(int i = 0; i < 5; i ++)
+			for(int i = 0; i < CharacterAttributes.numStats; i ++)
 			{
 				if(a.descriptor.IsStatSet(i))
 				{

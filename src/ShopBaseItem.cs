@@ -162,7 +162,7 @@ public class ShopBaseItem : MonoBehaviour {
             ItemAction action = itemActions[i];
 
             // Five stat slots are checked per action.
-            for (int j = 0; j < 5; ++j)
+            for (int j = 0; j < CharacterAttributes.numStats; ++j)
             {
                 if (action.descriptor.IsStatSet(j))
                 {

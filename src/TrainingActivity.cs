@@ -86,7 +86,7 @@ public class TrainingActivity : BaseItem, CSVImport
 
 		// Bit i is set when the i-th of the first five stats has a gain entry; for example, gains
 		// for stats 0 and 2 give a mask of 5.
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < CharacterAttributes.numStats; i++)
 		{
 			if (gains.ContainsKey(CharacterAttributes.stats[i]))
 			{

@@ -48,7 +48,7 @@ public class TrainingBoost : JsonParsable
 	{
 		foreach(ItemAction a in item.actions)
 		{
-			for (int i = 0; i < 5; i++)
+			for (int i = 0; i < CharacterAttributes.numStats; i++)
 			{
 				string stat = CharacterAttributes.stats[i];
 				

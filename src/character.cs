@@ -353,7 +353,7 @@ public class Character : AbstractCharacter
     {
         if (item != null)
         {
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < CharacterAttributes.numStats; i++)
             {
                 int modifierSum = 0;
                 foreach (ItemAction itemAction in item.actions)
