@@ -124,7 +124,7 @@ public class TimerHelper
     private  static void BuildTimeFormat(int time)
     {
         
-        int totalHH = time / 3600;
+        int totalHH = time / DateTimeUtils.SECONDS_PER_HOUR;
         int ss = time % 60;
         int totalMM = time / 60;
 
@@ -191,7 +191,7 @@ public class TimerHelper
         }
 
         int rem = 0;
-        int totalHH = Math.DivRem(time, 3600, out rem);
+        int totalHH = Math.DivRem(time, DateTimeUtils.SECONDS_PER_HOUR, out rem);
         // Above 24 hours both parts are always printed, even a zero hour: 172800 s (48 h) gives 2
         // days 0 hours.
         if(totalHH > 24)
