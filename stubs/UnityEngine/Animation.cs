@@ -16,8 +16,8 @@ namespace UnityEngine
 
 	public class AnimationState
 	{
-		float t, stamp, sp = 1f;
-		bool en;
+		float stateTime, stamp, stateSpeed = 1f;
+		bool isEnabled;
 
 		internal AnimationState(string name, AnimationClip clip) { this.name = name; this.clip = clip; }
 
@@ -35,19 +35,19 @@ namespace UnityEngine
 		void Sync()
 		{
 			float now = Time.time;
-			if (en)
+			if (isEnabled)
 			{
-				t += (now - stamp) * sp;
-				if (Wrap != WrapMode.Loop && Wrap != WrapMode.ClampForever && (sp >= 0 ? t >= length : t <= 0)) { en = false; t = 0; }
+				stateTime += (now - stamp) * stateSpeed;
+				if (Wrap != WrapMode.Loop && Wrap != WrapMode.ClampForever && (stateSpeed >= 0 ? stateTime >= length : stateTime <= 0)) { isEnabled = false; stateTime = 0; }
 			}
 			stamp = now;
 		}
 
-		public bool enabled { get { Sync(); return en; } set { Sync(); en = value; } }
-		public float time { get { Sync(); return t; } set { Sync(); t = value; } }
-		public float speed { get { return sp; } set { Sync(); sp = value; } }
+		public bool enabled { get { Sync(); return isEnabled; } set { Sync(); isEnabled = value; } }
+		public float time { get { Sync(); return stateTime; } set { Sync(); stateTime = value; } }
+		public float speed { get { return stateSpeed; } set { Sync(); stateSpeed = value; } }
 		public float normalizedTime { get { return time / length; } set { time = value * length; } }
-		public float normalizedSpeed { get { return sp / length; } set { speed = value * length; } }
+		public float normalizedSpeed { get { return stateSpeed / length; } set { speed = value * length; } }
 		internal AnimationState Copy() { return (AnimationState)MemberwiseClone(); }
 		public void AddMixingTransform(Transform mix, bool recursive) { }
 	}

@@ -34,12 +34,12 @@ namespace UnityEngine
 
 	public class Behaviour : Component
 	{
-		internal bool en = true, awoken, started, live;
+		internal bool isEnabled = true, awoken, started, live;
 
 		public bool enabled
 		{
-			get { return en; }
-			set { if (en != value) { en = value; Headless.Refresh(go, this); } }
+			get { return isEnabled; }
+			set { if (isEnabled != value) { isEnabled = value; Headless.Refresh(go, this); } }
 		}
 	}
 

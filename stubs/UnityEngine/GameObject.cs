@@ -35,7 +35,7 @@ namespace UnityEngine
 
 		public bool activeInHierarchy
 		{
-			get { return !destroyed && active && ((object)tr.p == null || tr.p.go.activeInHierarchy); }
+			get { return !destroyed && active && ((object)tr.parentTransform == null || tr.parentTransform.go.activeInHierarchy); }
 		}
 
 		public void SetActive(bool value)
@@ -83,7 +83,7 @@ namespace UnityEngine
 
 		public T GetComponentInParent<T>()
 		{
-			for (Transform t = tr; (object)t != null; t = t.p)
+			for (Transform t = tr; (object)t != null; t = t.parentTransform)
 				if (t.go.activeInHierarchy)
 				{
 					Component c = t.go.GetComponent(typeof(T));
@@ -128,9 +128,9 @@ namespace UnityEngine
 			foreach (GameObject g in Headless.objects.ToArray())
 			{
 				if (g.name != parts[parts.Length - 1] || !g.activeInHierarchy) continue;
-				Transform t = g.tr.p;
+				Transform t = g.tr.parentTransform;
 				int i = parts.Length - 2;
-				for (; i >= (rooted ? 1 : 0) && (object)t != null && t.go.name == parts[i]; i--) t = t.p;
+				for (; i >= (rooted ? 1 : 0) && (object)t != null && t.go.name == parts[i]; i--) t = t.parentTransform;
 				if (i < (rooted ? 1 : 0) && (!rooted || (object)t == null)) return g;
 			}
 			return null;

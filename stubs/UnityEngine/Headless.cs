@@ -82,7 +82,7 @@ namespace UnityEngine
 		public static void LoadLevel(string name)
 		{
 			foreach (GameObject g in objects.ToArray())
-				if (!g.destroyed && !g.persistent && (object)g.transform.p == null) DestroyNow(g);
+				if (!g.destroyed && !g.persistent && (object)g.transform.parentTransform == null) DestroyNow(g);
 			if (SceneBuilder != null) SceneBuilder(name);
 		}
 
@@ -90,7 +90,7 @@ namespace UnityEngine
 		public static void ResetAll()
 		{
 			foreach (GameObject g in objects.ToArray())
-				if (!g.destroyed && (object)g.transform.p == null) DestroyNow(g);
+				if (!g.destroyed && (object)g.transform.parentTransform == null) DestroyNow(g);
 			objects.Clear();
 			behaviours.Clear();
 			destroyQueue.Clear();
@@ -161,7 +161,7 @@ namespace UnityEngine
 					on = g.activeInHierarchy;
 				}
 				if (!on && (object)m != null) StopRoutines(m);
-				bool want = on && b.en && !b.destroyed;
+				bool want = on && b.isEnabled && !b.destroyed;
 				if (want != b.live)
 				{
 					b.live = want;
@@ -235,7 +235,7 @@ namespace UnityEngine
 		{
 			List<Component> targets = new List<Component>();
 			if (mode == 2) g.Collect(typeof(Transform), true, false, targets);
-			else for (Transform t = g.transform; (object)t != null; t = mode == 1 ? t.p : null) targets.Add(t);
+			else for (Transform t = g.transform; (object)t != null; t = mode == 1 ? t.parentTransform : null) targets.Add(t);
 			bool received = false;
 			foreach (Component t in targets)
 			{
@@ -304,12 +304,12 @@ namespace UnityEngine
 			t.localPosition = s.transform.localPosition;
 			t.localRotation = s.transform.localRotation;
 			t.localScale = s.transform.localScale;
-			if ((object)parent != null) { t.p = parent; parent.children.Add(t); }
+			if ((object)parent != null) { t.parentTransform = parent; parent.children.Add(t); }
 			foreach (Component c in s.components)
 			{
 				if (c is Transform) continue;
 				Component n = NewComponent(g, c.GetType());
-				if (c is Behaviour) ((Behaviour)n).en = ((Behaviour)c).en;
+				if (c is Behaviour) ((Behaviour)n).isEnabled = ((Behaviour)c).isEnabled;
 				map[c] = n;
 			}
 			foreach (Transform ch in s.transform.children) CloneTree(ch.go, t, map);
@@ -396,7 +396,7 @@ namespace UnityEngine
 			}
 			if ((object)g == null) { c.destroyed = true; c.go.components.Remove(c); return; }
 			foreach (Component x in all) x.destroyed = x.go.destroyed = true;
-			Transform p = g.transform.p;
+			Transform p = g.transform.parentTransform;
 			if ((object)p != null) p.children.Remove(g.transform);
 		}
 	}

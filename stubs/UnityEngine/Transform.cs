@@ -7,35 +7,35 @@ namespace UnityEngine
 {
 	public class Transform : Component, IEnumerable
 	{
-		internal Transform p;
+		internal Transform parentTransform;
 		internal readonly List<Transform> children = new List<Transform>();
-		Vector3 lp, ls = new Vector3(1, 1, 1);
-		Quaternion lr = Quaternion.identity;
+		Vector3 localPos, localScl = new Vector3(1, 1, 1);
+		Quaternion localRot = Quaternion.identity;
 
-		public Vector3 localPosition { get { return lp; } set { lp = value; } }
-		public Quaternion localRotation { get { return lr; } set { lr = value; } }
-		public Vector3 localScale { get { return ls; } set { ls = value; } }
-		public Vector3 localEulerAngles { get { return lr.eulerAngles; } set { lr = Quaternion.Euler(value); } }
+		public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
+		public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
+		public Vector3 localScale { get { return localScl; } set { localScl = value; } }
+		public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler(value); } }
 
-		public Transform parent { get { return p; } set { SetParent(value); } }
+		public Transform parent { get { return parentTransform; } set { SetParent(value); } }
 
-		internal Transform Root { get { return P ? p.Root : this; } }
-		bool P { get { return (object)p != null; } }
+		internal Transform Root { get { return HasParent ? parentTransform.Root : this; } }
+		bool HasParent { get { return (object)parentTransform != null; } }
 
 		// The world position, rotation and (approximately) scale stay as they were, as Unity's parent setter does.
 		void SetParent(Transform np)
 		{
-			if (ReferenceEquals(np, p)) return;
-			for (Transform t = np; (object)t != null; t = t.p) if (ReferenceEquals(t, this)) return;
+			if (ReferenceEquals(np, parentTransform)) return;
+			for (Transform t = np; (object)t != null; t = t.parentTransform) if (ReferenceEquals(t, this)) return;
 			Vector3 wp = position, ws = Lossy();
 			Quaternion wr = rotation;
-			if (P) p.children.Remove(this);
-			p = np;
-			if (P) np.children.Add(this);
+			if (HasParent) parentTransform.children.Remove(this);
+			parentTransform = np;
+			if (HasParent) np.children.Add(this);
 			position = wp;
 			rotation = wr;
-			Vector3 ps = P ? np.Lossy() : new Vector3(1, 1, 1);
-			ls = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
+			Vector3 ps = HasParent ? np.Lossy() : new Vector3(1, 1, 1);
+			localScl = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
 			Headless.Refresh(go);
 		}
 
@@ -43,20 +43,20 @@ namespace UnityEngine
 
 		Vector3 Lossy()
 		{
-			Vector3 s = P ? p.Lossy() : new Vector3(1, 1, 1);
-			return new Vector3(s.x * ls.x, s.y * ls.y, s.z * ls.z);
+			Vector3 s = HasParent ? parentTransform.Lossy() : new Vector3(1, 1, 1);
+			return new Vector3(s.x * localScl.x, s.y * localScl.y, s.z * localScl.z);
 		}
 
 		public Vector3 position
 		{
-			get { return P ? p.TransformPoint(lp) : lp; }
-			set { lp = P ? p.InverseTransformPoint(value) : value; }
+			get { return HasParent ? parentTransform.TransformPoint(localPos) : localPos; }
+			set { localPos = HasParent ? parentTransform.InverseTransformPoint(value) : value; }
 		}
 
 		public Quaternion rotation
 		{
-			get { return P ? p.rotation * lr : lr; }
-			set { lr = P ? Quaternion.Inverse(p.rotation) * value : value; }
+			get { return HasParent ? parentTransform.rotation * localRot : localRot; }
+			set { localRot = HasParent ? Quaternion.Inverse(parentTransform.rotation) * value : value; }
 		}
 
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
@@ -68,27 +68,27 @@ namespace UnityEngine
 		{
 			get
 			{
-				Matrix4x4 m = Matrix4x4.TRS(lp, lr, ls);
-				return P ? p.localToWorldMatrix * m : m;
+				Matrix4x4 m = Matrix4x4.TRS(localPos, localRot, localScl);
+				return HasParent ? parentTransform.localToWorldMatrix * m : m;
 			}
 		}
 
 		public Vector3 TransformPoint(Vector3 v)
 		{
-			Vector3 l = lp + lr * new Vector3(v.x * ls.x, v.y * ls.y, v.z * ls.z);
-			return P ? p.TransformPoint(l) : l;
+			Vector3 l = localPos + localRot * new Vector3(v.x * localScl.x, v.y * localScl.y, v.z * localScl.z);
+			return HasParent ? parentTransform.TransformPoint(l) : l;
 		}
 
 		public Vector3 InverseTransformPoint(Vector3 v)
 		{
-			Vector3 l = Quaternion.Inverse(lr) * ((P ? p.InverseTransformPoint(v) : v) - lp);
-			return new Vector3(Div(l.x, ls.x), Div(l.y, ls.y), Div(l.z, ls.z));
+			Vector3 l = Quaternion.Inverse(localRot) * ((HasParent ? parentTransform.InverseTransformPoint(v) : v) - localPos);
+			return new Vector3(Div(l.x, localScl.x), Div(l.y, localScl.y), Div(l.z, localScl.z));
 		}
 
 		public Vector3 TransformDirection(Vector3 v) { return rotation * v; }
 		public Vector3 InverseTransformDirection(Vector3 v) { return Quaternion.Inverse(rotation) * v; }
 
-		public void Rotate(Vector3 eulerAngles) { lr = lr * Quaternion.Euler(eulerAngles); }
+		public void Rotate(Vector3 eulerAngles) { localRot = localRot * Quaternion.Euler(eulerAngles); }
 
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
