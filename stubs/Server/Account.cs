@@ -18,13 +18,13 @@ namespace GameServer
 			app.Post("/account/bind/facebook", r =>
 			{
 				Player held = ByFacebook(r["fbUserId"]);
-				bool multi = held != null && held.Uuid != null && held.Uuid != r.P.Uuid;
-				Link(r, r.P);
-				return new J { ["new_platform"] = NewPlatform(r, r.P), ["multi_device"] = multi };
+				bool multi = held != null && held.Uuid != null && held.Uuid != r.Player.Uuid;
+				Link(r, r.Player);
+				return new J { ["new_platform"] = NewPlatform(r, r.Player), ["multi_device"] = multi };
 			});
 			app.Post("/account/nickname", r =>
 			{
-				r.P.Name = r["nick"];
+				r.Player.Name = r["nick"];
 				return null;
 			});
 		}

@@ -26,7 +26,7 @@ namespace GameServer
 	public class Req
 	{
 		public HttpContext Http;
-		public Player P;
+		public Player Player;
 		public Dictionary<string, string> Args = new Dictionary<string, string>();
 
 		public string this[string key]
@@ -43,7 +43,7 @@ namespace GameServer
 		/// <summary>The player's boxer named by the arg key; a failure of the given status when he has none such.</summary>
 		public J Boxer(int status = 500, string key = "character_id")
 		{
-			return P.Boxer(this[key]) ?? throw new Fail(status);
+			return Player.Boxer(this[key]) ?? throw new Fail(status);
 		}
 
 		/// <summary>A rewarded video: moves the dates at keys (those present) earlier by reduce_time seconds.</summary>
@@ -61,7 +61,7 @@ namespace GameServer
 		{
 			if (boxer == null)
 			{
-				P.Pay(Int("cost.coins"), Int("cost.gems"));
+				Player.Pay(Int("cost.coins"), Int("cost.gems"));
 				return;
 			}
 			long now = (long)Math.Ceiling((DateTime.UtcNow - new DateTime(2001, 1, 1)).TotalSeconds), start = Convert.ToInt64(boxer.GetValueOrDefault("regenStart"));
@@ -74,7 +74,7 @@ namespace GameServer
 			}
 			if (value < energy)
 				throw new Fail(500, 91);
-			P.Pay(Int("cost.coins"), Int("cost.gems"));
+			Player.Pay(Int("cost.coins"), Int("cost.gems"));
 			boxer["energy"] = value - energy;
 			boxer["regenStart"] = value - energy < max && start == 0 ? now : start;
 		}
@@ -106,8 +106,8 @@ namespace GameServer
 			{
 				try
 				{
-					r.P = Store.BySession(c.Request.Headers["X-Session-Token"]);
-					if (session && r.P == null)
+					r.Player = Store.BySession(c.Request.Headers["X-Session-Token"]);
+					if (session && r.Player == null)
 						throw new Fail(500, 401);
 					answer["result"] = h(r);
 				}

@@ -11,10 +11,10 @@ namespace GameServer
 
 		public static void Map(WebApplication app)
 		{
-			app.Get("/betting/activity", r => new J { ["betting"] = Set(r.P), ["current"] = r.P.Bet });
+			app.Get("/betting/activity", r => new J { ["betting"] = Set(r.Player), ["current"] = r.Player.Bet });
 			app.Post("/betting/bets/{matchId}", r =>
 			{
-				Player p = r.P;
+				Player p = r.Player;
 				J m = Matches(p).FirstOrDefault(x => (string)x["match_id"] == r["matchId"]);
 				// GameFeature.BETTING is bit 0 of the locks the client unlocks through /me/locks.
 				if ((p.Locks & 1) == 0 || m == null || (bool)m["played"] || p.Bet != null)
@@ -31,9 +31,9 @@ namespace GameServer
 			// The match is played by the client (the activity's seed); the winner is paid bet x quote.
 			app.Post("/betting/current/results", r =>
 			{
-				J b = r.P.Bet ?? throw new Fail(500);
+				J b = r.Player.Bet ?? throw new Fail(500);
 				JsonElement res = JsonDocument.Parse(r["match_results"]).RootElement;
-				J m = Matches(r.P).First(x => Equals(x["match_id"], b["match_id"]));
+				J m = Matches(r.Player).First(x => Equals(x["match_id"], b["match_id"]));
 				string winner = Id(m[res.GetProperty("winner").GetInt32() == 0 ? "fighter1" : "fighter2"]);
 				bool first = (string)b["fighter"] == Id(m["fighter1"]);
 				b["winner"] = winner;
@@ -44,7 +44,7 @@ namespace GameServer
 			});
 			app.Post("/betting/current/completed", r =>
 			{
-				Player p = r.P;
+				Player p = r.Player;
 				J b = p.Bet;
 				if (b == null || !(bool)b["seen"])
 					throw new Fail(500);
@@ -67,20 +67,20 @@ namespace GameServer
 			app.Post("/betting/unlock", r =>
 			{
 				r.Pay();
-				r.P.Betting = NewSet();
-				return new J { ["data"] = r.P.Betting };
+				r.Player.Betting = NewSet();
+				return new J { ["data"] = r.Player.Betting };
 			});
 			// Answers a new set once all matches are played and the wait is over; else the current one.
 			app.Get("/betting/new", r =>
 			{
-				J s = Set(r.P);
-				if (Matches(r.P).All(x => (bool)x["played"]) && Store.Date(s["unlock_date"]) <= DateTime.UtcNow)
-					r.P.Betting = NewSet();
-				return new J { ["data"] = r.P.Betting };
+				J s = Set(r.Player);
+				if (Matches(r.Player).All(x => (bool)x["played"]) && Store.Date(s["unlock_date"]) <= DateTime.UtcNow)
+					r.Player.Betting = NewSet();
+				return new J { ["data"] = r.Player.Betting };
 			});
 			app.Post("/betting/reduce", r =>
 			{
-				r.Reduce(r.P.Betting, "completed", "unlock_date");
+				r.Reduce(r.Player.Betting, "completed", "unlock_date");
 				return null;
 			});
 		}

@@ -17,7 +17,7 @@ namespace GameServer
 		public static void Map(WebApplication app)
 		{
 			// One set per boxer of the gym (an empty one for a boxer without): the career screens read each boxer's list.
-			app.Get("/challenges/matches/running", r => r.P.Boxers.Select(b => r.P.Challenges.FirstOrDefault(s => (string)s["boxer_id"] == (string)b["id"]) ?? Empty(b["id"])).ToList());
+			app.Get("/challenges/matches/running", r => r.Player.Boxers.Select(b => r.Player.Challenges.FirstOrDefault(s => (string)s["boxer_id"] == (string)b["id"]) ?? Empty(b["id"])).ToList());
 			// The boxer's set is made anew when it holds none of the asked category (a new boxer or a level up).
 			app.Get("/challenges/matches/new", r =>
 			{
@@ -26,13 +26,13 @@ namespace GameServer
 				if (!List(set).Any(c => (string)Data(c)["category"] == cat))
 				{
 					int level = int.Parse(cat.Substring(cat.LastIndexOf('_') + 1));
-					set["challenges"] = Store.Table("Challenges").Where(t => t["id"] != "TUTORIAL_CHALLENGE").Select(t => Make(r.P, boxer, t, cat, level)).ToList();
+					set["challenges"] = Store.Table("Challenges").Where(t => t["id"] != "TUTORIAL_CHALLENGE").Select(t => Make(r.Player, boxer, t, cat, level)).ToList();
 				}
 				return new J { ["boxer_id"] = set["boxer_id"], ["challenges"] = set["challenges"] };
 			});
 			app.Post("/challenges/arena/tutorial", r =>
 			{
-				J set = Set(r), c = Make(r.P, r.Boxer(1), Store.Table("Challenges").First(t => t["id"] == r["challenge_id"]), TUTORIAL, 0);
+				J set = Set(r), c = Make(r.Player, r.Boxer(1), Store.Table("Challenges").First(t => t["id"] == r["challenge_id"]), TUTORIAL, 0);
 				set["challenges"] = new List<J> { c };
 				Start(set, c);
 				Status(c)["match_seed"] = (long)Random.Shared.Next();
@@ -71,11 +71,11 @@ namespace GameServer
 					Add(career, k, 1);
 				Add(career, "totalRounds", rounds);
 				Add(career, won ? "totalWinsKO" : "totalLossesKO", ko ? 1 : 0);
-				r.P.Count("totalMatchArena", 1);
-				r.P.Count(won ? "totalWins" : "totalLosses", 1);
-				r.P.Count(won ? "totalWinsKO" : "totalLossesKO", ko ? 1 : 0);
-				r.P.Count("totalArenaWins", won ? 1 : 0);
-				r.P.Count("totalRounds", rounds);
+				r.Player.Count("totalMatchArena", 1);
+				r.Player.Count(won ? "totalWins" : "totalLosses", 1);
+				r.Player.Count(won ? "totalWinsKO" : "totalLossesKO", ko ? 1 : 0);
+				r.Player.Count("totalArenaWins", won ? 1 : 0);
+				r.Player.Count("totalRounds", rounds);
 				Status(c)["next_match"] = next;
 				c["bits"] = ACTIVE | (won ? 0 : LOST) | (last ? WON : 0);
 				return new J { ["challenge_lost"] = !won, ["challenge_won"] = last, ["next_match"] = next };
@@ -86,7 +86,7 @@ namespace GameServer
 			// comes back with new opponents (but a rematch), locked for its recovery time.
 			app.Post("/challenges/arena/completed", r =>
 			{
-				Player p = r.P;
+				Player p = r.Player;
 				J set = Set(r), c = Running(r), boxer = r.Boxer(1), career = (J)boxer["career"], d = Data(c);
 				string weight = (string)boxer["weight"];
 				List<JsonElement> results = ((List<object>)c["results"]).Cast<JsonElement>().ToList();
@@ -170,9 +170,9 @@ namespace GameServer
 		static J Set(Req r)
 		{
 			string id = (string)r.Boxer(1)["id"];
-			J set = r.P.Challenges.FirstOrDefault(s => (string)s["boxer_id"] == id);
+			J set = r.Player.Challenges.FirstOrDefault(s => (string)s["boxer_id"] == id);
 			if (set == null)
-				r.P.Challenges.Add(set = Empty(id));
+				r.Player.Challenges.Add(set = Empty(id));
 			return set;
 		}
 

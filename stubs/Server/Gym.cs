@@ -17,14 +17,14 @@ namespace GameServer
 		public static void Map(WebApplication app)
 		{
 			// Each ask renews the offers: one per catalogue template that is neither a tutorial one nor an offer.
-			app.Get("/marketplace/base/market", r => r.P.Market = Store.Table("CharacterShop").Where(t => t["flag"] == "").Select(t => new J
+			app.Get("/marketplace/base/market", r => r.Player.Market = Store.Table("CharacterShop").Where(t => t["flag"] == "").Select(t => new J
 			{
 				["templateId"] = t["id"], ["id"] = "O" + ++lastId, ["code"] = t["code"], ["expire"] = Store.Time(DateTime.UtcNow.AddHours(OfferHours)),
 			}).ToList());
 			// "character" is an offer of the market, or a tutorial template (the first boxer); the price sent is charged.
 			app.Post("/marketplace/base/buy", r =>
 			{
-				Player p = r.P;
+				Player p = r.Player;
 				J offer = p.Market.FirstOrDefault(o => (string)o["id"] == r["character"]);
 				Row t = Store.Table("CharacterShop").FirstOrDefault(row => row["id"] == (offer != null ? (string)offer["templateId"] : r["character"]));
 				if (t == null || (offer == null && t["flag"] != "TUTORIAL") || offer != null && Store.Date(offer["expire"]) < DateTime.UtcNow)
@@ -38,10 +38,10 @@ namespace GameServer
 			});
 			app.Post("/me/gym/slots", r =>
 			{
-				if (r.P.GymSlots >= Store.Table("BoxerSlots").Count)
+				if (r.Player.GymSlots >= Store.Table("BoxerSlots").Count)
 					throw new Fail(500);
 				r.Pay();
-				r.P.GymSlots++;
+				r.Player.GymSlots++;
 				return null;
 			});
 			// The look (customisation code, which carries the visual items) of one boxer.
@@ -52,10 +52,10 @@ namespace GameServer
 			});
 			app.Post("/me/upgrade_item", r =>
 			{
-				if (!r.P.Inventory.ContainsKey(r["item"]))
+				if (!r.Player.Inventory.ContainsKey(r["item"]))
 					throw new Fail(500);
 				r.Pay();
-				r.P.Inventory[r["item"]] = r.Int("itemLevel");
+				r.Player.Inventory[r["item"]] = r.Int("itemLevel");
 				return null;
 			});
 			app.Post("/me/character/heal/now", r =>

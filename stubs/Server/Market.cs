@@ -10,7 +10,7 @@ namespace GameServer
 			// The boxer stays in the seller's characters (on_sale) until the sale is completed or restored.
 			app.Post("/marketplace/sales/sell", r =>
 			{
-				J boxer = r.P.Boxer(r["character"]);
+				J boxer = r.Player.Boxer(r["character"]);
 				r.Pay();
 				DateTime now = DateTime.UtcNow;
 				J sale = new J
@@ -19,32 +19,32 @@ namespace GameServer
 					["startDate"] = Store.Time(now), ["endDate"] = Store.Time(now.AddSeconds(Store.Config("MARKETPLACE_WORLD_SECONDS"))), ["sold"] = false,
 				};
 				boxer["on_sale"] = true;
-				r.P.Sales.Add(sale);
+				r.Player.Sales.Add(sale);
 				return sale;
 			});
 			app.Get("/marketplace/sales/status", r =>
 			{
-				J sale = Sale(r.P, r["sale_id"]);
+				J sale = Sale(r.Player, r["sale_id"]);
 				return new J { ["status"] = (bool)sale["sold"] ? "sold" : Expired(sale) ? "expired" : "active" };
 			});
 			app.Post("/marketplace/sales/complete", r =>
 			{
-				J sale = Sale(r.P, r["sale_id"]);
+				J sale = Sale(r.Player, r["sale_id"]);
 				if (!(bool)sale["sold"])
 					throw new Fail(2003);
-				r.P.Coins += (int)sale["coins"];
-				r.P.Gems += (int)sale["gems"];
-				r.P.Sales.Remove(sale);
-				r.P.Boxers.Remove(r.P.Boxer(sale["character_id"]));
+				r.Player.Coins += (int)sale["coins"];
+				r.Player.Gems += (int)sale["gems"];
+				r.Player.Sales.Remove(sale);
+				r.Player.Boxers.Remove(r.Player.Boxer(sale["character_id"]));
 				return null;
 			});
 			app.Post("/marketplace/sales/restore", r =>
 			{
-				J sale = Sale(r.P, r["sale_id"]);
+				J sale = Sale(r.Player, r["sale_id"]);
 				if ((bool)sale["sold"])
 					throw new Fail(2004);
-				r.P.Sales.Remove(sale);
-				r.P.Boxer(sale["character_id"])["on_sale"] = false;
+				r.Player.Sales.Remove(sale);
+				r.Player.Boxer(sale["character_id"])["on_sale"] = false;
 				return null;
 			});
 			// Other players' running sales of one weight, by promotion (SellPromotions order: the strongest first),
@@ -52,7 +52,7 @@ namespace GameServer
 			app.Get("/marketplace/world/browse", r =>
 			{
 				List<string> promos = Store.Table("SellPromotions").Select(row => row["id"]).ToList();
-				List<J> all = Store.Players.Values.Where(p => p != r.P).SelectMany(p => p.Sales
+				List<J> all = Store.Players.Values.Where(p => p != r.Player).SelectMany(p => p.Sales
 					.Where(s => !(bool)s["sold"] && !Expired(s))
 					.Select(s => new J
 					{
@@ -85,8 +85,8 @@ namespace GameServer
 					throw new Fail(2004);
 				r.Pay();
 				sale["sold"] = true;
-				J boxer = r.P.Own(new J(seller.Boxer(sale["character_id"])));
-				boxer["id"] = sale["id"] + "_" + r.P.Id;
+				J boxer = r.Player.Own(new J(seller.Boxer(sale["character_id"])));
+				boxer["id"] = sale["id"] + "_" + r.Player.Id;
 				boxer["on_sale"] = false;
 				return boxer;
 			});

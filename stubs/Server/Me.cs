@@ -7,7 +7,7 @@ namespace GameServer
 		{
 			app.Get("/me/data", r =>
 			{
-				Player p = r.P;
+				Player p = r.Player;
 				return new J
 				{
 					["inventory"] = p.Inventory, ["balance"] = new J { ["coins"] = p.Coins, ["gems"] = p.Gems },
@@ -18,23 +18,23 @@ namespace GameServer
 			});
 			// Training tasks and minigame status come from /trainings/status and /minigames/status only: the client
 			// appends tasks from both answers, so sending them here too would double them.
-			app.Get("/me/characters", r => new J { ["characters"] = r.P.Boxers, ["sales"] = r.P.Sales });
+			app.Get("/me/characters", r => new J { ["characters"] = r.Player.Boxers, ["sales"] = r.Player.Sales });
 			app.Post("/me/locks", r =>
 			{
-				r.P.Locks = r.Int("status");
+				r.Player.Locks = r.Int("status");
 				return null;
 			});
 			app.Post("/me/tutor", r =>
 			{
-				r.P.Hints = ulong.Parse(r["hints"]);
-				r.P.Fte = ulong.Parse(r["fte"]);
+				r.Player.Hints = ulong.Parse(r["hints"]);
+				r.Player.Fte = ulong.Parse(r["fte"]);
 				return null;
 			});
-			app.Get("/me/placements", r => r.P.Placements);
+			app.Get("/me/placements", r => r.Player.Placements);
 			// Seen: the placement is no longer shown.
 			app.Post("/me/placements/{contentId}", r =>
 			{
-				foreach (J p in r.P.Placements.Where(p => (string)p["contentId"] == r["contentId"]))
+				foreach (J p in r.Player.Placements.Where(p => (string)p["contentId"] == r["contentId"]))
 					p["active"] = false;
 				return null;
 			});

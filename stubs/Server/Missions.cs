@@ -9,11 +9,11 @@ namespace GameServer
 			app.Post("/me/missions", r =>
 			{
 				Row mission = Store.Table("Missions").FirstOrDefault(row => row["id"] == r["mission"]);
-				if (mission == null || r.P.Missions.GetValueOrDefault(mission["id"]) == 1)
+				if (mission == null || r.Player.Missions.GetValueOrDefault(mission["id"]) == 1)
 					throw new Fail(2003);
-				r.P.Coins += Store.Int(mission, "coins");
-				r.P.Gems += Store.Int(mission, "gems");
-				r.P.Missions[mission["id"]] = 1;
+				r.Player.Coins += Store.Int(mission, "coins");
+				r.Player.Gems += Store.Int(mission, "gems");
+				r.Player.Missions[mission["id"]] = 1;
 				return null;
 			});
 		}

@@ -18,7 +18,7 @@ namespace GameServer
 			// (row n) once as many players as its num_friends were invited by this player (friend_id: its user id).
 			app.Get("/rewards/me", r =>
 			{
-				Player p = r.P;
+				Player p = r.Player;
 				DateTime today = DateTime.UtcNow.Date;
 				List<Row> days = Store.Table("DailyBonus"), friends = Store.Table("FriendsBonus");
 				int level = p.DailyDate == today.AddDays(-1) ? (p.DailyLevel + 1) % days.Count : 0;
@@ -35,7 +35,7 @@ namespace GameServer
 			});
 			app.Post("/rewards/me/daily", r =>
 			{
-				Player p = r.P;
+				Player p = r.Player;
 				Redeem(p, p.Daily, "DailyBonus");
 				p.DailyDate = DateTime.UtcNow.Date;
 				p.DailyLevel = (int)p.Daily["chainLevel"];
@@ -44,17 +44,17 @@ namespace GameServer
 			});
 			app.Post("/rewards/me/signin", r =>
 			{
-				Player p = r.P;
+				Player p = r.Player;
 				// Due from the link with the friend on, also before /rewards/me was asked again.
 				Redeem(p, r["friend"] == p.FriendId ? Install(p) : null, "FriendsBonus");
 				p.InstallRedeemed = true;
 				return null;
 			});
 			// The ad coins and gems pending for the player; the POST credits them and clears them, answering what it credited.
-			app.Get("/rewards/me/ads", r => new J { ["coins"] = r.P.AdsCoins, ["gems"] = r.P.AdsGems });
+			app.Get("/rewards/me/ads", r => new J { ["coins"] = r.Player.AdsCoins, ["gems"] = r.Player.AdsGems });
 			app.Post("/rewards/me/ads", r =>
 			{
-				Player p = r.P;
+				Player p = r.Player;
 				J credited = new J { ["coins"] = p.AdsCoins, ["gems"] = p.AdsGems };
 				p.Coins += p.AdsCoins;
 				p.Gems += p.AdsGems;
@@ -63,7 +63,7 @@ namespace GameServer
 			});
 			app.Post("/rewards/me/friends", r =>
 			{
-				Player p = r.P;
+				Player p = r.Player;
 				J reward = p.FriendRewards.FirstOrDefault(w => (int)w["chainLevel"] == r.Int("level"));
 				Redeem(p, reward, "FriendsBonus");
 				p.FriendBonusLevel = r.Int("level");

@@ -13,7 +13,7 @@ namespace GameServer
 			{
 				string id = r["id"], kind = r["kind"];
 				Row item = Store.Table("Items").FirstOrDefault(row => Store.Key(row) == id);
-				J boxer = r.P.Boxer(r["character_id"]);
+				J boxer = r.Player.Boxer(r["character_id"]);
 				int stock = Store.Stocks.GetValueOrDefault(id, -1);
 				if (item == null || stock == 0 || boxer == null && kind != "visual")
 					throw new Fail(2003);
@@ -35,7 +35,7 @@ namespace GameServer
 				else if (kind == "fight")
 					boxer["fight_items"] = ((boxer.GetValueOrDefault("fight_items") as System.Collections.IEnumerable)?.Cast<object>() ?? new object[0]).Append(id).ToList();
 				else
-					r.P.Inventory[id] = 0;
+					r.Player.Inventory[id] = 0;
 				if (stock > 0)
 					Store.Stocks[id] = --stock;
 				return new J { ["stock"] = stock };
@@ -45,7 +45,7 @@ namespace GameServer
 			{
 				Row pack = Store.Table("CreditsShop").FirstOrDefault(row => row["id"] == r["packId"] && row["type"] == "coins") ?? throw new Fail(2003);
 				r.Pay();
-				r.P.Coins += Store.Int(pack, "quantity");
+				r.Player.Coins += Store.Int(pack, "quantity");
 				return null;
 			});
 		}

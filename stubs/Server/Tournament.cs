@@ -7,7 +7,7 @@ namespace GameServer
 	public partial class Player
 	{
 		/// <summary>The tournament's participants (the player among them) with their GLOBAL score at the join.</summary>
-		public List<(Player P, int Initial)> Rivals;
+		public List<(Player Player, int Initial)> Rivals;
 		public DateTime TournamentEnd;
 		/// <summary>Why the player is in his tier (the last redeem's outcome), sent with the next join; -1 none.</summary>
 		public int TierCondition = -1;
@@ -28,23 +28,23 @@ namespace GameServer
 		public static void Map(WebApplication app)
 		{
 			// Null until the player joins one (the client then keeps no tournament).
-			app.Get("/tournament/status", r => Refresh(r.P));
-			app.Post("/tournament/join", r => Refresh(r.P) ?? Join(r.P));
-			app.Get("/tournament/ranking", r => Refresh(r.P)["participants"]);
+			app.Get("/tournament/status", r => Refresh(r.Player));
+			app.Post("/tournament/join", r => Refresh(r.Player) ?? Join(r.Player));
+			app.Get("/tournament/ranking", r => Refresh(r.Player)["participants"]);
 			app.Post("/tournament/complete", r =>
 			{
-				J t = Refresh(r.P);
+				J t = Refresh(r.Player);
 				if ((int)t["bits"] != 2)
 					return new J();
-				t["finalGroup"] = FinalGroup(r.P);
+				t["finalGroup"] = FinalGroup(r.Player);
 				return new J { ["finalGroup"] = t["finalGroup"], ["participants"] = t["participants"] };
 			});
-			app.Post("/tournament/redeem", r => Redeem(r.P));
+			app.Post("/tournament/redeem", r => Redeem(r.Player));
 			app.Get("/ranking/{tab}/top", r => Ranked(r["tab"]).Take(r.Int("count")).Select((p, i) => new J
 			{
 				["rank"] = i + 1, ["score"] = p.Scores.GetValueOrDefault(r["tab"]), ["userId"] = p.Id, ["name"] = p.Name, ["fbUserId"] = p.FbUserId == null ? null : "fb_" + p.FbUserId,
 			}).ToList());
-			app.Get("/ranking/{tab}/myrank", r => new J { ["rank"] = Ranked(r["tab"]).IndexOf(r.P) + 1, ["score"] = r.P.Scores.GetValueOrDefault(r["tab"]) });
+			app.Get("/ranking/{tab}/myrank", r => new J { ["rank"] = Ranked(r["tab"]).IndexOf(r.Player) + 1, ["score"] = r.Player.Scores.GetValueOrDefault(r["tab"]) });
 		}
 
 		/// <summary>The tiers in order (TournamentTiers has no label row).</summary>
@@ -115,11 +115,11 @@ namespace GameServer
 				return t;
 			t["participants"] = p.Rivals.Select((e, i) =>
 			{
-				int score = e.P.Scores.GetValueOrDefault("GLOBAL");
+				int score = e.Player.Scores.GetValueOrDefault("GLOBAL");
 				return new J
 				{
-					["score"] = score, ["initial_score"] = e.Initial, ["name"] = e.P.Name, ["fbUserId"] = e.P.FbUserId, ["user_id"] = e.P.Id,
-					["index"] = i, ["rank_value"] = ((long)(score - e.Initial) << 10) + i, ["bits"] = e.P == p ? 1 : 0,
+					["score"] = score, ["initial_score"] = e.Initial, ["name"] = e.Player.Name, ["fbUserId"] = e.Player.FbUserId, ["user_id"] = e.Player.Id,
+					["index"] = i, ["rank_value"] = ((long)(score - e.Initial) << 10) + i, ["bits"] = e.Player == p ? 1 : 0,
 				};
 			}).OrderByDescending(j => (long)j["rank_value"]).Select((j, i) => { j["rank"] = i + 1; return j; }).ToList();
 			if (DateTime.UtcNow >= p.TournamentEnd)

@@ -7,8 +7,8 @@ namespace GameServer
 	{
 		public static void Map(WebApplication app)
 		{
-			app.Get("/trainings/status", r => r.P.Trainings);
-			app.Get("/minigames/status", r => r.P.Minigames);
+			app.Get("/trainings/status", r => r.Player.Trainings);
+			app.Get("/minigames/status", r => r.Player.Minigames);
 
 			// A timed training: its gains (the row's, times the boxer's training-level multiplier) and the boxer's
 			// boost for it are fixed at the start; the boost is used up.
@@ -22,7 +22,7 @@ namespace GameServer
 				List<string> stats = row.Keys.Where(k => k.StartsWith("gains.") && row[k] != "").Select(k => k.Substring(6)).ToList();
 				J boost = TakeBoost(boxer, id);
 				DateTime now = DateTime.UtcNow, end = now.AddSeconds(Store.Int(row, "duration"));
-				r.P.Trainings.Add(new J
+				r.Player.Trainings.Add(new J
 				{
 					["subActivity"] = id, ["cid"] = r["characterId"], ["startDate"] = Store.Time(now), ["endDate"] = Store.Time(end), ["stats"] = stats,
 					["gains"] = stats.Select(s => Store.Int(row, "gains." + s) * Store.Int(mult, boxer["weight"] + ".gain") / 100).ToList(),
@@ -50,7 +50,7 @@ namespace GameServer
 				List<string> stats = (List<string>)task["stats"];
 				for (int i = 0; i < stats.Count; i++)
 					EarnXp(boxer, stats[i], Boosted(((List<int>)task["gains"])[i], ((List<int>)task["boosts"])[i]));
-				r.P.Trainings.Remove(task);
+				r.Player.Trainings.Remove(task);
 				return null;
 			});
 
@@ -98,7 +98,7 @@ namespace GameServer
 
 		static J Task(Req r)
 		{
-			J t = r.P.Trainings.FirstOrDefault(x => (string)x["subActivity"] == r["trainingId"] && (string)x["cid"] == r["characterId"]);
+			J t = r.Player.Trainings.FirstOrDefault(x => (string)x["subActivity"] == r["trainingId"] && (string)x["cid"] == r["characterId"]);
 			if (t == null)
 				throw new Fail(500);
 			return t;
@@ -146,9 +146,9 @@ namespace GameServer
 		static J Mini(Req r)
 		{
 			string cid = r["character"];
-			J entry = r.P.Minigames.FirstOrDefault(x => (string)x["cid"] == cid);
+			J entry = r.Player.Minigames.FirstOrDefault(x => (string)x["cid"] == cid);
 			if (entry == null)
-				r.P.Minigames.Add(entry = new J { ["cid"] = cid });
+				r.Player.Minigames.Add(entry = new J { ["cid"] = cid });
 			if (!entry.ContainsKey(r["trainingId"]))
 				entry[r["trainingId"]] = new J { ["counter"] = 0, ["nextAvailableDate"] = Store.Time(DateTime.MinValue), ["started"] = Store.Time(DateTime.MinValue) };
 			return (J)entry[r["trainingId"]];
