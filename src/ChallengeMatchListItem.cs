@@ -47,10 +47,10 @@ public class ChallengeMatchListItem : MonoBehaviour
 		UITools.SetCharacterName2Row(opponentName, character.Name, character.Alias);
 		// Only the next bout to be fought gets buttons, items and level bars; earlier bouts show a
 		// winner and later ones show neither.
-		bool flag = matchNum == challenge.NextMatch;
-		bool flag2 = matchNum < challenge.NextMatch;
+		bool isNextMatch = matchNum == challenge.NextMatch;
+		bool isFought = matchNum < challenge.NextMatch;
 		bool in_progress = challenge.in_progress;
-		if (!flag)
+		if (!isNextMatch)
 		{
 			this.btnStats.SetActive(false);
 			this.btnFight.SetActive(false);
@@ -60,12 +60,12 @@ public class ChallengeMatchListItem : MonoBehaviour
 			this.btnStats.SetActive(true);
 			this.btnFight.SetActive(true);
 		}
-		if (flag2)
+		if (isFought)
 		{
 			// Winner 0 is the player, any other value the opponent.
-			bool active = challenge.GetMatchResults(matchNum).winner == 0;
-			this.playerWin.SetActive(active);
-			this.opponenWin.SetActive(!active);
+			bool playerWon = challenge.GetMatchResults(matchNum).winner == 0;
+			this.playerWin.SetActive(playerWon);
+			this.opponenWin.SetActive(!playerWon);
 		}
 		else
 		{
@@ -74,7 +74,7 @@ public class ChallengeMatchListItem : MonoBehaviour
 		}
 		this.playerTexture.GetComponentInChildren<BoxerSnapTexture>().SetBoxer(player.customization);
 		this.opponentTexture.GetComponentInChildren<BoxerSnapTexture>().SetBoxer(character.customization);
-		if (flag)
+		if (isNextMatch)
 		{
 			this.UpdateItemBar(this.playerItems, player, in_progress, enableItems);
 			this.UpdateItemBar(this.opponentItems, character, in_progress, enableItems);
@@ -113,50 +113,50 @@ public class ChallengeMatchListItem : MonoBehaviour
 	public void FlashItemBar(float flashDuration)
 	{
 		Character character = CharacterManager.CurrentCharacter();
-		Transform transform = this.playerItems.transform.FindChild("buttons");
+		Transform buttons = this.playerItems.transform.FindChild("buttons");
 		// Taking the larger of slots and items covers a character holding more items than slots.
-		int num = Mathf.Min(Mathf.Max(character.ItemSlots, character.items.Count), transform.childCount);
-		for (int i = 0; i < num; i++)
+		int flashCount = Mathf.Min(Mathf.Max(character.ItemSlots, character.items.Count), buttons.childCount);
+		for (int i = 0; i < flashCount; i++)
 		{
-			(transform.GetChild(i) as Component).GetComponentInChildren<TweenColor>().Play(true);
+			(buttons.GetChild(i) as Component).GetComponentInChildren<TweenColor>().Play(true);
 		}
 	}
 
 	public void StopFlash()
 	{
 		Character character = CharacterManager.CurrentCharacter();
-		Transform transform = this.playerItems.transform.FindChild("buttons");
-		int num = Mathf.Min(Mathf.Max(character.ItemSlots, character.items.Count), transform.childCount);
-		for (int i = 0; i < num; i++)
+		Transform buttons = this.playerItems.transform.FindChild("buttons");
+		int flashCount = Mathf.Min(Mathf.Max(character.ItemSlots, character.items.Count), buttons.childCount);
+		for (int i = 0; i < flashCount; i++)
 		{
-			(transform.GetChild(i) as Component).GetComponentInChildren<TweenColor>().enabled = false;
-			(transform.GetChild(i) as Component).GetComponentInChildren<TweenColor>().Sample(0f, false);
+			(buttons.GetChild(i) as Component).GetComponentInChildren<TweenColor>().enabled = false;
+			(buttons.GetChild(i) as Component).GetComponentInChildren<TweenColor>().Sample(0f, false);
 		}
 		// Slots past the first empty one are grayed again after the flash, leaving the first empty
 		// slot in full colour.
 		if (character.items.Count < character.ItemSlots)
 		{
-			for (int j = character.items.Count + 1; j < num; j++)
+			for (int j = character.items.Count + 1; j < flashCount; j++)
 			{
-				(transform.GetChild(j) as Component).GetComponent<GrayWidgets>().SetGray();
+				(buttons.GetChild(j) as Component).GetComponent<GrayWidgets>().SetGray();
 			}
 		}
 	}
 
 	public void FlashChangeMatch(float duration)
 	{
-		Transform transform = base.transform.FindChild("ibtn_change");
-		transform.gameObject.SetActive(true);
-		TweenColor componentInChildren = transform.GetComponentInChildren<TweenColor>();
-		componentInChildren.Play(true);
+		Transform changeButton = base.transform.FindChild("ibtn_change");
+		changeButton.gameObject.SetActive(true);
+		TweenColor tween = changeButton.GetComponentInChildren<TweenColor>();
+		tween.Play(true);
 	}
 
 	public void StopChangeMatchFlash()
 	{
-		Transform transform = base.transform.FindChild("ibtn_change");
-		TweenColor componentInChildren = transform.GetComponentInChildren<TweenColor>();
-		componentInChildren.enabled = false;
-		componentInChildren.Sample(0f, false);
+		Transform changeButton = base.transform.FindChild("ibtn_change");
+		TweenColor tween = changeButton.GetComponentInChildren<TweenColor>();
+		tween.enabled = false;
+		tween.Sample(0f, false);
 	}
 
 	/// <summary>
@@ -166,85 +166,85 @@ public class ChallengeMatchListItem : MonoBehaviour
 	private void UpdateItemBar(GameObject target, Character character, bool matchInProgress, bool enableItems)
 	{
 		target.SetActive(true);
-		Transform transform = target.transform;
-		Transform transform2 = transform.FindChild("items");
+		Transform bar = target.transform;
+		Transform icons = bar.FindChild("items");
 		ShopCatalog shopDB = Singleton<GameDatabase>.Instance.ShopDB;
 		for (int i = 0; i < character.items.Count; i++)
 		{
-			ShopProductProxy productById = shopDB.GetProductById(character.items[i]);
-			ShopItem details = productById.Details;
-			Transform child = transform2.GetChild(i);
+			ShopProductProxy product = shopDB.GetProductById(character.items[i]);
+			ShopItem details = product.Details;
+			Transform child = icons.GetChild(i);
 			child.gameObject.SetActive(true);
 			child.GetComponent<ChallengeEquipIcon>().SetItem(details);
 		}
 		// The icon row is assumed to have four children; hidden icons fill the rest.
 		for (int j = character.items.Count; j < 4; j++)
 		{
-			transform2.GetChild(j).gameObject.SetActive(false);
+			icons.GetChild(j).gameObject.SetActive(false);
 		}
-		Transform transform3 = transform.FindChild("buttons");
+		Transform buttons = bar.FindChild("buttons");
 		// Button count is capped at four, e.g. 6 slots with 2 items gives 4 buttons.
-		int num = Mathf.Min(Mathf.Max(character.ItemSlots, character.items.Count), 4);
-		if (transform3 != null)
+		int buttonCount = Mathf.Min(Mathf.Max(character.ItemSlots, character.items.Count), 4);
+		if (buttons != null)
 		{
 			// With items disabled, every free slot is gray and the bar takes no clicks.
 			if (!enableItems)
 			{
 				for (int k = 0; k < character.items.Count; k++)
 				{
-					transform3.GetChild(k).gameObject.SetActive(false);
+					buttons.GetChild(k).gameObject.SetActive(false);
 				}
-				for (int l = character.items.Count; l < num; l++)
+				for (int l = character.items.Count; l < buttonCount; l++)
 				{
-					transform3.GetChild(l).gameObject.SetActive(true);
-					transform3.GetChild(l).GetComponent<GrayWidgets>().SetGray();
+					buttons.GetChild(l).gameObject.SetActive(true);
+					buttons.GetChild(l).GetComponent<GrayWidgets>().SetGray();
 				}
-				for (int m = num; m < transform3.childCount; m++)
+				for (int m = buttonCount; m < buttons.childCount; m++)
 				{
-					transform3.GetChild(m).gameObject.SetActive(false);
+					buttons.GetChild(m).gameObject.SetActive(false);
 				}
-				transform3.GetComponent<Collider>().enabled = false;
+				buttons.GetComponent<Collider>().enabled = false;
 			}
 			else if (!matchInProgress)
 			{
 				for (int n = 0; n < character.items.Count; n++)
 				{
-					transform3.GetChild(n).gameObject.SetActive(false);
+					buttons.GetChild(n).gameObject.SetActive(false);
 				}
 				// Starts one past the item count because that first free slot is set in full
 				// colour below.
-				for (int num2 = character.items.Count + 1; num2 < num; num2++)
+				for (int i = character.items.Count + 1; i < buttonCount; i++)
 				{
-					transform3.GetChild(num2).gameObject.SetActive(true);
-					transform3.GetChild(num2).GetComponent<GrayWidgets>().SetGray();
+					buttons.GetChild(i).gameObject.SetActive(true);
+					buttons.GetChild(i).GetComponent<GrayWidgets>().SetGray();
 				}
-				for (int num3 = num; num3 < transform3.childCount; num3++)
+				for (int i = buttonCount; i < buttons.childCount; i++)
 				{
-					transform3.GetChild(num3).gameObject.SetActive(false);
+					buttons.GetChild(i).gameObject.SetActive(false);
 				}
 				if (character.items.Count < character.ItemSlots)
 				{
-					transform3.GetComponent<Collider>().enabled = true;
-					transform3.GetChild(character.items.Count).gameObject.SetActive(true);
-					transform3.GetChild(character.items.Count).GetComponent<GrayWidgets>().SetFullColor();
-					BoxCollider boxCollider = (transform3.GetComponent<Collider>() as BoxCollider) as BoxCollider;
+					buttons.GetComponent<Collider>().enabled = true;
+					buttons.GetChild(character.items.Count).gameObject.SetActive(true);
+					buttons.GetChild(character.items.Count).GetComponent<GrayWidgets>().SetFullColor();
+					BoxCollider boxCollider = (buttons.GetComponent<Collider>() as BoxCollider) as BoxCollider;
 					// Moves the single collider onto the first free slot so a tap there opens the
 					// shop.
-					boxCollider.center = transform3.transform.GetChild(character.items.Count).localPosition;
+					boxCollider.center = buttons.transform.GetChild(character.items.Count).localPosition;
 				}
 				else
 				{
-					transform3.GetComponent<Collider>().enabled = false;
+					buttons.GetComponent<Collider>().enabled = false;
 				}
 			}
 			else
 			{
 				// During a match no slot can be bought, so all buttons are hidden.
-				for (int num4 = 0; num4 < transform3.childCount; num4++)
+				for (int i = 0; i < buttons.childCount; i++)
 				{
-					transform3.GetChild(num4).gameObject.SetActive(false);
+					buttons.GetChild(i).gameObject.SetActive(false);
 				}
-				transform3.GetComponent<Collider>().enabled = false;
+				buttons.GetComponent<Collider>().enabled = false;
 			}
 		}
 	}

@@ -15,9 +15,9 @@ public class ChallengePageTitle : MonoBehaviour
 	{
 		if (challenge != null)
 		{
-			string text = TextManager.GetText(challenge.CategoryId);
-			string text2 = TextManager.GetText(challenge.Description.id);
-			this.SetTitle(text, text2);
+			string containerName = TextManager.GetText(challenge.CategoryId);
+			string challengeName = TextManager.GetText(challenge.Description.id);
+			this.SetTitle(containerName, challengeName);
 		}
 		else
 		{
@@ -42,12 +42,12 @@ public class ChallengePageTitle : MonoBehaviour
 			challengeName
 		});
 		UITools.SetLabelText(this.pageTitle2, containerName, true);
-		UILabel component = this.pageTitle.GetComponent<UILabel>();
-		Vector2 vector = component.font.CalculatePrintedSize(component.text, false, UIFont.SymbolStyle.None);
+		UILabel label = this.pageTitle.GetComponent<UILabel>();
+		Vector2 printedSize = label.font.CalculatePrintedSize(label.text, false, UIFont.SymbolStyle.None);
 		Vector3 localPosition = this.pageTitle2.transform.localPosition;
 		// Printed size is per unit of font size, so it is scaled by fontSize; pixelOffset keeps a
 		// gap between the two labels.
-		localPosition.x = component.transform.localPosition.x - vector.x * (float)component.font.fontSize - (float)this.pixelOffset;
+		localPosition.x = label.transform.localPosition.x - printedSize.x * (float)label.font.fontSize - (float)this.pixelOffset;
 		this.pageTitle2.transform.localPosition = localPosition;
 	}
 }

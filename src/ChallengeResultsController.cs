@@ -111,13 +111,13 @@ public class ChallengeResultsController : MonoBehaviour
 		{
 			Transform child = this.matches.transform.GetChild(i);
 			Character match = this.currentChallenge.GetMatch(i);
-			bool flag = this.currentChallenge.GetMatchResults(i).winner == 0;
+			bool playerWon = this.currentChallenge.GetMatchResults(i).winner == 0;
 			UITools.SetCharacterName2Row(child, "player/txt_boxerName", player.Name, player.Alias);
 			UITools.SetCharacterName2Row(child, "opp/txt_boxerName", match.Name, match.Alias);
-			(child.FindChild("player/img_sticker_winner_player") as Component).gameObject.SetActive(flag);
-			(child.FindChild("player/txt_winner") as Component).gameObject.SetActive(flag);
-			(child.FindChild("opp/img_sticker_winner_opp") as Component).gameObject.SetActive(!flag);
-			(child.FindChild("opp/txt_winner") as Component).gameObject.SetActive(!flag);
+			(child.FindChild("player/img_sticker_winner_player") as Component).gameObject.SetActive(playerWon);
+			(child.FindChild("player/txt_winner") as Component).gameObject.SetActive(playerWon);
+			(child.FindChild("opp/img_sticker_winner_opp") as Component).gameObject.SetActive(!playerWon);
+			(child.FindChild("opp/txt_winner") as Component).gameObject.SetActive(!playerWon);
 			(child.FindChild("player/img_ico_boxerhead") as Component).GetComponentInChildren<BoxerSnapTexture>().SetBoxer(player.customization);
 			(child.FindChild("opp/img_ico_boxerhead") as Component).GetComponentInChildren<BoxerSnapTexture>().SetBoxer(match.customization);
 			UITools.SetLocalizedFormattedText(child, "txt_matchName", "TXT_match_num", new object[]

@@ -109,18 +109,18 @@ public class CharacterSell : MonoBehaviour
 		listAdapter.Sort(CharacterSort);
 		listAdapter.NotifyDataChanged(true);
 		string lastSaleId = UIManager.Context.GetString("Market/Sell/Selection");
-		int num = 0;
+		int selectedIndex = 0;
 		if (lastSaleId != null)
 		{
 			// FindIndex returns -1 when the stored boxer is gone, for example after it was sold,
 			// so the view falls back to the first row.
-			num = listAdapter.FindIndex((CharacterOnSale onSale) => lastSaleId == onSale.characterId);
-			if (num < 0)
+			selectedIndex = listAdapter.FindIndex((CharacterOnSale onSale) => lastSaleId == onSale.characterId);
+			if (selectedIndex < 0)
 			{
-				num = 0;
+				selectedIndex = 0;
 			}
 		}
-		listView.Recenter(num, true);
+		listView.Recenter(selectedIndex, true);
 		if (CheckCanSellBoxers())
 		{
 			SingletonMonobehavior<Tutorial>.Instance.ShowHelpScreem(TutorText.HELP_SELLWORLD, false);
@@ -133,9 +133,9 @@ public class CharacterSell : MonoBehaviour
 	/// </summary>
 	private static int CharacterSort(CharacterOnSale s1, CharacterOnSale s2)
 	{
-		int num = s1.SortValue();
-		int num2 = s2.SortValue();
-		if (num == num2)
+		int sort1 = s1.SortValue();
+		int sort2 = s2.SortValue();
+		if (sort1 == sort2)
 		{
 			if (s1.IsOnSale)
 			{
@@ -143,7 +143,7 @@ public class CharacterSell : MonoBehaviour
 			}
 			return DateTime.Compare(s1.character.created, s2.character.created);
 		}
-		if (num > num2)
+		if (sort1 > sort2)
 		{
 			return -1;
 		}
@@ -256,14 +256,14 @@ public class CharacterSell : MonoBehaviour
 	{
 		// The index is taken first because both the gain animation and the delayed removal start
 		// from the row at this position.
-		int num = listAdapter.IndexOf(lastItem);
+		int index = listAdapter.IndexOf(lastItem);
 		Singleton<CharacterManager>.Instance.Sold(lastItem);
 		GameActivities.ApplyCreditsGains(lastItem.options.coins, lastItem.options.gems, "Market", lastItem.category);
-		GameActivities.PlayGainAnimation(lastItem.options.coins, lastItem.options.gems, listView.GetObject(num).transform, "price");
+		GameActivities.PlayGainAnimation(lastItem.options.coins, lastItem.options.gems, listView.GetObject(index).transform, "price");
 		Analytics.SendDesignEvent(Analytics.EventArea.GP, lastItem.options.coins, "MARKET_SELL", "Redeem", lastItem.category);
 		Singleton<PlayerData>.Instance.Stats.IncrementCharacterSold();
 		Singleton<EventPublisher>.Instance.notifyEvent(GameEvent.CHARACTER_SOLD);
-		StartCoroutine(WaitAndRemove(num));
+		StartCoroutine(WaitAndRemove(index));
 		lastItem = null;
 	}
 

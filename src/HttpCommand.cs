@@ -83,25 +83,25 @@ public static class HttpUtility
             for (int i = 0; i < value.Length; i++)
             {
                 c = value[i];
-                int num1 = (int)c;
-                if (num1 == 32)
+                int code = (int)c;
+                if (code == 32)
                     sb.Append('+');
                 else if (safeChars.Contains(c))
                     sb.Append(c);
                 else
                 {
-                    if (num1 <= 127)
-                        sb.AppendFormat("%{0:X2}", num1);
-                    else if (num1 < 2047)
+                    if (code <= 127)
+                        sb.AppendFormat("%{0:X2}", code);
+                    else if (code < 2047)
                     {
-                        sb.AppendFormat("%{0:X2}", 0xc0 | (num1 >> 6));
-                        sb.AppendFormat("%{0:X2}", 0x80 | (num1 & 0x3f));
+                        sb.AppendFormat("%{0:X2}", 0xc0 | (code >> 6));
+                        sb.AppendFormat("%{0:X2}", 0x80 | (code & 0x3f));
                     }
                     else
                     {
-                        sb.AppendFormat("%{0:X2}", 0xE0 | (num1 >> 12));
-                        sb.AppendFormat("%{0:X2}", 0x80 | ((num1 >> 6) & 0x3f));
-                        sb.AppendFormat("%{0:X2}", 0x80 | (num1 & 0x3f));
+                        sb.AppendFormat("%{0:X2}", 0xE0 | (code >> 12));
+                        sb.AppendFormat("%{0:X2}", 0x80 | ((code >> 6) & 0x3f));
+                        sb.AppendFormat("%{0:X2}", 0x80 | (code & 0x3f));
                     }
                 }
             }
