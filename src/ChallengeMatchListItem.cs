@@ -92,8 +92,8 @@ public class ChallengeMatchListItem : MonoBehaviour
 			}
 			UITools.SetActive(base.transform, "lvl_opponent", true);
 			UITools.SetActive(base.transform, "lvl_player", true);
-			((base.transform.FindChild("lvl_player") as Component).GetComponent<LevelBar>() as LevelBar).RefreshData(player);
-			((base.transform.FindChild("lvl_opponent") as Component).GetComponent<LevelBar>() as LevelBar).RefreshData(character);
+			base.transform.FindChild("lvl_player").GetComponent<LevelBar>().RefreshData(player);
+			base.transform.FindChild("lvl_opponent").GetComponent<LevelBar>().RefreshData(character);
 			// The change button appears only when changing is allowed and this bout is a rematch.
 			UITools.SetActive(base.transform, "ibtn_change", challenge.CanChangeMatch && challenge.IsRematch(matchNum));
 		}
@@ -118,7 +118,7 @@ public class ChallengeMatchListItem : MonoBehaviour
 		int flashCount = Mathf.Min(Mathf.Max(character.ItemSlots, character.items.Count), buttons.childCount);
 		for (int i = 0; i < flashCount; i++)
 		{
-			(buttons.GetChild(i) as Component).GetComponentInChildren<TweenColor>().Play(true);
+			buttons.GetChild(i).GetComponentInChildren<TweenColor>().Play(true);
 		}
 	}
 
@@ -129,8 +129,8 @@ public class ChallengeMatchListItem : MonoBehaviour
 		int flashCount = Mathf.Min(Mathf.Max(character.ItemSlots, character.items.Count), buttons.childCount);
 		for (int i = 0; i < flashCount; i++)
 		{
-			(buttons.GetChild(i) as Component).GetComponentInChildren<TweenColor>().enabled = false;
-			(buttons.GetChild(i) as Component).GetComponentInChildren<TweenColor>().Sample(0f, false);
+			buttons.GetChild(i).GetComponentInChildren<TweenColor>().enabled = false;
+			buttons.GetChild(i).GetComponentInChildren<TweenColor>().Sample(0f, false);
 		}
 		// Slots past the first empty one are grayed again after the flash, leaving the first empty
 		// slot in full colour.
@@ -138,7 +138,7 @@ public class ChallengeMatchListItem : MonoBehaviour
 		{
 			for (int j = character.items.Count + 1; j < flashCount; j++)
 			{
-				(buttons.GetChild(j) as Component).GetComponent<GrayWidgets>().SetGray();
+				buttons.GetChild(j).GetComponent<GrayWidgets>().SetGray();
 			}
 		}
 	}
@@ -227,7 +227,7 @@ public class ChallengeMatchListItem : MonoBehaviour
 					buttons.GetComponent<Collider>().enabled = true;
 					buttons.GetChild(character.items.Count).gameObject.SetActive(true);
 					buttons.GetChild(character.items.Count).GetComponent<GrayWidgets>().SetFullColor();
-					BoxCollider boxCollider = (buttons.GetComponent<Collider>() as BoxCollider) as BoxCollider;
+					BoxCollider boxCollider = buttons.GetComponent<Collider>() as BoxCollider;
 					// Moves the single collider onto the first free slot so a tap there opens the
 					// shop.
 					boxCollider.center = buttons.transform.GetChild(character.items.Count).localPosition;

@@ -47,7 +47,7 @@ public class ChallengePageTitle : MonoBehaviour
 		Vector3 localPosition = this.pageTitle2.transform.localPosition;
 		// Printed size is per unit of font size, so it is scaled by fontSize; pixelOffset keeps a
 		// gap between the two labels.
-		localPosition.x = label.transform.localPosition.x - printedSize.x * (float)label.font.fontSize - (float)this.pixelOffset;
+		localPosition.x = label.transform.localPosition.x - printedSize.x * label.font.fontSize - this.pixelOffset;
 		this.pageTitle2.transform.localPosition = localPosition;
 	}
 }

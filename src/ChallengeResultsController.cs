@@ -92,10 +92,10 @@ public class ChallengeResultsController : MonoBehaviour
 			this.youWin.SetActive(false);
 			this.youLose.SetActive(true);
 			UITools.SetLocalizedText(this.btnRedeem, "TXT_proceed", TextAlignment.Left);
-			(base.transform.FindChild("img_ico_coins") as Component).gameObject.SetActive(false);
-			(base.transform.FindChild("img_ico_dollars") as Component).gameObject.SetActive(false);
-			(base.transform.FindChild("txt_coins") as Component).gameObject.SetActive(false);
-			(base.transform.FindChild("txt_dollars") as Component).gameObject.SetActive(false);
+			base.transform.FindChild("img_ico_coins").gameObject.SetActive(false);
+			base.transform.FindChild("img_ico_dollars").gameObject.SetActive(false);
+			base.transform.FindChild("txt_coins").gameObject.SetActive(false);
+			base.transform.FindChild("txt_dollars").gameObject.SetActive(false);
 			// Losing a multi-bout challenge shows "eliminated" instead of "lose".
 			if (this.currentChallenge.is_lost && this.currentChallenge.MultiMatch)
 			{
@@ -114,12 +114,12 @@ public class ChallengeResultsController : MonoBehaviour
 			bool playerWon = this.currentChallenge.GetMatchResults(i).winner == 0;
 			UITools.SetCharacterName2Row(child, "player/txt_boxerName", player.Name, player.Alias);
 			UITools.SetCharacterName2Row(child, "opp/txt_boxerName", match.Name, match.Alias);
-			(child.FindChild("player/img_sticker_winner_player") as Component).gameObject.SetActive(playerWon);
-			(child.FindChild("player/txt_winner") as Component).gameObject.SetActive(playerWon);
-			(child.FindChild("opp/img_sticker_winner_opp") as Component).gameObject.SetActive(!playerWon);
-			(child.FindChild("opp/txt_winner") as Component).gameObject.SetActive(!playerWon);
-			(child.FindChild("player/img_ico_boxerhead") as Component).GetComponentInChildren<BoxerSnapTexture>().SetBoxer(player.customization);
-			(child.FindChild("opp/img_ico_boxerhead") as Component).GetComponentInChildren<BoxerSnapTexture>().SetBoxer(match.customization);
+			child.FindChild("player/img_sticker_winner_player").gameObject.SetActive(playerWon);
+			child.FindChild("player/txt_winner").gameObject.SetActive(playerWon);
+			child.FindChild("opp/img_sticker_winner_opp").gameObject.SetActive(!playerWon);
+			child.FindChild("opp/txt_winner").gameObject.SetActive(!playerWon);
+			child.FindChild("player/img_ico_boxerhead").GetComponentInChildren<BoxerSnapTexture>().SetBoxer(player.customization);
+			child.FindChild("opp/img_ico_boxerhead").GetComponentInChildren<BoxerSnapTexture>().SetBoxer(match.customization);
 			UITools.SetLocalizedFormattedText(child, "txt_matchName", "TXT_match_num", new object[]
 			{
 				i + 1

@@ -687,7 +687,7 @@ public class CharacterCustomization : MonoBehaviour
                 // Blit leaves rt as the active render target, so ReadPixels copies from it. Keep
                 // these two calls next to each other.
                 Graphics.Blit(texture, rt, blitMaterial);
-                _bodyTexture.ReadPixels(new Rect(0, 0, (float)texture.width, (float)texture.height), 0, 0);
+                _bodyTexture.ReadPixels(new Rect(0, 0, texture.width, texture.height), 0, 0);
                 // Passing true also rebuilds the mipmaps.
                 _bodyTexture.Apply(true);
                 material.mainTexture = _bodyTexture;

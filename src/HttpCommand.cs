@@ -83,7 +83,7 @@ public static class HttpUtility
             for (int i = 0; i < value.Length; i++)
             {
                 c = value[i];
-                int code = (int)c;
+                int code = c;
                 if (code == 32)
                     sb.Append('+');
                 else if (safeChars.Contains(c))

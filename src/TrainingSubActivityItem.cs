@@ -46,7 +46,7 @@ public class TrainingSubActivityItem : MonoBehaviour
 		// Sin has period PI over blinkPeriod, so the absolute value goes through one
 		// white-red-white pulse every blinkDuration seconds. At 2.0 that is one full pulse every 2
 		// seconds.
-		blinkPeriod = Mathf.PI / (float)blinkDuration;
+		blinkPeriod = Mathf.PI / blinkDuration;
 
 		FillData();
 	}
