@@ -147,8 +147,7 @@ public class ChallengeMatchListItem : MonoBehaviour
 	{
 		Transform changeButton = base.transform.FindChild("ibtn_change");
 		changeButton.gameObject.SetActive(true);
-		TweenColor tween = changeButton.GetComponentInChildren<TweenColor>();
-		tween.Play(true);
+		changeButton.GetComponentInChildren<TweenColor>().Play(true);
 	}
 
 	public void StopChangeMatchFlash()

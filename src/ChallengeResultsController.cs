@@ -128,8 +128,7 @@ public class ChallengeResultsController : MonoBehaviour
 		// Hides the rows for bouts without results.
 		for (int j = this.matches.transform.childCount - 1; j >= this.currentChallenge.NumResults; j--)
 		{
-			Transform child2 = this.matches.transform.GetChild(j);
-			child2.gameObject.SetActive(false);
+			this.matches.transform.GetChild(j).gameObject.SetActive(false);
 		}
 		if (this.currentChallenge.Player.career.belts.NextBelt() != null)
 		{
