@@ -118,7 +118,7 @@ public class UpgradableItem : MonoBehaviour {
             upgradedStats.SetActive(true);
             for (int i = 0; i < itemActions.Count; ++i) {
                 ItemAction action = itemActions[i];
-                for (int j = 0; j < 5; ++j) {
+                for (int j = 0; j < CharacterAttributes.numStats; ++j) {
                     if (action.descriptor.IsStatSet(j)) {
                         var current = currentStats.transform.GetChild(boxIdx);
                         // Upgraded boxes are filled in the same order as current ones.
@@ -149,7 +149,7 @@ public class UpgradableItem : MonoBehaviour {
             UITools.SetActive(this.transform, "img_arrow" + (boxIdx).ToString(), false);
             for (int i = 0; i < itemActions.Count; ++i) {
                 ItemAction action = itemActions[i];
-                for (int j = 0; j < 5; ++j) {
+                for (int j = 0; j < CharacterAttributes.numStats; ++j) {
                     if (action.descriptor.IsStatSet(j)) {
                         var g = currentStats.transform.GetChild(boxIdx);
 
