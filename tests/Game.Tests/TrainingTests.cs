@@ -217,6 +217,21 @@ public class TrainingTests : GameTest
 		return (J)stored.Minigames.Single(m => (string)m["cid"] == boxer.id)[id];
 	}
 
+	/// <summary>Touches every target as it shows, until the time is over and the menu shows the results.</summary>
+	static GameObject TouchTargetsUntilResults()
+	{
+		GameObject results = null;
+		Assert.True(TestGame.RunUntil(() => {
+			Targets target = (Targets)UnityEngine.Object.FindObjectOfType(typeof(Targets));
+			if (target != null)
+				target.SendMessage("OnPress", true);
+			results = UIManager.Instance != null ? UIManager.Find("main/MinigameResults") : null;
+			return results != null && results.activeInHierarchy;
+		}));
+		Headless.Step();
+		return results;
+	}
+
 	[Fact]
 	public void PlaysAMinigameAndCollectsItsResults()
 	{
@@ -228,16 +243,7 @@ public class TrainingTests : GameTest
 		Assert.Equal(boxer.energy.value, ServerBoxer["energy"]);
 		Assert.NotEqual(Store.Time(DateTime.MinValue), ServerMini(info.id)["started"]);
 
-		// Every target is touched as it shows, until the time is over and the menu shows the results.
-		GameObject results = null;
-		Assert.True(TestGame.RunUntil(() => {
-			Targets target = (Targets)UnityEngine.Object.FindObjectOfType(typeof(Targets));
-			if (target != null)
-				target.SendMessage("OnPress", true);
-			results = UIManager.Instance != null ? UIManager.Find("main/MinigameResults") : null;
-			return results != null && results.activeInHierarchy;
-		}));
-		Headless.Step();
+		GameObject results = TouchTargetsUntilResults();
 		TestGame.Click(results.GetComponent<MinigameResults>().collectButton);
 		Assert.True(TestGame.RunUntil(() => MiniGameManager.Instance.GetMiniStatus(info.id) != null));
 
@@ -254,15 +260,7 @@ public class TrainingTests : GameTest
 	{
 		BootWithBoxer();
 		TrainingActivity info = StartMinigame("LIGHT_MINI_TARGETS").Config.gameInfo;
-		GameObject results = null;
-		Assert.True(TestGame.RunUntil(() => {
-			Targets target = (Targets)UnityEngine.Object.FindObjectOfType(typeof(Targets));
-			if (target != null)
-				target.SendMessage("OnPress", true);
-			results = UIManager.Instance != null ? UIManager.Find("main/MinigameResults") : null;
-			return results != null && results.activeInHierarchy;
-		}));
-		Headless.Step();
+		GameObject results = TouchTargetsUntilResults();
 		GameObject collect = results.GetComponent<MinigameResults>().collectButton;
 		TestGame.Click(collect);
 		TestGame.Click(collect);
