@@ -137,6 +137,8 @@ public class CreditsShop : MonoBehaviour {
 		// credit.
 		purchasingSku = null;
 		if (started) {
+			// Cleared so that the tab opened again on the one already shown still refills its list.
+			currentController = null;
 			OpenShop();
 			CheckPendingEvents();
 		}

@@ -183,6 +183,25 @@ public class ShopTests : GameTest
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 
+	/// <summary>The credits shop left and opened again on the gems tab it showed fills that tab's list again, which tells once more that billing is off.</summary>
+	[Fact]
+	public void TheCreditsShopOpenedAgainOnItsTabFillsItsList()
+	{
+		player.Tutorial = 15;
+		Assert.True(TestGame.Boot(dataPath));
+		for (int open = 0; open < 2; open++) {
+			TestGame.Tap(UIManager.Find("TopBar/CashPanel/dollars"));
+			Headless.RunFrames(2);
+			Assert.True(UIManager.Find("main/CreditsShop").activeSelf);
+			Assert.True(UIManager.Instance.dialog.activeSelf);
+			TestGame.Tap(UIManager.Instance.dialog);
+			Assert.True(TestGame.RunUntil(() => !UIManager.Instance.dialog.activeSelf));
+			TestGame.Click(UIManager.Find("MenuBar/tab_fight"));
+			Assert.True(TestGame.RunUntil(() => !UIManager.Find("main/CreditsShop").activeSelf));
+		}
+		Assert.Equal(0, Headless.ExceptionCount);
+	}
+
 	/// <summary>An ads reward pending (none can be earned here) shows its popup over the credits shop when it opens.</summary>
 	[Fact]
 	public void PendingAdsRewardShowsItsPopup()
