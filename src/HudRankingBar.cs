@@ -17,7 +17,7 @@ public class HudRankingBar : MonoBehaviour
     private bool started;
 
     private MiniGameScore miniScore;
-    public float tweenSpeed = 1f;
+    public float tweenSpeed = 0.5f;
 
 	public float GetBarWidth () {
         // Fill is a fraction of the full width, rounded and never under 2. A 200-wide bar at 0.37

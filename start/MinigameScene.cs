@@ -50,6 +50,7 @@ public static class MinigameScene
 		hud.btnClose = Button(c.gameHud, "ibtn_close");
 		hud.rankingBar = Child(c.gameHud, "RankingBar").AddComponent<HudRankingBar>();
 		hud.rankingBar.sprite = Child(hud.rankingBar.gameObject, "bar").AddComponent<UISlicedSprite>();
+		hud.rankingBar.sprite.transform.localScale = new Vector3(200f, 16f, 1f);
 		hud.rankingBar.rankLabel = Label(hud.rankingBar.gameObject, "txt_rank");
 		hud.rankingBar.separator_normal = Child(hud.rankingBar.gameObject, "normal");
 		hud.rankingBar.separator_good = Child(hud.rankingBar.gameObject, "good");

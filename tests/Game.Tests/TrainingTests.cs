@@ -272,6 +272,22 @@ public class TrainingTests : GameTest
 		Assert.Equal(0, Headless.ExceptionCount);
 	}
 
+	/// <summary>While the targets are touched, the HUD's ranking bar grows to the width of the player's mean rank (to the pixel its flooring leaves).</summary>
+	[Fact]
+	public void TheRankingBarReachesTheWidthOfTheRank()
+	{
+		BootWithBoxer();
+		StartMinigame("LIGHT_MINI_TARGETS");
+		HudRankingBar bar = ((Mini_HUD)UnityEngine.Object.FindObjectOfType(typeof(Mini_HUD))).rankingBar;
+		Assert.True(TestGame.RunUntil(() => {
+			Targets target = (Targets)UnityEngine.Object.FindObjectOfType(typeof(Targets));
+			if (target != null)
+				target.SendMessage("OnPress", true);
+			return bar == null || bar.GetBarWidth() > 2 && Mathf.Abs(bar.sprite.transform.localScale.x - bar.GetBarWidth()) <= 1;
+		}));
+		Assert.True(bar != null);
+	}
+
 	[Fact]
 	public void PlaysTheSpeedBagWithTapsAndHoldsAndCollectsItsResults()
 	{
