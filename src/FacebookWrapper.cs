@@ -63,9 +63,8 @@ public class FriendCache
             {
                 foreach (FbUserInfo user in fbFriendsWithGame)
                 {
-                    // Dictionary.Add throws on a duplicate id, so the lookup must not already hold
-                    // these ids; ResetState empties it.
-                    friendsLookup.Add(user.fbUserId, user);
+                    // A friend already looked up from an earlier fetch is replaced.
+                    friendsLookup[user.fbUserId] = user;
                 }
             }
         }
@@ -327,12 +326,18 @@ public class FacebookWrapper : Singleton<FacebookWrapper>
                         reRequestedPermissions.Add(permisson);
                         if (hasPermission(permisson))
                             FriendsInGame(callback);
+                        else if (callback != null)
+                            callback();
                     }
                     else
                     {
                         callback();
                     }
                 });
+            }
+            else if (callback != null)
+            {
+                callback();
             }
         }
     }
@@ -397,15 +402,16 @@ public class FacebookWrapper : Singleton<FacebookWrapper>
     public string GetAcceptedInvitation()
     {
         // Pending requests take priority over a referral from a wbc link. Returns null when
-        // neither exists.
+        // neither exists. A placeholder whose request was not answered yet is passed over.
         if (pendingRequests.Count > 0)
         {
             var enumerator = pendingRequests.Values.GetEnumerator();
             int ndx = UnityEngine.Random.Range(0, pendingRequests.Count - 1);
-            while (enumerator.MoveNext() && --ndx > 0);
-            return enumerator.Current.data.userID;            
+            while (enumerator.MoveNext() && (--ndx > 0 || enumerator.Current == null));
+            if (enumerator.Current != null)
+                return enumerator.Current.data.userID;            
         }
-        else if (referral != null)
+        if (referral != null)
         {
             return referral;
         }
