@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class FriendResultController : MonoBehaviour {
 
-	private GameObject youWin			= null;
-	private GameObject youLose			= null;
+	public  GameObject youWin;
+	public  GameObject youLose;
 	public  GameObject matches;
 	public  GameObject pageCity;
 	public	GameObject btnRedeem;
