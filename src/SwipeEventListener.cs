@@ -8,13 +8,12 @@ public class SwipeEventListener : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
-		// The drag-finished handler is only attached when the panel was found automatically, not
-		// when assigned in the inspector.
+		// A panel not assigned in the inspector is looked for among the children.
 		if(!mDrag)
 		{
 			mDrag = GetComponentInChildren<UIDraggablePanel>();
-            mDrag.onDragFinished += OnSwipe;
 		}
+		mDrag.onDragFinished += OnSwipe;
 	}
 
     void OnSwipe() 
