@@ -145,13 +145,19 @@ public class ShopTests : GameTest
 		Assert.Equal(errors, Debug.ErrorCount);
 	}
 
+	/// <summary>The credits shop opened from the cash panel's gems.</summary>
+	static void OpenCreditsShop()
+	{
+		TestGame.Tap(UIManager.Find("TopBar/CashPanel/dollars"));
+		Headless.RunFrames(2);
+	}
+
 	/// <summary>Past the tutorial (synced on the next run), the credits shop opened from the cash panel's gems, the tab tapped, then the pack's buy button.</summary>
 	void BuyPack(string tab, string id)
 	{
 		player.Tutorial = 15;
 		Assert.True(TestGame.Boot(dataPath));
-		TestGame.Tap(UIManager.Find("TopBar/CashPanel/dollars"));
-		Headless.RunFrames(2);
+		OpenCreditsShop();
 		TestGame.Click(UIManager.Find("main/CreditsShop/" + tab));
 		TestGame.Tap(Row<VirtualCreditsSku>("main/CreditsShop", s => s.sku.id == id).transform.Find("ibtn_redeem").gameObject);
 	}
@@ -190,8 +196,7 @@ public class ShopTests : GameTest
 		player.Tutorial = 15;
 		Assert.True(TestGame.Boot(dataPath));
 		for (int open = 0; open < 2; open++) {
-			TestGame.Tap(UIManager.Find("TopBar/CashPanel/dollars"));
-			Headless.RunFrames(2);
+			OpenCreditsShop();
 			Assert.True(UIManager.Find("main/CreditsShop").activeSelf);
 			Assert.True(UIManager.Instance.dialog.activeSelf);
 			TestGame.Tap(UIManager.Instance.dialog);

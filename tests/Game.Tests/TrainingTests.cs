@@ -217,14 +217,20 @@ public class TrainingTests : GameTest
 		return (J)stored.Minigames.Single(m => (string)m["cid"] == boxer.id)[id];
 	}
 
+	/// <summary>Touches the target that shows, if one does.</summary>
+	static void TouchTarget()
+	{
+		Targets target = (Targets)UnityEngine.Object.FindObjectOfType(typeof(Targets));
+		if (target != null)
+			target.SendMessage("OnPress", true);
+	}
+
 	/// <summary>Touches every target as it shows, until the time is over and the menu shows the results.</summary>
 	static GameObject TouchTargetsUntilResults()
 	{
 		GameObject results = null;
 		Assert.True(TestGame.RunUntil(() => {
-			Targets target = (Targets)UnityEngine.Object.FindObjectOfType(typeof(Targets));
-			if (target != null)
-				target.SendMessage("OnPress", true);
+			TouchTarget();
 			results = UIManager.Instance != null ? UIManager.Find("main/MinigameResults") : null;
 			return results != null && results.activeInHierarchy;
 		}));
@@ -280,9 +286,7 @@ public class TrainingTests : GameTest
 		StartMinigame("LIGHT_MINI_TARGETS");
 		HudRankingBar bar = ((Mini_HUD)UnityEngine.Object.FindObjectOfType(typeof(Mini_HUD))).rankingBar;
 		Assert.True(TestGame.RunUntil(() => {
-			Targets target = (Targets)UnityEngine.Object.FindObjectOfType(typeof(Targets));
-			if (target != null)
-				target.SendMessage("OnPress", true);
+			TouchTarget();
 			return bar == null || bar.GetBarWidth() > 2 && Mathf.Abs(bar.sprite.transform.localScale.x - bar.GetBarWidth()) <= 1;
 		}));
 		Assert.True(bar != null);
